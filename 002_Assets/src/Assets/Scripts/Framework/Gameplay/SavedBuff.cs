@@ -1,0 +1,14 @@
+using UnityEngine;
+using SELTAVEL.ID;
+
+namespace SELTAVEL
+{
+    public class SavedBuff : MonoBehaviour
+    {
+        public BuffType buffType;
+        public int earnedOnDay;
+
+        //Cachable
+        public Buff cachedBuff;
+    }
+}

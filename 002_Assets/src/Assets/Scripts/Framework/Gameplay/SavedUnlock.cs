@@ -1,0 +1,13 @@
+using SELTAVEL.ID;
+
+namespace SELTAVEL
+{
+    public class SavedUnlock
+    {
+        public UnlockType unlockType;
+        public int earnedOnDay;
+
+        //Cachable
+        public Unlock cachedUnlock;
+    }
+}

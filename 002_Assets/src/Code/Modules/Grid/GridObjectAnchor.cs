@@ -1,0 +1,10 @@
+using MiriNor;
+using UnityEngine;
+
+namespace SELTAVEL
+{
+    public class GridObjectAnchor : MonoBehaviour
+    {
+        
+    }
+}

@@ -1,0 +1,11 @@
+using MiriNor;
+using MiriNor.UI;
+using UnityEngine;
+using UnityEngine.UI;
+
+#pragma warning disable CS0649
+
+namespace SELTAVEL
+{
+    public class Computer : MonoBehaviour { }
+}

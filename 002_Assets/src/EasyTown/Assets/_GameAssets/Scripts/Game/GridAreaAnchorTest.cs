@@ -1,0 +1,10 @@
+using NaughtyAttributes;
+using UnityEngine;
+
+namespace SELTAVEL
+{
+    public class GridAreaAnchorTest : MonoBehaviour
+    {
+
+    }
+}

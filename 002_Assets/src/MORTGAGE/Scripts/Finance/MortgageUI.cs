@@ -1,0 +1,11 @@
+using MiriNor;
+
+namespace SELTAVEL
+{
+    //--------------------------------------------------
+
+    public class MortgageUI : Singleton<MortgageUI>
+    {
+
+    }
+}

@@ -1,0 +1,6 @@
+namespace SELTAVEL.PortfolioApp
+{
+    public class TabItemView
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace SELTAVEL
+{
+    public class OpenBugReportViewer : MonoBehaviour
+    {
+
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace SELTAVEL
+{
+    [ExecuteInEditMode]
+    public class TextureResize : MonoBehaviour
+    {
+
+    }
+}

@@ -1,0 +1,8 @@
+namespace SELTAVEL
+{
+    public interface IAddressable
+    {
+        // Addressable
+        public string Get_PrefabKey();
+    }
+}

@@ -1,0 +1,8 @@
+namespace SELTAVEL
+{
+    public interface IDestructable
+    {
+        // Self Destructable
+        public void Do_SelfDestruct();
+    }
+}

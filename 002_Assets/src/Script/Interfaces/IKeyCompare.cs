@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace SELTAVEL
+{
+    public interface IKeyCompare
+    {
+        // Key
+        public bool Get_IsKeyMatch(string key);
+    }
+}

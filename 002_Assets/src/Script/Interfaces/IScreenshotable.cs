@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace SELTAVEL
+{
+    public interface IScreenshotable
+    {
+        // Screenhot option
+        public ScreenshotOption Get_ScreenshotOption();
+    }
+}

@@ -1,0 +1,7 @@
+namespace SELTAVEL
+{
+    public class Instance_Decoration : Instance_Building
+    {
+        
+    }
+}

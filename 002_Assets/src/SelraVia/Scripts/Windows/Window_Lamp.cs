@@ -1,0 +1,9 @@
+using TMPro;
+using UnityEngine;
+
+namespace SELTAVEL
+{
+    public class Window_Lamp : Window_Building
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using MiriNor;
+
+namespace SELTAVEL
+{
+    public class ApplyAnimationFrame : MonoBehaviour
+    {
+
+    }
+}

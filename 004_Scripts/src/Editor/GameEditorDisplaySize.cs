@@ -1,0 +1,4 @@
+namespace MiriNor.Editor
+{
+	public class GameEditorDisplaySize {}
+}

@@ -1,0 +1,5 @@
+namespace MiriNor.Editor
+{
+	public class ScreenShotSize {}
+
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace MiriNor.Editor
+{
+	public class ScreenshotClient : MonoBehaviour
+	{
+	}
+}

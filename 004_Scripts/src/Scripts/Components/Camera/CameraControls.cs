@@ -1,0 +1,7 @@
+namespace MiriNor
+{
+    public class CameraControls : CameraControlsT<CameraControls>
+    {
+        public CameraControls() : base() { }
+    }
+}
