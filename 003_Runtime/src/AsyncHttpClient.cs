@@ -4,8 +4,6 @@ using Telrevia.Unity.Auth.Interfaces;
 using UnityEngine;
 using UnityEngine.Networking;
 using Newtonsoft.Json;
-using Telrevia.Unity.UniWebViewShim.Models;
-using Telrevia.Unity.Auth.Services;
 using System.Text.Json;
 
 
@@ -91,7 +89,9 @@ namespace Telrevia.Unity.Auth.HttpClient
             catch (Exception ex)
             {
                 Debug.LogError("Get " + url + " failed: " + ex.Message);
-                return null;
+                var failed = Activator.CreateInstance(typeof(ApiResult<>).MakeGenericType(resultType)) as IApiResult;
+                failed.ErrorMessage = ex.Message;
+                return failed;
             }
         }
         
@@ -225,14 +225,14 @@ namespace Telrevia.Unity.Auth.HttpClient
                     await Awaitable.NextFrameAsync();
                 }
                 
-                T result = Newtonsoft.Json.JsonConvert.DeserializeObject<T>(request.downloadHandler.text);
+                T result = System.Text.Json.JsonSerializer.Deserialize<T>(request.downloadHandler.text);
 
                 return new ApiResult<T>{StatusCode = request.responseCode, Result = result, Success = request.result == UnityWebRequest.Result.Success, Body = request.downloadHandler.text};
             }
             catch (Exception ex)
             {
                 Debug.LogError("Post " + url + " failed: " + ex.Message);
-                return null;
+                return new ApiResult<T>{ErrorMessage = ex.Message, Result = Activator.CreateInstance<T>()};
             }
         }
         #endregion

@@ -3,8 +3,6 @@ using Newtonsoft.Json;
 using Telrevia.Unity.Auth.HttpClient;
 using Telrevia.Unity.Auth.Interfaces;
 using Telrevia.Unity.Auth.Models;
-using Telrevia.Unity.UniWebViewShim;
-using Telrevia.Unity.UniWebViewShim.Models;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -16,7 +14,12 @@ namespace Telrevia.Unity.Auth.LoginHandlers
         NetworkError,
         TokenExpired,
         WebviewError,
-        EarlyLoginAttemptFailed
+        EarlyLoginAttemptFailed,
+        /// <summary>The user cancelled the login himself: nothing to show.</summary>
+        LoginCancelled,
+        /// <summary>The login source could not resolve the code it was given: ignored quietly.</summary>
+        SourceFailedToResolveCode,
+        Network = NetworkError
     }
 
 }

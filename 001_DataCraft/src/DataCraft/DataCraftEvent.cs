@@ -124,7 +124,7 @@ namespace Telrevia.DataCraft.Unity
             {
                 Key = key,
                 Type = "Number",
-                Value = value.ToString(),
+                Value = value.ToString(System.Globalization.CultureInfo.InvariantCulture),
                 Mode = mode
             });
         }
@@ -135,7 +135,7 @@ namespace Telrevia.DataCraft.Unity
             {
                 Key = key,
                 Type = "Number",
-                Value = value.ToString(),
+                Value = value.ToString(System.Globalization.CultureInfo.InvariantCulture),
                 Mode = mode
             });
         }
@@ -146,7 +146,7 @@ namespace Telrevia.DataCraft.Unity
             {
                 Key = key,
                 Type = "Number",
-                Value = value.ToString(),
+                Value = value.ToString(System.Globalization.CultureInfo.InvariantCulture),
                 Mode = mode
             });
         }

@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace Telrevia.DataCraft.Unity
 {
-    public static class DataCraftUnityTypesParseMethods
+    public static partial class DataCraftUnityTypesParseMethods
     {
         public static Vector4 ParseVector4(string value)
         {
@@ -12,7 +12,7 @@ namespace Telrevia.DataCraft.Unity
                 .TrimEnd(')')
                 .Replace(" ", "")
                 .Split(',')
-                .Select(x => float.Parse(x))
+                .Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture))
                 .ToArray();
 
             if (parts.Length != 4)
@@ -30,7 +30,7 @@ namespace Telrevia.DataCraft.Unity
                 .TrimEnd(')')
                 .Replace(" ", "")
                 .Split(',')
-                .Select(x => float.Parse(x))
+                .Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture))
                 .ToArray();
 
             if (parts.Length != 3)
@@ -48,7 +48,7 @@ namespace Telrevia.DataCraft.Unity
                 .TrimEnd(')')
                 .Replace(" ", "")
                 .Split(',')
-                .Select(x => float.Parse(x))
+                .Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture))
                 .ToArray();
 
             if (parts.Length != 2)

@@ -109,7 +109,9 @@ namespace SELTAVEL
 			isFetching = true;
 			fetchTime  = Time.time;
 			
+			try {
 			newsNodes = await DataCraft.GetNodesAsync<NewsNode>();
+			} finally { isFetching = false; }
 			Debug.Log("News count before filter: " + newsNodes.Count());
 			
 			newsNodes = newsNodes.OrderBy(n => n.Date).Reverse();
@@ -117,8 +119,6 @@ namespace SELTAVEL
 
 			Debug.Log("News count after filter: " + newsNodes.Count());
 
-			isFetching = false;
-			
 			return newsNodes;
 		}
 

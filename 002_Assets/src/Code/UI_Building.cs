@@ -9,7 +9,10 @@ namespace SELTAVEL
 {
     public class ScreenshotOption
     {
+        public enum PhotoType { NONE, LookAtPoint }
+
         public int weight;
+        public PhotoType photoType;
         public GridBuilding building; 
         public Vector3 position;
         public int rotation;
@@ -22,6 +25,11 @@ namespace SELTAVEL
             this.position = position;
             this.rotation = rotation;
             this.zoomPercentage = zoomPercentage;
+        }
+
+        public ScreenshotOption(PhotoType photoType, GridBuilding building, Vector3 position, int rotation, float zoomPercentage) : this(1, building, position, rotation, zoomPercentage)
+        {
+            this.photoType = photoType;
         }
 
         public ScreenshotOption(int weight, Vector3 position, int rotation, float zoomPercentage)

@@ -24,7 +24,7 @@ namespace SELTAVEL
         private static GameTime get_VisitTime()
         {
             GameTime time = new GameTime(visitMinHour, 0);
-            int range = (visitMaxHour - visitMinHour) * TimeManager.MINUTESTEPS;
+            int range = (visitMaxHour - visitMinHour) * TimeManager.minuteStepsPerHour;
             int minuteSteps = Random.Range(0, range);
             time.Do_AddMinuteSteps(minuteSteps);
 

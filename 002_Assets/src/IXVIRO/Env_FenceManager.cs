@@ -119,7 +119,7 @@ namespace SELTAVEL
         {
             var fence = Instantiate(prefab, transform);
             fences.Add(fence);
-            var worldPos = Singleton<GridManager>.Instance.Get_GridPositionToWorldPosition(gridPos);
+            var worldPos = Singleton<GridManager>.Instance.Get_GridPositionToWorldPosition(gridPos, true);
 
             fence.transform.localPosition = worldPos;
             fence.transform.localEulerAngles = new Vector3(0, angle * 90, 0);

@@ -131,8 +131,7 @@ namespace SELTAVEL.PortfolioApp {
 
 			popupEditScreenshot.Do_SetPopup(screenshot, string.Empty, (screenshotName) => {
 				var data = screenshot.EncodeToPNG();
-				portfolioItemNode.UploadNewFileInList("BewijsBestanden", data, $"{screenshotName}.png", () => Debug.Log("Screenshot uploaded!"), (error) => Debug.LogError(error), (progress) => { });
-				Do_AddScreenshot(screenshot, screenshotName);
+				portfolioItemNode.UploadNewFileInList("BewijsBestanden", data, $"{screenshotName}.png", () => { Debug.Log("Screenshot uploaded!"); Do_AddScreenshot(screenshot, screenshotName, portfolioItemNode.BewijsBestanden.Last()); }, (error) => Debug.LogError(error), (progress) => { });
 				isPopupDone = true;
 				hasSavedScreenshot = true;
 			}, () => {

@@ -32,7 +32,7 @@ namespace SELTAVEL.PortfolioApp {
 
 			contents.Clear();
 
-			var datacraftFiles = lesson.LesBijlagen?.Value;
+			var datacraftFiles = lesson.FilesForStudent;
 			if (datacraftFiles == null) {
 				Debug.LogError("Lesson has no attachments");
 				return;
@@ -42,10 +42,10 @@ namespace SELTAVEL.PortfolioApp {
 			titleInstance.text = "Les:";
 			contents.Add(titleInstance);
 
-			if(!string.IsNullOrEmpty(lesson.Url?.Value)) {
-				var lessonLink = lesson.Url?.Value;
+			if(!string.IsNullOrEmpty(lesson.LinksForStudent?.FirstOrDefault())) {
+				var lessonLink = lesson.LinksForStudent.First();
 				var pill = Instantiate(prefab, layout.RectTransform);
-				pill.Do_Initialize(fileIconURL, $"{lesson.Url?.Value}", statusColorLibrary.TagsBlue, true, () => Application.OpenURL(lessonLink));
+				pill.Do_Setup($"{lessonLink}", fileIconURL, statusColorLibrary.TagsBlue.BackgroundColor, statusColorLibrary.TagsBlue.TextColor, () => Application.OpenURL(lessonLink));
 				contents.Add(pill);
 			}
 
@@ -94,11 +94,11 @@ namespace SELTAVEL.PortfolioApp {
 					);
 				}
 
-				pill.Do_Initialize(extensionIcon(), $"{nameWithoutExtension}{extension}", statusColorLibrary.TagsBlue, true, () => downloadFile());
+				pill.Do_Setup($"{nameWithoutExtension}{extension}", extensionIcon(), statusColorLibrary.TagsBlue.BackgroundColor, statusColorLibrary.TagsBlue.TextColor, () => downloadFile());
 				contents.Add(pill);
 			}
 
-			layout.RectTransform.Do_RebuildLayout();
+			layout.BuildLayout();
 		}
 	}
 }

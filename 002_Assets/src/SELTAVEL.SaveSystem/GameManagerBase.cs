@@ -1,6 +1,5 @@
 using System;
 using MiriNor;
-using StormiumTeam.GameBase.Utility;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

@@ -1,7 +1,6 @@
 using System;
 using MiriNor;
 using NaughtyAttributes;
-using StormiumTeam.GameBase.Utility;
 using UnityEngine;
 
 namespace SELTAVEL

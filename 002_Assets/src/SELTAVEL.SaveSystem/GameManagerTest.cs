@@ -3,13 +3,10 @@ using UnityEditor;
 using NaughtyAttributes;
 using MiriNor;
 using UnityEngine.SceneManagement;
-using StormiumTeam.GameBase.Utility;
 using Telrevia.DataCraft.Api.Models;
 using Telrevia.DataCraft.Lib;
 using Telrevia.DataCraft.Lib.DataSources;
 using Telrevia.DataCraft.Utilities;
-using Telrevia.Unity.Auth.Events;
-using MH_Utilities;
 using Telrevia.DataCraft.Api.Models.Permissions;
 using Telrevia.DataCraft.Api.Models.Actions;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using TMPro;
-using Generation;
 
 using MiriNor;
 

@@ -10,7 +10,6 @@ using Telrevia.DataCraft.NodeModels;
 using System.Net.NetworkInformation;
 using Telrevia.DataCraft.Lib.Builders;
 using Telrevia.DataCraft.Unity;
-using Generation;
 
 namespace SELTAVEL
 {

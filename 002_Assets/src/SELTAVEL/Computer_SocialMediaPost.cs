@@ -4,7 +4,6 @@ using TMPro;
 using UnityEngine.UI;
 using Telrevia.DataCraft.Lib.Interfaces;
 using Telrevia.DataCraft.Unity;
-using Generation;
 
 namespace SELTAVEL
 {

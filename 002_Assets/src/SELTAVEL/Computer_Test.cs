@@ -1,7 +1,6 @@
 using TMPro;
 using UnityEngine;
 using MiriNor;
-using Generation;
 
 namespace SELTAVEL
 {

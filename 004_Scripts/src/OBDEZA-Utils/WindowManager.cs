@@ -2,11 +2,9 @@ using NaughtyAttributes;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using MiriNor.Coroutines;
+using static MiriNor.Coroutines;
 using System;
 using System.Threading.Tasks;
-using MiriNor.ScriptableVariables;
-using MiriNor.Bundles;
 using UnityEngine.Events;
 
 #if UNITY_EDITOR
@@ -331,15 +329,17 @@ namespace MiriNor
             {
                 var last = windows.Last();
                 windows.Remove(last);
-                last.On_BeforeHide();
+                last.On_AfterHide();
                 last.Do_Destroy();
             }
 
             windows.Add(window);
             onWindowAdded?.Invoke();
+            if (windows.Count == 1)
+                do_ShowWindowManager(cancelToken);
 
             window.gameObject.SetActive(true);
-            window.Do_SetAnimateValues(Vector2.zero, Vector3.one, 1);
+            _ = window.Do_Animate(0, EaseType.Linear, CalculateType.Linear, Vector2.zero, Vector2.zero, Vector3.one, Vector3.one, 1, 1, null);
             window.On_BeforeShow();
             window.On_AfterShow();
         }
@@ -373,7 +373,7 @@ namespace MiriNor
 
             var nextWindow = windows.Last();
             nextWindow.On_BeforeShow();
-            window.Do_PlaySoundEffect(Window.SoundEffectType.ShowWindow);
+            nextWindow.Do_PlaySoundEffect(Window.SoundEffectType.ShowWindow);
             await do_SlideBackInAnimation(nextWindow, 1, cancelToken);
 
             if (cancelToken.Get_IsCancelled())
@@ -393,7 +393,7 @@ namespace MiriNor
 
         public async void Do_CloseAll()
         {
-            if (windows.Count == 0)
+            if (this.windows.Count == 0)
                 return;
 
             var windows = this.windows.ToArray();

@@ -112,7 +112,7 @@ namespace MiriNor
 
             yield return waitBeforeSplashes;
 
-            Splash lastSplash = splashes.Last(); // cache last splash
+            Splash lastSplash = splashes.LastOrDefault(); // cache last splash
 
             foreach (Splash splash in splashes) // loop through all splashes in player
             {

@@ -49,6 +49,7 @@ namespace MiriNor
             }
 
             outputTexture.SetPixels32(colors);
+            outputTexture.Apply();
 
             return outputTexture;
         }
@@ -330,6 +331,7 @@ namespace MiriNor
                 //*** Calculate Center
                 vCenter.x = (xX / xWidth) * vSourceSize.x;
                 vCenter.y = (xY / xHeight) * vSourceSize.y;
+                vCenter.x = Mathf.Min(vCenter.x, vSourceSize.x - 1); vCenter.y = Mathf.Min(vCenter.y, vSourceSize.y - 1);
 
                 //*** Do Based on mode
                 //*** Nearest neighbour (testing)
@@ -434,6 +436,7 @@ namespace MiriNor
                     }
                 }
             }
+            outTex.Apply();
 
             return outTex;
         }
@@ -451,8 +454,8 @@ namespace MiriNor
             float xY2 = RotY(angle, 0, 1);
 
             int x, y;
-            float curX = cX;
-            float curY = cY;
+            float curX = cX + (xX1 - xX2) * 0.5f;
+            float curY = cY + (xY1 - xY2) * 0.5f;
 
             Color32[] clear = new Color32[colors.Length];
             colors.CopyTo(clear, 0);
@@ -463,8 +466,8 @@ namespace MiriNor
                 float curX2 = curX;
                 for (y = 0; y < height; y++)
                 {
-                    curX2 += xX1;
-                    curY2 += xY1;
+                    curX2 += xX2;
+                    curY2 += xY2;
 
                     if (curX2 >= 0 && curX2 < width && curY2 >= 0 && curY2 < height)
                     {
@@ -476,8 +479,8 @@ namespace MiriNor
                         colors[GetColourIndex((int)Mathf.Floor(x), (int)Mathf.Floor(y), width)] = Color.clear;
                     }
                 }
-                curX += xX2;
-                curY += xY2;
+                curX += xX1;
+                curY += xY1;
             }
         }
 
@@ -497,8 +500,8 @@ namespace MiriNor
             float xY2 = RotY(angle, 0, 1);
 
             int x, y;
-            float curX = cX;
-            float curY = cY;
+            float curX = cX + (xX1 - xX2) * 0.5f;
+            float curY = cY + (xY1 - xY2) * 0.5f;
 
             for (x = 0; x < width; x++)
             {
@@ -506,13 +509,13 @@ namespace MiriNor
                 float curX2 = curX;
                 for (y = 0; y < height; y++)
                 {
-                    curX2 += xX1;
-                    curY2 += xY1;
+                    curX2 += xX2;
+                    curY2 += xY2;
 
                     outTex.SetPixel((int)Mathf.Floor(x), (int)Mathf.Floor(y), GetPixel(tex, curX2, curY2));
                 }
-                curX += xX2;
-                curY += xY2;
+                curX += xX1;
+                curY += xY1;
             }
             outTex.Apply();
 
@@ -528,7 +531,7 @@ namespace MiriNor
             int tempX = ((int)Mathf.Floor(x));
             int tempY = ((int)Mathf.Floor(y));
 
-            if (tempX > tex.width || tempX < 0 || tempY > tex.height || tempY < 0)
+            if (tempX >= tex.width || tempX < 0 || tempY >= tex.height || tempY < 0)
             {
                 returnColor = Color.clear;
             }
@@ -547,7 +550,7 @@ namespace MiriNor
             int tempX = ((int)Mathf.Floor(x));
             int tempY = ((int)Mathf.Floor(y));
 
-            if (tempX > tex.width || tempX < 0 || tempY > tex.height || tempY < 0)
+            if (tempX >= tex.width || tempX < 0 || tempY >= tex.height || tempY < 0)
             {
                 returnColor = Color.clear;
             }

@@ -4,7 +4,7 @@ using Telrevia.DataCraft.Lib.Models;
 
 namespace Telrevia.DataCraft.Unity
 {
-    public class DataCraftUnityTypesParseMethods
+    public static partial class DataCraftUnityTypesParseMethods
     {
         public static NodeReference<T> ParseNode<T>(NodeReference dynModel) where T : INode, new()
         {

@@ -112,22 +112,22 @@ namespace Telrevia.DataCraft.Unity
 
         public void AddDefaultEventField(string key, int value)
         {
-            DefaultEventValues.Add(new DataCraftEventValue() { Key = key, Type = "Number", Value = value.ToString() });
+            DefaultEventValues.Add(new DataCraftEventValue() { Key = key, Type = "Number", Value = value.ToString(System.Globalization.CultureInfo.InvariantCulture) });
         }
 
         public void AddDefaultEventField(string key, double value)
         {
-            DefaultEventValues.Add(new DataCraftEventValue() { Key = key, Type = "Number", Value = value.ToString() });
+            DefaultEventValues.Add(new DataCraftEventValue() { Key = key, Type = "Number", Value = value.ToString(System.Globalization.CultureInfo.InvariantCulture) });
         }
 
         public void AddDefaultEventField(string key, float value)
         {
-            DefaultEventValues.Add(new DataCraftEventValue() { Key = key, Type = "Number", Value = value.ToString() });
+            DefaultEventValues.Add(new DataCraftEventValue() { Key = key, Type = "Number", Value = value.ToString(System.Globalization.CultureInfo.InvariantCulture) });
         }
 
         public void AddDefaultEventField(string key, DateTime value)
         {
-            DefaultEventValues.Add(new DataCraftEventValue() { Key = key, Type = "DateTime", Value = value.ToString() });
+            DefaultEventValues.Add(new DataCraftEventValue() { Key = key, Type = "DateTime", Value = value.ToString("o") });
         }
 
         public void SetSelectedOrganisationalUnit(string id)
@@ -230,6 +230,7 @@ namespace Telrevia.DataCraft.Unity
                                     : statusCode == 401 || statusCode == 403 ? ErrorReason.Unauthorized
                                     : ErrorReason.OtherError);
                             }
+                            return;
                         }
                         else if (hasError)
                         {
@@ -240,6 +241,7 @@ namespace Telrevia.DataCraft.Unity
                             newEvents.AddRange(EventsToSend);
                             EventsToSend = newEvents;
                             if (errorCallback != null) errorCallback.Invoke(ErrorReason.OtherError);
+                            return;
                         }
                         else
                         {
@@ -258,6 +260,7 @@ namespace Telrevia.DataCraft.Unity
                     {
                         Debug.LogException(e);
                         errorCallback?.Invoke(ErrorReason.OtherError);
+                        return;
                     }
 
                     if (callback != null) callback.Invoke();
@@ -281,7 +284,7 @@ namespace Telrevia.DataCraft.Unity
             var dataCraftValues = DCLib.Instance.ExtractNodeValues(node, updateReferenceDepth);
             if (fieldsToSave != null)
             {
-                dataCraftValues = dataCraftValues.Where(f => fieldsToSave.Any(fts => fts.Contains(f.Key)));
+                dataCraftValues = dataCraftValues.Where(f => fieldsToSave.Any(fts => fts == f.Key));
             }
             dataCraftValues = dataCraftValues.Where(f => !string.Equals(f.Type, "file", StringComparison.OrdinalIgnoreCase));
 
@@ -316,6 +319,7 @@ namespace Telrevia.DataCraft.Unity
                 if (!string.IsNullOrEmpty(responseNode?.AppIdentifier))
                 {
                     node.AppIdentifier = responseNode.AppIdentifier;
+                    node.Id = responseNode.Id;
                 }
                 
                 if (callback != null) callback.Invoke();
@@ -337,7 +341,7 @@ namespace Telrevia.DataCraft.Unity
             var dataCraftValues = DCLib.Instance.ExtractNodeValues(node, updateReferenceDepth);
             if (fieldsToSave != null)
             {
-                dataCraftValues = dataCraftValues.Where(f => fieldsToSave.Any(fts => fts.Contains(f.Key)));
+                dataCraftValues = dataCraftValues.Where(f => fieldsToSave.Any(fts => fts == f.Key));
             }
 
             dataCraftValues = dataCraftValues.Where(f => !string.Equals(f.Type, "file", StringComparison.OrdinalIgnoreCase));
@@ -417,7 +421,7 @@ namespace Telrevia.DataCraft.Unity
             var dataCraftValues = DCLib.Instance.ExtractNodeValues(node, updateReferenceDepth);
             if (fieldsToSave != null)
             {
-                dataCraftValues = dataCraftValues.Where(f => fieldsToSave.Any(fts => fts.Contains(f.Key)));
+                dataCraftValues = dataCraftValues.Where(f => fieldsToSave.Any(fts => fts == f.Key));
             }
             dataCraftValues = dataCraftValues.Where(f => !string.Equals(f.Type, "file", StringComparison.OrdinalIgnoreCase));
             var eventData = new DataCraftEventValue[1]
@@ -469,7 +473,7 @@ namespace Telrevia.DataCraft.Unity
                     var dataCraftValues = DCLib.Instance.ExtractNodeValues(r);
                     if (fieldsToSave != null)
                     {
-                        dataCraftValues = dataCraftValues.Where(f => fieldsToSave.Any(fts => fts.Contains(f.Key)));
+                        dataCraftValues = dataCraftValues.Where(f => fieldsToSave.Any(fts => fts == f.Key));
                     }
                     dataCraftValues = dataCraftValues.Where(f => !string.Equals(f.Type, "file", StringComparison.OrdinalIgnoreCase));
             
@@ -610,6 +614,7 @@ namespace Telrevia.DataCraft.Unity
             {
                 Paginated = true,
                 HitsPerPage = hitsPerPage,
+                Page = page,
                 IncludeExtraPermissionNodes = includeAdditionalPermissionNodes
             };
 
@@ -621,7 +626,8 @@ namespace Telrevia.DataCraft.Unity
                 queryOptions.IncludeUserNodes = false;
                 foreach(var a in typeof(T).GetCustomAttributes(typeof(DataCraftScopeAttribute)))
                 {
-                    switch(((DataCraftScopeAttribute)a).Scope)
+                    foreach (var s in new[] { DataCraftScopes.Global, DataCraftScopes.Leaf, DataCraftScopes.User, DataCraftScopes.Unit }.Where(f => ((DataCraftScopeAttribute)a).Scope.HasFlag(f)))
+                    switch(s)
                     {
                         case DataCraftScopes.Global:
                             queryOptions.IncludeGlobalNodes = true;
@@ -735,7 +741,8 @@ namespace Telrevia.DataCraft.Unity
                 queryOptions.IncludeUserNodes = false;
                 foreach (var a in fw)
                 {
-                    switch(((DataCraftScopeAttribute)a).Scope)
+                    foreach (var s in new[] { DataCraftScopes.Global, DataCraftScopes.Leaf, DataCraftScopes.User, DataCraftScopes.Unit }.Where(f => ((DataCraftScopeAttribute)a).Scope.HasFlag(f)))
+                    switch(s)
                     {
                         case DataCraftScopes.Global:
                             queryOptions.IncludeGlobalNodes = true;
@@ -755,7 +762,7 @@ namespace Telrevia.DataCraft.Unity
             queryOptions.RequiredLeafScopeId = DCLib.Instance.DefaultLeafScopeId;
             queryOptions.RequiredUserScopeId = DCLib.Instance.DefaultUserScopeId;
 
-            QueryNodes(queryOptions, result =>
+            QueryNodes<T>(queryOptions, result =>
             {
                 callback.Invoke(result.Nodes);
             }, errorCallback);
@@ -779,7 +786,8 @@ namespace Telrevia.DataCraft.Unity
                 queryOptions.IncludeUserNodes = false;
                 foreach (var a in fw)
                 {
-                    switch(((DataCraftScopeAttribute)a).Scope)
+                    foreach (var s in new[] { DataCraftScopes.Global, DataCraftScopes.Leaf, DataCraftScopes.User, DataCraftScopes.Unit }.Where(f => ((DataCraftScopeAttribute)a).Scope.HasFlag(f)))
+                    switch(s)
                     {
                         case DataCraftScopes.Global:
                             queryOptions.IncludeGlobalNodes = true;
@@ -799,7 +807,7 @@ namespace Telrevia.DataCraft.Unity
             queryOptions.RequiredLeafScopeId = DCLib.Instance.DefaultLeafScopeId;
             queryOptions.RequiredUserScopeId = DCLib.Instance.DefaultUserScopeId;
 
-            QueryNodes(queryOptions, result =>
+            QueryNodes<T>(queryOptions, result =>
             {
                 callback.Invoke(result.Nodes);
             }, errorCallback);

@@ -1,6 +1,5 @@
 using System;
 using MiriNor;
-using MiriNor.UI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -63,7 +63,7 @@ namespace SELTAVEL
             return false;
         }
 
-        public bool Get_SavedFlag(string key, bool defaultValue)
+        public bool Get_SavedFlag(string key, bool defaultValue = false)
         {
             foreach (SaveFlag saveFlag in savedFlags)
             {

@@ -29,14 +29,14 @@ namespace SELTAVEL
             dialogue = Get_DogDialogue(out yesOption);
             
             // [ SPAWN DOG ]
-            Singleton<DogManager>.Instance.Do_SpawnDog((CharacterInstance_Dog dogInstance) =>
+            Singleton<CharacterManager>.Instance.Get_Character(CharacterIdentity.Dog, (CharacterInstance_Dog dogInstance) =>
             {
                 dog = dogInstance;
-                dog.Do_Spawn();
-            }, null);
+                dog.Do_Spawn(true, null);
+            });
             
             // [ SPAWN DOCTOR ]
-            Singleton<PeopleManager>.Instance.Do_SpawnWanderer(new CharacterSpawnData(new Spawn_Doctor()), (CharacterInstance_Human doctorInstance) =>
+            Singleton<CharacterManager>.Instance.Get_Character(CharacterIdentity.Doctor, (CharacterInstance_Human doctorInstance) =>
             {
                 doctor = doctorInstance;
                 doctor.Do_DialogueRoutine(dialogue,ExclemationState.Blue,
@@ -69,8 +69,8 @@ namespace SELTAVEL
                     }, (DialogueOption option) =>
                     {
                         willTakeDog = option == yesOption;
-                    });
-            }, null);
+                    }, autoLeaveAfterDialogue: false);
+            });
         }
 
         private static Dialogue Get_DogDialogue(out DialogueOption yesOption)
@@ -104,7 +104,7 @@ namespace SELTAVEL
             dialogue = Get_LawnmowerDialogue(out yesOption);
             
             // [ SPAWN SALESMAN ]
-            Singleton<PeopleManager>.Instance.Do_SpawnWanderer(new CharacterSpawnData(new Spawn_Lawnmower_Salesman()), (CharacterInstance_Human instance) =>
+            Singleton<CharacterManager>.Instance.Get_Character(CharacterIdentity.Salesman, (CharacterInstance_Human instance) =>
             {
                 salesman = instance;
                 salesman.Do_DialogueRoutine(dialogue, ExclemationState.Blue, 
@@ -139,8 +139,8 @@ namespace SELTAVEL
                     }, (DialogueOption option) =>
                     {
                         willBuyLawnmower = option == yesOption;
-                    });
-            }, null);
+                    }, autoLeaveAfterDialogue: false);
+            });
 
             Dialogue Get_LawnmowerDialogue(out DialogueOption yesResponse)
             {

@@ -1,5 +1,4 @@
 using MiriNor;
-using MiriNor.UI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -111,7 +111,8 @@ namespace SELTAVEL
             newMortgagePaymentEndText.text = paymentEndDate.Get_String();
             newMortgageInterestText.text = Singleton<FinanceManager>.Instance.Get_NewMortgageInterest().Get_PercentageString(true);
 
-            newMortgageAmountSlider.value = 0;
+            newMortgageAmountSlider.SetValueWithoutNotify(0);
+            on_NewMortgageSlider(0);
         }
 
         private int get_NewMortgageAmount()

@@ -15,6 +15,11 @@ namespace SELTAVEL
             TimeManager.onNewMinuteStep.AddListener(Do_UpdateTime);
         }
 
+        private void OnDestroy()
+        {
+            TimeManager.onNewMinuteStep.RemoveListener(Do_UpdateTime);
+        }
+
         private void OnEnable()
         {
             Do_UpdateDate();

@@ -49,11 +49,12 @@ namespace SELTAVEL
             if (customers == null || customers.Count() == 0)
             {
                 noCustomersObject.SetActive(true);
+                Recycler.MatchCount(0, ref customerListings, customerListingPrefab, customerListingLayout.RectTransform);
                 customerListingLayout.BuildLayout();
                 mainLayout.BuildLayout();
                 return;
             }
-            customerListings.Do_SetCountTo(customers.Count(), customerListingPrefab, customerListingLayout.RectTransform);
+            Recycler.MatchCount(customers.Count(), ref customerListings, customerListingPrefab, customerListingLayout.RectTransform);
             for (int i = 0; i < customers.Count(); i++)
             {
                 customerListings[i].Do_SetListing(customers.ElementAt(i), on_RemoveCustomer);

@@ -28,11 +28,11 @@ namespace SELTAVEL
 
             currentIndex = index;
             var tour = tours[index];
-            Singleton<CameraControls>.Instance.Do_SnapFocus(tour.transform, zoom: tour.zoomPercentage);
+            Singleton<CameraControls>.Instance.Do_SnapFocus(tour.transform, zoomPercentage: tour.zoomPercentage);
             Singleton<CameraControls>.Instance.Do_SnapRotation(tour.rotation);
             
 
-            Singleton<CameraControls>.Instance.Do_LookAtTransform(tour.end, zoom: tour.zoomPercentage, rotation: Random.Range(10f, 20f), onComplete: () => on_TourFinished(autoPlayNext));
+            Singleton<CameraControls>.Instance.Do_LookAtTransform(tour.end, zoomPercentage: tour.zoomPercentage, timeMultiplier: Random.Range(10f, 20f), reachedTransformCallback: () => on_TourFinished(autoPlayNext));
         }
 
         private void on_TourFinished(bool autoPlayNext)

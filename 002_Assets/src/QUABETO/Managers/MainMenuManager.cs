@@ -84,7 +84,7 @@ namespace SELTAVEL
         async void do_CheckIsLoggedIn()
         {
             // Let the localization loading finish
-            while (LocalizationManager.currentState == LocalizationManager.State.startup)
+            while (LocalizationManager.currentState == LocalizationManager.LocalizationState.Loading)
             {
                 await Awaitable.NextFrameAsync();
             }

@@ -129,7 +129,7 @@ namespace SELTAVEL
             var startPosition = panelAnimateRectT.anchoredPosition;
             var startAlpha = panelGroup.alpha;
             await MiriNor.Awaitables.Do_Lerp(
-                onAnimate: (l) =>
+                onLerp: (l) =>
                 {
                     panelAnimateRectT.anchoredPosition = Vector2.Lerp(startPosition, endPosition, l); 
                     panelGroup.alpha = Mathf.Lerp(startAlpha, endAlpha, l);

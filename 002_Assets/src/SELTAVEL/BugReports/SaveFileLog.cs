@@ -1,4 +1,3 @@
-using MHCustomAttributes;
 
 using MiriNor;
 

@@ -1,5 +1,3 @@
-using EQTDatabases;
-using FarmProfileServer;
 using MiriNor;
 using System;
 using System.Collections;
@@ -515,7 +513,7 @@ namespace SELTAVEL
             foreach ( var b in buildingsToUpgrade)
             {
                 bool callback = false;
-                Singleton<CameraControls>.Instance.Do_LookAtTransform(b.Movement.Get_MiddlePoint(), closeUpDistance: 0.5f, duration: 0.7f, callback: () => callback = true);
+                Singleton<CameraControls>.Instance.Do_LookAtTransform(b.Movement.Get_MiddlePoint(), zoomPercentage: 0.5f, timeMultiplier: 0.7f, reachedTransformCallback: () => callback = true);
                 while (!callback) await Awaitable.NextFrameAsync();
                 b.Do_DespawnAnimation(() => callback = false);
                 while (callback) await Awaitable.NextFrameAsync();

@@ -12,7 +12,6 @@ using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Scripting;
 using UserNode = Telrevia.DataCraft.NodeModels.UserNode;
-using UpdateAccessTokenResponse = Telrevia.Unity.Auth.Responses.UpdateAccessTokenResponse;
 
 namespace SELTAVEL
 {

@@ -95,7 +95,6 @@ namespace SELTAVEL {
             void on_Error() {
                 FoundPath = null;
                 HasFoundPath = false;
-                OnComplete?.Invoke(null);
             }
         }
 

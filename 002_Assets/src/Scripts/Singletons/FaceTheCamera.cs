@@ -23,7 +23,7 @@ namespace SELTAVEL
             else if (behaviour == Behaviour.OnCameraRotate)
             {
                 // Only subscribe if there is also Singleton in the scene!
-                if (CameraControls.Singleton == null)
+                if (CameraControls.Instance == null)
                     return;
                 CameraControls.onRotationChange.AddListener(on_CameraRotation);
                 Do_FaceCamera();
@@ -39,7 +39,7 @@ namespace SELTAVEL
             else if (behaviour == Behaviour.OnCameraRotate)
             {
                 // Only remove if there is also Singleton in the scene!
-                if (CameraControls.Singleton == null)
+                if (CameraControls.Instance == null)
                     return;
                 CameraControls.onRotationChange.RemoveListener(on_CameraRotation);
                 return;
@@ -54,7 +54,7 @@ namespace SELTAVEL
         [ContextMenu("Face camera"), Button("Face camera")]
         public void Do_FaceCamera()
         {
-            transform.forward = CameraControls.Singleton.Get_CameraForward();
+            transform.forward = CameraControls.Instance.Get_CameraForward();
         }
 
         public void On_Rotate(int rotation)

@@ -48,7 +48,7 @@ namespace SELTAVEL
 			buildButton.onInteracted.AddListener(on_BuildButton);
 		}
 
-		public void Do_SetView(BuildingDataEntry dataEntry, Texture2D blueprint, Action<BuildingDataEntry> onBuild, int shedStage, bool skipUnlockCheck)
+		public void Do_SetView(BuildingDataEntry dataEntry, Texture2D blueprint, Action<BuildingDataEntry> onBuild, int shedStage, bool skipUnlockCheck = false)
 		{
 			this.dataEntry = dataEntry;
 			this.onBuild = onBuild;

@@ -24,7 +24,7 @@ namespace SELTAVEL
             GameInteractable.Do_SetEnabled(false);
             WallState.Do_SetWallState(false, WallState.Value.FullUp);
             do_SpawnNext();
-            cameraControls.Do_SetCamera(new Vector2(positionX - positionY, positionY - positionX), zoom);
+            cameraControls.Do_SetCamera(new Vector2(positionX - positionY, positionX + positionY), zoom, cameraControls.Get_CameraRotation());
         }
         [Button("Rotate")]
         protected void do_Rotate()
@@ -59,7 +59,7 @@ namespace SELTAVEL
         }
         protected void do_SetCamera()
         {
-            cameraControls.Do_SetCamera(new Vector2(positionX - positionY, positionX + positionY), zoom);
+            cameraControls.Do_SetCamera(new Vector2(positionX - positionY, positionX + positionY), zoom, cameraControls.Get_CameraRotation());
         }
     }
 

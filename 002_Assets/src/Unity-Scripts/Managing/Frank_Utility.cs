@@ -8,7 +8,7 @@ namespace SELTAVEL
 {
 	public static class FrankUtility
 	{
-		public static bool Get_IsEmptyCollection<T>(IEnumerable<T> collection) => collection == null || collection.Count() == 0;
+		public static bool Get_IsEmptyCollection<T>(this IEnumerable<T> collection) => collection == null || collection.Count() == 0;
 
 		public static Action Get_CombineActions(params Action[] actions) => delegate { foreach (var action in actions) action?.Invoke(); };
 
@@ -46,7 +46,7 @@ namespace SELTAVEL
 
 		public static void Do_Copy(string value) => GUIUtility.systemCopyBuffer = value;
 
-		public static void Do_KillChildren(Transform parent)
+		public static void Do_KillChildren(this Transform parent)
 		{
 			foreach (Transform child in parent)
 			{
@@ -55,7 +55,7 @@ namespace SELTAVEL
 			}
 		}
 
-		public static void Do_KillObjects<T>(IEnumerable<T> components) where T : MonoBehaviour
+		public static void Do_KillObjects<T>(this IEnumerable<T> components) where T : MonoBehaviour
 		{
 			foreach (var component in components)
 			{

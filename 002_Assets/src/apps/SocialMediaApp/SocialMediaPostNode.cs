@@ -1,4 +1,3 @@
-using DataCraft;
 using Telrevia.DataCraft.Lib.Attributes;
 using Telrevia.DataCraft.Lib.Models;
 using Telrevia.DataCraft.NodeModels;

@@ -114,7 +114,7 @@ namespace SELTAVEL
 			ActionToken.Do_Return(ref warningToken);
 		}
 
-		public void Do_UpdateResourceCheck(int amount, bool animate)
+		public void Do_UpdateResourceCheck(int amount, bool animate = true)
 		{
 			if (this.amount == amount) return;
 			Do_UpdateResource(amount, animate);
@@ -149,7 +149,7 @@ namespace SELTAVEL
 		{
 			ActionToken showToken = null;
 			showResourceTokens.Do_RefreshToken(ref showToken);
-			showToken.Do_Return(5f);
+			Coroutines.PlayCoroutine(Coroutines.InvokeAction(5f, showToken.Do_Return));
 		}
 		
 		public async void Do_PlayChangePopup(int change)
@@ -195,7 +195,7 @@ namespace SELTAVEL
 				textRectT.localScale = Vector3.Lerp(bumpScale, scale, l);
 				iconRectT.localScale = textRectT.localScale;
 				amountText.color = Color.Lerp(bumpColor, color, l);
-			}, 1f));
+			}, 1f, EaseType.Linear));
 		}
 
 		private void do_AnimateWarning()

@@ -4,7 +4,7 @@ namespace MiriNor
 {
     public class ScreenResizeListener : MonoBehaviour
     {
-        public ScreenResizeListener Instance { get; private set; }
+        public static ScreenResizeListener Instance { get; private set; }
         
         public static event ScreenSizeChangedDelegate ScreenSizeChangedEvent;
 

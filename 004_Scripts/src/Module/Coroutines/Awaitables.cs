@@ -178,7 +178,7 @@ namespace MiriNor
         /// <param name="calculateType"></param>
         /// <returns></returns>
         public static async Awaitable Do_Lerp(
-            Coroutines.FloatChange onLerp, float lerpTime, EaseType easeType, CalculateType calculateType,
+            Coroutines.FloatChange onLerp, float lerpTime, EaseType easeType, CalculateType calculateType = default,
             AwaitableCancelToken cancelToken = null)
         {
             var lerpMethod = FrankMath.CalcMethod(easeType, calculateType);
@@ -189,7 +189,7 @@ namespace MiriNor
                 var t = lerpMethod(timer / lerpTime);
                 onLerp?.Invoke(t);
                 await Awaitable.NextFrameAsync();
-                timer += Time.deltaTime;
+                timer += Coroutines.Get_DeltaTime(calculateType);
 
                 if (cancelToken != null && cancelToken.Get_IsCancelled())
                     return;
@@ -225,7 +225,7 @@ namespace MiriNor
 
         public static async Awaitable Do_FloatLerp(
             Coroutines.FloatChange onFloatChange, float startValue, float endValue, float lerpTime, EaseType easeType,
-            CalculateType calculateType, AwaitableCancelToken cancelToken = null)
+            CalculateType calculateType = default, AwaitableCancelToken cancelToken = null)
         {
             await Do_Lerp(f => { onFloatChange.Invoke(Mathf.LerpUnclamped(startValue, endValue, f)); }, lerpTime,
                 easeType, calculateType, cancelToken);
@@ -241,7 +241,7 @@ namespace MiriNor
         public static async Awaitable Do_Vector2Lerp(
             Coroutines.Vector2Change onVector2Change,
             Vector2 startValue, Vector2 endValue,
-            float lerpTime, EaseType easeType, CalculateType calculateType, AwaitableCancelToken cancelToken = null)
+            float lerpTime, EaseType easeType, CalculateType calculateType = default, AwaitableCancelToken cancelToken = null)
         {
             await Do_Lerp(
                 f => { onVector2Change.Invoke(Vector2.LerpUnclamped(startValue, endValue, f)); }, lerpTime,
@@ -261,7 +261,7 @@ namespace MiriNor
         public static async Awaitable Do_Vector3Lerp(
             Coroutines.Vector3Change onVector3Change,
             Vector3 startValue, Vector3 endValue,
-            float lerpTime, EaseType easeType, CalculateType calculateType, AwaitableCancelToken cancelToken = null)
+            float lerpTime, EaseType easeType, CalculateType calculateType = default, AwaitableCancelToken cancelToken = null)
         {
             await Do_Lerp(
                 f => { onVector3Change.Invoke(Vector3.LerpUnclamped(startValue, endValue, f)); }, lerpTime,
@@ -289,7 +289,7 @@ namespace MiriNor
         /// <param name="calculateType"></param>
         /// <returns></returns>
         public static async Awaitable Do_AngleLerp(Coroutines.FloatChange onAngleChange, float startAngle,
-            float endAngle, float lerpTime, EaseType easeType, CalculateType calculateType,
+            float endAngle, float lerpTime, EaseType easeType, CalculateType calculateType = default,
             AwaitableCancelToken
                 cancelToken
                 = null)
@@ -316,7 +316,7 @@ namespace MiriNor
         }
 
         public static async Awaitable Do_AngleLerp(Coroutines.Vector3Change onAngleChange, float startAngle,
-            float endAngle, Vector3 axis, float lerpTime, EaseType easeType, CalculateType calculateType,
+            float endAngle, Vector3 axis, float lerpTime, EaseType easeType, CalculateType calculateType = default,
             AwaitableCancelToken cancelToken = null)
         {
             await Do_AngleLerp(a => { onAngleChange.Invoke(a * axis); }, startAngle, endAngle, lerpTime, easeType,
@@ -343,7 +343,7 @@ namespace MiriNor
         /// <param name="calculateType"></param>
         /// <returns></returns>
         public static async Awaitable Do_ColorLerp(Coroutines.ColorChange onColorChange,
-            Color startValue, Color endValue, float lerpTime, EaseType easeType, CalculateType calculateType,
+            Color startValue, Color endValue, float lerpTime, EaseType easeType, CalculateType calculateType = default,
             AwaitableCancelToken cancelToken = null)
         {
             await Do_Lerp(f => { onColorChange.Invoke(Color.LerpUnclamped(startValue, endValue, f)); }, lerpTime,

@@ -58,7 +58,7 @@ namespace MiriNor
         /// </summary>
         public void Do_PopTokens()
         {
-            foreach (ActionToken token in this.actionTokens)
+            foreach (ActionToken token in new List<ActionToken>(this.actionTokens))
             {
                 token.Do_Return();
             }

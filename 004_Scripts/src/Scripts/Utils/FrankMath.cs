@@ -1,4 +1,4 @@
-using MiriNor.Coroutines;
+using static MiriNor.Coroutines;
 
 using UnityEngine;
 
@@ -8,6 +8,9 @@ namespace MiriNor
     {
         public static CalcMethod CalcMethod(EaseType easeType, CalculateType calculateType)
         {
+            if ((int)easeType > (int)EaseType.EaseInOut) calculateType = (CalculateType)(((int)easeType >> 4) - 1); // ease members naming their own curve
+            easeType = (EaseType)((int)easeType & 3);
+            calculateType = (CalculateType)((int)calculateType & 15); // time base bits are the tweens'
             if (easeType == EaseType.Linear)
             {
                 return new CalcMethod(linear);
@@ -25,9 +28,9 @@ namespace MiriNor
                 case CalculateType.Cubic:
                     return easeType switch
                     {
-                        EaseType.EaseOut => new CalcMethod(easeOutQuad),
-                        EaseType.EaseIn => new CalcMethod(easeInQuad),
-                        _ => new CalcMethod(easeInOutQuad)
+                        EaseType.EaseOut => new CalcMethod(easeOutCubic),
+                        EaseType.EaseIn => new CalcMethod(easeInCubic),
+                        _ => new CalcMethod(easeInOutCubic)
                     };
                 case CalculateType.Quint:
                     return easeType switch

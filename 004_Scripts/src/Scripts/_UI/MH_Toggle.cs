@@ -47,7 +47,7 @@ namespace MiriNor
 		{
 			if (soundEffect != SoundEffectType.PointerUp) base.do_PlaySoundEffect(soundEffect);
 
-			if (isSelected) toggleOffSfx?.Do_Play();
+			else if (isSelected) toggleOffSfx?.Do_Play();
 			else toggleOnSfx?.Do_Play();
 		}
 

@@ -126,7 +126,7 @@ namespace SELTAVEL
         public void Do_DialogueRoutine(Dialogue dialogue, ExclemationState importance, Action completeCallback, Action<DialogueOption> optionCallback = null, Action timeOutCallback = null, GameTime returnTime = null, bool autoLeaveAfterDialogue = true)
         {
             if (returnTime == null || returnTime.Get_IsZeroOrNegative())
-                returnTime = new GameTime(19);
+                returnTime = new GameTime(19, 0);
 
             bool canInteract = false;
             TimedActionToken timedActionToken = null;
@@ -154,7 +154,7 @@ namespace SELTAVEL
                 {
                     do_Delay(0.5f, () =>
                     {
-                        Singleton<AvatarSpeech>.Instance.Do_PlayDialogue(this, dialogue, on_DialogueCompleted, true, optionCallback: optionCallback);
+                        Singleton<AvatarSpeech>.Instance.Do_PlayDialogue(this, dialogue, on_DialogueCompleted, true, responseCallback: optionCallback);
 
                         void on_DialogueCompleted()
                         {

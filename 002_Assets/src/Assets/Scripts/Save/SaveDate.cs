@@ -28,6 +28,7 @@ namespace SELTAVEL{
             this.day.value = day;
         }
         public void Do_SetDate(string key,GameDate date){
+            this.key.value = key;
             day.value = date.Get_TotalDays();
         }
     }

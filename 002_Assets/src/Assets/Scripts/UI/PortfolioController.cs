@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Amazon.Runtime;
-using MH.DataQraft.Lib.Utilities;
 using Telrevia.DataCraft.Api.Models;
 using Telrevia.DataCraft.Lib;
 using Telrevia.DataCraft.Lib.Interfaces;
@@ -11,7 +9,6 @@ using Telrevia.DataCraft.Lib.Models;
 using Telrevia.DataCraft.NodeModels;
 using Telrevia.DataCraft.Unity;
 using NaughtyAttributes;
-using PimDeWitte.UnityMainThreadDispatcher;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -99,7 +96,7 @@ namespace SELTAVEL.PortfolioApp
             PortfolioItemsJudgements = await LessonUtility.FetchAllUserPortfolioItemJudgementNodesAsync(1000, PortfolioItems);
 
             CompletedLessons = LessonUtility.GetCompletedLessons(
-                0.5f,
+                50f,
                 Lessons,
                 PortfolioItems,
                 PortfolioItemsJudgements);
@@ -275,7 +272,7 @@ namespace SELTAVEL.PortfolioApp
             LesNode selectedLesson = Lessons[index];
             currentLesson = selectedLesson;
             currentLessonIndex = index;
-            currentPortfolioItems = PortfolioItems.Where(p => p.Les.AppIdentifier == selectedLesson.AppIdentifier).ToList();
+            currentPortfolioItems = PortfolioItems.Where(p => p.Les?.AppIdentifier == selectedLesson.AppIdentifier).ToList();
             StatusViewColorPair colorPair = GetStatusViewColorPairForLesson(currentLessonIndex, out bool isNotStarted);
             statusLine.color = isNotStarted 
                 ? new Color(0.94f, 0.94f, 0.94f, 1f)

@@ -48,6 +48,7 @@ namespace SELTAVEL
 		public static void Do_LogNewsOpened(string newsID)
 		{
 			DataCraftEvent log = get_NewEvent("news_opened", "De speler heeft een nieuws link geopend.");
+			log.SetValue("news_id", newsID);
 			do_SendLog(log, false);
 		}
 

@@ -205,8 +205,8 @@ namespace SELTAVEL
                     int costs = subGrid.Get_Cost();
                     Singleton<WindowManager>.Instance.Do_AddWindow<Window_MortgageSlider>(false).Do_SetWindow(costs, (int mortgageAmount)=>
                     {
-                        Singleton<FinanceManager>.Instance.Do_PayWithMortgage(mortgageAmount, FinancialHistoryType.Exp_Construction);
-                        Singleton<FinanceManager>.Instance.Do_SubtractMoney(costs - mortgageAmount, FinancialHistoryType.Exp_Construction);
+                        Singleton<FinanceManager>.Instance.Do_PayWithMortgage(mortgageAmount, FinancialHistoryType.Exp_BuyLand);
+                        Singleton<FinanceManager>.Instance.Do_SubtractMoney(costs - mortgageAmount, FinancialHistoryType.Exp_BuyLand);
 
                         do_UnlockSubGrid(subGrid);
                         Do_StartSubGridSelector();

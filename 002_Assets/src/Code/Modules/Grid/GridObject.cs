@@ -133,7 +133,7 @@ namespace SELTAVEL
 
         protected virtual void on_DoublePressed()
         {
-            CameraControls.Instance.Do_LookAtTransform(Movement.Get_MiddlePoint(), zoom: 0.8f, speed: 1f, onComplete: null);
+            CameraControls.Instance.Do_LookAtTransform(Movement.Get_MiddlePoint(), zoomPercentage: 0.8f, timeMultiplier: 1f, reachedTransformCallback: null);
         }
         #endregion
 

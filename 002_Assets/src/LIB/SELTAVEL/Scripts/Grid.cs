@@ -16,8 +16,8 @@ namespace SELTAVEL
 
         public bool Get_GridInfo(out Vector2Int minPoint, out Vector2Int maxPoint)
         {
-            minPoint = Vector2Int.zero;
-            maxPoint = Vector2Int.zero;
+            minPoint = new Vector2Int(int.MaxValue, int.MaxValue);
+            maxPoint = new Vector2Int(int.MinValue, int.MinValue);
             foreach (var area in this.areas)
             {
                 minPoint.x = Mathf.Min(minPoint.x, area.position.x);

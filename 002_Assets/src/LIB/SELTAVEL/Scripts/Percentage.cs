@@ -40,7 +40,7 @@ namespace SELTAVEL
         public bool Equals(Percentage other) => points == other.points;
         public bool Equals(int other) => points == other;
 
-        public string Get_PercentageString(bool includeDecimals)
+        public string Get_PercentageString(bool includeDecimals = false)
         {
             if (!includeDecimals) return Mathf.FloorToInt(PercentageValue * 100).ToString() + "%";
 

@@ -15,15 +15,15 @@ namespace SELTAVEL
 
         public static string Get_StallionName() => randomNames_Stallion[Random.Range(0, randomNames_Stallion.Length)];
         public static string Get_MareName() => randomNames_Mare[Random.Range(0, randomNames_Mare.Length)];
-        public static string Get_HorseName(Purity.Gender gender) =>
-            gender == Purity.Gender.Stallion ? Get_StallionName() : Get_MareName();
-        public static string Get_HorseName(int gender) => Get_HorseName((Purity.Gender)gender);
+        public static string Get_HorseName(Gender gender) =>
+            gender == Gender.Male ? Get_StallionName() : Get_MareName();
+        public static string Get_HorseName(int gender) => Get_HorseName((Gender)gender);
 
         public static string Get_ManName() => randomNames_Man[Random.Range(0, randomNames_Man.Length)];
         public static string Get_WomanName() => randomNames_Woman[Random.Range(0, randomNames_Woman.Length)];
-        public static string Get_HumanName(Purity.Gender gender) =>
-            gender == Purity.Gender.Stallion ? Get_ManName() : Get_WomanName();
-        public static string Get_HumanName(int gender) => Get_HumanName((Purity.Gender)gender);
+        public static string Get_HumanName(Gender gender) =>
+            gender == Gender.Male ? Get_ManName() : Get_WomanName();
+        public static string Get_HumanName(int gender) => Get_HumanName((Gender)gender);
         public static string Get_HumanName() => Random.Range(0, 2) == 1 ? Get_ManName() : Get_WomanName();
     }
 

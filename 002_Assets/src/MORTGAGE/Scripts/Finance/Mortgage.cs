@@ -105,7 +105,7 @@ namespace SELTAVEL
 
             if (this.MortgagePhase == MortgagePhase.Open) return;
 
-            var weeklyRepay = Get_WeekAnnuity(weeklyInterest, PaymentPeriodInWeeks, AmountToRepay);
+            var weeklyRepay = Get_WeekAnnuity(weeklyInterest, PaymentPeriodInWeeks, AmountTotal);
 
             payment = weeklyRepay - interest;
             if (payment > AmountToRepay) payment = AmountToRepay;

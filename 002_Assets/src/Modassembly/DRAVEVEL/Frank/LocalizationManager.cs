@@ -274,7 +274,7 @@ namespace SELTAVEL
                 foreach (var file in localization)
                 {
                     var content = LocalizationFile.Get_RawText(file.Localization);
-                    MiriNor.SaveManager.Do_Save(file.FileName, content, csvExtension);
+                    MiriNor.SaveManager.Do_Save(file.FileName, string.Join(";", Enum.GetNames(typeof(Language))) + "\n" + content, csvExtension);
                 }
             }
         }

@@ -96,7 +96,7 @@ namespace SELTAVEL
             {
                 if (level <= unlockTier.MinimumLevel)
                     break;
-                level++;
+                currentTierIndex++;
             }
 
             do_SetTiers();

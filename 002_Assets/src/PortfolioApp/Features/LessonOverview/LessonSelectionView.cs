@@ -131,7 +131,7 @@ namespace SELTAVEL.PortfolioApp
                     anyReleased = true;
                     LessonCardView card = Instantiate(lessonCardPrefabTEMP, lessonCardLayoutTEMP.RectTransform);
                     lessonCards.Add(card);
-                    card.Do_Setup(null, les, isStarted: true, isLockedByTeacher: false, controller: overviewControllerTEMP);
+                    card.Do_Setup(null, les, isSelectable: true, isHighlighted: false, controller: overviewControllerTEMP);
                 }
             }
 

@@ -558,7 +558,7 @@ namespace SELTAVEL
                 return;
             
             var startDay = Singleton<TimeManager>.Instance.CurrentDay;
-            var completedLessons = await LessonUtility.GetCompletedLessonsAsync(0.5f);
+            var completedLessons = await LessonUtility.GetCompletedLessonsAsync(50f);
             if (Singleton<TimeManager>.Instance == null || Singleton<TimeManager>.Instance.CurrentDay != startDay)
                 return;
             int tokensToAdd = 0;

@@ -48,7 +48,7 @@ namespace SELTAVEL
         public static void Do_LogOut()
         {
             user = null;
-            groups = null;
+            groups = new HashSet<GroupNode>();
 
             playerSaveFile = null;
         }

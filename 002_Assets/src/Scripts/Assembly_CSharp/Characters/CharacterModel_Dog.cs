@@ -58,7 +58,7 @@ namespace SELTAVEL
             this.isRunning = isRunning;
         }
 
-        public void Do_PlayDogAction (ActionType type, Action onComplete)
+        public void Do_PlayDogAction (ActionType type, Action onComplete = null)
         {
             for (int a = 0; a < dogActions.Length; a++)
             {

@@ -1,5 +1,4 @@
 using MiriNor;
-using MiriNor.Coroutines;
 using NaughtyAttributes;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using MiriNor;
-using MiriNor.SaveLoad;
 using UnityEngine;
 
 namespace SELTAVEL
@@ -192,7 +191,7 @@ namespace SELTAVEL
                 }
 
                 int randomIndex = UnityEngine.Random.Range(0, 3);
-                LocString complaint = new LocString("Localization_Customers", $"[CUSTOMER_NOSERVICE_PENSION_{0}]");
+                LocString complaint = new LocString("Localization_Customers", $"[CUSTOMER_NOSERVICE_PENSION_{randomIndex}]");
 
                 Percentage happiness = horseData_Stabled.Get_Happiness();
                 int strikes = happiness.PercentageValue > 0.8f ? 1 :

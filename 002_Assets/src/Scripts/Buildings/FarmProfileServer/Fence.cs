@@ -1,4 +1,3 @@
-using DataCraft;
 using NaughtyAttributes;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using EQTDatabases;
 using MiriNor;
 
 namespace SELTAVEL

@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using System.Linq;
 using UnityEngine;
 using FileModel = Telrevia.DataCraft.Api.Models.File;
-using FileSave = Telrevia.Unity.Auth.FileSave;
 
 namespace SELTAVEL
 {

@@ -23,6 +23,7 @@ namespace SELTAVEL
         public bool canUpgrade => !string.IsNullOrWhiteSpace(upgradeTo);
 
         public int weeklyCosts => energyCosts + insuranceCosts;
+        public string sizeString => $"{size.x}x{size.y}";
 
         public BuildingDataEntry()
         {

@@ -280,7 +280,7 @@ namespace SELTAVEL
             Get_Character<CharacterInstance_Human>(CharacterIdentity.Skeleton, new GameTime(9,0), character =>
             {
                 character.Do_DialogueRoutine(new Dialogue(new LocString("Localization_Events", "[HALLOWEEN]")), 
-                ExclemationState.Blue);
+                ExclemationState.Blue, null);
             });
         }
         
@@ -288,7 +288,7 @@ namespace SELTAVEL
         { 
             Get_Character<CharacterInstance_Human>(CharacterIdentity.Santa, new GameTime(9,0), character =>
             {
-                character.Do_DialogueRoutine(new Dialogue(new LocString("Localization_Events", "[CHRISTMAS]")), ExclemationState.Blue);
+                character.Do_DialogueRoutine(new Dialogue(new LocString("Localization_Events", "[CHRISTMAS]")), ExclemationState.Blue, null);
             });
         }
         #endregion

@@ -130,7 +130,7 @@ namespace SELTAVEL
                     
                     Singleton<TimeManager>.Instance.timedActionKeeper.Get_TimedAction(GameTime.FromNow(12), () =>
                     {
-                        Do_AddUnclaimedMoney(riderCount * rideBlock.rideCosts);
+                        Do_AddUnclaimedMoney(horses.Count * rideBlock.rideCosts);
                         foreach (Instance_Horse horse in horses)
                         {
                             horse.Do_MarkAsOutside();

@@ -82,7 +82,7 @@ namespace SELTAVEL
             var first = windows[0];
             for (int i = 1; i < windows.Count; i++)
             {
-                windows[windows.Count - 1 - i].Do_Destroy();
+                windows[windows.Count - i].Do_Destroy();
             }
             windows.Clear();
 

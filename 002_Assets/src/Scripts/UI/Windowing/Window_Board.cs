@@ -63,7 +63,7 @@ namespace SELTAVEL
             }
 
             do_Close();
-            HorseManager.Instance.Do_BuyHorse(horse);
+            HorseManager.Instance.Do_BuyHorse(horse, null, null);
         }
     }
 }

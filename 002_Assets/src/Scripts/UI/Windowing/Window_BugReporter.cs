@@ -1,5 +1,6 @@
 using System;
 using MiriNor;
+using Telrevia.DataCraft.Unity;
 using TMPro;
 using UnityEngine;
 
@@ -40,7 +41,7 @@ namespace SELTAVEL
             await Telrevia.DataCraft.Unity.DataCraft.ImmediateSaveNewNodeAsync(bugReport);
             await bugReport.Save.UploadFileAsync(saveFileBytes, "stable_success_savefile.json", bugReport);
 
-            Window_Popup.Show(new MiriNor.LocString("Localization_Windows", "[WIN_BUGREPORT_THANK]"), true);
+            Window_Popup.Show(new LocString("Localization_Windows", "[WIN_BUGREPORT_THANK]"), true);
         }
     }
 }

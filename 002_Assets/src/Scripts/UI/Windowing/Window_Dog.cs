@@ -29,7 +29,7 @@ namespace SELTAVEL
         private void on_FollowButton()
         {
             do_Close();
-            CameraControls.Instance.Do_LookAtTransform(dog.CharacterModel.transform, desiredDistance: 1f);
+            CameraControls.Instance.Do_LookAtTransform(dog.CharacterModel.transform, zoomPercentage: 1f);
         }
 
         private void on_PlayBeg()

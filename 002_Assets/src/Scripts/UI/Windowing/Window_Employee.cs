@@ -74,7 +74,7 @@ namespace SELTAVEL
         private void on_FollowButton()
         {
             do_Close();
-            CameraControls.Instance.Do_LookAtTransform(employee.CharacterModel.transform, desiredDistance: 0.8f);
+            CameraControls.Instance.Do_LookAtTransform(employee.CharacterModel.transform, zoomPercentage: 0.8f);
         }
 
         private void on_FireButton()

@@ -143,7 +143,7 @@ namespace SELTAVEL
 
         protected override void on_CloseButton()
         {
-            base.on_CloseButton();
+            if (!on_Close()) return;
             onSelected?.Invoke(null);
         }
     }

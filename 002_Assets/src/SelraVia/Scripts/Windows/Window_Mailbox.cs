@@ -90,7 +90,7 @@ namespace SELTAVEL
             {
                 ScheduleManager_Mail.Instance.Do_CleanUpMail();
                 do_SetOverview();
-            });
+            }, null);
         }
 
         private void on_DeleteButton()
@@ -105,7 +105,7 @@ namespace SELTAVEL
 
             var question = new LocString("Localization_Windows", "[WIN_MAIL_DELETE_CONFIRM]");
 
-            Window_Popup.Show(question, delete);
+            Window_Popup.Show(question, delete, null);
 
             void delete()
             {

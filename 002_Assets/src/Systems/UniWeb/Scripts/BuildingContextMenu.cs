@@ -1,5 +1,4 @@
 using MiriNor;
-using MiriNor.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using static UnityEngine.UI.Image;
@@ -34,14 +33,14 @@ namespace SELTAVEL
 
         public void Do_ShowContextMenu(Instance_Building building)
         {
-            DogContextMenu.Singleton.Do_CloseUI();
-            CharacterContextMenu.Singleton.Do_CloseUI();
-            HorseContextMenu.Singleton.Do_CloseUI();
+            DogContextMenu.Instance.Do_CloseUI();
+            CharacterContextMenu.Instance.Do_CloseUI();
+            HorseContextMenu.Instance.Do_CloseUI();
             this.building = building;
             Transform transform = building.Movement.Get_MiddlePoint();
             float? minZoomPercentage = null;
 
-            if (CameraControls.Singleton.Get_ZoomPercentage() < 0.5f)
+            if (CameraControls.Instance.Get_ZoomPercentage() < 0.5f)
                 minZoomPercentage = 0.5f;
 
             do_ShowContextMenu(transform, minZoomPercentage);
@@ -62,11 +61,11 @@ namespace SELTAVEL
             if (upgradeCosts == -1)
                 return false;
 
-            float multiplier = EventManager.Singleton.Get_ActiveEventMultiplier(EventType.PriceChange_Construction);
+            float multiplier = EventManager.Instance.Get_ActiveEventMultiplier(EventType.PriceChange_Construction);
             upgradeCosts = Mathf.RoundToInt(upgradeCosts * multiplier);
             dataEntry = upgradeEntry;
 
-            int highestStage = BuildingManager.Singleton.Get_HighestShedStage();
+            int highestStage = BuildingManager.Instance.Get_HighestShedStage();
 
             // building is still in construction
             if (building.BuildTimeLeft >= 0)
@@ -79,7 +78,7 @@ namespace SELTAVEL
         {
             BuildingDataEntry dataEntry = building.Get_DataEntry();
 
-            destroyButton     .gameObject.SetActive(dataEntry.canBuild && UnlockManager.Singleton.Get_HasUnlock(dataEntry.buildUnlock) && building.Get_CanDestroy());
+            destroyButton     .gameObject.SetActive(dataEntry.canBuild && UnlockManager.Instance.Get_HasUnlock(dataEntry.buildUnlock) && building.Get_CanDestroy());
             moveButton        .gameObject.SetActive(building.Movement.Get_CanMove());
             paintButton       .gameObject.SetActive(building.Get_CanBeColored());
             upgradeButton     .gameObject.SetActive(get_CanUpgrade(dataEntry, out _));
@@ -95,7 +94,7 @@ namespace SELTAVEL
             Window_Popup.Show(new LocString("Localization_Buildings", "[CONSTRUCTION_DESTROY]"), delegate
             {
                 Analytics.Do_LogDestroyBuilding(building.TypeID);
-                BuildingManager.Singleton.Do_DestroyInstance(building);
+                BuildingManager.Instance.Do_DestroyInstance(building);
             }, null);
         }
         private void on_MoveButton()
@@ -109,12 +108,12 @@ namespace SELTAVEL
             building.Get_Color(out Color color);
             building.Get_DefaultColor(out Color defaultColor);
 
-            ColorPicker.Singleton.Do_PickColor(color, defaultColor, building.Do_SetColor, building.Do_SetColor);
+            ColorPicker.Instance.Do_PickColor(color, defaultColor, building.Do_SetColor, building.Do_SetColor);
         }
         private void on_UpgradeButton()
         {
             Do_CloseUI();
-            WindowManager.Singleton.Do_AddWindow<Window_Upgrade>(false).Do_SetWindow(building);
+            WindowManager.Instance.Do_AddWindow<Window_Upgrade>(false).Do_SetWindow(building);
         }
         private void on_ConstructionButton()
         {
@@ -130,7 +129,7 @@ namespace SELTAVEL
         {
             Do_CloseUI();
 
-            CameraControls.Singleton.Do_LookAtTransform(building.Movement.Get_MiddlePoint(), 0.8f, 1f);
+            CameraControls.Instance.Do_LookAtTransform(building.Movement.Get_MiddlePoint(), 0.8f, 1f);
         }
     }
 }

@@ -1,5 +1,4 @@
 using MiriNor;
-using MiriNor.UI;
 using UnityEngine;
 
 namespace SELTAVEL
@@ -28,13 +27,13 @@ namespace SELTAVEL
             if (character == this.character && gameObject.activeSelf)
                 return;
 
-            BuildingContextMenu.Singleton.Do_CloseUI();
-            DogContextMenu.Singleton.Do_CloseUI();
-            HorseContextMenu.Singleton.Do_CloseUI();
+            BuildingContextMenu.Instance.Do_CloseUI();
+            DogContextMenu.Instance.Do_CloseUI();
+            HorseContextMenu.Instance.Do_CloseUI();
             this.character = character;
 
             float? minZoomPercentage = null;
-            if (CameraControls.Singleton.Get_ZoomPercentage() < 0.8f)
+            if (CameraControls.Instance.Get_ZoomPercentage() < 0.8f)
                 minZoomPercentage = 0.8f;
 
             do_ShowContextMenu(character.CharacterModel.transform, minZoomPercentage);
@@ -74,12 +73,12 @@ namespace SELTAVEL
         private void on_FollowButton()
         {
             Do_CloseUI();
-            CameraControls.Singleton.Do_LookAtTransform(character.CharacterModel.transform);
+            CameraControls.Instance.Do_LookAtTransform(character.CharacterModel.transform);
         }
 
         protected override void on_CloseButton()
         {
-            CameraControls.Singleton.Do_StopLooking();
+            CameraControls.Instance.Do_StopLooking();
             base.on_CloseButton();
         }
     }

@@ -1,5 +1,4 @@
 using MiriNor;
-using MiriNor.UI;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
@@ -29,9 +28,9 @@ namespace SELTAVEL
                 return;
             }
 
-            BuildingContextMenu.Singleton.Do_CloseUI();
-            CharacterContextMenu.Singleton.Do_CloseUI();
-            HorseContextMenu.Singleton.Do_CloseUI();
+            BuildingContextMenu.Instance.Do_CloseUI();
+            CharacterContextMenu.Instance.Do_CloseUI();
+            HorseContextMenu.Instance.Do_CloseUI();
             this.dog = dog;
 
             do_TrackCameraRotation();
@@ -60,7 +59,7 @@ namespace SELTAVEL
             AwaitableCancelToken cancelToken = cancelTrackCameraRotation;
 
             int newRotation;
-            int oldRotation = CameraControls.Singleton.Get_CameraRotation();
+            int oldRotation = CameraControls.Instance.Get_CameraRotation();
 
             await Awaitable.WaitForSecondsAsync(2f);
             // Do infinity loop, of track camera forward and camera rotation.
@@ -76,7 +75,7 @@ namespace SELTAVEL
                     if (cancelToken.Get_IsCancelled())
                         return;
 
-                    newRotation = CameraControls.Singleton.Get_CameraRotation();
+                    newRotation = CameraControls.Instance.Get_CameraRotation();
                 } while (oldRotation == newRotation);
                 oldRotation = newRotation;
             }
@@ -85,7 +84,7 @@ namespace SELTAVEL
         protected override void on_CloseButton()
         {
             // Done with DogContextMenu, stop looking at camera.
-            CameraControls.Singleton.Do_StopLooking();
+            CameraControls.Instance.Do_StopLooking();
             base.on_CloseButton();
         }
 
@@ -98,7 +97,7 @@ namespace SELTAVEL
         private void on_FollowButton()
         {
             Do_CloseUI();
-            CameraControls.Singleton.Do_LookAtTransform(dog.CharacterModel.transform);
+            CameraControls.Instance.Do_LookAtTransform(dog.CharacterModel.transform);
         }
 
 

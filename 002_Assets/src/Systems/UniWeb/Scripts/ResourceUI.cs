@@ -13,6 +13,7 @@ namespace SELTAVEL
         [SerializeField] private ResourceDisplay talentPointDisplay;
         [SerializeField] private ResourceDisplay levelDisplay;
         [SerializeField] private SimpleLayout layout;
+        private ActionToken showCashToken;
 
         public ActionTokenKeeper showCashTokens => cashDisplay.showResourceTokens;
         public ActionTokenKeeper showMortgageTokens => mortgageDisplay.showResourceTokens;
@@ -32,13 +33,13 @@ namespace SELTAVEL
 
         public void On_NewPlaySession()
         {
-            BuildingManager.Singleton.Get_StorageNumbers(out int str, out int hay, out int straw, out int grain);
-            cashDisplay .Do_SetDisplay(FinanceManager.Singleton.Money, on_UpdateLayout);
-            mortgageDisplay.Do_SetDisplay(FinanceManager.Singleton.Get_TotalMortgageValueLeft(), on_UpdateLayout);
+            BuildingManager.Instance.Get_StorageNumbers(out int str, out int hay, out int straw, out int grain);
+            cashDisplay .Do_SetDisplay(FinanceManager.Instance.Money, on_UpdateLayout);
+            mortgageDisplay.Do_SetDisplay(FinanceManager.Instance.Get_TotalMortgageValueLeft(), on_UpdateLayout);
             strawDisplay.Do_SetDisplay(straw, on_UpdateLayout);
             hayDisplay  .Do_SetDisplay(str, on_UpdateLayout);
-            talentPointDisplay.Do_SetDisplay(UnlockManager.Singleton.TalentPoints, on_UpdateLayout);
-            levelDisplay.Do_SetDisplay(LevelManager.Singleton.Get_Level(), on_UpdateLayout);
+            talentPointDisplay.Do_SetDisplay(UnlockManager.Instance.TalentPoints, on_UpdateLayout);
+            levelDisplay.Do_SetDisplay(LevelManager.Instance.Get_Level(), on_UpdateLayout);
 
             cashDisplay.Do_FlashResource();
             mortgageDisplay.Do_FlashResource();
@@ -46,33 +47,33 @@ namespace SELTAVEL
             On_CashUpdated();
             On_MortgageUpdated();
             On_StrawUpdated();
-            showCashTokens.Do_RefreshToken(out ActionToken _);
+            showCashTokens.Do_RefreshToken(ref showCashToken);
         }
         public void On_CashUpdated()
         { 
-            cashDisplay.Do_UpdateResourceCheck(FinanceManager.Singleton.Money);
+            cashDisplay.Do_UpdateResourceCheck(FinanceManager.Instance.Money);
             cashDisplay.Do_WarningCheck(0);
         }
         public void On_MortgageUpdated()
-        { mortgageDisplay.Do_UpdateResourceCheck(FinanceManager.Singleton.Get_TotalMortgageValueLeft()); }
+        { mortgageDisplay.Do_UpdateResourceCheck(FinanceManager.Instance.Get_TotalMortgageValueLeft()); }
         public void On_StrawUpdated()
         {
-            BuildingManager.Singleton.Get_StorageNumbers(StorageType.Straw, out int current, out _);
+            BuildingManager.Instance.Get_StorageNumbers(StorageType.Straw, out int current, out _);
             strawDisplay.Do_UpdateResourceCheck(current);
-            int needAmount = HorseManager.Singleton.Get_HorseCount() * 12;
+            int needAmount = HorseManager.Instance.Get_HorseCount() * 12;
             strawDisplay.Do_WarningCheck(needAmount);
         }
         public void On_HayUpdated()
         {
-            BuildingManager.Singleton.Get_StorageNumbers(StorageType.Hay, out int current, out _);
+            BuildingManager.Instance.Get_StorageNumbers(StorageType.Hay, out int current, out _);
             hayDisplay  .Do_UpdateResourceCheck(current);
-            int needAmount = HorseManager.Singleton.Get_HorseCount() * 10;
+            int needAmount = HorseManager.Instance.Get_HorseCount() * 10;
             hayDisplay.Do_WarningCheck(needAmount);
         }
         public void On_TalentPointsUpdated()
-        { talentPointDisplay.Do_UpdateResourceCheck(UnlockManager.Singleton.TalentPoints); }
+        { talentPointDisplay.Do_UpdateResourceCheck(UnlockManager.Instance.TalentPoints); }
         public void On_LevelUpdated()
-        { levelDisplay.Do_UpdateResourceCheck(LevelManager.Singleton.Get_Level(), false); }
+        { levelDisplay.Do_UpdateResourceCheck(LevelManager.Instance.Get_Level(), false); }
         public void On_ResourceUpdated(StorageType type)
         {
             if (type == StorageType.Straw)

@@ -19,17 +19,17 @@ namespace SELTAVEL
             TimeManager.onTimePauseChange.AddListener(on_PauseChange);
             TimeManager.onNewMinuteStep.AddListener(Do_UpdateTime);
             Do_UpdateDate();
-            on_PauseChange(TimeManager.Singleton.IsTimePaused);
+            on_PauseChange(TimeManager.Instance.IsTimePaused);
         }
 
         public void Do_UpdateTime()
         {
-            timeHourText.text = TimeManager.Singleton.CurrentTime.Hour.ToString("00");
-            timeMinuteText.text = TimeManager.Singleton.CurrentTime.Minute.ToString("00");
+            timeHourText.text = TimeManager.Instance.CurrentTime.Hour.ToString("00");
+            timeMinuteText.text = TimeManager.Instance.CurrentTime.Minute.ToString("00");
         }
         public void Do_UpdateDate()
         {
-            dateText.Do_SetText(TimeManager.Singleton.CurrentDate.Get_Text());
+            dateText.Do_SetText(TimeManager.Instance.CurrentDate.Get_Text());
             Do_UpdateTime();
         }
 

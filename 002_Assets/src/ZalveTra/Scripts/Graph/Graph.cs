@@ -59,8 +59,8 @@ namespace SELTAVEL
         {
             Recycler.MatchCount(values.Length, ref points, pointPrefab, pointParent);
 
-            float? animateFromY = animate && (minValue < 0 && maxValue > 0) ? 0f : 
-                animate ? minValue : null;
+            float? animateFromY = animate && (minValue < 0 && maxValue > 0) ? get_PositionY(0) : 
+                animate ? get_PositionY(minValue) : null;
 
             for (int ii = 0; ii < points.Count; ++ii)
             {

@@ -15,7 +15,7 @@ namespace SELTAVEL
             thisRectT.offsetMin = Vector2.zero;
             thisRectT.offsetMax = Vector2.zero;
             thisRectT.sizeDelta = new Vector2(thisRectT.sizeDelta.x, thickness);
-            thisRectT.anchoredPosition = new Vector2(thisRectT.anchoredPosition.y, position);
+            thisRectT.anchoredPosition = new Vector2(thisRectT.anchoredPosition.x, position);
 
             image.color = color;
         }

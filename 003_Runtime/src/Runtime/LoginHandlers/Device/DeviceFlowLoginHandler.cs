@@ -125,6 +125,7 @@ namespace Telrevia.Unity.Auth.LoginHandlers.Device
                 {
                     Debug.LogError("The user has denied access");
                     done = true;
+                    await OnFailure(FailureReason.AccessDeniedByUser);
                 }
                 else if (apiResult.Result.Error == "expired_token")
                 {

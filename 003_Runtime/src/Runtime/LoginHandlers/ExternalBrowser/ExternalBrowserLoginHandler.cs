@@ -110,8 +110,8 @@ namespace Telrevia.Unity.Auth.LoginHandlers.ExternalBrowser
         private void onDeepLinkActivated(string url)
         {
             Debug.Log("Deep link received: " + url);
-            var queryDict = url.Split('?')[1].Split('&').ToDictionary(q => q.Split('=')[0], q => q.Split('=')[1]);
-            var sessionState = queryDict["session_state"];
+            var queryDict = url.Split('?')[1].Split('&').ToDictionary(q => q.Split('=')[0], q => Uri.UnescapeDataString(q.Split('=')[1]));
+            queryDict.TryGetValue("session_state", out var sessionState);
             if (string.IsNullOrEmpty(_state) || !queryDict.TryGetValue("state", out var state) || state != _state)
             {
                 Debug.LogError("Deep link does not belong to the current login request");

@@ -148,7 +148,7 @@ namespace MiriNor
                         
                     case SizeSetting.AutoCount:
                         gridSize.x = startAxis == Axis.Horizontal ? Mathf.FloorToInt((layoutSize.x - padding.left - padding.right + spacing.x) / (childSize.x + spacing.x)) : Mathf.CeilToInt(childCount / (float)gridSize.y);
-                        layoutSize.x = gridSize.x * childSize.x + (gridSize.x - 1) * spacing.x;
+                        layoutSize.x = padding.left + padding.right + gridSize.x * childSize.x + (gridSize.x - 1) * spacing.x;
                         break;
                 }
             }
@@ -168,7 +168,7 @@ namespace MiriNor
                         
                     case SizeSetting.AutoCount:
                         gridSize.y = startAxis == Axis.Vertical ? Mathf.FloorToInt((layoutSize.y - padding.bottom - padding.top + spacing.y) / (childSize.y + spacing.y)) : Mathf.CeilToInt(childCount / (float)gridSize.x);
-                        layoutSize.y = gridSize.y * childSize.y + (gridSize.y - 1) * spacing.y;
+                        layoutSize.y = padding.bottom + padding.top + gridSize.y * childSize.y + (gridSize.y - 1) * spacing.y;
                         break;
                 }
             }

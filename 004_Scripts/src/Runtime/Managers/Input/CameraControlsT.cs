@@ -508,10 +508,10 @@ namespace MiriNor
             if ( canRotate == false )
                 return;
 
-            if ( subscribeToInputManager == true && InputManager.Instance.Get_CurrentInputPhase() == InputManager.InputPhase.Idle )
+            if ( subscribeToInputManager == true && InputManager.Instance.Get_CurrentInputPhase() == InputManager.InputPhase.DISABLED )
                 return;
 
-            if ( UnityEngine.InputSystem.Keyboard.current.rKey.wasPressedThisFrame )
+            if ( UnityEngine.InputSystem.Keyboard.current?.rKey.wasPressedThisFrame == true )
                 Do_RotateCamera();
         }
 

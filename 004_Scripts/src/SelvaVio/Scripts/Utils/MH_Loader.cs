@@ -63,7 +63,7 @@ namespace MiriNor
     
     if (frames.Length > 1)
     {
-     Array.Sort(order, (a, b) => UnityEngine.Random.Range(0, 2) == 0 ? -1 : 1);
+     FrankRandom.Do_ShuffleArray(ref order);
 
      if (order[0] == previousLastRound)
      {

@@ -61,7 +61,7 @@ namespace MiriNor
 
         public static bool Do_CreateNewSaveGame<T>(string fileName, ref T reference)
         {
-            reference = default;
+            reference = Activator.CreateInstance<T>();
             return Do_Save<T>(fileName, reference);
         }
 

@@ -39,7 +39,7 @@ public class HorseManager : Singleton<HorseManager>, IStartOfDay, IEndOfDay {
     public void Do_WriteData(SaveFile saveFile) {
         ReadWriteUtility.Do_WriteData(horsesStabled, saveFile);
         ReadWriteUtility.Do_WriteData(horsesAvailable, saveFile);
-        ReadWriteUtility.Do_WriteData(horsesLost, saveFile);
+        ReadWriteUtility.Do_WriteData(horsesLost, lostHorsesKey, saveFile);
     }
     public async Awaitable Do_DataCheck() {
         //Find horses without instances
@@ -252,7 +252,7 @@ public class HorseManager : Singleton<HorseManager>, IStartOfDay, IEndOfDay {
         //Register
         horsesInstances.Add(horse);
         //Ready
-        horse.Do_SetStableArea(stableArea, bypassReadyCheck: true);
+        horse.Do_SetStableArea(stableArea, informArea: true);
         return true;
     }
     public bool Do_RemovePensionHorse(Instance_Horse horse, bool playerChoice) {
@@ -304,7 +304,7 @@ public class HorseManager : Singleton<HorseManager>, IStartOfDay, IEndOfDay {
                 else {
                     Window_Popup.Show(new LocString("Localization", "[NOMONEY]"));
                     instance.Do_SelfDestruct();
-                    onCancelled.Invoke();
+                    onCancelled?.Invoke();
                 }
             }, 
             onCancelled, forceToPlace: false);
@@ -467,7 +467,7 @@ public class HorseManager : Singleton<HorseManager>, IStartOfDay, IEndOfDay {
         }
         return new HorseData_Available(HorseType.Personal, 
             variants, 
-            UnityEngine.Random.Range(1, 3), 
+            productivity, 
             TimeManager.Instance.CurrentDay,
             UnityEngine.Random.Range(1, 5),
             price);

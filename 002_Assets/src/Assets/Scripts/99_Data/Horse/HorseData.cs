@@ -1,5 +1,4 @@
 using MiriNor;
-using UI;
 using UnityEngine;
 
 namespace SELTAVEL {

@@ -5,7 +5,6 @@ using System.Collections;
 
 namespace SELTAVEL
 {
-    using Event;
     using CM = CustomerManager;
 
     public class QuestManager : Singleton<QuestManager>, IStartOfDay, IEndOfDay

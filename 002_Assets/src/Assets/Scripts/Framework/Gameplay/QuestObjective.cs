@@ -71,7 +71,7 @@ namespace SELTAVEL
                 case QuestObjectiveType.Building_Count_PaddockSmall:
                     return do_IntCheck(BuildingManager.Instance.Get_BuildingCount("paddock_small_0", "paddock_small_1", "paddock_small_2"));
                 case QuestObjectiveType.Building_Count_PaddockBig:
-                    return do_IntCheck(BuildingManager.Instance.Get_BuildingCount("paddock_big_0", "paddock_big_2", "paddock_big_3"));
+                    return do_IntCheck(BuildingManager.Instance.Get_BuildingCount("paddock_big_0", "paddock_big_1", "paddock_big_2"));
                 case QuestObjectiveType.Building_Count_Field:
                     return do_IntCheck(BuildingManager.Instance.Get_BuildingCount<Instance_Field>());
                 case QuestObjectiveType.Building_Count_Decoration:
@@ -120,7 +120,7 @@ namespace SELTAVEL
                 case QuestObjectiveType.Horses_Personal:
                     return do_IntCheck(HorseManager.Instance.Get_HorseCount(HorseType.Personal));
                 case QuestObjectiveType.Horses_Unicorns:
-                    return do_IntCheck(HorseManager.Instance.Get_HorseCount(HorseType.Unicorn));
+                    return do_IntCheck(HorseManager.Instance.Get_HorseCount(0));
                 case QuestObjectiveType.Horses_Total:
                     return do_IntCheck(HorseManager.Instance.Get_HorseCount());
 

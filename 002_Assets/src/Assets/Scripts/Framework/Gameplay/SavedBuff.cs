@@ -1,9 +1,8 @@
 using UnityEngine;
-using SELTAVEL.ID;
 
 namespace SELTAVEL
 {
-    public class SavedBuff : MonoBehaviour
+    public class SavedBuff
     {
         public BuffType buffType;
         public int earnedOnDay;

@@ -1,4 +1,3 @@
-using SELTAVEL.ID;
 
 namespace SELTAVEL
 {

@@ -10,12 +10,12 @@ namespace SELTAVEL
 	{
 		[SerializeField] private Image fillImage;
 		
-		private SceneLoaderUI instance;
+		private static SceneLoaderUI instance;
 		private float progress;
 
 		private void Awake()
 		{
-			if (instance != null) Destroy(gameObject);
+			if (instance != null) { Destroy(gameObject); return; }
 			instance = this;
 
 			DontDestroyOnLoad(gameObject);

@@ -74,7 +74,7 @@ namespace SELTAVEL
             if (storages == 0)
                 return 0;
            
-            int multi = costPerStorage;
+            int multi = costPerStorage * storages;
 
             if (UnlockManager.Instance.Get_HasBuff(BuffType.Discount_Manure))
                 multi = Mathf.RoundToInt(multi * 0.8f);

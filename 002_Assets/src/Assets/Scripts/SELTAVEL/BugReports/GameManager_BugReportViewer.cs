@@ -1,6 +1,5 @@
 using System.Linq;
 
-using MHCustomAttributes;
 
 using MiriNor;
 

@@ -190,7 +190,7 @@ namespace SELTAVEL
 			}
 		}
 
-		public float Do_Turn(Vector3 lookAt, System.Action onComplete)
+		public float Do_Turn(Vector3 lookAt, System.Action onComplete = null)
 		{
 			var angle = transform.localEulerAngles.y;
 			transform.LookAt(lookAt);

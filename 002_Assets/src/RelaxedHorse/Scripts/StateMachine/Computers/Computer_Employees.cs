@@ -5,7 +5,6 @@ using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using static CharacterManager;
 
 namespace SELTAVEL
 {
@@ -281,7 +280,7 @@ namespace SELTAVEL
         {
             string name = employee.CharacterName;
             string cost = FinanceManager.Do_FormatMoney(employee.Get_FireCost());
-            Window_Popup.Show(new LocString("Localization_Computer", "[COMP_EMPLOYEE_FIRE]"),
+            Window_Popup.Show(new LocString("Localization_Computer", "[COMP_EMPLOYEE_FIRE]", name, cost),
                 () =>
                 {
                     EmployeeManager.Instance.Do_FireEmployee(employee);

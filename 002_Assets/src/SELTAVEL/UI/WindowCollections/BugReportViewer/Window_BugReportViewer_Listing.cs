@@ -2,7 +2,6 @@ using Telrevia.DataCraft.NodeModels;
 
 using Telrevia.DataCraft.Unity;
 
-using MHCustomAttributes;
 
 using MiriNor;
 

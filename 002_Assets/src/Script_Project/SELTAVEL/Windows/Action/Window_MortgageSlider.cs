@@ -58,7 +58,7 @@ namespace SELTAVEL
             ActionToken.Do_Return(ref showMortgageToken);
         }
 
-        public void Do_SetWindow(int amount, Action<int> onMortgageValueSelected, Action onCancelled)
+        public void Do_SetWindow(int amount, Action<int> onMortgageValueSelected, Action onCancelled = null)
         {
             this.amount = amount;
             this.onMortgageValueSelected = onMortgageValueSelected;

@@ -1,5 +1,4 @@
 using MiriNor;
-using Telrevia.Unity.Utilities;
 using UnityEngine;
 
 namespace SELTAVEL

@@ -61,7 +61,7 @@ namespace SELTAVEL
 
         public bool Get_HasPlayed()
         {
-            return saveDate.value != null && saveDate.value.Length == 6;
+            return saveDate.value != null && saveDate.value.Length == 6 && saveDate.value[0] > 0;
         }
 
         public void Do_SetSaveDate()

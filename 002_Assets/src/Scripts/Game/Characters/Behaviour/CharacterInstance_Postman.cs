@@ -96,7 +96,7 @@ namespace SELTAVEL
             {
                 CharacterModel.Do_SetExclemationState(ExclemationState.NONE);
                 currentPhase = Phase.WalkingToExit;
-                Do_Despawn(() =>
+                Do_Despawn(null, () =>
                 {
                     currentPhase = Phase.Despawning;
                 });
@@ -109,7 +109,7 @@ namespace SELTAVEL
         { 
             CharacterModel.Do_SetExclemationState(ExclemationState.NONE);
             currentPhase = Phase.WalkingToExit;
-            Do_Despawn(() =>
+            Do_Despawn(null, () =>
             {
                 currentPhase = Phase.Despawning;
             });

@@ -13,13 +13,13 @@ namespace SELTAVEL
 
         public Behaviour_FindPath(Vector2Int targetPosition, Action onPathFindingError = null, bool invertMovementPenalties = false) {
             this.targetPositions = new Vector2Int[] { targetPosition };
-            this.onBehaviourFinished = onPathFindingError;
+            this.onPathFindingError = onPathFindingError;
             this.invertMovementPenalties = invertMovementPenalties;
         }
 
         public Behaviour_FindPath(Vector2Int[] targetPositions, Action onPathFindingError = null, bool invertMovementPenalties = false) {
             this.targetPositions = targetPositions;
-            this.onBehaviourFinished = onPathFindingError;
+            this.onPathFindingError = onPathFindingError;
             this.invertMovementPenalties = invertMovementPenalties;
         }
 

@@ -16,7 +16,7 @@ namespace SELTAVEL {
             IEnumerable<UnityEngine.Vector2Int> path;
 
             if (this.targetPositions != null && this.targetPositions.Length > 0) {
-                path = Singleton<PathFinding>.Instance.Do_FindSimplePath(character.CharacterModel.Get_GridPosition(), this.targetPositions.First());
+                path = Singleton<PathFinding>.Instance.Do_FindSimplePath(character.CharacterModel.Get_GridPosition(), this.targetPositions.First(), false);
             }
             else if (occupyCharacterSlot) {
                 Singleton<CharacterSpawner>.Instance.Do_RequestCharacterSlot(character, out path);

@@ -1,5 +1,3 @@
-using DataCraft;
-using DataCraft.Saveable;
 using MiriNor;
 using UnityEngine;
 

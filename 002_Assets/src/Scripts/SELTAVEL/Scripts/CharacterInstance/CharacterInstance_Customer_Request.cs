@@ -1,5 +1,4 @@
 using System.Linq;
-using DataCraft;
 using MiriNor;
 using UnityEngine;
 

@@ -26,9 +26,9 @@ namespace SELTAVEL {
                 get_Dialogue(this.isSpeedDelivery),
                 ExclemationState.Blue,
                 do_Deliver,
-                rejectedOption: null,
-                timeoutOption: do_Deliver,
-                timeoutTime: new GameTime(19, 00)
+                optionCallback: null,
+                timeOutCallback: do_Deliver,
+                returnTime: new GameTime(19, 00)
             );
 
             return;

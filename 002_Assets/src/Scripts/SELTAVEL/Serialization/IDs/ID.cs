@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using MHCustomAttributes;
 
 using UnityEngine;
 using UnityEngine.Events;

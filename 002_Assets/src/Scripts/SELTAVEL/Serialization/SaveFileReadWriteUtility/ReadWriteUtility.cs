@@ -109,6 +109,7 @@ namespace SELTAVEL
             foreach (var rawData in rawDatas)
             {
                 item = new( );
+                rawData.Do_ModifyKey(item.Get_DataKey( )); // records kept under another key (e.g. old mortgages) read as their own kind
 
                 if (item.Do_ReadData(rawData))
                 {
@@ -222,7 +223,7 @@ namespace SELTAVEL
             return true;
         }
 
-        public static void Do_WriteData<T>( IEnumerable<T> instances, SaveFile saveFile ) where T : IReadWriteSaveData
+        public static void Do_WriteData<T>( this IEnumerable<T> instances, SaveFile saveFile ) where T : IReadWriteSaveData
         {
             if (saveFile == null)
             {
@@ -283,6 +284,7 @@ namespace SELTAVEL
                 {
                     continue;
                 }
+                saveFileData.Do_ModifyKey(dataKey);
 
                 if (saveFileData.Get_IsEmpty( ))
                 {

@@ -60,7 +60,7 @@ namespace SELTAVEL
             canPlacePoint.gameObject.SetActive(false);
 		}
 
-		public void Do_BuyHorse(Instance_Horse horse, int price, Action onCancel, Action onBuy, bool forceToPlace)
+		public void Do_BuyHorse(Instance_Horse horse, int price, Action onCancelled, Action onBought, bool forceToPlace)
 		{
 			on_Cancel();
 			placeType = typeof(HorseArea_Stable);
@@ -68,10 +68,10 @@ namespace SELTAVEL
 			paddockText.SetActive(false);
 			placeButtonText.Do_SetText(price == 0 ? placeText : buyText(price));
 			cancelButton.gameObject.SetActive(!forceToPlace);
-			do_Start(horse, onCancel, onBuy);
+			do_Start(horse, onCancelled, onBought);
 		}
 
-		public void Do_MoveHorseToBox(Instance_Horse horse, Action onCancel, Action onPlace)
+		public void Do_MoveHorseToBox(Instance_Horse horse, Action onCancel = null, Action onPlace = null)
 		{
 			on_Cancel();
 			placeType = typeof(HorseArea_Stable);
@@ -82,7 +82,7 @@ namespace SELTAVEL
 			do_Start(horse, onCancel, onPlace);
 		}
 
-		public void Do_MoveHorseToPaddock(Instance_Horse horse, Action onCancel, Action onPlace)
+		public void Do_MoveHorseToPaddock(Instance_Horse horse, Action onCancel = null, Action onPlace = null)
 		{
 			on_Cancel();
 			placeType = typeof(HorseArea_Outside);
@@ -120,7 +120,7 @@ namespace SELTAVEL
 			rotateClockwiseButton.gameObject.SetActive(false);
 			rotateCounterClockwiseButton.gameObject.SetActive(false);
 
-			CameraControls.Instance.Do_LookAtTransform(horse.transform, animationEnded: do_StartPlacing, reduceZoom: true);
+			CameraControls.Instance.Do_LookAtTransform(horse.transform, reachedTransformCallback: do_StartPlacing);
 		}
 
 		private bool get_CanPlace()
@@ -285,7 +285,7 @@ namespace SELTAVEL
 			{
 				horse.transform.position = Vector3.Lerp(startPosition, endPosition, length);
 				horse.transform.eulerAngles = new Vector3(0, Mathf.LerpAngle(startAngle, endAngle, length), 0);
-			}, 0.5f, EaseType.easeOutSine, onFinished: () =>
+			}, 0.5f, EaseType.easeOutSine, onComplete: () =>
 			{
 				horse.Animator.Do_SetListenToPause(true);
 				horse.Animator.Do_SetIdle();

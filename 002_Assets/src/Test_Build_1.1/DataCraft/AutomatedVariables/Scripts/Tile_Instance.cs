@@ -260,7 +260,7 @@ namespace SELTAVEL
         {
             if (blocker == null)
             {
-                blocker = new GridAreaBlocker(Singleton<GridManager>.Instance.Grid);
+                blocker = new GridAreaBlocker(Singleton<GridManager>.Instance.Grid, false);
             }
 
             for (int i = 0; i < _instanceList.Count; i++)

@@ -56,8 +56,8 @@ namespace Telrevia.Unity.Auth.LoginHandlers
             DeleteStoredRefreshToken();
             _refreshToken = "";
             CancelInvoke(nameof(RefreshTokenWithCurrentToken));
-            RevokeToken(TokenModel.AccessToken);
-            RevokeToken(TokenModel.RefreshToken);
+            RevokeToken(TokenModel?.AccessToken);
+            RevokeToken(TokenModel?.RefreshToken);
             if (OnLogout != null)
             {
                 await OnLogout();
@@ -109,6 +109,7 @@ namespace Telrevia.Unity.Auth.LoginHandlers
         
         protected async Awaitable RevokeToken(string token)
         {
+            if (string.IsNullOrEmpty(token)) return;
             var form = new WWWForm();
             form.AddField("client_id", ClientInfo.clientId);
             form.AddField("token", token);
@@ -134,6 +135,7 @@ namespace Telrevia.Unity.Auth.LoginHandlers
             {
                 if (retryCount > 5)
                 {
+                    await OnFailure(FailureReason.NetworkError);
                     throw new OfflineException(wellKnown.ErrorMessage);
                 }
                 await Awaitable.WaitForSecondsAsync(retryCount);

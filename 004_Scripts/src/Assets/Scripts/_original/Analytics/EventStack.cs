@@ -20,6 +20,7 @@ namespace CustomNamespace
         static EventStack()
         {
             SaveManager.Do_Load(fileName, ref events);
+            events ??= new SavedEvents();
             UnityEngine.SceneManagement.SceneManager.activeSceneChanged += on_SceneChange;
         }
 
@@ -84,6 +85,7 @@ namespace CustomNamespace
             var eventsToSend = events.savedEvents.ToArray();
 
             var form = new WWWForm();
+            form.AddField("events", JsonConvert.SerializeObject(eventsToSend));
             
             using (var request = UnityWebRequest.Post(
                        "https://events.analytics.example/event", form))

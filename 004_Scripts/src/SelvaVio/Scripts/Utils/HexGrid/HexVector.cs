@@ -108,11 +108,12 @@ namespace MiriNor
   public static HexVector Get_WorldToHexPosition(Vector2 worldPosition, float tileRadius)
   {
    float horizontalSpacing = tileRadius * horizontalMultiplier;
+   float verticalSpacing = tileRadius * verticalMultiplier;
    
-   float q = -worldPosition.x / horizontalSpacing;
-   float r = (-worldPosition.x + worldPosition.y) / horizontalSpacing;
+   float q = worldPosition.x / horizontalSpacing;
+   float r = worldPosition.y / verticalSpacing;
    
-   return Get_NearestHex(-r - q, r);
+   return Get_NearestHex((q - r) / 2f, (q + r) / 2f);
   }
   
   public static HexVector Get_NearestHex(float x, float y)

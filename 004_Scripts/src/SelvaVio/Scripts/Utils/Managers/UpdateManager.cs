@@ -60,7 +60,7 @@ namespace MiriNor
    int p = (int)priority;
    foreach (MonoBehaviour behaviour in behaviours)
    {
-    managedUpdates[p].Add(behaviour as IManagedUpdate);
+    if (behaviour is IManagedUpdate update) managedUpdates[p].Add(update);
    }
   }
   
@@ -68,7 +68,7 @@ namespace MiriNor
   {
    foreach (HashSet<IManagedUpdate> set in managedUpdates)
    {
-    foreach (IManagedUpdate update in set)
+    foreach (IManagedUpdate update in set.ToArray())
     {
      update.On_ManagedUpdate();
     }

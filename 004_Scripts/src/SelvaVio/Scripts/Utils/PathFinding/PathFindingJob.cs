@@ -68,7 +68,10 @@ namespace MiriNor
     }
     
     if (!isSearching)
+    {
+     if (!PathFinding.debug) await Awaitable.MainThreadAsync();
      return false;
+    }
     
     currentNode = openNodes.Do_RemoveFirst();
     currentNode.isClosed = true;
@@ -76,6 +79,7 @@ namespace MiriNor
     if (currentNode.key.Equals(to))
     {
      do_RetracePath();
+     if (!PathFinding.debug) await Awaitable.MainThreadAsync();
      hasFoundPath = true;
      isSearching = false;
      return true;
@@ -86,6 +90,7 @@ namespace MiriNor
     completedSteps++;
    }
    
+   if (!PathFinding.debug) await Awaitable.MainThreadAsync();
    Debug.LogError("Could not find path");
 
    hasFoundPath = false;
@@ -146,7 +151,7 @@ namespace MiriNor
   
   protected virtual void do_PrepareJob()
   {
-   
+   foreach (TNode node in allNodes.Values) node.Do_ResetNode();
   }
   
   protected virtual void do_RetracePath()

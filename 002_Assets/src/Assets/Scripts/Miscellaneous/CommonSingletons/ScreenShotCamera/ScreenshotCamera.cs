@@ -69,8 +69,8 @@ namespace SELTAVEL
 
 		private Texture2D do_ResizeTexture(Texture2D texture, int maxResolution)
 		{
-			int width = Camera.main.pixelWidth;
-			int height = Camera.main.pixelHeight;
+			int width = texture.width;
+			int height = texture.height;
 
 			var minResolution = Mathf.Min((float)maxResolution/width, (float)maxResolution/height );
 			

@@ -54,8 +54,8 @@ namespace SELTAVEL {
             Singleton<CameraControls>.Instance.Do_LookAtTransform(
                 gridObjectToPlace.Movement.Get_MiddlePoint(),
                 Singleton<CameraControls>.Instance.Get_ZoomPercentage() > 0.5f ? 0.5f : null,
-                onLookingReady: do_StartPlacing,
-                returnControlOnFinish: true);
+                reachedTransformCallback: do_StartPlacing,
+                keepTracking: false);
         }
 
         public override void Do_CloseUI() {
@@ -107,7 +107,7 @@ namespace SELTAVEL {
                 }
 
                 foreach (GridAreaTransform gridAreaTransform in building.Movement.Get_GridAreaTransforms()) {
-                    if (gridAreaTransform.BlockingPermission != BlockingPermission.None) {
+                    if (gridAreaTransform.BlockingPermission != GridAreaPermission.Buildable) {
                         gridAreas.Add(gridAreaTransform.Get_GridArea());
                     }
                 }

@@ -24,6 +24,11 @@ namespace SELTAVEL
             TimeManager.onTimePauseChange.AddListener(on_PauseState);
         }
 
+        private void OnDestroy()
+        {
+            TimeManager.onTimePauseChange.RemoveListener(on_PauseState);
+        }
+
         public void Do_ToggleActive()
             => gameObject.SetActive(!gameObject.activeSelf);
 

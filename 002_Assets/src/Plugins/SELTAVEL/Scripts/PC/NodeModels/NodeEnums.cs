@@ -6,6 +6,7 @@ namespace SELTAVEL
     public enum BuffType
     {
         NONE = 0,
+        None = NONE,
         Boost_CustomerSatisfaction1 = 1,
         Boost_CustomerSatisfaction2 = 2,
         Boost_Popularity1 = 3,
@@ -106,7 +107,9 @@ namespace SELTAVEL
     public enum ExclemationState
     {
         NONE = 0,
+        None = NONE,
         Blue = 1,
+        Action = Blue,
         Yellow = 2,
         Orange = 3,
         Red = 4
@@ -116,6 +119,7 @@ namespace SELTAVEL
     public enum FinancialHistoryType
     {
         NONE = 0,
+        Default = NONE,
         CHEAT = 1,
         Exp_Rec_Wage = 2,
         Exp_Firing = 3,
@@ -171,7 +175,9 @@ namespace SELTAVEL
     public enum GridAreaPermission
     {
         Buildable = 0,
+        PlaceAll = Buildable,
         Tileable = 1,
+        Unbuildable = Tileable,
         Walkable = 2,
         BlockAll = 3
     }
@@ -180,6 +186,7 @@ namespace SELTAVEL
     public enum HorseCarePhase
     {
         NONE = 0,
+        NotRequired = NONE,
         Satisfied = 1,
         NeedsAttention = 2,
         Overdue = 3,
@@ -215,6 +222,7 @@ namespace SELTAVEL
     public enum HorseType
     {
         Personal = 0,
+        Stablemate = Personal,
         Pension = 1
     }
 }

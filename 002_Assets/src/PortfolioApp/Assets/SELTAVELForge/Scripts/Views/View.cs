@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace SELTAVEL.PortfolioApp {
@@ -18,6 +19,8 @@ namespace SELTAVEL.PortfolioApp {
         public bool interactable { get; set; }
         public Rect rect { get; }
 
+        protected List<Component> contents = new List<Component>();
+
         #endregion
 
         #region > - - - - - - Public Methods - - - - - -
@@ -36,7 +39,7 @@ namespace SELTAVEL.PortfolioApp {
             rectTransform.anchorMin = Vector2.zero;
             rectTransform.anchorMax = Vector2.one;
             rectTransform.offsetMin = Vector2.zero;
-            rectTransform.offsetMax = Vector2.one;
+            rectTransform.offsetMax = Vector2.zero;
         }
 
         public void BringForward() {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using MH_ObjectPool;
 using MiriNor;
 
 namespace SELTAVEL

@@ -31,8 +31,9 @@ namespace SELTAVEL
             otherErrorMessage.SetActive(false);
         }
 
-        public void Do_SetWindow(Telrevia.Unity.Auth.LoginHandlers.FailureReason failureReason)
+        public void Do_SetWindow(Telrevia.Unity.Auth.LoginHandlers.FailureReason failureReason, Action onLoggedIn)
         {
+            this.onLoggedIn = onLoggedIn;
             networkErrorMessage.SetActive(failureReason == Telrevia.Unity.Auth.LoginHandlers.FailureReason.Network);
             otherErrorMessage.SetActive(failureReason != Telrevia.Unity.Auth.LoginHandlers.FailureReason.Network);
         }

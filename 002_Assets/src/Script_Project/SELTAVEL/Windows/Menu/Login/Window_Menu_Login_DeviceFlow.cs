@@ -20,6 +20,7 @@ namespace SELTAVEL
             Debug.Log(code);
 
             FrankUtility.Do_Copy(url);
+            urlText.text = url;
             codeText.text = code;
 
             Application.OpenURL($"{url}?code={code}");

@@ -11,6 +11,7 @@ namespace SELTAVEL
 
 		public void Do_StartBehaviour(CharacterInstance character, Action onBehaviourFinished)
 		{
+			this.character = character;
 			this.onBehaviourFinished = onBehaviourFinished;
 			do_StartBehaviour();
 		}

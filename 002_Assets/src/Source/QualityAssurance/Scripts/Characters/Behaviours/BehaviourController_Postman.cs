@@ -14,7 +14,7 @@ namespace SELTAVEL
 				new Behaviour_Spawn(false),
 				Behaviour_Action.SetInteractable(true),
 				Behaviour_Action.SetDialogue(null),
-				new Behaviour_FindBuilding(typeof(Instance_Mailbox), onError: on_Error),
+				new Behaviour_FindBuilding(typeof(Instance_Mailbox), null, onPathFindingError: on_Error),
 				new Behaviour_Wait(3f),
 				Behaviour_Action.SetDialogue(null),
 				new Behaviour_Despawn()

@@ -75,7 +75,7 @@ namespace SELTAVEL
 			continueButtonFinishedObject.SetActive(false);
 		}
 
-		public void Do_PlayDialogue(CharacterInstance character, Dialogue dialogue, Action onComplete, bool freezeTime, Action<DialogueOption> responseCallback=null)
+		public void Do_PlayDialogue(CharacterInstance character, Dialogue dialogue, Action onComplete = null, bool freezeTime = true, Action<DialogueOption> responseCallback=null)
 		{
 			Do_PlayDialogue(character.CharacterModel.CharacterPortrait, character.CharacterIdentity.CharacterName, dialogue, onComplete, freezeTime, responseCallback);
 		}

@@ -20,8 +20,8 @@ namespace SELTAVEL
 		{
 			events = ReadWriteUtility.Do_ReadData<GameEvent>("event", saveFile).ToList();
 
-			saveFile.Get_FirstSaveData(dataKey, out var data);
-			lastEventTriggerDay.Do_Load(data);
+			if (saveFile.Get_FirstSaveData(dataKey, out var data))
+				lastEventTriggerDay.Do_Load(data);
 		}
 
 		public void Do_WriteData(SaveFile saveFile)
@@ -98,7 +98,7 @@ namespace SELTAVEL
 		{
 			var newEvent = new GameEvent(day, saveEvent);
 
-			if (newEvent.Type.EnumValue == EventType.None)
+			if (newEvent.Type.EnumValue == EventType.NONE)
 				return false;
 
 			events.Add(newEvent);

@@ -37,6 +37,7 @@ namespace SELTAVEL
             ID.IdValue = SingletonCreator<IDGenerator>.Instance.Get_NewID();
             StartDay.value = startDay;
             EventID.value = saveEvent.Identifier;
+            cachedSaveEvent = saveEvent;
             Type.value = saveEvent.Type;
             Value.value = 0;
         }

@@ -169,10 +169,10 @@ namespace SELTAVEL
                 return false;
 
             int cost = employee.Get_FireCost();
+            do_KillEmployee(employee.Get_ID());
             employeesHired.Remove(employee);
             Singleton<FinanceManager>.Instance.Do_ForceSubtractMoney(cost, FinancialHistoryType.Exp_Firing);
 
-            do_KillEmployee(employee.Get_ID());
             return true;
         }
 

@@ -75,9 +75,9 @@ namespace SELTAVEL
 
         public void Do_CheckEmployeesAvailable()
         {
-            if (applicants.length != 0)
+            if (this.applicants.length != 0)
             {
-                Debug.LogError(applicants.length);
+                Debug.LogError(this.applicants.length);
                 return;
             }
 

@@ -191,7 +191,7 @@ namespace SELTAVEL
 
 			loginHandler.OnLogin = info => on_LoggedIn(info, onLoggedIn); 
 			loginHandler.OnAccessTokenRefreshed = on_TokenRefreshed;
-			loginHandler.OnFailure = on_LoginFailure;
+			loginHandler.OnFailure = reason => on_LoginFailure(reason, onLoggedIn);
 			loginHandler.OnLogout = on_Logout;
 		}
 
@@ -231,7 +231,7 @@ namespace SELTAVEL
 			await Awaitable.NextFrameAsync();
 		}
 
-		private async Awaitable on_LoginFailure(Telrevia.Unity.Auth.LoginHandlers.FailureReason reason)
+		private async Awaitable on_LoginFailure(Telrevia.Unity.Auth.LoginHandlers.FailureReason reason, Action onLoggedIn)
 		{
 			await Awaitable.MainThreadAsync();
 
@@ -253,7 +253,7 @@ namespace SELTAVEL
 			WindowManager.Instance.Do_CloseAll();
 
 			WindowManager.Instance.Do_AddWindow<Window_Menu_Login_Choose>(false)
-				.Do_SetWindow(reason);
+				.Do_SetWindow(reason, onLoggedIn);
 		}
 
 		private async Awaitable on_Logout()

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using SELTAVEL.Core;
 using SELTAVEL.Curriculum;
 using NaughtyAttributes;
 using TMPro;

@@ -35,7 +35,7 @@ namespace SELTAVEL.PortfolioApp
 
         public void SetSelected(bool selected)
         {
-            background.color = defaultColor;
+            background.color = selected ? selectedColor : defaultColor;
             isSelected = selected;
 
             // Stop any currently running animation to prevent conflicts

@@ -310,9 +310,9 @@ namespace MiriNor
             bool inputTaken = false;
 
             // Check touch input
-            foreach (Touch touch in Input.touches)
+            foreach (var touch in UnityEngine.InputSystem.EnhancedTouch.Touch.activeTouches)
             {
-                inputTaken = inputTaken || do_CheckInputGained(new InputID(touch.fingerId));
+                inputTaken = inputTaken || do_CheckInputGained(new InputID(touch.touchId));
             }
 
             // Check mouse input
@@ -393,11 +393,6 @@ namespace MiriNor
         protected void do_CheckScrollWheel()
         {
             if (Input.mouseScrollDelta.y == 0f)
-            {
-                return;
-            }
-
-            if (currentInput.Count == 0)
             {
                 return;
             }

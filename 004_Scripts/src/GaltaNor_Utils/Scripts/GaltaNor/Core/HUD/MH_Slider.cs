@@ -94,6 +94,7 @@ namespace MiriNor
         /// </summary>
         public void On_SliderDown(PointerEventData eventData)
         {
+            if (!isInputEnabled) return;
             isDown = true;
 
             do_CalculateNormalizedValue();
@@ -110,6 +111,7 @@ namespace MiriNor
         
         public void OnPointerDown(PointerEventData eventData)
         {
+            if (!isInputEnabled) return;
             isDown = true;
             do_CalculateNormalizedValue();
             do_SnapToNormalizedValue(); // immediately update rail/slider position to new normalized value
@@ -125,6 +127,7 @@ namespace MiriNor
         {
             onStartedSliding.RemoveAllListeners();
             onSlideValue.RemoveAllListeners();
+            onStoppedSliding.RemoveAllListeners();
         }
 
         // --- LOCAL FUNCTIONS

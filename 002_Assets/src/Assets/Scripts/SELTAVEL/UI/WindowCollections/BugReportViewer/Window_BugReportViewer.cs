@@ -6,7 +6,7 @@ using Telrevia.DataCraft.NodeModels;
 
 using Telrevia.DataCraft.Unity;
 
-using MHCustomAttributes;
+using MiriNor;
 
 using TMPro;
 

@@ -243,20 +243,20 @@ namespace SELTAVEL.PortfolioApp
         {
             if (hoverCoroutine != null)
             {
-                StopCoroutine(hoverCoroutine);
+                Coroutines.StopCoroutine(hoverCoroutine);
             }
 
-            hoverCoroutine = StartCoroutine(PerformEnterExitAnimation(true));
+            hoverCoroutine = Coroutines.PlayCoroutine(PerformEnterExitAnimation(true));
         }
 
         void IPointerExitHandler.OnPointerExit(PointerEventData eventData)
         {
             if (hoverCoroutine != null)
             {
-                StopCoroutine(hoverCoroutine);
+                Coroutines.StopCoroutine(hoverCoroutine);
             }
 
-            hoverCoroutine = StartCoroutine(PerformEnterExitAnimation(false));
+            hoverCoroutine = Coroutines.PlayCoroutine(PerformEnterExitAnimation(false));
         }
 
         void IPointerClickHandler.OnPointerClick(PointerEventData eventData)

@@ -10,7 +10,7 @@ namespace SELTAVEL{
 		#endregion
 
 		#region DO_CALLS
-		public static void Do_SetCamera(Camera camera){
+		public static void Do_SetCamera(Camera camera = null){
 			foreach (var instance in _instanceList){
 				instance.canvas.renderMode = RenderMode.ScreenSpaceCamera;
 				instance.canvas.worldCamera = camera;

@@ -161,21 +161,21 @@ namespace SELTAVEL.PortfolioApp
                                        allUserPortfolioItemJudgementNodes);
         }
 
-        public static bool IsSent(LesNode lesson, in IEnumerable<PortfolioItemNode> portfolioItems)
+        public static bool IsSent(this LesNode lesson, in IEnumerable<PortfolioItemNode> portfolioItems)
         {
             return portfolioItems.Any(item =>
                 item.Les?.AppIdentifier == lesson.AppIdentifier && item.Sent
             );
         }
 
-        public static bool IsBusy(LesNode lesson, in IEnumerable<PortfolioItemNode> portfolioItems)
+        public static bool IsBusy(this LesNode lesson, in IEnumerable<PortfolioItemNode> portfolioItems)
         {
             return portfolioItems.Any(portfolioItemNode =>
                 portfolioItemNode.Les?.Node?.AppIdentifier == lesson.AppIdentifier
             );
         }
 
-        public static bool IsStarted(LesNode lesson, in UserNode userNode)
+        public static bool IsStarted(this LesNode lesson, in UserNode userNode)
         {
             return userNode.StartedLessons.Any(nodeReference =>
                 nodeReference.AppIdentifier == lesson.AppIdentifier
@@ -192,7 +192,7 @@ namespace SELTAVEL.PortfolioApp
             }
         }
 
-        public static bool IsLockedByRequirements(LesNode lesson, IEnumerable<LesNode> completedLessons)
+        public static bool IsLockedByRequirements(this LesNode lesson, IEnumerable<LesNode> completedLessons)
         {
             if (lesson.Requirements == null || lesson.Requirements.Length == 0)
                 return false;
@@ -205,14 +205,14 @@ namespace SELTAVEL.PortfolioApp
         }
 
         /// <summary>Gebruikerslocks uit <see cref="UserNode.LockedLessons"/>.</summary>
-        public static bool IsLockedForUser(LesNode lesson, in UserNode userNode)
+        public static bool IsLockedForUser(this LesNode lesson, in UserNode userNode)
         {
             return userNode.LockedLessons.Any(nodeReference =>
                 nodeReference.AppIdentifier == lesson.AppIdentifier
             );
         }
 
-        public static bool IsLocked(LesNode lesson, in UserNode userNode, IEnumerable<LesNode> completedLessons)
+        public static bool IsLocked(this LesNode lesson, in UserNode userNode, IEnumerable<LesNode> completedLessons)
         {
             return IsLockedByRequirements(lesson, completedLessons) || IsLockedForUser(lesson, userNode);
         }

@@ -29,6 +29,7 @@ namespace SELTAVEL{
 			// Setup button interactions
 			deleteKey.onInteracted.AddListener(on_DeleteKey);
 			enterKey.onInteracted.AddListener(on_EnterKey);
+			closeButton.onInteracted.AddListener(on_CloseButton);
 			foreach (var button in characterButtons){
 				button.Do_Subscribe(on_Input);
 			}
@@ -87,9 +88,7 @@ namespace SELTAVEL{
 			if (input.Count == 0)
 				return;
 
-			do{
-				input.RemoveAt(input.Count - 1);
-			} while (input.Count >= 4);
+			input.RemoveAt(input.Count - 1);
 
 			do_SetInputText();
 		}

@@ -17,7 +17,8 @@ namespace SELTAVEL{
 		#region UNITY_CALLS
 		private void Start(){
 			button.onInteracted.AddListener(do_ToggleMuted);
-			do_SetMuted(isMuted);
+			isMuted = AudioManager.Get_Volume(AudioManager.Channel.Master) == 0;
+			iconImage.sprite = isMuted ? mutedSprite : unmutedSprite;
 		}
 		#endregion
 

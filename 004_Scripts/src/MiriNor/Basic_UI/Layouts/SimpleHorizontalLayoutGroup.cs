@@ -1,0 +1,7 @@
+namespace MiriNor
+{
+    public class SimpleHorizontalLayoutGroup : SimpleOneDimensionalLayout
+    {
+        protected override bool IsHorizontal => true;
+    }
+}

@@ -1,0 +1,7 @@
+namespace MiriNor
+{
+    public class SimpleVerticalLayoutGroup : SimpleOneDimensionalLayout
+    {
+        protected override bool IsHorizontal => false;
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace MiriNor
+{
+    public interface IHeapItem<T> : IComparable<T>
+    {
+        int heapIndex { get; set; }
+    }
+}

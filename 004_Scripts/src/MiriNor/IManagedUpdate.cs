@@ -1,0 +1,7 @@
+namespace MiriNor
+{
+    public interface IManagedUpdate
+    {
+        void On_ManagedUpdate();
+    }
+}

@@ -1,0 +1,7 @@
+namespace MiriNor
+{
+    public interface IMultiKeyDict
+    {
+        int Get_Count();
+    }
+}

@@ -1,0 +1,7 @@
+namespace MiriNor
+{
+    public interface IRecyclable
+    {
+        void Recycle();
+    }
+}

@@ -1,0 +1,4 @@
+namespace MiriNor
+{
+    public delegate void ScreenSizeChangedDelegate(int width, int height);
+}

@@ -1,0 +1,71 @@
+// Stand-in for Unity: UnityEngine.Events (UnityEvent with listeners added in code, UnityAction delegates).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+	public delegate void UnityAction();
+	public delegate void UnityAction<T0>(T0 arg0);
+	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
+	public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
+
+	[Serializable]
+	public abstract class UnityEventBase
+	{
+		[NonSerialized] internal readonly List<Delegate> listeners = new List<Delegate>();
+
+		public int GetPersistentEventCount() => 0;
+		public void RemoveAllListeners() => listeners.Clear();
+		protected void add(Delegate d) { if (d != null) listeners.Add(d); }
+		protected void remove(Delegate d) { int i = listeners.LastIndexOf(d); if (i >= 0) listeners.RemoveAt(i); }
+		protected void each<T>(Action<T> call) where T : Delegate
+		{
+			foreach (Delegate d in listeners.ToArray())
+			{
+				try { call((T)d); }
+				catch (Exception e) { Debug.LogException(e); }
+			}
+		}
+	}
+
+	[Serializable]
+	public class UnityEvent : UnityEventBase
+	{
+		public void AddListener(UnityAction call) => add(call);
+		public void RemoveListener(UnityAction call) => remove(call);
+		public void Invoke() => each<UnityAction>(a => a());
+	}
+
+	[Serializable]
+	public class UnityEvent<T0> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0> call) => add(call);
+		public void RemoveListener(UnityAction<T0> call) => remove(call);
+		public void Invoke(T0 arg0) => each<UnityAction<T0>>(a => a(arg0));
+	}
+
+	[Serializable]
+	public class UnityEvent<T0, T1> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0, T1> call) => add(call);
+		public void RemoveListener(UnityAction<T0, T1> call) => remove(call);
+		public void Invoke(T0 arg0, T1 arg1) => each<UnityAction<T0, T1>>(a => a(arg0, arg1));
+	}
+
+	[Serializable]
+	public class UnityEvent<T0, T1, T2> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0, T1, T2> call) => add(call);
+		public void RemoveListener(UnityAction<T0, T1, T2> call) => remove(call);
+		public void Invoke(T0 arg0, T1 arg1, T2 arg2) => each<UnityAction<T0, T1, T2>>(a => a(arg0, arg1, arg2));
+	}
+
+	[Serializable]
+	public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0, T1, T2, T3> call) => add(call);
+		public void RemoveListener(UnityAction<T0, T1, T2, T3> call) => remove(call);
+		public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) => each<UnityAction<T0, T1, T2, T3>>(a => a(arg0, arg1, arg2, arg3));
+	}
+}
