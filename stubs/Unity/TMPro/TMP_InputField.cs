@@ -70,10 +70,10 @@ namespace TMPro
 		[SerializeField] private SelectionEvent m_OnDeselect = new SelectionEvent();
 		[SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 
-		private bool focused;
-		private string originalText = "";
-		private int caret;
-		private bool wasCanceled;
+		[NonSerialized] private bool focused;
+		[NonSerialized] private string originalText = "";
+		[NonSerialized] private int caret;
+		[NonSerialized] private bool wasCanceled;
 
 		public TMP_Text textComponent { get => m_TextComponent; set { m_TextComponent = value; update_Label(); } }
 		public RectTransform textViewport { get => m_TextViewport; set => m_TextViewport = value; }

@@ -96,8 +96,8 @@ namespace TMPro
 		[SerializeField] protected float m_characterSpacing;
 		[SerializeField] protected float m_lineSpacing;
 
-		private TMP_TextInfo textInfoValue;
-		private bool textInfoDirty = true;
+		[NonSerialized] private TMP_TextInfo textInfoValue;
+		[NonSerialized] private bool textInfoDirty = true;
 
 		public virtual string text
 		{

@@ -81,12 +81,17 @@ namespace UnityEngine
 		}
 
 
-		internal static void ResetEvents()
+		internal static void ResetAll()
 		{
 			deepLinkActivated = null;
 			logMessageReceived = null;
 			quitRequested = false;
 			absoluteUrlValue = "";
+			versionValue = "1.0"; productNameValue = "StableSuccess"; companyNameValue = "SELTAVEL"; identifierValue = "com.seltavel.stablesuccess";
+			platformValue = defaultPlatform();
+			isEditorValue = false;
+			reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+			language = SystemLanguage.English;
 			targetFrameRate = -1;
 			runInBackground = false;
 		}

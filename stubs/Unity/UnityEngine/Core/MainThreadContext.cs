@@ -8,18 +8,18 @@ namespace UnityEngine
 	internal sealed class MainThreadContext : SynchronizationContext
 	{
 		static readonly ConcurrentQueue<(SendOrPostCallback cb, object state)> queue = new ConcurrentQueue<(SendOrPostCallback, object)>();
-		internal static MainThreadContext Instance = new MainThreadContext();
+		internal static readonly MainThreadContext Instance = new MainThreadContext();
 		internal static int mainThreadId = -1;
 
 		internal static bool OnMainThread => Environment.CurrentManagedThreadId == mainThreadId;
 
+		/// <summary>The calling thread is the main thread and runs on this context. Work posted before stays queued:
+		/// what a last world still had running (a held lock, a pending request) may end in the next frames.</summary>
 		internal static void Install()
 		{
 			mainThreadId = Environment.CurrentManagedThreadId;
-			SetSynchronizationContext(Instance);
+			if (Current != Instance) SetSynchronizationContext(Instance);
 		}
-
-		internal static void Clear() { while (queue.TryDequeue(out _)) { } }
 
 		internal static void Post(Action action) => queue.Enqueue((s => ((Action)s)(), action));
 

@@ -23,21 +23,19 @@ namespace UnityEngine
 
 		#region World
 
-		/// <summary>A fresh world: destroys every object, clears scenes, time, registered scenes, resources, logs and the PlayerPrefs cache;
+		/// <summary>A fresh world: destroys every object, clears scenes, time, registered scenes, logs, the Application values and the PlayerPrefs cache;
 		/// a new temporary data folder when none is given; installs the main-thread SynchronizationContext on the calling thread.</summary>
 		public static void Reset(string persistentDataPath = null, string streamingAssetsPath = null)
 		{
+			MainThreadContext.Install();
+			destroyAll();
 			foreach (Object o in World.LiveObjects()) o.destroyed = true;
 			World.Clear();
 			Lifecycle.Clear();
 			Loop.Clear();
-			MainThreadContext.Clear();
-			MainThreadContext.Install();
 			Time.Reset();
 			SceneManager.ResetAll();
-			Application.ResetEvents();
-			Screen.Reset();
-			EventSystems.UiInputWorld.Reset();
+			Application.ResetAll();
 			Screen.Reset(); RenderTexture.active = null;
 			UnityEngine.EventSystems.UiInputWorld.Reset();
 			openedUrls.Clear();
@@ -117,7 +115,7 @@ namespace UnityEngine
 		static void runFrame()
 		{
 			if (running) throw new InvalidOperationException("RunFrames called from inside a frame");
-			if (SynchronizationContext.Current != MainThreadContext.Instance) MainThreadContext.Install();
+			MainThreadContext.Install();
 			running = true;
 			Loop.inFrame = true;
 			try
@@ -184,9 +182,17 @@ namespace UnityEngine
 			HasQuit = true;
 			foreach (MonoBehaviour mb in Lifecycle.behaviours.ToArray())
 				if (!mb.destroyed) Lifecycle.Call(mb, "OnApplicationQuit");
+			destroyAll();
+		}
+
+		/// <summary>The world ends: every GameObject and ScriptableObject is destroyed (OnDisable, OnDestroy), as when the player closes.</summary>
+		static void destroyAll()
+		{
 			foreach (GameObject g in World.LiveObjects().OfType<GameObject>().Where(g => g.transformRef.parentRef is null).ToArray())
 				World.DestroyNow(g);
-			World.ProcessDestroys();
+			foreach (ScriptableObject so in World.LiveObjects().OfType<ScriptableObject>().ToArray())
+				World.DestroyNow(so);
+			World.pendingDestroys.Clear();
 		}
 
 		/// <summary>Sends OnApplicationPause(paused) to the behaviours, as when the player goes to or comes back from the background.</summary>

@@ -15,8 +15,8 @@ namespace UnityEngine.EventSystems
 		[SerializeField] private bool m_sendNavigationEvents = true;
 		[SerializeField] private int m_DragThreshold = 10;
 
-		private GameObject currentSelected;
-		private bool selectionGuard;
+		[System.NonSerialized] private GameObject currentSelected;
+		[System.NonSerialized] private bool selectionGuard;
 		private readonly Dictionary<int, PointerEventData> pointers = new Dictionary<int, PointerEventData>();
 
 		public static EventSystem current
@@ -164,8 +164,7 @@ namespace UnityEngine.EventSystems
 				do_ProcessPointer(touch.touchId, touch.screenPosition, touch.phase == InputSystem.TouchPhase.Began, ended, !ended, Vector2.zero);
 				if (ended)
 				{
-					do_ProcessPointer(touch.touchId, null);
-					pointers.Remove(touch.touchId);
+					do_EndTouch(touch.touchId);
 				}
 			}
 		}
@@ -206,7 +205,7 @@ namespace UnityEngine.EventSystems
 
 			if (pressed)
 				do_Press(data, currentOverGo);
-			do_ProcessPointer(data, currentOverGo);
+			do_HandleEnterExit(data, currentOverGo);
 			if (isDown && !pressed)
 				do_Drag(data);
 			if (released)
@@ -292,7 +291,7 @@ namespace UnityEngine.EventSystems
 		}
 
 		/// <summary> Sends exit to what the pointer left and enter to what it reached (the whole parent chain, as Unity does). </summary>
-		private void do_ProcessPointer(PointerEventData data, GameObject newEnterTarget)
+		private void do_HandleEnterExit(PointerEventData data, GameObject newEnterTarget)
 		{
 			if (newEnterTarget == null || data.pointerEnter == null)
 			{
@@ -338,11 +337,12 @@ namespace UnityEngine.EventSystems
 			}
 		}
 
-		/// <summary> Ends a touch pointer: the pointer leaves whatever it was over. </summary>
-		private void do_ProcessPointer(int pointerId, GameObject none)
+		/// <summary> Ends a touch pointer: the pointer leaves whatever it was over and is forgotten. </summary>
+		private void do_EndTouch(int pointerId)
 		{
 			if (pointers.TryGetValue(pointerId, out PointerEventData data))
-				do_ProcessPointer(data, none);
+				do_HandleEnterExit(data, null);
+			pointers.Remove(pointerId);
 		}
 	}
 }

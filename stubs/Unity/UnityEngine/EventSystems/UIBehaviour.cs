@@ -44,7 +44,7 @@ namespace UnityEngine.EventSystems
 		public abstract Camera eventCamera { get; }
 		public virtual int sortOrderPriority => int.MinValue;
 		public virtual int renderOrderPriority => int.MinValue;
-		public BaseRaycaster rootRaycaster => this;
+		public virtual BaseRaycaster rootRaycaster => this;
 
 		public virtual bool IsRaycasterActive() => this != null && isActiveAndEnabled;
 

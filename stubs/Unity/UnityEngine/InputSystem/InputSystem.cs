@@ -6,7 +6,7 @@
 //   Mouse.current.Do_Scroll(Vector2 scroll)                 scroll for one frame (y > 0 = wheel up, one notch = 1)
 //   Keyboard.current.wKey.Do_SetPressed(bool)               any key control; Keyboard.current[Key.W] gives the same control
 //   Touch.Do_Begin(int touchId, Vector2 screenPoint), Touch.Do_Move(int touchId, Vector2 screenPoint), Touch.Do_End(int touchId)
-//   InputState.Do_Reset()                                   releases everything (UnityHost.Reset does it when wired)
+//   InputState.Do_Reset()                                   releases everything (UnityHost.Reset does it)
 // "this frame" flags (wasPressedThisFrame, TouchPhase.Began...) hold for the one frame in which the change arrived.
 using System;
 using System.Collections;

@@ -19,7 +19,8 @@ namespace UnityEngine
 		private RenderMode renderModeValue = RenderMode.ScreenSpaceOverlay;
 		private float scaleFactorValue = 1f;
 
-		public RenderMode renderMode { get => renderModeValue; set { renderModeValue = value; Do_FitToScreen(); } }
+		/// <summary> A nested canvas renders as its root does. </summary>
+		public RenderMode renderMode { get => isRootCanvas ? renderModeValue : rootCanvas.renderModeValue; set { renderModeValue = value; Do_FitToScreen(); } }
 		private Camera worldCameraValue;
 		private float planeDistanceValue = 100f;
 

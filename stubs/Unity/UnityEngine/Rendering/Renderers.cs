@@ -8,7 +8,7 @@ namespace UnityEngine
 	{
 		private bool enabledValue = true;
 		private Material[] sharedMaterialsValue = new Material[0];
-		private Material[] instancedMaterials;
+		[System.NonSerialized] private Material[] instancedMaterials;
 
 		public bool enabled { get => enabledValue; set => enabledValue = value; }
 		public bool isVisible => enabledValue && gameObject != null && gameObject.activeInHierarchy;

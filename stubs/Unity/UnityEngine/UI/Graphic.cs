@@ -158,7 +158,7 @@ namespace UnityEngine.UI
 		private CanvasRenderer canvasRendererValue;
 		private bool verticesDirty = true;
 		private bool materialDirty = true;
-		private Coroutine fadeRoutine;
+		[NonSerialized] private Coroutine fadeRoutine;
 		private static readonly VertexHelper sharedHelper = new VertexHelper();
 
 		public virtual Material defaultMaterial

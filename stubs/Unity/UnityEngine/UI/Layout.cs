@@ -196,6 +196,25 @@ namespace UnityEngine.UI
 		}
 
 		protected virtual void OnTransformChildrenChanged() => SetDirty();
+
+		private int? laidOutChildren;
+
+		/// <summary> Children added, removed, shown or hidden since the last frame mark the layout dirty (Unity hears of these through
+		/// its transform and activation messages). </summary>
+		protected virtual void LateUpdate()
+		{
+			HashCode signature = new HashCode();
+			foreach (Transform child in transform)
+			{
+				signature.Add(System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(child));
+				signature.Add(child.gameObject.activeSelf);
+			}
+			int children = signature.ToHashCode();
+			if (children == laidOutChildren)
+				return;
+			laidOutChildren = children;
+			SetDirty();
+		}
 	}
 
 	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup

@@ -41,11 +41,11 @@ namespace UnityEngine.UI
 		[SerializeField] private Scrollbar m_VerticalScrollbar;
 		[SerializeField] private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
-		private Vector2 pointerStartLocalCursor = Vector2.zero;
-		private Vector2 contentStartPosition = Vector2.zero;
-		private Vector2 velocityValue;
-		private bool dragging;
-		private Vector2 prevPosition = Vector2.zero;
+		[NonSerialized] private Vector2 pointerStartLocalCursor = Vector2.zero;
+		[NonSerialized] private Vector2 contentStartPosition = Vector2.zero;
+		[NonSerialized] private Vector2 velocityValue;
+		[NonSerialized] private bool dragging;
+		[NonSerialized] private Vector2 prevPosition = Vector2.zero;
 
 		public RectTransform content { get => m_Content; set => m_Content = value; }
 		public bool horizontal { get => m_Horizontal; set => m_Horizontal = value; }

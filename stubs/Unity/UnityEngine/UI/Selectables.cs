@@ -87,9 +87,9 @@ namespace UnityEngine.UI
 		[SerializeField] private bool m_Interactable = true;
 		[SerializeField] private Graphic m_TargetGraphic;
 
-		private bool isPointerInside;
-		private bool isPointerDown;
-		private bool hasSelection;
+		[NonSerialized] private bool isPointerInside;
+		[NonSerialized] private bool isPointerDown;
+		[NonSerialized] private bool hasSelection;
 
 		public Navigation navigation { get => m_Navigation; set => m_Navigation = value; }
 		public Transition transition { get => m_Transition; set { m_Transition = value; on_SetProperty(); } }
@@ -380,7 +380,7 @@ namespace UnityEngine.UI
 	public class ToggleGroup : UIBehaviour
 	{
 		[SerializeField] private bool m_AllowSwitchOff;
-		protected List<Toggle> m_Toggles = new List<Toggle>();
+		[NonSerialized] protected List<Toggle> m_Toggles = new List<Toggle>();
 
 		public bool allowSwitchOff { get => m_AllowSwitchOff; set => m_AllowSwitchOff = value; }
 

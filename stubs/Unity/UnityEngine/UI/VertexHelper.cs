@@ -165,7 +165,17 @@ namespace UnityEngine.UI
 		private Canvas canvas => canvasValue != null ? canvasValue : (canvasValue = GetComponent<Canvas>());
 
 		public override Camera eventCamera => canvas == null ? null : canvas.Get_EventCamera();
-		public override int sortOrderPriority => canvas != null && canvas.renderMode == RenderMode.ScreenSpaceOverlay ? canvas.sortingOrder : base.sortOrderPriority;
+		public override int sortOrderPriority => canvas != null && canvas.renderMode == RenderMode.ScreenSpaceOverlay ? (canvas.overrideSorting ? canvas.sortingOrder : canvas.rootCanvas.sortingOrder) : base.sortOrderPriority;
+
+		/// <summary> The root canvas's raycaster, so hits of nested canvases compare by draw order with the root's. </summary>
+		public override BaseRaycaster rootRaycaster
+		{
+			get
+			{
+				GraphicRaycaster root = canvas == null ? null : canvas.rootCanvas.GetComponent<GraphicRaycaster>();
+				return root != null ? root : this;
+			}
+		}
 		public override int renderOrderPriority => canvas != null && canvas.renderMode == RenderMode.ScreenSpaceOverlay ? canvas.rootCanvas.renderOrder : base.renderOrderPriority;
 
 		public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
@@ -178,6 +188,7 @@ namespace UnityEngine.UI
 			Camera camera = eventCamera;
 			Vector2 screenPoint = eventData.position;
 			Graphic[] graphics = owner.GetComponentsInChildren<Graphic>();
+			Graphic[] drawOrder = owner.rootCanvas.GetComponentsInChildren<Graphic>();
 			List<(Graphic graphic, int depth)> hits = new List<(Graphic, int)>();
 			for (int i = 0; i < graphics.Length; i++)
 			{
@@ -187,13 +198,16 @@ namespace UnityEngine.UI
 				Canvas nearest = graphic.canvas;
 				if (nearest == null || !nearest.isActiveAndEnabled)
 					continue;
+				// a nested canvas with its own raycaster answers for its graphics
+				if (nearest != owner && nearest.GetComponent<GraphicRaycaster>() is GraphicRaycaster nestedRaycaster && nestedRaycaster.isActiveAndEnabled)
+					continue;
 				if (!RectTransformUtility.RectangleContainsScreenPoint(graphic.rectTransform, screenPoint, camera))
 					continue;
 				if (camera != null && camera.WorldToScreenPoint(graphic.rectTransform.position).z > camera.farClipPlane)
 					continue;
 				if (!graphic.Raycast(screenPoint, camera))
 					continue;
-				hits.Add((graphic, i));
+				hits.Add((graphic, Array.IndexOf(drawOrder, graphic)));
 			}
 			hits.Sort((a, b) => b.depth.CompareTo(a.depth));
 

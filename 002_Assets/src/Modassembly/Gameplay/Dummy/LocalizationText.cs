@@ -4,6 +4,7 @@ using UnityEngine.UI;
 
 namespace SELTAVEL
 {
+    [RequireComponent(typeof(TextMeshProUGUI))]
     public class LocalizationText : MonoBehaviour
     {
         [SerializeField]

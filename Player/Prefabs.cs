@@ -1,0 +1,165 @@
+using System;
+using System.IO;
+using System.Collections.Generic;
+using System.Linq;
+using SELTAVEL;
+using UnityEngine;
+
+namespace Player
+{
+	/// <summary>What the scenes' prefab arrays and assets hold, built in code with the parts their code uses.</summary>
+	public static class Prefabs
+	{
+		/// <summary>The save a new game starts from (NewGame/newSaveFile.json beside the program).</summary>
+		public static EditorSaveFile NewSaveFile()
+		{
+			EditorSaveFile template = ScriptableObject.CreateInstance<EditorSaveFile>();
+			template.name = "NewSaveFile";
+			JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "NewGame", "newSaveFile.json")), template);
+			return template;
+		}
+
+		/// <summary>The character models by key: customers and staff (male_N, female_N), the fixed characters, the dog and the lawnmowers.</summary>
+		public static CharacterModel[] Characters()
+		{
+			var models = new List<CharacterModel>();
+			for (int variant = 0; variant < 19; variant++)
+			{
+				models.Add(model<CharacterModel_Human>("male_" + variant));
+				models.Add(model<CharacterModel_Human>("female_" + variant));
+			}
+			foreach (string key in new[] { "boss", "doctor", "hoofsmith", "accountant", "salesman", "postman", "reporter", "santa", "skeleton" })
+				models.Add(model<CharacterModel_Human>(key));
+			models.Add(model<CharacterModel_Human_Old>("grandma"));
+			models.Add(model<CharacterModel_Dog>("dog"));
+			models.Add(model<CharacterModel_Lawnmower>("lawnmower"));
+			models.Add(model<CharacterModel_Lawnmower>("lawnmowerpro"));
+			return models.ToArray();
+		}
+
+		static T model<T>(string key) where T : CharacterModel
+		{
+			GameObject prefab = UnityHost.CreatePrefab(key, typeof(T));
+			return Scenes.Set(prefab.GetComponent<T>(), "prefabKey", key);
+		}
+
+		/// <summary>A prefab per building type of the BuildingDatabase, prefabKey its typeID, with the grid size of its entry and the parts its Instance class uses:
+		/// a stable's boxes, a storage's bale slots, a field's ride anchors, a manure storage's layers.</summary>
+		public static Instance_Building[] Buildings()
+		{
+			return BuildingDatabase.Get_AllEntries().Select(building).ToArray();
+		}
+
+		static Instance_Building building(BuildingDataEntry entry)
+		{
+			string id = entry.typeID;
+			Type type = id switch
+			{
+				"house" => typeof(Instance_House),
+				"mailbox" => typeof(Instance_Mailbox),
+				"doghouse" => typeof(Instance_Doghouse),
+				"windmill" => typeof(Instance_Decoration_Windmill),
+				"under_construction" => typeof(Instance_UnderConstruction),
+				_ when id.StartsWith("shed_") => typeof(Instance_Shed),
+				_ when id.StartsWith("storage_") => typeof(Instance_Storage),
+				_ when id.StartsWith("manure_") => typeof(Instance_ManureStorage),
+				_ when id.StartsWith("stable_") => typeof(Instance_Stable),
+				_ when id.StartsWith("paddock_") => typeof(Instance_Paddock),
+				_ when id.StartsWith("field_") => typeof(Instance_Field),
+				_ when id.StartsWith("lawnmower") => typeof(Instance_LawnmowerBase),
+				_ when id.StartsWith("deco_tree") => typeof(Instance_Decoration_Tree),
+				_ when id.StartsWith("deco_lamp") => typeof(Instance_Decoration_Lamp),
+				_ when id.StartsWith("deco_") => typeof(Instance_Decoration),
+				_ => typeof(Instance_Board),
+			};
+			var instance = (Instance_Building)gridObject(id, type, entry.size);
+			GameObject prefab = instance.gameObject;
+			if (instance is Instance_House house)
+				Scenes.Set(house, "computer", Scenes.Set(child<ComputerInstance>(prefab, "computer", Vector3.zero), "building", house));
+			Scenes.Set(instance, "prefabKey", id);
+			if (instance is Instance_Stable stable)
+				Scenes.Set(stable, "horseAreas", Enumerable.Range(0, (id.StartsWith("stable_big") ? 8 : 4) + 2 * entry.stage).Select(i =>
+				{
+					HorseArea_Stable box = child<HorseArea_Stable>(prefab, "box_" + i, new Vector3(i, 0, 0));
+					Scenes.Set(box, "stable", stable);
+					Scenes.Set(box, "horseAnchor", box.transform);
+					return box;
+				}).ToArray());
+			if (instance is Instance_Storage storage)
+			{
+				Type layerType = typeof(Instance_Storage).GetNestedType("StorageLayer", System.Reflection.BindingFlags.NonPublic);
+				Array layers = Array.CreateInstance(layerType, 3);
+				for (int l = 0; l < layers.Length; l++)
+				{
+					object layer = Activator.CreateInstance(layerType);
+					layerType.GetField("anchors").SetValue(layer, Enumerable.Range(0, 10).Select(i => child<Transform>(prefab, $"bale_{l}_{i}", new Vector3(i % 4, l, i / 4))).ToArray());
+					layers.SetValue(layer, l);
+				}
+				Scenes.Set(storage, "storageLayers", layers);
+			}
+			if (instance is Instance_Field field)
+				Scenes.Set(field, "horseAnchors", Enumerable.Range(0, 4).Select(i => child<Transform>(prefab, "ride_" + i, new Vector3(i, 0, 0))).ToArray());
+			if (instance is Instance_ManureStorage manure)
+				Scenes.Set(manure, "manureLayers", Enumerable.Range(0, 3).Select(i => child<Transform>(prefab, "manure_" + i, new Vector3(0, i, 0)).gameObject).ToArray());
+			return instance;
+		}
+
+		/// <summary>A grid object prefab with its movement (grid size) and building parts pointing at each other.</summary>
+		static GridObject gridObject(string name, Type type, Vector2Int size)
+		{
+			GameObject prefab = UnityHost.CreatePrefab(name, type, typeof(GridObjectMovement), typeof(GridBuilding));
+			var instance = (GridObject)prefab.GetComponent(type);
+			GridObjectMovement movement = prefab.GetComponent<GridObjectMovement>();
+			GridBuilding gridBuilding = prefab.GetComponent<GridBuilding>();
+			Scenes.Set(movement, "size", size);
+			Scenes.Set(movement, "gridBuilding", gridBuilding);
+			Scenes.Set(gridBuilding, "gridObject", instance);
+			Scenes.Set(instance, "movement", movement);
+			return Scenes.Set(instance, "gridBuilding", gridBuilding);
+		}
+
+		/// <summary>The overgrown grass patch the grass manager spreads over free tiles.</summary>
+		public static OvergrownGrass Grass() => (OvergrownGrass)gridObject("grass", typeof(OvergrownGrass), Vector2Int.one);
+
+		static T child<T>(GameObject parent, string name, Vector3 position) where T : Component
+		{
+			var go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			go.transform.localPosition = position;
+			return go.GetComponent<T>() ?? go.AddComponent<T>();
+		}
+
+		/// <summary>The horses by variant (horse_0 is the unicorn), with the riding gear their care and rides switch.</summary>
+		public static Instance_Horse[] Horses()
+		{
+			return Enumerable.Range(0, HorseManager.horseVariants + 1).Select(variant =>
+			{
+				GameObject prefab = UnityHost.CreatePrefab("horse_" + variant, typeof(Instance_Horse));
+				var horse = prefab.GetComponent<Instance_Horse>();
+				Scenes.Set(horse, "ridingGear", new[] { child<Transform>(prefab, "saddle", Vector3.up).gameObject });
+				return Scenes.Set(horse, "prefabKey", "horse_" + variant);
+			}).ToArray();
+		}
+
+		/// <summary>A plain sprite for the sprite arrays the UI picks from.</summary>
+		public static Texture2D[] Textures(int count) => Enumerable.Range(0, count).Select(i => new Texture2D(4, 4)).ToArray();
+
+		public static Sprite Sprite() => UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
+
+		/// <summary>One prefab per window class, its prefabKey its class name.</summary>
+		public static Window[] Windows()
+		{
+			return typeof(Window).Assembly.GetTypes()
+				.Where(t => typeof(Window).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericTypeDefinition)
+				.Select(t => window(t))
+				.ToArray();
+		}
+
+		static Window window(Type type)
+		{
+			var window = (Window)UnityHost.CreatePrefab(type.Name, typeof(RectTransform), type).GetComponent(type);
+			Scenes.Do_AddLayouts(window);
+			return Scenes.Set(window, "prefabKey", type.Name);
+		}
+	}
+}

@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using Backend;
+using MiriNor;
+using SELTAVEL;
+using Tests.Support;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+using ConsoleInput = Player.ConsoleInput;
+using PlayerProgram = Player.Program;
+using PlayerSettings = Player.PlayerSettings;
+
+namespace Tests.Player
+{
+	/// <summary>The Player's whole path: menu, device login, a new game from the template, the first day to 20:00, the online save and day 2.</summary>
+	public class NewGameTests : IClassFixture<BackendFixture>, IDisposable
+	{
+		private const string lotte = "6f1c2a4e-1b7d-4c1e-9a3b-0a1e5c7d9b01";
+		private readonly BackendFixture backend;
+
+		public NewGameTests(BackendFixture backend)
+		{
+			this.backend = backend;
+			Clear();
+		}
+
+		/// <summary>The world cleared, and the game's app-lifetime statics the path set (loaded texts, the session) back to a fresh start for the next test.</summary>
+		public void Dispose()
+		{
+			Clear();
+			foreach (Type type in new[] { typeof(LocalizationManager), typeof(SessionManager), typeof(GameSession) })
+				type.TypeInitializer?.Invoke(null, null);
+		}
+
+		/// <summary>Every object destroyed (their OnDestroy lets go of the statics), then a fresh world.</summary>
+		static void Clear()
+		{
+			foreach (GameObject go in Object.FindObjectsByType<GameObject>(FindObjectsInactive.Include, FindObjectsSortMode.None))
+				if (go != null && go.transform.parent == null)
+					try { Object.DestroyImmediate(go); } catch (Exception) { /* the last world's own teardown errors are not this test's */ }
+			UnityHost.Reset();
+		}
+
+		static T Shown<T>() where T : UnityEngine.Behaviour => Object.FindObjectsByType<T>(FindObjectsSortMode.None).FirstOrDefault(c => c.isActiveAndEnabled);
+
+		static void Press(string buttonName) => ConsoleInput.Do_Press(ConsoleInput.Get_Button(buttonName));
+
+		[Fact]
+		public void NewGame_FirstDayEnds_SavedOnlineAndDayTwoStarts()
+		{
+			PlayerProgram.Start(new PlayerSettings { Backend = backend.Url, Data = Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N")) });
+
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_Menu_Login_Choose>() != null, 20000));
+			UnityHost.RunFrames(60);
+			Press("defaultButton");
+			bool dbg = UnityHost.RunUntil(() => Shown<Window_Menu_Login_DeviceFlow>() != null, 20000);
+			if (!dbg) foreach (var l in UnityHost.Log) Console.WriteLine("DBGLOG " + l.type + " " + l.message.Split('\n')[0]);
+			Assert.True(dbg);
+			string code = UnityHost.Log.Select(l => l.message).Last(m => m.Length == 9 && m[4] == '-');
+			using (var http = new HttpClient())
+				http.PostAsync(backend.Url + "/realms/telrevia/device", new FormUrlEncodedContent(new Dictionary<string, string>
+				{ ["user_code"] = code, ["username"] = "lotte", ["password"] = "paard123", ["action"] = "approve" })).GetAwaiter().GetResult().EnsureSuccessStatusCode();
+
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_MainMenu_SaveGames>() != null, 20000));
+			Assert.True(SessionManager.groups.Any(g => g.Started));
+			UnityHost.RunFrames(120);
+			Press("loadButton");                                                        // the new slot
+
+			Assert.True(UnityHost.RunUntil(() => Object.FindAnyObjectByType<GameManager>() != null, 2000));
+			UnityHost.RunFrames(120);
+			Assert.Equal(new[] { "house", "shed_0", "board", "mailbox", "stable_small_0" }, Singleton<BuildingManager>.Instance.Get_Instances().Select(b => b.TypeID));
+			Assert.True(Singleton<QuestManager>.Instance.Get_IsQuestTriggerable(Quest.tutorialStartQuestID));
+			Press("continueButton");                                                    // start of day 1
+			Assert.True(UnityHost.RunUntil(() => Object.FindObjectsByType<CharacterModel>(FindObjectsSortMode.None).Any(m => m.Get_PrefabKey() == "boss"), 600));   // the quest giver comes
+			UnityHost.FrameDeltaTime = 0.1f;
+			GameManager dayOne = Object.FindAnyObjectByType<GameManager>();
+			Assert.True(UnityHost.RunUntil(() => dayOne == null, 20000));              // the scene reloads
+			UnityHost.RunFrames(120);
+			Assert.NotNull(Shown<EndOfDayScreen>());                                    // the start of day screen
+
+			Assert.Equal(1, Singleton<TimeManager>.Instance.CurrentDay);                // day 2 (days count from 0)
+			DataCraftStore store = DataCraftServer.StoreOf(backend.Url);
+			string save;
+			lock (store)
+			{
+				string value = store.Find("User", lotte).FieldsOf("Save").Single().Value;
+				save = Encoding.UTF8.GetString(store.DataOf(store.FileOf(value)));
+			}
+			SaveFile online = JsonUtility.FromJson<SaveFile>(save);
+			Assert.True(online.Get_FirstSaveData("timemanager", out SaveFileData time));
+			Assert.Equal("1", time.Get_Value("day", ""));
+			Assert.Equal(5, online.Get_AllSaveData("building").Count());
+		}
+	}
+}
