@@ -6,12 +6,7 @@ namespace Tests.Game
     /// <summary>A fresh world, and the game's managers on their own objects as a scene holds them.</summary>
     internal static class Game
     {
-        public static void Fresh(string persistentDataPath = null, string streamingAssetsPath = null)
-        {
-            foreach (GameObject go in Object.FindObjectsByType<GameObject>(FindObjectsInactive.Include, FindObjectsSortMode.None))
-                if (go != null && go.transform.parent == null) Object.DestroyImmediate(go);
-            UnityHost.Reset(persistentDataPath, streamingAssetsPath);
-        }
+        public static void Fresh(string persistentDataPath = null, string streamingAssetsPath = null) => UnityHost.Reset(persistentDataPath, streamingAssetsPath);
 
         public static T Add<T>() where T : Component
         {

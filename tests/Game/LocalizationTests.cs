@@ -8,7 +8,7 @@ namespace Tests.Game
 {
     public class LocalizationTests
     {
-        /// <summary>The game reads its texts once per run, from the CSVs the StreamingAssets index lists.</summary>
+        /// <summary>The game reads its texts once per run (another test's game may have read them already), from the CSVs the StreamingAssets index lists.</summary>
         [Fact]
         public void Texts_come_from_the_csv_with_parameters_and_random_options()
         {
@@ -20,6 +20,8 @@ namespace Tests.Game
             File.WriteAllText(Path.Combine(streaming, "Localization_Test.csv"),
                 "key;NL;EN_UK\n[GREETING];Hallo {0}, welkom op {1};Hello\n[STABLE];de manege;the stable\n[PICK];een || twee || drie;one\n");
             Game.Fresh(streamingAssetsPath: streaming);
+            foreach (string state in new[] { nameof(LocalizationManager.currentState), nameof(LocalizationManager.isLocalizationLoaded) })
+                typeof(LocalizationManager).GetProperty(state).SetValue(null, state == nameof(LocalizationManager.currentState) ? LocalizationManager.LocalizationState.NONE : false);   // the texts are read once a run: as a new run
 
             Assert.Equal(string.Empty, LocalizationManager.Get_Text("Localization_Test", "[STABLE]"));   // not loaded yet
             _ = LocalizationManager.Do_LoadLocalization();
