@@ -26,25 +26,10 @@ namespace Tests.Player
 		public NewGameTests(BackendFixture backend)
 		{
 			this.backend = backend;
-			Clear();
-		}
-
-		/// <summary>The world cleared, and the game's app-lifetime statics the path set (loaded texts, the session) back to a fresh start for the next test.</summary>
-		public void Dispose()
-		{
-			Clear();
-			foreach (Type type in new[] { typeof(LocalizationManager), typeof(SessionManager), typeof(GameSession) })
-				type.TypeInitializer?.Invoke(null, null);
-		}
-
-		/// <summary>Every object destroyed (their OnDestroy lets go of the statics), then a fresh world.</summary>
-		static void Clear()
-		{
-			foreach (GameObject go in Object.FindObjectsByType<GameObject>(FindObjectsInactive.Include, FindObjectsSortMode.None))
-				if (go != null && go.transform.parent == null)
-					try { Object.DestroyImmediate(go); } catch (Exception) { /* the last world's own teardown errors are not this test's */ }
 			UnityHost.Reset();
 		}
+
+		public void Dispose() => UnityHost.Reset();
 
 		static T Shown<T>() where T : UnityEngine.Behaviour => Object.FindObjectsByType<T>(FindObjectsSortMode.None).FirstOrDefault(c => c.isActiveAndEnabled);
 
@@ -58,16 +43,14 @@ namespace Tests.Player
 			Assert.True(UnityHost.RunUntil(() => Shown<Window_Menu_Login_Choose>() != null, 20000));
 			UnityHost.RunFrames(60);
 			Press("defaultButton");
-			bool dbg = UnityHost.RunUntil(() => Shown<Window_Menu_Login_DeviceFlow>() != null, 20000);
-			if (!dbg) foreach (var l in UnityHost.Log) Console.WriteLine("DBGLOG " + l.type + " " + l.message.Split('\n')[0]);
-			Assert.True(dbg);
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_Menu_Login_DeviceFlow>() != null, 20000));
 			string code = UnityHost.Log.Select(l => l.message).Last(m => m.Length == 9 && m[4] == '-');
 			using (var http = new HttpClient())
 				http.PostAsync(backend.Url + "/realms/telrevia/device", new FormUrlEncodedContent(new Dictionary<string, string>
 				{ ["user_code"] = code, ["username"] = "lotte", ["password"] = "paard123", ["action"] = "approve" })).GetAwaiter().GetResult().EnsureSuccessStatusCode();
 
 			Assert.True(UnityHost.RunUntil(() => Shown<Window_MainMenu_SaveGames>() != null, 20000));
-			Assert.True(SessionManager.groups.Any(g => g.Started));
+			Assert.Contains(SessionManager.groups, g => g.Started);
 			UnityHost.RunFrames(120);
 			Press("loadButton");                                                        // the new slot
 
