@@ -11,7 +11,8 @@ using UnityEngine.SceneManagement;
 namespace Player
 {
 	/// <summary>The console's hand on the screen, since a console has no pointer: "buttons" lists the buttons shown,
-	/// "press N" (or "press name") presses one (the pointer events go to the button itself), "quit" quits.</summary>
+	/// "press N" (or "press name") presses one (the pointer events go to the button itself), "send object method [text]" sends
+	/// a message as the web page hosting the observer view does (its token, the selected node), "quit" quits.</summary>
 	public static class ConsoleInput
 	{
 		static readonly ConcurrentQueue<string> lines = new ConcurrentQueue<string>();
@@ -49,11 +50,17 @@ namespace Player
 						if (button == null) { Console.WriteLine("No such button; type 'buttons'"); break; }
 						Do_Press(button);
 						break;
+					case "send":
+						string[] message = (parts.Length > 1 ? parts[1] : "").Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+						GameObject receiver = message.Length >= 2 ? GameObject.Find(message[0]) : null;
+						if (receiver == null) { Console.WriteLine("Usage: send <object> <method> [text]"); break; }
+						receiver.SendMessage(message[1], message.Length > 2 ? message[2] : null, SendMessageOptions.RequireReceiver);
+						break;
 					case "quit":
 						Application.Quit();
 						break;
 					default:
-						Console.WriteLine("Commands: buttons, press <number|name>, quit");
+						Console.WriteLine("Commands: buttons, press <number|name>, send <object> <method> [text], quit");
 						break;
 				}
 			}
