@@ -15,9 +15,7 @@ namespace Telrevia.Unity.Auth.LoginHandlers
         TokenExpired,
         WebviewError,
         EarlyLoginAttemptFailed,
-        /// <summary>The user cancelled the login himself: nothing to show.</summary>
         LoginCancelled,
-        /// <summary>The login source could not resolve the code it was given: ignored quietly.</summary>
         SourceFailedToResolveCode,
         Network = NetworkError
     }

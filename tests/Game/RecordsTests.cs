@@ -33,6 +33,8 @@ namespace Tests.Game
             ReadWriteUtility.Do_WriteData(letters, save);
             ReadWriteUtility.Do_WriteData(new[] { mortgage }, save);
             ReadWriteUtility.Do_WriteData(new[] { new Mortgage(5000, new Percentage(100), MortgageType.Annuity, 0, 1, 4) }, "mortgage_old", save);
+            ReadWriteUtility.Do_WriteData(new[] { new ScheduleData_Delivery(true, 3, new[] { new Delivery(StorageType.Hay, 40), new Delivery(StorageType.Straw, 25) }) }, save);
+            ReadWriteUtility.Do_WriteData(new[] { new ScheduleData_Mail(letters[1]) }, save);
             SaveFile loaded = SaveFile.Do_DeserializeFromBytes(SaveFile.Do_SerializeToBytes(save));
 
             var readLetters = ReadWriteUtility.Do_ReadData<Letter>(Letter.dataKey, loaded).OrderBy(l => l.DeliveredDay).ToList();
@@ -52,6 +54,13 @@ namespace Tests.Game
             Assert.Equal(30000, readMortgage.AmountToRepay);
             Assert.Equal(16, readMortgage.PaymentStartDay);
             Assert.Equal(5000, Assert.Single(ReadWriteUtility.Do_ReadData<Mortgage>("mortgage_old", loaded)).AmountTotal);   // kept under its own key
+
+            var delivery = Assert.Single(ReadWriteUtility.Do_ReadData<ScheduleData_Delivery>("scheduledata_delivery", loaded));
+            Assert.True(delivery.IsSpeedDelivery);
+            Assert.Equal(new[] { (StorageType.Hay, 40), (StorageType.Straw, 25) }, delivery.Get_Deliveries().Select(d => (d.type, d.amount)).OrderBy(d => d.type));
+            Letter mailed = Assert.Single(Assert.Single(ReadWriteUtility.Do_ReadData<ScheduleData_Mail>("scheduledata_mail", loaded)).Get_Letters());
+            Assert.Equal(6, mailed.DeliveredDay);
+            Assert.Equal("Welkom", mailed.Get_LocString().key);
         }
 
         [Fact]

@@ -195,7 +195,7 @@ namespace Telrevia.DataCraft.Unity
         {
             int loopIndex = currentPath == string.Empty ? 0 : currentPath.Split(KeySeperator).Length;
             IEnumerable<string> currentKeys = keys.Where(kp => loopIndex < kp.Length).Select(kp => kp[loopIndex]);
-            return values.Where(v => currentKeys.Contains(v.Key)).Select(v => new DataCraftEventValue(){ Key = v.Key, Value = v.Value, Mode = v.Mode, Relation = v.Relation, RelationValues = v.RelationValues != null ? GetRelationValuesWithKeys(v.RelationValues, keys, currentPath == string.Empty ? v.Key : currentPath + KeySeperator + v.Key) : null});
+            return values.Where(v => currentKeys.Contains(v.Key)).Select(v => new DataCraftEventValue(){ Key = v.Key, Type = v.Type, Value = v.Value, Mode = v.Mode, Relation = v.Relation, RelationValues = v.RelationValues != null ? GetRelationValuesWithKeys(v.RelationValues, keys, currentPath == string.Empty ? v.Key : currentPath + KeySeperator + v.Key) : null});
         }
     }
 }

@@ -9,7 +9,6 @@ namespace SELTAVEL
     public class NewFinanceManager : Manager<NewFinanceManager>
     {
         public FinancialHistoryManager financialHistoryManager;
-        public MortgageManager mortgageManager;
 
         public NewFinanceManager(ReferenceGroup referenceGroup) : base(referenceGroup, true)
         {
@@ -23,7 +22,7 @@ namespace SELTAVEL
         protected override void do_InitAssistantManagers(ReferenceGroup referenceGroup)
         {
             financialHistoryManager = do_AddAssistantManager(new FinancialHistoryManager(referenceGroup, this));
-            mortgageManager = do_AddAssistantManager(new MortgageManager(referenceGroup, this));
+            do_AddAssistantManager(new MortgageManager(referenceGroup, this));
         }
 
         public void Do_ForceSubtractMoney(int amount, int day, FinancialHistoryType type)

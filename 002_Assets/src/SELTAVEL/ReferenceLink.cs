@@ -8,7 +8,6 @@ namespace SELTAVEL
         public ReferenceLink(ReferenceGroup referenceGroup)
         {
             this.referenceGroup = referenceGroup;
-            referenceGroup.Do_AddLink(this);
         }
 
         // Called on Awake if needed

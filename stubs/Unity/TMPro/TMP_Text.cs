@@ -9,24 +9,6 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-	public enum TextAlignmentOptions
-	{
-		TopLeft = 257, Top = 258, TopRight = 260, TopJustified = 264, TopFlush = 272, TopGeoAligned = 288,
-		Left = 513, Center = 514, Right = 516, Justified = 520, Flush = 528, CenterGeoAligned = 544,
-		BottomLeft = 1025, Bottom = 1026, BottomRight = 1028, BottomJustified = 1032, BottomFlush = 1040, BottomGeoAligned = 1056,
-		BaselineLeft = 2049, Baseline = 2050, BaselineRight = 2052, BaselineJustified = 2056, BaselineFlush = 2064, BaselineGeoAligned = 2080,
-		MidlineLeft = 4097, Midline = 4098, MidlineRight = 4100, MidlineJustified = 4104, MidlineFlush = 4112, MidlineGeoAligned = 4128,
-		CaplineLeft = 8193, Capline = 8194, CaplineRight = 8196, CaplineJustified = 8200, CaplineFlush = 8208, CaplineGeoAligned = 8224,
-		Converted = 65535
-	}
-
-	[Flags]
-	public enum FontStyles
-	{
-		Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, SmallCaps = 32, Strikethrough = 64,
-		Superscript = 128, Subscript = 256, Highlight = 512
-	}
-
 	public enum TextOverflowModes
 	{
 		Overflow = 0, Ellipsis = 1, Masking = 2, Truncate = 3, ScrollRect = 4, Page = 5, Linked = 6
@@ -43,8 +25,6 @@ namespace TMPro
 	{
 		public char character;
 		public int index;
-		public int lineNumber;
-		public int pageNumber;
 		public bool isVisible;
 	}
 
@@ -65,7 +45,6 @@ namespace TMPro
 	public class TMP_TextInfo
 	{
 		public int characterCount;
-		public int lineCount;
 		public int pageCount;
 		public TMP_CharacterInfo[] characterInfo = new TMP_CharacterInfo[8];
 		public TMP_LineInfo[] lineInfo = new TMP_LineInfo[2];
@@ -78,20 +57,14 @@ namespace TMPro
 
 	public abstract class TMP_Text : MaskableGraphic, ILayoutElement
 	{
-		[SerializeField] [TextArea(5, 10)] protected string m_text = "";
+		[SerializeField] protected string m_text = "";
 		[SerializeField] protected float m_fontSize = 36f;
-		[SerializeField] protected float m_fontSizeMin = 18f;
-		[SerializeField] protected float m_fontSizeMax = 72f;
-		[SerializeField] protected bool m_enableAutoSizing;
-		[SerializeField] protected TextAlignmentOptions m_textAlignment = TextAlignmentOptions.TopLeft;
-		[SerializeField] protected FontStyles m_fontStyle = FontStyles.Normal;
 		[SerializeField] protected TMP_FontAsset m_fontAsset;
 		[SerializeField] protected Vector4 m_margin = Vector4.zero;
 		[SerializeField] protected TextOverflowModes m_overflowMode = TextOverflowModes.Overflow;
 		[SerializeField] protected TextWrappingModes m_TextWrappingMode = TextWrappingModes.Normal;
 		[SerializeField] protected bool m_isRichText = true;
 		[SerializeField] protected int m_maxVisibleCharacters = 99999;
-		[SerializeField] protected int m_maxVisibleLines = 99999;
 		[SerializeField] protected int m_pageToDisplay = 1;
 		[SerializeField] protected float m_characterSpacing;
 		[SerializeField] protected float m_lineSpacing;
@@ -116,22 +89,10 @@ namespace TMPro
 		public void SetText(string sourceText, bool syncTextInputBox) => text = sourceText;
 
 		public float fontSize { get => m_fontSize; set { m_fontSize = value; set_TextDirty(); } }
-		public float fontSizeMin { get => m_fontSizeMin; set => m_fontSizeMin = value; }
-		public float fontSizeMax { get => m_fontSizeMax; set => m_fontSizeMax = value; }
-		public bool enableAutoSizing { get => m_enableAutoSizing; set { m_enableAutoSizing = value; set_TextDirty(); } }
-		public TextAlignmentOptions alignment { get => m_textAlignment; set { m_textAlignment = value; SetVerticesDirty(); } }
-		public FontStyles fontStyle { get => m_fontStyle; set { m_fontStyle = value; set_TextDirty(); } }
 		public TMP_FontAsset font { get => m_fontAsset; set { m_fontAsset = value; set_TextDirty(); } }
 		public Vector4 margin { get => m_margin; set { m_margin = value; set_TextDirty(); } }
-		public TextOverflowModes overflowMode { get => m_overflowMode; set { m_overflowMode = value; set_TextDirty(); } }
-		public TextWrappingModes textWrappingMode { get => m_TextWrappingMode; set { m_TextWrappingMode = value; set_TextDirty(); } }
-		public bool enableWordWrapping { get => m_TextWrappingMode == TextWrappingModes.Normal || m_TextWrappingMode == TextWrappingModes.PreserveWhitespace; set => textWrappingMode = value ? TextWrappingModes.Normal : TextWrappingModes.NoWrap; }
-		public bool richText { get => m_isRichText; set { m_isRichText = value; set_TextDirty(); } }
 		public int maxVisibleCharacters { get => m_maxVisibleCharacters; set { m_maxVisibleCharacters = value; SetVerticesDirty(); } }
-		public int maxVisibleLines { get => m_maxVisibleLines; set { m_maxVisibleLines = value; SetVerticesDirty(); } }
 		public int pageToDisplay { get => m_pageToDisplay; set { m_pageToDisplay = value; SetVerticesDirty(); } }
-		public float characterSpacing { get => m_characterSpacing; set { m_characterSpacing = value; set_TextDirty(); } }
-		public float lineSpacing { get => m_lineSpacing; set { m_lineSpacing = value; set_TextDirty(); } }
 
 		/// <summary> The text as laid out (updated on ForceMeshUpdate or when read after a change). </summary>
 		public TMP_TextInfo textInfo
@@ -143,18 +104,6 @@ namespace TMPro
 				return textInfoValue;
 			}
 		}
-
-		public bool isTextOverflowing
-		{
-			get
-			{
-				Rect area = get_TextArea();
-				return GetPreferredValues(m_text, area.width, 0f).y > area.height + 0.01f;
-			}
-		}
-
-		public float renderedWidth => Mathf.Min(preferredWidth, get_TextArea().width);
-		public float renderedHeight => Mathf.Min(preferredHeight, get_TextArea().height);
 
 		private void set_TextDirty()
 		{
@@ -253,7 +202,6 @@ namespace TMPro
 			TMP_TextInfo info = new TMP_TextInfo(this)
 			{
 				characterCount = plain.Length,
-				lineCount = lines.Count,
 				pageCount = lines.Count == 0 ? 0 : (lines.Count + (linesPerPage == int.MaxValue ? lines.Count : linesPerPage) - 1) / (linesPerPage == int.MaxValue ? lines.Count : linesPerPage),
 				characterInfo = new TMP_CharacterInfo[Math.Max(8, plain.Length)],
 				lineInfo = new TMP_LineInfo[Math.Max(2, lines.Count)]
@@ -265,7 +213,7 @@ namespace TMPro
 				int page = linesPerPage == int.MaxValue ? 0 : l / linesPerPage;
 				info.lineInfo[l] = new TMP_LineInfo { characterCount = length, firstCharacterIndex = start, lastCharacterIndex = start + length - 1 };
 				for (int i = start; i < start + length; i++)
-					info.characterInfo[i] = new TMP_CharacterInfo { character = plain[i], index = i, lineNumber = l, pageNumber = page, isVisible = !char.IsWhiteSpace(plain[i]) };
+					info.characterInfo[i] = new TMP_CharacterInfo { character = plain[i], index = i, isVisible = !char.IsWhiteSpace(plain[i]) };
 				if (l == 0 || page != (linesPerPage == int.MaxValue ? 0 : (l - 1) / linesPerPage))
 					info.pageInfo[page].firstCharacterIndex = start;
 				info.pageInfo[page].lastCharacterIndex = start + length - 1;

@@ -41,11 +41,9 @@ public class UniWebViewAuthenticationStandardToken
 	public string Scope { get; }
 	public string TokenType { get; }
 	public long ExpiresIn { get; }
-	public string RawValue { get; }
 
 	public UniWebViewAuthenticationStandardToken(string json)
 	{
-		RawValue = json;
 		var root = JsonDocument.Parse(json).RootElement;
 		string get(string key) => root.TryGetProperty(key, out var v) && v.ValueKind == JsonValueKind.String ? v.GetString() : null;
 		AccessToken = get("access_token");
@@ -78,6 +76,9 @@ public class UniWebViewAuthenticationFlowCustomize : MonoBehaviour
 
 	public void StartRefreshTokenFlow(string refreshToken) => do_Refresh(refreshToken);
 
+	/// <summary>Only loopback addresses can be reached here; another host fails as it would offline.</summary>
+	private static bool get_IsLoopback(string url) => Uri.TryCreate(url, UriKind.Absolute, out Uri uri) && uri.IsLoopback;
+
 	private static string get_Random(int bytes) => Convert.ToBase64String(RandomNumberGenerator.GetBytes(bytes)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
 
 	private async void do_Authenticate()
@@ -88,6 +89,11 @@ public class UniWebViewAuthenticationFlowCustomize : MonoBehaviour
 			+ "&redirect_uri=" + Uri.EscapeDataString(redirectUri) + "&scope=" + Uri.EscapeDataString(scope ?? "")
 			+ "&state=" + state + "&code_challenge=" + challenge + "&code_challenge_method=S256"
 			+ (string.IsNullOrEmpty(optional?.additionalAuthenticationUriQuery) ? "" : "&" + optional.additionalAuthenticationUriQuery);
+		if (!get_IsLoopback(url) || !get_IsLoopback(config.tokenEndpoint))
+		{
+			OnAuthenticationErrored.Invoke(ErrorNetwork, "Cannot connect to destination host");
+			return;
+		}
 		try
 		{
 			UniWebViewHost.LastUrl = url;
@@ -142,6 +148,11 @@ public class UniWebViewAuthenticationFlowCustomize : MonoBehaviour
 
 	private async void do_Refresh(string refreshToken)
 	{
+		if (!get_IsLoopback(config.tokenEndpoint))
+		{
+			OnRefreshTokenErrored.Invoke(ErrorNetwork, "Cannot connect to destination host");
+			return;
+		}
 		try
 		{
 			var response = await browser.PostAsync(config.tokenEndpoint, new FormUrlEncodedContent(new Dictionary<string, string>

@@ -11,25 +11,12 @@ namespace UnityEngine
 		PS4 = 25, XboxOne = 27, tvOS = 31, Switch = 32, Stadia = 34, PS5 = 44, VisionOS = 47
 	}
 
-	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
-
-	public enum SystemLanguage
-	{
-		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish,
-		French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian,
-		Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian,
-		Vietnamese, ChineseSimplified, ChineseTraditional, Hindi, Unknown, Hungarian = 18
-	}
-
 	public static class Application
 	{
-		internal static string persistentPath = "", streamingPath = "", dataPathValue = "", cachePath = "";
-		internal static string versionValue = "1.0", productNameValue = "StableSuccess", companyNameValue = "SELTAVEL", identifierValue = "com.seltavel.stablesuccess";
+		internal static string persistentPath = "", streamingPath = "";
+		internal static string versionValue = "1.0";
 		internal static string absoluteUrlValue = "";
 		internal static RuntimePlatform platformValue = defaultPlatform();
-		internal static bool isEditorValue;
-		internal static NetworkReachability reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-		internal static SystemLanguage language = SystemLanguage.English;
 		internal static bool quitRequested;
 
 		static RuntimePlatform defaultPlatform() =>
@@ -37,18 +24,9 @@ namespace UnityEngine
 
 		public static string persistentDataPath => persistentPath;
 		public static string streamingAssetsPath => streamingPath;
-		public static string dataPath => dataPathValue;
-		public static string temporaryCachePath => cachePath;
 		public static string version => versionValue;
-		public static string productName => productNameValue;
-		public static string companyName => companyNameValue;
-		public static string identifier => identifierValue;
 		public static string absoluteURL => absoluteUrlValue;
 		public static RuntimePlatform platform => platformValue;
-		public static bool isEditor => isEditorValue;
-		public static bool isMobilePlatform => platformValue == RuntimePlatform.Android || platformValue == RuntimePlatform.IPhonePlayer;
-		public static NetworkReachability internetReachability => reachability;
-		public static SystemLanguage systemLanguage => language;
 		public static int targetFrameRate { get; set; } = -1;
 		public static bool runInBackground { get; set; }
 
@@ -65,7 +43,6 @@ namespace UnityEngine
 		public static void OpenURL(string url)
 		{
 			UnityHost.openedUrls.Add(url);
-			UnityHost.RaiseUrlOpened(url);
 		}
 
 		public static void Quit() => Quit(0);
@@ -87,11 +64,8 @@ namespace UnityEngine
 			logMessageReceived = null;
 			quitRequested = false;
 			absoluteUrlValue = "";
-			versionValue = "1.0"; productNameValue = "StableSuccess"; companyNameValue = "SELTAVEL"; identifierValue = "com.seltavel.stablesuccess";
+			versionValue = "1.0";
 			platformValue = defaultPlatform();
-			isEditorValue = false;
-			reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-			language = SystemLanguage.English;
 			targetFrameRate = -1;
 			runInBackground = false;
 		}

@@ -104,9 +104,6 @@ namespace UnityEngine
 			return waitFor(Loop.Phase.Update, () => Time.time >= at, cancellationToken);
 		}
 
-		public static Awaitable EndOfFrameAsync(CancellationToken cancellationToken = default) => waitFor(Loop.Phase.EndOfFrame, null, cancellationToken);
-		public static Awaitable FixedUpdateAsync(CancellationToken cancellationToken = default) => waitFor(Loop.Phase.Fixed, null, cancellationToken);
-
 		public static Awaitable MainThreadAsync()
 		{
 			if (MainThreadContext.OnMainThread) return Completed();
@@ -164,10 +161,8 @@ namespace UnityEngine
 		Awaitable current = new Awaitable();
 		public Awaitable Awaitable => current;
 		public void SetResult() { if (!TrySetResult()) throw new InvalidOperationException("Result already set"); }
-		public void SetCanceled() { if (!TrySetCanceled()) throw new InvalidOperationException("Result already set"); }
 		public void SetException(Exception exception) { if (!TrySetException(exception)) throw new InvalidOperationException("Result already set"); }
 		public bool TrySetResult() => current.Finish(null);
-		public bool TrySetCanceled() => current.Finish(new OperationCanceledException());
 		public bool TrySetException(Exception exception) => current.Finish(exception);
 		public void Reset() { current = new Awaitable(); }
 	}
@@ -177,10 +172,8 @@ namespace UnityEngine
 		Awaitable<T> current = new Awaitable<T>();
 		public Awaitable<T> Awaitable => current;
 		public void SetResult(in T value) { if (!TrySetResult(value)) throw new InvalidOperationException("Result already set"); }
-		public void SetCanceled() { if (!TrySetCanceled()) throw new InvalidOperationException("Result already set"); }
 		public void SetException(Exception exception) { if (!TrySetException(exception)) throw new InvalidOperationException("Result already set"); }
 		public bool TrySetResult(in T value) => current.Finish(value);
-		public bool TrySetCanceled() => current.Finish(new OperationCanceledException());
 		public bool TrySetException(Exception exception) => current.Finish(exception);
 		public void Reset() { current = new Awaitable<T>(); }
 	}

@@ -8,7 +8,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		static object gate => UnityHost.logged;
-		public static bool isDebugBuild => true;
 
 		internal static void Write(LogType type, string message, string stackTrace)
 		{
@@ -26,16 +25,10 @@ namespace UnityEngine
 
 		public static void Log(object message) => Write(LogType.Log, text(message), null);
 		public static void Log(object message, Object context) => Write(LogType.Log, text(message), null);
-		public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args), null);
-		public static void LogFormat(Object context, string format, params object[] args) => Write(LogType.Log, string.Format(format, args), null);
 		public static void LogWarning(object message) => Write(LogType.Warning, text(message), null);
 		public static void LogWarning(object message, Object context) => Write(LogType.Warning, text(message), null);
-		public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args), null);
-		public static void LogWarningFormat(Object context, string format, params object[] args) => Write(LogType.Warning, string.Format(format, args), null);
 		public static void LogError(object message) => Write(LogType.Error, text(message), null);
 		public static void LogError(object message, Object context) => Write(LogType.Error, text(message), null);
-		public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args), null);
-		public static void LogErrorFormat(Object context, string format, params object[] args) => Write(LogType.Error, string.Format(format, args), null);
 		public static void LogException(Exception exception) => Write(LogType.Exception, exception.GetType().FullName + ": " + exception.Message, exception.StackTrace);
 		public static void LogException(Exception exception, Object context) => LogException(exception);
 
@@ -45,7 +38,5 @@ namespace UnityEngine
 
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) { }
 	}
 }

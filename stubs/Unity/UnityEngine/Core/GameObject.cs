@@ -206,11 +206,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-		public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-		public static GameObject[] FindGameObjectsWithTag(string tag) =>
-			World.LiveObjects().OfType<GameObject>().Where(g => !g.IsAsset && g.activeInHierarchy && g.tag == tag).ToArray();
-
 		#endregion
 	}
 

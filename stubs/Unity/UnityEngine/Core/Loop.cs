@@ -104,9 +104,6 @@ namespace UnityEngine
 						c.phase = Phase.EndOfFrame;
 						c.resumeFrame = inFrame ? Time.frameCount : nextFrame;
 						return;
-					case WaitForFixedUpdate _:
-						c.phase = Phase.Fixed;
-						return;
 					case Coroutine other:
 						if (other.done) continue;
 						c.until = () => other.done;

@@ -41,7 +41,6 @@ namespace UnityEngine
 		#region Invoke
 
 		public void Invoke(string methodName, float time) => Loop.AddInvoke(this, methodName, time, -1f);
-		public void InvokeRepeating(string methodName, float time, float repeatRate) => Loop.AddInvoke(this, methodName, time, repeatRate);
 		public void CancelInvoke() => Loop.CancelInvokes(this, null);
 		public void CancelInvoke(string methodName) => Loop.CancelInvokes(this, methodName);
 		public bool IsInvoking() => Loop.IsInvoking(this, null);

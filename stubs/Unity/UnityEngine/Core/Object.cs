@@ -116,14 +116,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static T FindObjectOfType<T>() where T : Object => (T)find(typeof(T), false).FirstOrDefault();
-		public static T FindObjectOfType<T>(bool includeInactive) where T : Object => (T)find(typeof(T), includeInactive).FirstOrDefault();
-		public static Object FindObjectOfType(Type type) => find(type, false).FirstOrDefault();
-		public static Object FindObjectOfType(Type type, bool includeInactive) => find(type, includeInactive).FirstOrDefault();
-		public static T[] FindObjectsOfType<T>() where T : Object => find(typeof(T), false).Cast<T>().ToArray();
-		public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => find(typeof(T), includeInactive).Cast<T>().ToArray();
-		public static Object[] FindObjectsOfType(Type type) => find(type, false).ToArray();
-		public static Object[] FindObjectsOfType(Type type, bool includeInactive) => find(type, includeInactive).ToArray();
 		public static T FindFirstObjectByType<T>() where T : Object => (T)find(typeof(T), false).FirstOrDefault();
 		public static T FindFirstObjectByType<T>(FindObjectsInactive findObjectsInactive) where T : Object => (T)find(typeof(T), findObjectsInactive == FindObjectsInactive.Include).FirstOrDefault();
 		public static Object FindFirstObjectByType(Type type) => find(type, false).FirstOrDefault();

@@ -7,8 +7,6 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-	public class PlayerPrefsException : Exception { public PlayerPrefsException(string error) : base(error) { } }
-
 	public static class PlayerPrefs
 	{
 		static Dictionary<string, object> values;
@@ -70,7 +68,6 @@ namespace UnityEngine
 		public static string GetString(string key, string defaultValue) => get(key, defaultValue);
 		public static bool HasKey(string key) { lock (gate) return load().ContainsKey(key); }
 		public static void DeleteKey(string key) { lock (gate) { if (load().Remove(key)) write(); } }
-		public static void DeleteAll() { lock (gate) { load().Clear(); write(); } }
 		public static void Save() { lock (gate) { load(); write(); } }
 	}
 }

@@ -30,7 +30,6 @@ namespace UnityEngine
 		}
 
 		public Vector2 anchoredPosition { get => anchoredPos; set { anchoredPos = value; } }
-		public Vector3 anchoredPosition3D { get => new Vector3(anchoredPos.x, anchoredPos.y, z); set { anchoredPos = new Vector2(value.x, value.y); z = value.z; } }
 		public Vector2 sizeDelta { get => sizeDeltaValue; set { if (sizeDeltaValue == value) return; sizeDeltaValue = value; dimensionsChanged(); } }
 		public Vector2 anchorMin { get => anchorMinValue; set { if (anchorMinValue == value) return; anchorMinValue = value; dimensionsChanged(); } }
 		public Vector2 anchorMax { get => anchorMaxValue; set { if (anchorMaxValue == value) return; anchorMaxValue = value; dimensionsChanged(); } }

@@ -12,14 +12,9 @@ namespace UnityEngine
 		public static float deltaTime => inFixedStep ? fixedDeltaTime : deltaValue;
 		public static float unscaledTime => unscaledTimeValue;
 		public static float unscaledDeltaTime => unscaledDeltaValue;
-		public static float fixedTime => fixedTimeValue;
-		public static float fixedUnscaledTime => fixedTimeValue;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedUnscaledDeltaTime => fixedDeltaTime;
 		public static float timeScale { get => scale; set => scale = value < 0f ? 0f : value; }
 		public static int frameCount => frames;
-		public static float realtimeSinceStartup => unscaledTimeValue;
-		public static float timeSinceLevelLoad => timeValue - levelLoadTime;
 
 		internal static void Reset()
 		{

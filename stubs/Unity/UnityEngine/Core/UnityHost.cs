@@ -40,16 +40,12 @@ namespace UnityEngine
 			UnityEngine.EventSystems.UiInputWorld.Reset();
 			openedUrls.Clear();
 			lock (logged) logged.Clear();
-			UrlOpened = null;
 			HasQuit = false;
 			FrameDeltaTime = 1f / 60f;
 			string root = Path.Combine(Path.GetTempPath(), "unityhost-" + Guid.NewGuid().ToString("N"));
 			Application.persistentPath = persistentDataPath ?? Path.Combine(root, "persistent");
 			Application.streamingPath = streamingAssetsPath ?? Path.Combine(root, "StreamingAssets");
-			Application.dataPathValue = Path.Combine(root, "Data");
-			Application.cachePath = Path.Combine(root, "cache");
 			Directory.CreateDirectory(Application.persistentPath);
-			Directory.CreateDirectory(Application.cachePath);
 			PlayerPrefs.ClearCache();
 		}
 
@@ -202,37 +198,14 @@ namespace UnityEngine
 				if (!mb.destroyed) Lifecycle.CallWithArg(mb, "OnApplicationPause", paused);
 		}
 
-		/// <summary>Sends OnApplicationFocus(focus) to the behaviours.</summary>
-		public static void SetApplicationFocus(bool focus)
-		{
-			foreach (MonoBehaviour mb in Lifecycle.behaviours.ToArray())
-				if (!mb.destroyed) Lifecycle.CallWithArg(mb, "OnApplicationFocus", focus);
-		}
-
 		#endregion
 
 		#region Application values
 
-		public static string PersistentDataPath { get => Application.persistentPath; set { Application.persistentPath = value; PlayerPrefs.ClearCache(); } }
-		public static string StreamingAssetsPath { get => Application.streamingPath; set => Application.streamingPath = value; }
-		public static string DataPath { get => Application.dataPathValue; set => Application.dataPathValue = value; }
-		public static string TemporaryCachePath { get => Application.cachePath; set => Application.cachePath = value; }
 		public static string Version { get => Application.versionValue; set => Application.versionValue = value; }
-		public static string ProductName { get => Application.productNameValue; set => Application.productNameValue = value; }
-		public static string CompanyName { get => Application.companyNameValue; set => Application.companyNameValue = value; }
-		public static string Identifier { get => Application.identifierValue; set => Application.identifierValue = value; }
-		public static string AbsoluteURL { get => Application.absoluteUrlValue; set => Application.absoluteUrlValue = value; }
 		public static RuntimePlatform Platform { get => Application.platformValue; set => Application.platformValue = value; }
-		public static bool IsEditor { get => Application.isEditorValue; set => Application.isEditorValue = value; }
-		public static NetworkReachability InternetReachability { get => Application.reachability; set => Application.reachability = value; }
-		public static SystemLanguage SystemLanguage { get => Application.language; set => Application.language = value; }
 
-		/// <summary>Every url given to Application.OpenURL since Reset, oldest first.</summary>
-		public static IReadOnlyList<string> OpenedUrls => openedUrls;
 		public static string LastOpenedUrl => openedUrls.Count == 0 ? null : openedUrls[openedUrls.Count - 1];
-		/// <summary>Raised (on the caller's thread) when the code calls Application.OpenURL.</summary>
-		public static event Action<string> UrlOpened;
-		internal static void RaiseUrlOpened(string url) => UrlOpened?.Invoke(url);
 
 		/// <summary>Sets Application.absoluteURL and raises Application.deepLinkActivated, as when the OS opens the app with a link.</summary>
 		public static void RaiseDeepLink(string url) => Application.RaiseDeepLink(url);

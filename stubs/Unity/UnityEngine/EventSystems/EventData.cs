@@ -15,11 +15,6 @@ namespace UnityEngine.EventSystems
 	{
 		private readonly EventSystem eventSystem;
 		public BaseEventData(EventSystem eventSystem) { this.eventSystem = eventSystem; }
-		public GameObject selectedObject
-		{
-			get => eventSystem != null ? eventSystem.currentSelectedGameObject : null;
-			set { if (eventSystem != null) eventSystem.SetSelectedGameObject(value, this); }
-		}
 	}
 
 	public class PointerEventData : BaseEventData
@@ -70,7 +65,6 @@ namespace UnityEngine.EventSystems
 		public Camera pressEventCamera => pointerPressRaycast.module == null ? null : pointerPressRaycast.module.eventCamera;
 
 		public bool IsPointerMoving() => delta.sqrMagnitude > 0f;
-		public bool IsScrolling() => scrollDelta.sqrMagnitude > 0f;
 
 		public override string ToString() => $"<b>Position</b>: {position}\n<b>delta</b>: {delta}\n<b>eligibleForClick</b>: {eligibleForClick}\n<b>pointerEnter</b>: {pointerEnter}\n<b>pointerPress</b>: {pointerPress}\n<b>pointerDrag</b>: {pointerDrag}\n<b>Use Drag Threshold</b>: {useDragThreshold}";
 	}
@@ -88,7 +82,6 @@ namespace UnityEngine.EventSystems
 		public Vector3 worldPosition;
 		public Vector3 worldNormal;
 		public Vector2 screenPosition;
-		public int displayIndex;
 
 		public bool isValid => module != null && module.IsRaycasterActive() && gameObject != null;
 

@@ -36,12 +36,8 @@ namespace UnityEngine.EventSystems
 			}
 		}
 
-		public GameObject firstSelectedGameObject { get => m_FirstSelected; set => m_FirstSelected = value; }
-		public bool sendNavigationEvents { get => m_sendNavigationEvents; set => m_sendNavigationEvents = value; }
-		public int pixelDragThreshold { get => m_DragThreshold; set => m_DragThreshold = value; }
 		public GameObject currentSelectedGameObject => currentSelected;
 		public bool alreadySelecting => selectionGuard;
-		public bool isFocused => true;
 
 		protected override void OnEnable()
 		{
@@ -116,34 +112,6 @@ namespace UnityEngine.EventSystems
 			if (lhs.distance != rhs.distance)
 				return lhs.distance.CompareTo(rhs.distance);
 			return lhs.index.CompareTo(rhs.index);
-		}
-
-		/// <summary> Whether the mouse (or the given touch) is over something a raycaster finds. </summary>
-		public bool IsPointerOverGameObject() => IsPointerOverGameObject(mousePointerId);
-
-		public bool IsPointerOverGameObject(int pointerId)
-		{
-			Vector2 position;
-			if (pointerId == mousePointerId)
-				position = Mouse.current.position.ReadValue();
-			else
-			{
-				bool found = false;
-				position = default;
-				foreach (InputSystem.EnhancedTouch.Touch touch in InputSystem.EnhancedTouch.Touch.activeTouches)
-				{
-					if (touch.touchId == pointerId)
-					{
-						position = touch.screenPosition;
-						found = true;
-					}
-				}
-				if (!found)
-					return pointers.TryGetValue(pointerId, out PointerEventData data) && data.pointerEnter != null;
-			}
-			List<RaycastResult> results = new List<RaycastResult>();
-			RaycastAll(new PointerEventData(this) { position = position, pointerId = pointerId }, results);
-			return results.Count > 0;
 		}
 
 		protected virtual void Update()

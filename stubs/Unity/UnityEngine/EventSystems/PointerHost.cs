@@ -7,7 +7,7 @@
 //   PointerHost.Do_Release()                             releases the left button where the mouse is, runs one frame
 //   PointerHost.Do_Click(GameObject go | Vector2 point)  press + release at the same place (two frames)
 //   PointerHost.Do_Drag(GameObject from | Vector2 from, Vector2 to, int steps = 5)  press, move in steps (a frame each), release
-//   PointerHost.Do_MoveTo(GameObject go | Vector2 point) moves the mouse (hover enter/exit), runs one frame
+//   PointerHost.Do_MoveTo(Vector2 point) moves the mouse (hover enter/exit), runs one frame
 //   PointerHost.Do_Scroll(Vector2 point, float notches)  scrolls the wheel over a point for one frame
 // An EventSystem is added to the scene when there is none (as every Unity scene with UI has one).
 using System;
@@ -41,8 +41,6 @@ namespace UnityEngine.EventSystems
 				throw new InvalidOperationException("No main camera to see " + go.name);
 			return main.WorldToScreenPoint(world);
 		}
-
-		public static void Do_MoveTo(GameObject go) => Do_MoveTo(Get_ScreenPosition(go));
 
 		public static void Do_MoveTo(Vector2 point)
 		{
@@ -93,15 +91,6 @@ namespace UnityEngine.EventSystems
 			Mouse.current.Do_SetPosition(point);
 			Mouse.current.Do_Scroll(new Vector2(0f, notches));
 			UnityHost.RunFrames(1);
-		}
-
-		/// <summary> What a pointer at this screen point would hit first (null when nothing). </summary>
-		public static GameObject Get_ObjectAt(Vector2 point)
-		{
-			ensure_EventSystem();
-			List<RaycastResult> results = new List<RaycastResult>();
-			EventSystem.current.RaycastAll(new PointerEventData(EventSystem.current) { position = point }, results);
-			return results.Count > 0 ? results[0].gameObject : null;
 		}
 
 		private static void ensure_EventSystem()

@@ -63,43 +63,4 @@ namespace UnityEngine.EventSystems
 
 		public override string ToString() => $"Name: {gameObject}\neventCamera: {eventCamera}\nsortOrderPriority: {sortOrderPriority}\nrenderOrderPriority: {renderOrderPriority}";
 	}
-
-	/// <summary> Raycasts the 3D colliders seen by the camera on this GameObject. </summary>
-	[RequireComponent(typeof(Camera))]
-	public class PhysicsRaycaster : BaseRaycaster
-	{
-		[SerializeField] protected LayerMask m_EventMask = -1;
-		[SerializeField] protected int m_MaxRayIntersections = 0;
-
-		private Camera cameraValue;
-		public override Camera eventCamera => cameraValue != null ? cameraValue : (cameraValue = GetComponent<Camera>());
-		public LayerMask eventMask { get => m_EventMask; set => m_EventMask = value; }
-		public int finalEventMask => eventCamera != null ? eventCamera.cullingMask & m_EventMask : -1;
-
-		public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
-		{
-			Camera camera = eventCamera;
-			if (camera == null || !camera.pixelRect.Contains(eventData.position))
-				return;
-			Ray ray = camera.ScreenPointToRay(eventData.position);
-			float distance = camera.farClipPlane - camera.nearClipPlane;
-			RaycastHit[] hits = Physics.RaycastAll(ray, distance, finalEventMask);
-			System.Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
-			for (int i = 0; i < hits.Length; i++)
-			{
-				resultAppendList.Add(new RaycastResult
-				{
-					gameObject = hits[i].collider.gameObject,
-					module = this,
-					distance = hits[i].distance,
-					worldPosition = hits[i].point,
-					worldNormal = hits[i].normal,
-					screenPosition = eventData.position,
-					index = resultAppendList.Count,
-					sortingLayer = 0,
-					sortingOrder = 0
-				});
-			}
-		}
-	}
 }

@@ -15,7 +15,6 @@ namespace UnityEngine.Events
 	{
 		[NonSerialized] internal readonly List<Delegate> listeners = new List<Delegate>();
 
-		public int GetPersistentEventCount() => 0;
 		public void RemoveAllListeners() => listeners.Clear();
 		protected void add(Delegate d) { if (d != null) listeners.Add(d); }
 		protected void remove(Delegate d) { int i = listeners.LastIndexOf(d); if (i >= 0) listeners.RemoveAt(i); }

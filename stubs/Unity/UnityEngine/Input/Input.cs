@@ -29,12 +29,8 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 rawPosition { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
-		public int tapCount { get; set; }
 	}
 
 	public static class Input
@@ -42,13 +38,7 @@ namespace UnityEngine
 		public static Vector3 mousePosition => Mouse.current.position.ReadValue();
 		public static Vector2 mouseScrollDelta => Mouse.current.scroll.ReadValue();
 
-		public static bool GetMouseButton(int button) => get_Button(button).isPressed;
 		public static bool GetMouseButtonDown(int button) => get_Button(button).wasPressedThisFrame;
-		public static bool GetMouseButtonUp(int button) => get_Button(button).wasReleasedThisFrame;
-
-		public static int touchCount => touches.Length;
-
-		public static Touch GetTouch(int index) => touches[index];
 
 		public static Touch[] touches
 		{
@@ -59,44 +49,13 @@ namespace UnityEngine
 				{
 					list.Add(new Touch
 					{
-						fingerId = touch.touchId,
 						position = touch.screenPosition,
-						rawPosition = touch.screenPosition,
-						deltaPosition = touch.delta,
-						phase = get_Phase(touch.phase),
-						tapCount = 1
+						phase = get_Phase(touch.phase)
 					});
 				}
 				return list.ToArray();
 			}
 		}
-
-		public static bool GetKey(KeyCode key) => get_Key(key)?.isPressed ?? false;
-		public static bool GetKeyDown(KeyCode key) => get_Key(key)?.wasPressedThisFrame ?? false;
-		public static bool GetKeyUp(KeyCode key) => get_Key(key)?.wasReleasedThisFrame ?? false;
-
-		/// <summary> "Horizontal"/"Vertical" from the arrows and WASD (-1..1), "Mouse X"/"Mouse Y" the mouse move, "Mouse ScrollWheel" the wheel. </summary>
-		public static float GetAxis(string axisName)
-		{
-			Keyboard k = Keyboard.current;
-			switch (axisName)
-			{
-				case "Horizontal":
-					return ((k.rightArrowKey.isPressed || k.dKey.isPressed) ? 1f : 0f) - ((k.leftArrowKey.isPressed || k.aKey.isPressed) ? 1f : 0f);
-				case "Vertical":
-					return ((k.upArrowKey.isPressed || k.wKey.isPressed) ? 1f : 0f) - ((k.downArrowKey.isPressed || k.sKey.isPressed) ? 1f : 0f);
-				case "Mouse X":
-					return Mouse.current.delta.ReadValue().x * 0.1f;
-				case "Mouse Y":
-					return Mouse.current.delta.ReadValue().y * 0.1f;
-				case "Mouse ScrollWheel":
-					return Mouse.current.scroll.ReadValue().y * 0.1f;
-				default:
-					throw new System.ArgumentException("Input Axis " + axisName + " is not setup.");
-			}
-		}
-
-		public static float GetAxisRaw(string axisName) => GetAxis(axisName);
 
 		private static ButtonControl get_Key(KeyCode key)
 		{

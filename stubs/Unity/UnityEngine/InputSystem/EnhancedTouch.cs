@@ -27,7 +27,6 @@ namespace UnityEngine.InputSystem.EnhancedTouch
 	{
 		public static bool enabled { get; private set; }
 		public static void Enable() => enabled = true;
-		public static void Disable() => enabled = false;
 	}
 
 	public readonly struct Touch
@@ -55,11 +54,8 @@ namespace UnityEngine.InputSystem.EnhancedTouch
 		public TouchPhase phase => state.phase;
 		public Vector2 screenPosition => state.position;
 		public Vector2 delta => state.position - state.lastPosition;
-		public Vector2 startScreenPosition => state.start;
-		public bool began => state.phase == TouchPhase.Began;
 		public bool ended => state.phase == TouchPhase.Ended || state.phase == TouchPhase.Canceled;
 		public bool isInProgress => state.phase == TouchPhase.Began || state.phase == TouchPhase.Moved || state.phase == TouchPhase.Stationary;
-		public bool valid => state != null;
 
 		/// <summary> Host: a finger touches the screen. </summary>
 		public static void Do_Begin(int touchId, Vector2 screenPoint)

@@ -94,7 +94,6 @@ namespace UnityEngine.InputSystem
 
 	public abstract class InputDevice
 	{
-		public bool enabled => true;
 	}
 
 	public class Pointer : InputDevice

@@ -37,7 +37,6 @@ namespace UnityEngine
 		public static Color darkRed => new Color(139f / 255f, 0f, 0f, 1f);
 		public static Color darkBlue => new Color(0f, 0f, 139f / 255f, 1f);
 
-		public float grayscale => 0.299f * r + 0.587f * g + 0.114f * b;
 		public float maxColorComponent => Math.Max(Math.Max(r, g), b);
 
 		public static Color Lerp(Color a, Color b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));

@@ -50,9 +50,6 @@ namespace UnityEngine
 
 		public Vector4 GetColumn(int index) => new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
 		public Vector4 GetRow(int index) => new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
-		public void SetColumn(int index, Vector4 column) { this[0, index] = column.x; this[1, index] = column.y; this[2, index] = column.z; this[3, index] = column.w; }
-		public void SetRow(int index, Vector4 row) { this[index, 0] = row.x; this[index, 1] = row.y; this[index, 2] = row.z; this[index, 3] = row.w; }
-		public Vector3 GetPosition() => new Vector3(m03, m13, m23);
 		public Vector3 lossyScale => new Vector3(((Vector3)GetColumn(0)).magnitude, ((Vector3)GetColumn(1)).magnitude, ((Vector3)GetColumn(2)).magnitude);
 		public Quaternion rotation
 		{
@@ -76,14 +73,7 @@ namespace UnityEngine
 			return m;
 		}
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s) => Translate(pos) * Rotate(q) * Scale(s);
-		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
 
-		public Matrix4x4 transpose
-		{
-			get { Matrix4x4 r = new Matrix4x4(); for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) r[i, j] = this[j, i]; return r; }
-		}
-		public float determinant { get { Inverse(this, out float det); return det; } }
-		public Matrix4x4 inverse => Inverse(this);
 		public static Matrix4x4 Inverse(Matrix4x4 m) => Inverse(m, out _);
 		private static Matrix4x4 Inverse(Matrix4x4 m, out float det)
 		{
@@ -112,24 +102,6 @@ namespace UnityEngine
 			for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) res[i, j] = a[i, j + 4];
 			return res;
 		}
-
-		public Vector3 MultiplyPoint(Vector3 point)
-		{
-			float x = m00 * point.x + m01 * point.y + m02 * point.z + m03;
-			float y = m10 * point.x + m11 * point.y + m12 * point.z + m13;
-			float z = m20 * point.x + m21 * point.y + m22 * point.z + m23;
-			float w = m30 * point.x + m31 * point.y + m32 * point.z + m33;
-			w = 1f / w;
-			return new Vector3(x * w, y * w, z * w);
-		}
-		public Vector3 MultiplyPoint3x4(Vector3 point) => new Vector3(
-			m00 * point.x + m01 * point.y + m02 * point.z + m03,
-			m10 * point.x + m11 * point.y + m12 * point.z + m13,
-			m20 * point.x + m21 * point.y + m22 * point.z + m23);
-		public Vector3 MultiplyVector(Vector3 vector) => new Vector3(
-			m00 * vector.x + m01 * vector.y + m02 * vector.z,
-			m10 * vector.x + m11 * vector.y + m12 * vector.z,
-			m20 * vector.x + m21 * vector.y + m22 * vector.z);
 
 		public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)
 		{

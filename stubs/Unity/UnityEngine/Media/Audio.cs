@@ -23,21 +23,6 @@ namespace UnityEngine
 			if (lengthSamples <= 0 || channels <= 0 || frequency <= 0) { Debug.LogError("AudioClip.Create: length, channels and frequency must be greater than zero."); return null; }
 			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, data = new float[lengthSamples * channels] };
 		}
-
-		public bool SetData(float[] samplesData, int offsetSamples)
-		{
-			if (samplesData == null) return false;
-			int start = offsetSamples * channels;
-			for (int i = 0; i < samplesData.Length && start + i < data.Length; i++) data[start + i] = samplesData[i];
-			return true;
-		}
-		public bool GetData(float[] samplesData, int offsetSamples)
-		{
-			if (samplesData == null) return false;
-			int start = offsetSamples * channels;
-			for (int i = 0; i < samplesData.Length; i++) samplesData[i] = start + i < data.Length ? data[start + i] : 0f;
-			return true;
-		}
 	}
 
 	public class AudioSource : Behaviour
@@ -90,11 +75,6 @@ namespace UnityEngine
 			get => position();
 			set => rebase(Mathf.Clamp(value, 0f, clipLength));
 		}
-		public int timeSamples
-		{
-			get => clipValue != null ? (int)(position() * clipValue.frequency) : 0;
-			set => time = clipValue != null && clipValue.frequency > 0 ? (float)value / clipValue.frequency : 0f;
-		}
 
 		public bool isPlaying
 		{
@@ -128,19 +108,6 @@ namespace UnityEngine
 			if (!playing) return;  // ran out just now
 			paused = true;
 			positionAtStart = t;
-		}
-		public void UnPause()
-		{
-			if (!paused) return;
-			paused = false;
-			clockAtStart = Time.unscaledTime;
-		}
-
-		public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
-		public void PlayOneShot(AudioClip clip, float volumeScale)
-		{
-			if (clip == null || pitchValue <= 0f) return;
-			oneShotsEnd = Math.Max(oneShotsEnd, Time.unscaledTime + clip.length / pitchValue);
 		}
 	}
 }

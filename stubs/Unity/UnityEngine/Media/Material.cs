@@ -43,14 +43,12 @@ namespace UnityEngine
 		{
 			shader = source.shader;
 			name = source.name;
-			renderQueue = source.renderQueue;
 			foreach (var pair in source.properties) properties[pair.Key] = pair.Value;
 		}
 		/// <summary>Blank material (scene placeholder).</summary>
 		private Material() { }
 
 		public Shader shader { get; set; }
-		public int renderQueue { get; set; } = -1;
 
 		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
 		public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
@@ -58,9 +56,6 @@ namespace UnityEngine
 		public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
 
 		private T get<T>(int id, T fallback) => properties.TryGetValue(id, out object v) && v is T t ? t : fallback;
-
-		public bool HasProperty(string name) => properties.ContainsKey(Shader.PropertyToID(name));
-		public bool HasProperty(int nameID) => properties.ContainsKey(nameID);
 
 		public void SetColor(string name, Color value) => properties[Shader.PropertyToID(name)] = value;
 		public void SetColor(int nameID, Color value) => properties[nameID] = value;
@@ -74,8 +69,6 @@ namespace UnityEngine
 		public int GetInt(string name) => (int)GetFloat(name);
 		public void SetVector(string name, Vector4 value) => properties[Shader.PropertyToID(name)] = value;
 		public void SetVector(int nameID, Vector4 value) => properties[nameID] = value;
-		public Vector4 GetVector(string name) => get(Shader.PropertyToID(name), Vector4.zero);
-		public Vector4 GetVector(int nameID) => get(nameID, Vector4.zero);
 		public void SetTexture(string name, Texture value) => properties[Shader.PropertyToID(name)] = value;
 		public void SetTexture(int nameID, Texture value) => properties[nameID] = value;
 		public Texture GetTexture(string name) => get<Texture>(Shader.PropertyToID(name), null);

@@ -31,8 +31,6 @@ namespace UnityEngine
 		public RenderTextureFormat format { get; set; }
 
 		public bool Create() { created = true; return true; }
-		public bool IsCreated() => created;
-		public void Release() { created = false; }
 
 		public static RenderTexture GetTemporary(int width, int height) => GetTemporary(width, height, 0, RenderTextureFormat.Default);
 		public static RenderTexture GetTemporary(int width, int height, int depthBuffer) => GetTemporary(width, height, depthBuffer, RenderTextureFormat.Default);

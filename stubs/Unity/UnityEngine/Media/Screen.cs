@@ -1,5 +1,5 @@
 // Stand-in for Unity: Screen, Resolution, DisplayInfo. The host sets the window with Screen.SetResolution and may set
-// Screen.safeArea, Screen.dpi and Screen.currentResolution (settable here, read-only in Unity); default 1920x1080 at 96 dpi.
+// Screen.safeArea and Screen.currentResolution (settable here, read-only in Unity); default 1920x1080.
 using System;
 using System.Collections.Generic;
 
@@ -41,7 +41,6 @@ namespace UnityEngine
 
 		public static int width => screenWidth;
 		public static int height => screenHeight;
-		public static float dpi { get; set; } = 96f;
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 
 		/// <summary>The area not covered by notches; the whole screen unless the host sets one.</summary>
@@ -57,7 +56,6 @@ namespace UnityEngine
 			get => displayResolution ?? new Resolution { width = 1920, height = 1080, refreshRateRatio = new RefreshRate { numerator = 60, denominator = 1 } };
 			set => displayResolution = value;
 		}
-		public static Resolution[] resolutions => new[] { currentResolution };
 
 		public static bool fullScreen
 		{
@@ -102,7 +100,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			screenWidth = 1920; screenHeight = 1080; mode = FullScreenMode.FullScreenWindow;
-			safeAreaOverride = null; displayResolution = null; dpi = 96f; orientation = ScreenOrientation.LandscapeLeft;
+			safeAreaOverride = null; displayResolution = null; orientation = ScreenOrientation.LandscapeLeft;
 		}
 	}
 }

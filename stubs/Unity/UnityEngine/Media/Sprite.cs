@@ -3,8 +3,6 @@ using System;
 
 namespace UnityEngine
 {
-	public enum SpriteMeshType { FullRect = 0, Tight = 1 }
-
 	public class Sprite : Object
 	{
 		/// <summary>Blank sprite (scene placeholder).</summary>
@@ -16,7 +14,6 @@ namespace UnityEngine
 		/// <summary>Pivot in pixels from the rect's bottom-left corner.</summary>
 		public Vector2 pivot { get; private set; }
 		public float pixelsPerUnit { get; private set; } = 100f;
-		public Vector4 border { get; private set; }
 		public Bounds bounds
 		{
 			get
@@ -27,11 +24,7 @@ namespace UnityEngine
 			}
 		}
 
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f, 0, SpriteMeshType.Tight, Vector4.zero);
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => Create(texture, rect, pivot, pixelsPerUnit, 0, SpriteMeshType.Tight, Vector4.zero);
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude) => Create(texture, rect, pivot, pixelsPerUnit, extrude, SpriteMeshType.Tight, Vector4.zero);
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType) => Create(texture, rect, pivot, pixelsPerUnit, extrude, meshType, Vector4.zero);
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border)
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{
 			if (texture == null) { Debug.LogError("Sprite.Create: texture is null"); return null; }
 			if (rect.xMin < 0f || rect.yMin < 0f || rect.xMax > texture.width || rect.yMax > texture.height)
@@ -44,8 +37,6 @@ namespace UnityEngine
 				texture = texture,
 				rect = rect,
 				pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height),
-				pixelsPerUnit = pixelsPerUnit,
-				border = border,
 			};
 		}
 	}

@@ -20,9 +20,7 @@ namespace UnityEngine
 		public int height => heightValue;
 		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Repeat;
-		public int anisoLevel { get; set; } = 1;
 		public virtual int mipmapCount => 1;
-		public Vector2 texelSize => new Vector2(widthValue > 0 ? 1f / widthValue : 0f, heightValue > 0 ? 1f / heightValue : 0f);
 
 		internal void resize(int newWidth, int newHeight)
 		{
@@ -63,7 +61,6 @@ namespace UnityEngine
 
 		public TextureFormat format { get; private set; }
 		public override int mipmapCount => mipCount;
-		public bool isReadable => true;
 
 		private static int mipLevels(int w, int h)
 		{
@@ -152,10 +149,6 @@ namespace UnityEngine
 		public void Apply(bool updateMipmaps) { }
 		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
-		public bool Reinitialize(int width, int height) { resize(width, height); return true; }
-		public bool Reinitialize(int width, int height, TextureFormat format, bool hasMipMap) { this.format = format; resize(width, height); mipCount = hasMipMap ? mipLevels(width, height) : 1; return true; }
-		public bool Resize(int width, int height) => Reinitialize(width, height);
-
 		/// <summary>Copies pixels from the active RenderTexture (or a blank screen when none is active) into this texture at destX/destY.</summary>
 		public void ReadPixels(Rect source, int destX, int destY) => ReadPixels(source, destX, destY, true);
 		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
@@ -221,13 +214,6 @@ namespace UnityEngine
 		{
 			using MemoryStream stream = new MemoryStream();
 			new StbImageWriteSharp.ImageWriter().WritePng(topDownRgba(), widthValue, heightValue, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, stream);
-			return stream.ToArray();
-		}
-		public byte[] EncodeToJPG() => EncodeToJPG(75);
-		public byte[] EncodeToJPG(int quality)
-		{
-			using MemoryStream stream = new MemoryStream();
-			new StbImageWriteSharp.ImageWriter().WriteJpg(topDownRgba(), widthValue, heightValue, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, stream, Math.Clamp(quality, 1, 100));
 			return stream.ToArray();
 		}
 	}

@@ -16,7 +16,6 @@ namespace UnityEngine.Networking
 {
 	public class UnityWebRequestAsyncOperation : AsyncOperation
 	{
-		public UnityWebRequest webRequest { get; internal set; }
 	}
 
 	public class UnityWebRequest : IDisposable
@@ -24,9 +23,7 @@ namespace UnityEngine.Networking
 		public enum Result { InProgress = 0, Success = 1, ConnectionError = 2, ProtocolError = 3, DataProcessingError = 4 }
 
 		public const string kHttpVerbGET = "GET";
-		public const string kHttpVerbHEAD = "HEAD";
 		public const string kHttpVerbPOST = "POST";
-		public const string kHttpVerbPUT = "PUT";
 		public const string kHttpVerbDELETE = "DELETE";
 
 		private static readonly HttpClient client = new HttpClient(new SocketsHttpHandler { AllowAutoRedirect = false, UseProxy = false, UseCookies = false })
@@ -82,10 +79,6 @@ namespace UnityEngine.Networking
 
 		public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
 		public static UnityWebRequest Delete(string uri) => new UnityWebRequest(uri, kHttpVerbDELETE);
-		public static UnityWebRequest Head(string uri) => new UnityWebRequest(uri, kHttpVerbHEAD);
-		public static UnityWebRequest Put(string uri, byte[] bodyData)
-			=> new UnityWebRequest(uri, kHttpVerbPUT, new DownloadHandlerBuffer(), new UploadHandlerRaw(bodyData) { contentType = "application/octet-stream" });
-		public static UnityWebRequest Put(string uri, string bodyData) => Put(uri, Encoding.UTF8.GetBytes(bodyData ?? ""));
 
 		/// <summary>POST of a string body with the given content type.</summary>
 		public static UnityWebRequest Post(string uri, string postData, string contentType)
@@ -118,8 +111,6 @@ namespace UnityEngine.Networking
 			if (operation != null) throw new InvalidOperationException("UnityWebRequest has already been sent and its request headers cannot be altered");
 			requestHeaders[name] = value;
 		}
-		public string GetResponseHeader(string name) => responseHeaders != null && responseHeaders.TryGetValue(name, out string v) ? v : null;
-		public Dictionary<string, string> GetResponseHeaders() => responseHeaders == null ? null : new Dictionary<string, string>(responseHeaders, StringComparer.OrdinalIgnoreCase);
 
 		#endregion
 
@@ -129,7 +120,7 @@ namespace UnityEngine.Networking
 		{
 			if (disposed) throw new ObjectDisposedException(nameof(UnityWebRequest));
 			if (operation != null) throw new InvalidOperationException("UnityWebRequest has already been sent; cannot begin sending the request again");
-			operation = new UnityWebRequestAsyncOperation { webRequest = this };
+			operation = new UnityWebRequestAsyncOperation();
 			cancel = new CancellationTokenSource();
 			if (timeout > 0) cancel.CancelAfter(TimeSpan.FromSeconds(timeout));
 
@@ -332,13 +323,6 @@ namespace UnityEngine.Networking
 				else sb.Append(c);
 			}
 			return sb.ToString();
-		}
-		public static string UnEscapeURL(string s) => UnEscapeURL(s, Encoding.UTF8);
-		public static string UnEscapeURL(string s, Encoding e)
-		{
-			if (string.IsNullOrEmpty(s)) return s;
-			byte[] bytes = WebUtility.UrlDecodeToBytes(Encoding.ASCII.GetBytes(s), 0, Encoding.ASCII.GetByteCount(s));
-			return e.GetString(bytes);
 		}
 
 		#endregion

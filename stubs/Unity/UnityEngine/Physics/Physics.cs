@@ -1,4 +1,4 @@
-// Stand-in for Unity's 3D physics: colliders with world bounds (box, sphere, capsule, mesh) and ray casts against the
+// Stand-in for Unity's 3D physics: colliders with world bounds (box) and ray casts against the
 // enabled colliders of active GameObjects. Shapes are tested by their world-space bounding boxes; there is no simulation.
 using System.Collections.Generic;
 
@@ -86,55 +86,9 @@ namespace UnityEngine
 		protected override Bounds get_LocalBounds() => new Bounds(center, size);
 	}
 
-	public class SphereCollider : Collider
-	{
-		public Vector3 center { get; set; } = Vector3.zero;
-		public float radius { get; set; } = 0.5f;
-		protected override Bounds get_LocalBounds() => new Bounds(center, Vector3.one * (radius * 2f));
-	}
-
-	public class CapsuleCollider : Collider
-	{
-		public Vector3 center { get; set; } = Vector3.zero;
-		public float radius { get; set; } = 0.5f;
-		public float height { get; set; } = 2f;
-		/// <summary> 0 = X, 1 = Y, 2 = Z. </summary>
-		public int direction { get; set; } = 1;
-
-		protected override Bounds get_LocalBounds()
-		{
-			float length = Mathf.Max(height, radius * 2f);
-			Vector3 size = Vector3.one * (radius * 2f);
-			if (direction == 0) size.x = length;
-			else if (direction == 1) size.y = length;
-			else size.z = length;
-			return new Bounds(center, size);
-		}
-	}
-
-	/// <summary> Its shape is the mesh's bounds (its own mesh, else the MeshFilter's). </summary>
-	public class MeshCollider : Collider
-	{
-		public Mesh sharedMesh { get; set; }
-		public bool convex { get; set; }
-
-		protected override Bounds get_LocalBounds()
-		{
-			Mesh mesh = sharedMesh;
-			if (mesh == null)
-			{
-				MeshFilter filter = GetComponent<MeshFilter>();
-				mesh = filter != null ? filter.sharedMesh : null;
-			}
-			return mesh != null ? mesh.bounds : base.get_LocalBounds();
-		}
-	}
-
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = ~(1 << 2);
-		public const int AllLayers = -1;
-		public const int IgnoreRaycastLayer = 1 << 2;
 
 		public static bool queriesHitTriggers { get; set; } = true;
 

@@ -61,34 +61,6 @@ namespace UnityEngine
 		}
 	}
 
-	public class BoxCollider2D : Collider2D
-	{
-		public Vector2 size { get; set; } = Vector2.one;
-		protected override Vector2 get_Size() => size;
-	}
-
-	public class CircleCollider2D : Collider2D
-	{
-		public float radius { get; set; } = 0.5f;
-		protected override Vector2 get_Size() => Vector2.one * (radius * 2f);
-	}
-
-	public class EdgeCollider2D : Collider2D
-	{
-		public Vector2[] points { get; set; } = { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f) };
-
-		protected override Vector2 get_Size()
-		{
-			Vector2 min = points[0], max = points[0];
-			foreach (Vector2 p in points)
-			{
-				min = Vector2.Min(min, p);
-				max = Vector2.Max(max, p);
-			}
-			return max - min;
-		}
-	}
-
 	public static class Physics2D
 	{
 		public const int DefaultRaycastLayers = ~(1 << 2);

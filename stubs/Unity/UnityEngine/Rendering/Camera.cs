@@ -4,15 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags
-	{
-		Skybox = 1,
-		Color = 2,
-		SolidColor = 2,
-		Depth = 3,
-		Nothing = 4
-	}
-
 	public class Camera : Behaviour
 	{
 		private static readonly List<Camera> cameras = new List<Camera>();
@@ -23,9 +14,6 @@ namespace UnityEngine
 		public float nearClipPlane = 0.3f;
 		public float farClipPlane = 1000f;
 		public float depth;
-		public int cullingMask = -1;
-		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 		public RenderTexture targetTexture;
 
@@ -53,20 +41,6 @@ namespace UnityEngine
 				return null;
 			}
 		}
-
-		public static Camera[] allCameras
-		{
-			get
-			{
-				lock (cameras)
-				{
-					cameras.RemoveAll(c => c == null);
-					return cameras.FindAll(c => c.isActiveAndEnabled).ToArray();
-				}
-			}
-		}
-
-		public static int allCamerasCount => allCameras.Length;
 
 		public Rect pixelRect
 		{
@@ -122,8 +96,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 WorldToScreenPoint(Vector3 position) => ViewportToScreenPoint(WorldToViewportPoint(position));
-
-		public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ScreenToViewportPoint(position));
 
 		public Ray ViewportPointToRay(Vector3 position)
 		{

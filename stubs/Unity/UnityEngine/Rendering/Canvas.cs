@@ -29,13 +29,8 @@ namespace UnityEngine
 		public int sortingOrder { get; set; }
 		public bool overrideSorting { get; set; }
 		public int sortingLayerID { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
 		public bool pixelPerfect { get; set; }
-		public float referencePixelsPerUnit { get; set; } = 100f;
-		public int targetDisplay { get; set; }
 		public float scaleFactor { get => scaleFactorValue; set { scaleFactorValue = Mathf.Max(0.0001f, value); Do_FitToScreen(); } }
-
-		public static event Action willRenderCanvases;
 
 		private static readonly List<Canvas> canvases = new List<Canvas>();
 		private static int frameArmed = -1;
@@ -82,7 +77,6 @@ namespace UnityEngine
 			foreach (Canvas canvas in alive)
 				if (canvas.isActiveAndEnabled && canvas.isRootCanvas)
 					canvas.Do_FitToScreen();
-			willRenderCanvases?.Invoke();
 			CanvasUpdateRegistry.Do_PerformUpdate();
 		}
 
@@ -187,9 +181,6 @@ namespace UnityEngine
 		private float alphaValue = 1f;
 
 		public bool cull { get; set; }
-		public bool cullTransparentMesh { get; set; }
-		public int absoluteDepth { get; internal set; } = -1;
-		public int materialCount { get; set; }
 		public Material material { get; private set; }
 		public Texture texture { get; private set; }
 
@@ -200,9 +191,6 @@ namespace UnityEngine
 		public void SetMaterial(Material material, Texture texture) { this.material = material; this.texture = texture; }
 		public void SetTexture(Texture texture) => this.texture = texture;
 		public void Clear() => vertices.Clear();
-
-		/// <summary> The vertices of the last rebuild (a quad per drawn rect, in the Graphic's local space). </summary>
-		public IReadOnlyList<UIVertex> Get_Vertices() => vertices;
 
 		internal void Set_Vertices(List<UIVertex> newVertices)
 		{

@@ -8,9 +8,6 @@ namespace UnityEngine
 
 		public bool isPlaying => playing && !paused;
 		public bool isPaused => paused;
-		public bool isStopped => !playing;
-		public bool isEmitting => isPlaying;
-		public int particleCount { get; private set; }
 
 		public void Play() => Play(true);
 
@@ -31,33 +28,11 @@ namespace UnityEngine
 			playing = false;
 			paused = false;
 		}
-
-		public void Clear() => particleCount = 0;
-
-		public void Emit(int count)
-		{
-			playing = true;
-			particleCount += count;
-		}
-	}
-
-	public enum LightType
-	{
-		Spot = 0,
-		Directional = 1,
-		Point = 2,
-		Area = 3
 	}
 
 	public class Light : Behaviour
 	{
-		public LightType type { get; set; } = LightType.Directional;
-		public Color color { get; set; } = Color.white;
 		public float intensity { get; set; } = 1f;
 		public float colorTemperature { get; set; } = 6570f;
-		public bool useColorTemperature { get; set; }
-		public float range { get; set; } = 10f;
-		public float spotAngle { get; set; } = 30f;
-		public float shadowStrength { get; set; } = 1f;
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's renderers (Renderer, MeshRenderer, SkinnedMeshRenderer, SpriteRenderer, LineRenderer, TrailRenderer) and MeshFilter.
+// Stand-in for Unity's renderers (Renderer, MeshRenderer, SpriteRenderer, TrailRenderer).
 // They keep their materials, sprite and settings and give world bounds; nothing is drawn.
 using System.Collections.Generic;
 
@@ -14,8 +14,6 @@ namespace UnityEngine
 		public bool isVisible => enabledValue && gameObject != null && gameObject.activeInHierarchy;
 		public int sortingOrder { get; set; }
 		public int sortingLayerID { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-		public bool receiveShadows { get; set; } = true;
 
 		public Material sharedMaterial
 		{
@@ -70,36 +68,25 @@ namespace UnityEngine
 			return instancedMaterials;
 		}
 
-		/// <summary> World bounds: the mesh's bounds (MeshFilter) or a unit cube, through the transform. </summary>
+		/// <summary> World bounds: a unit cube (a sprite's rect for a SpriteRenderer), through the transform. </summary>
 		public virtual Bounds bounds
 		{
 			get
 			{
-				MeshFilter filter = GetComponent<MeshFilter>();
-				Bounds local = filter != null && filter.sharedMesh != null ? filter.sharedMesh.bounds : get_LocalBounds();
+				Bounds local = get_LocalBounds();
 				return Physics.TransformBounds(transform, local);
 			}
 		}
-
-		public Bounds localBounds => get_LocalBounds();
 
 		protected virtual Bounds get_LocalBounds() => new Bounds(Vector3.zero, Vector3.one);
 	}
 
 	public class MeshRenderer : Renderer { }
 
-	public class SkinnedMeshRenderer : Renderer
-	{
-		public Mesh sharedMesh { get; set; }
-		protected override Bounds get_LocalBounds() => sharedMesh != null ? sharedMesh.bounds : base.get_LocalBounds();
-	}
-
 	public class SpriteRenderer : Renderer
 	{
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
-		public bool flipX { get; set; }
-		public bool flipY { get; set; }
 
 		protected override Bounds get_LocalBounds()
 		{
@@ -111,58 +98,10 @@ namespace UnityEngine
 		}
 	}
 
-	public class MeshFilter : Component
-	{
-		private Mesh meshValue;
-		public Mesh sharedMesh { get => meshValue; set => meshValue = value; }
-		public Mesh mesh { get => meshValue; set => meshValue = value; }
-	}
-
-	public class LineRenderer : Renderer
-	{
-		private readonly List<Vector3> positions = new List<Vector3>();
-
-		public bool useWorldSpace { get; set; } = true;
-		public bool loop { get; set; }
-		public float startWidth { get; set; } = 1f;
-		public float endWidth { get; set; } = 1f;
-		public float widthMultiplier { get; set; } = 1f;
-		public Color startColor { get; set; } = Color.white;
-		public Color endColor { get; set; } = Color.white;
-
-		public int positionCount
-		{
-			get => positions.Count;
-			set
-			{
-				while (positions.Count > value) positions.RemoveAt(positions.Count - 1);
-				while (positions.Count < value) positions.Add(Vector3.zero);
-			}
-		}
-
-		public void SetPosition(int index, Vector3 position) => positions[index] = position;
-		public Vector3 GetPosition(int index) => positions[index];
-
-		public void SetPositions(Vector3[] newPositions)
-		{
-			for (int i = 0; i < newPositions.Length && i < positions.Count; i++)
-				positions[i] = newPositions[i];
-		}
-
-		public int GetPositions(Vector3[] result)
-		{
-			int count = Mathf.Min(result.Length, positions.Count);
-			for (int i = 0; i < count; i++)
-				result[i] = positions[i];
-			return count;
-		}
-	}
-
 	/// <summary> A trail draws nothing here; Clear restarts it (the time of the last clear is kept). </summary>
 	public class TrailRenderer : Renderer
 	{
 		public float time { get; set; } = 5f;
-		public bool emitting { get; set; } = true;
 		public float clearedAt { get; private set; } = -1f;
 		public void Clear() => clearedAt = Time.time;
 	}

@@ -14,11 +14,8 @@ namespace UnityEngine.SceneManagement
 
 		public int handle => sceneHandle;
 		SceneManager.Entry entry => SceneManager.Get(sceneHandle);
-		public bool IsValid() => entry != null;
 		public string name => entry?.name;
 		public int buildIndex => entry?.buildIndex ?? -1;
-		public bool isLoaded => entry?.loaded ?? false;
-		public GameObject[] GetRootGameObjects() { int h = sceneHandle; return World.SceneRoots().Where(g => g.sceneHandle == h).ToArray(); }
 
 		public bool Equals(Scene other) => sceneHandle == other.sceneHandle;
 		public override bool Equals(object obj) => obj is Scene s && Equals(s);
@@ -41,7 +38,6 @@ namespace UnityEngine.SceneManagement
 		internal static int activeHandle;
 
 		public static event Action<Scene, LoadSceneMode> sceneLoaded;
-		public static event Action<Scene> sceneUnloaded;
 		public static event Action<Scene, Scene> activeSceneChanged;
 
 		internal static Entry Get(int handle) => scenes.TryGetValue(handle, out Entry e) ? e : null;
@@ -51,7 +47,7 @@ namespace UnityEngine.SceneManagement
 			registered.Clear();
 			scenes.Clear();
 			pending.Clear();
-			sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null;
+			sceneLoaded = null; activeSceneChanged = null;
 			nextHandle = 0;
 			scenes[DontDestroyOnLoadHandle] = new Entry { handle = DontDestroyOnLoadHandle, name = "DontDestroyOnLoad", buildIndex = -1, loaded = true };
 			activeHandle = newEntry("", -1).handle;
@@ -69,8 +65,6 @@ namespace UnityEngine.SceneManagement
 			registered.RemoveAll(r => r.buildIndex == buildIndex);
 			registered.Add(new Registered { buildIndex = buildIndex, name = name, build = build });
 		}
-
-		public static int sceneCountInBuildSettings => registered.Count == 0 ? 0 : registered.Max(r => r.buildIndex) + 1;
 
 		public static Scene GetActiveScene() => new Scene(activeHandle);
 
@@ -126,7 +120,6 @@ namespace UnityEngine.SceneManagement
 			foreach (GameObject g in World.LiveObjects().OfType<GameObject>().Where(g => g.transformRef.parentRef is null && g.sceneHandle == handle).ToArray())
 				World.DestroyNow(g);
 			e.loaded = false;
-			sceneUnloaded?.Invoke(new Scene(handle));
 		}
 
 		static void load(Registered scene, LoadSceneMode mode)

@@ -81,9 +81,6 @@ namespace UnityEngine.UI
 			updating = rebuildingLayout = rebuildingGraphics = false;
 		}
 
-		public static bool IsRebuildingLayout() => rebuildingLayout;
-		public static bool IsRebuildingGraphics() => rebuildingGraphics;
-
 		private static void schedule()
 		{
 			if (scheduledFrame == Time.frameCount)
@@ -153,7 +150,6 @@ namespace UnityEngine.UI
 		[SerializeField] protected Material m_Material;
 		[SerializeField] private Color m_Color = Color.white;
 		[SerializeField] private bool m_RaycastTarget = true;
-		[SerializeField] private Vector4 m_RaycastPadding;
 
 		private CanvasRenderer canvasRendererValue;
 		private bool verticesDirty = true;
@@ -184,7 +180,6 @@ namespace UnityEngine.UI
 		}
 
 		public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
-		public Vector4 raycastPadding { get => m_RaycastPadding; set => m_RaycastPadding = value; }
 
 		public virtual Material material
 		{
@@ -442,12 +437,5 @@ namespace UnityEngine.UI
 
 	public abstract class MaskableGraphic : Graphic
 	{
-		[SerializeField] private bool m_Maskable = true;
-		public bool maskable { get => m_Maskable; set => m_Maskable = value; }
-		public bool isMaskingGraphic { get; set; }
-		public MaskableGraphic.CullStateChangedEvent onCullStateChanged { get; set; } = new CullStateChangedEvent();
-
-		[Serializable]
-		public class CullStateChangedEvent : Events.UnityEvent<bool> { }
 	}
 }

@@ -24,19 +24,13 @@ namespace UnityEngine.UI
 			Radial360 = 4
 		}
 
-		public enum OriginHorizontal { Left = 0, Right = 1 }
-		public enum OriginVertical { Bottom = 0, Top = 1 }
-
 		[SerializeField] private Sprite m_Sprite;
 		[SerializeField] private Type m_Type = Type.Simple;
-		[SerializeField] private bool m_PreserveAspect;
 		[SerializeField] private bool m_FillCenter = true;
 		[SerializeField] private FillMethod m_FillMethod = FillMethod.Radial360;
 		[Range(0, 1)] [SerializeField] private float m_FillAmount = 1f;
 		[SerializeField] private bool m_FillClockwise = true;
 		[SerializeField] private int m_FillOrigin;
-		[SerializeField] private float m_PixelsPerUnitMultiplier = 1f;
-		[SerializeField] private bool m_UseSpriteMesh;
 		private Sprite overrideSpriteValue;
 		private float alphaHitTestThreshold;
 
@@ -63,16 +57,9 @@ namespace UnityEngine.UI
 		}
 
 		public Type type { get => m_Type; set { if (m_Type != value) { m_Type = value; SetVerticesDirty(); } } }
-		public bool preserveAspect { get => m_PreserveAspect; set { if (m_PreserveAspect != value) { m_PreserveAspect = value; SetVerticesDirty(); } } }
 		public bool fillCenter { get => m_FillCenter; set { if (m_FillCenter != value) { m_FillCenter = value; SetVerticesDirty(); } } }
-		public FillMethod fillMethod { get => m_FillMethod; set { if (m_FillMethod != value) { m_FillMethod = value; SetVerticesDirty(); m_FillOrigin = 0; } } }
 		public float fillAmount { get => m_FillAmount; set { float v = Mathf.Clamp01(value); if (m_FillAmount != v) { m_FillAmount = v; SetVerticesDirty(); } } }
 		public bool fillClockwise { get => m_FillClockwise; set { if (m_FillClockwise != value) { m_FillClockwise = value; SetVerticesDirty(); } } }
-		public int fillOrigin { get => m_FillOrigin; set { if (m_FillOrigin != value) { m_FillOrigin = value; SetVerticesDirty(); } } }
-		public float pixelsPerUnitMultiplier { get => m_PixelsPerUnitMultiplier; set => m_PixelsPerUnitMultiplier = Mathf.Max(0.01f, value); }
-		public bool useSpriteMesh { get => m_UseSpriteMesh; set => m_UseSpriteMesh = value; }
-		public float alphaHitTestMinimumThreshold { get => alphaHitTestThreshold; set => alphaHitTestThreshold = value; }
-		public bool hasBorder => overrideSprite != null && overrideSprite.border.sqrMagnitude > 0f;
 		public float pixelsPerUnit => overrideSprite == null ? 1f : overrideSprite.pixelsPerUnit / 100f;
 
 		public override Texture mainTexture => overrideSprite != null ? overrideSprite.texture : null;
@@ -239,11 +226,8 @@ namespace UnityEngine.UI
 
 	public class Text : MaskableGraphic, ILayoutElement
 	{
-		[SerializeField] [TextArea(3, 10)] protected string m_Text = "";
+		[SerializeField] protected string m_Text = "";
 		[SerializeField] private int m_FontSize = 14;
-		[SerializeField] private TextAnchor m_Alignment = TextAnchor.UpperLeft;
-		[SerializeField] private bool m_RichText = true;
-		[SerializeField] private bool m_ResizeTextForBestFit;
 
 		public virtual string text
 		{
@@ -260,9 +244,6 @@ namespace UnityEngine.UI
 		}
 
 		public int fontSize { get => m_FontSize; set { m_FontSize = value; SetVerticesDirty(); SetLayoutDirty(); } }
-		public TextAnchor alignment { get => m_Alignment; set { m_Alignment = value; SetVerticesDirty(); } }
-		public bool supportRichText { get => m_RichText; set => m_RichText = value; }
-		public bool resizeTextForBestFit { get => m_ResizeTextForBestFit; set => m_ResizeTextForBestFit = value; }
 
 		protected override void OnPopulateMesh(VertexHelper vh) => vh.Clear();
 
@@ -281,27 +262,8 @@ namespace UnityEngine.UI
 	[RequireComponent(typeof(RectTransform))]
 	public class Mask : EventSystems.UIBehaviour, ICanvasRaycastFilter
 	{
-		[SerializeField] private bool m_ShowMaskGraphic = true;
-		public bool showMaskGraphic { get => m_ShowMaskGraphic; set => m_ShowMaskGraphic = value; }
 		public RectTransform rectTransform => transform as RectTransform;
 		public Graphic graphic => GetComponent<Graphic>();
-		public virtual bool MaskEnabled() => IsActive() && graphic != null;
-
-		public virtual bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera)
-		{
-			if (!isActiveAndEnabled)
-				return true;
-			return RectTransformUtility.RectangleContainsScreenPoint(rectTransform, sp, eventCamera);
-		}
-	}
-
-	[RequireComponent(typeof(RectTransform))]
-	public class RectMask2D : EventSystems.UIBehaviour, ICanvasRaycastFilter
-	{
-		[SerializeField] private Vector4 m_Padding;
-		public Vector4 padding { get => m_Padding; set => m_Padding = value; }
-		public RectTransform rectTransform => transform as RectTransform;
-		public Rect canvasRect => rectTransform.rect;
 
 		public virtual bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera)
 		{

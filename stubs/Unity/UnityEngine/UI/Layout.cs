@@ -1,4 +1,4 @@
-// Stand-in for Unity's uGUI auto layout: layout groups (horizontal, vertical, grid), LayoutElement, ContentSizeFitter,
+// Stand-in for Unity's uGUI auto layout: layout groups (horizontal, vertical, grid), ContentSizeFitter,
 // AspectRatioFitter and LayoutRebuilder. A rebuild places children simply: preferred sizes add up along the axis with
 // padding and spacing, childAlignment places what is left over, force-expand shares it out; nothing is cached.
 using System;
@@ -70,37 +70,6 @@ namespace UnityEngine.UI
 					value = v;
 			}
 			return value;
-		}
-	}
-
-	[RequireComponent(typeof(RectTransform))]
-	public class LayoutElement : UIBehaviour, ILayoutElement, ILayoutIgnorer
-	{
-		[SerializeField] private bool m_IgnoreLayout;
-		[SerializeField] private float m_MinWidth = -1f;
-		[SerializeField] private float m_MinHeight = -1f;
-		[SerializeField] private float m_PreferredWidth = -1f;
-		[SerializeField] private float m_PreferredHeight = -1f;
-		[SerializeField] private float m_FlexibleWidth = -1f;
-		[SerializeField] private float m_FlexibleHeight = -1f;
-		[SerializeField] private int m_LayoutPriority = 1;
-
-		public virtual bool ignoreLayout { get => m_IgnoreLayout; set { m_IgnoreLayout = value; set_Dirty(); } }
-		public virtual float minWidth { get => m_MinWidth; set { m_MinWidth = value; set_Dirty(); } }
-		public virtual float minHeight { get => m_MinHeight; set { m_MinHeight = value; set_Dirty(); } }
-		public virtual float preferredWidth { get => m_PreferredWidth; set { m_PreferredWidth = value; set_Dirty(); } }
-		public virtual float preferredHeight { get => m_PreferredHeight; set { m_PreferredHeight = value; set_Dirty(); } }
-		public virtual float flexibleWidth { get => m_FlexibleWidth; set { m_FlexibleWidth = value; set_Dirty(); } }
-		public virtual float flexibleHeight { get => m_FlexibleHeight; set { m_FlexibleHeight = value; set_Dirty(); } }
-		public virtual int layoutPriority { get => m_LayoutPriority; set { m_LayoutPriority = value; set_Dirty(); } }
-
-		public virtual void CalculateLayoutInputHorizontal() { }
-		public virtual void CalculateLayoutInputVertical() { }
-
-		private void set_Dirty()
-		{
-			if (IsActive())
-				LayoutRebuilder.MarkLayoutForRebuild(transform as RectTransform);
 		}
 	}
 
@@ -229,13 +198,6 @@ namespace UnityEngine.UI
 		[SerializeField] protected bool m_ReverseArrangement;
 
 		public float spacing { get => m_Spacing; set { m_Spacing = value; SetDirty(); } }
-		public bool childForceExpandWidth { get => m_ChildForceExpandWidth; set { m_ChildForceExpandWidth = value; SetDirty(); } }
-		public bool childForceExpandHeight { get => m_ChildForceExpandHeight; set { m_ChildForceExpandHeight = value; SetDirty(); } }
-		public bool childControlWidth { get => m_ChildControlWidth; set { m_ChildControlWidth = value; SetDirty(); } }
-		public bool childControlHeight { get => m_ChildControlHeight; set { m_ChildControlHeight = value; SetDirty(); } }
-		public bool childScaleWidth { get => m_ChildScaleWidth; set { m_ChildScaleWidth = value; SetDirty(); } }
-		public bool childScaleHeight { get => m_ChildScaleHeight; set { m_ChildScaleHeight = value; SetDirty(); } }
-		public bool reverseArrangement { get => m_ReverseArrangement; set { m_ReverseArrangement = value; SetDirty(); } }
 
 		protected abstract bool isVertical { get; }
 
@@ -356,19 +318,16 @@ namespace UnityEngine.UI
 		}
 	}
 
-	[AddComponentMenu("Layout/Horizontal Layout Group", 150)]
 	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
 	{
 		protected override bool isVertical => false;
 	}
 
-	[AddComponentMenu("Layout/Vertical Layout Group", 151)]
 	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
 	{
 		protected override bool isVertical => true;
 	}
 
-	[AddComponentMenu("Layout/Grid Layout Group", 152)]
 	public class GridLayoutGroup : LayoutGroup
 	{
 		public enum Corner { UpperLeft = 0, UpperRight = 1, LowerLeft = 2, LowerRight = 3 }
@@ -386,8 +345,6 @@ namespace UnityEngine.UI
 		public Axis startAxis { get => m_StartAxis; set { m_StartAxis = value; SetDirty(); } }
 		public Vector2 cellSize { get => m_CellSize; set { m_CellSize = value; SetDirty(); } }
 		public Vector2 spacing { get => m_Spacing; set { m_Spacing = value; SetDirty(); } }
-		public Constraint constraint { get => m_Constraint; set { m_Constraint = value; SetDirty(); } }
-		public int constraintCount { get => m_ConstraintCount; set { m_ConstraintCount = Mathf.Max(1, value); SetDirty(); } }
 
 		public override void CalculateLayoutInputVertical() { }
 
@@ -511,9 +468,6 @@ namespace UnityEngine.UI
 		[SerializeField] protected FitMode m_HorizontalFit = FitMode.Unconstrained;
 		[SerializeField] protected FitMode m_VerticalFit = FitMode.Unconstrained;
 
-		public FitMode horizontalFit { get => m_HorizontalFit; set { m_HorizontalFit = value; SetDirty(); } }
-		public FitMode verticalFit { get => m_VerticalFit; set { m_VerticalFit = value; SetDirty(); } }
-
 		public virtual void SetLayoutHorizontal() => handle_SelfFittingAlongAxis(0);
 		public virtual void SetLayoutVertical() => handle_SelfFittingAlongAxis(1);
 
@@ -555,7 +509,6 @@ namespace UnityEngine.UI
 		[SerializeField] private AspectMode m_AspectMode = AspectMode.None;
 		[SerializeField] private float m_AspectRatio = 1f;
 
-		public AspectMode aspectMode { get => m_AspectMode; set { m_AspectMode = value; Do_UpdateRect(); } }
 		public float aspectRatio { get => m_AspectRatio; set { m_AspectRatio = Mathf.Clamp(value, 0.001f, 1000f); Do_UpdateRect(); } }
 
 		public virtual void SetLayoutHorizontal() { }
@@ -645,62 +598,6 @@ namespace UnityEngine.UI
 				layoutRoot = parent;
 			}
 			CanvasUpdateRegistry.RegisterLayoutRebuild(layoutRoot);
-		}
-	}
-
-	[RequireComponent(typeof(Canvas))]
-	public class CanvasScaler : UIBehaviour
-	{
-		public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-		public enum ScreenMatchMode { MatchWidthOrHeight = 0, Expand = 1, Shrink = 2 }
-
-		[SerializeField] protected ScaleMode m_UiScaleMode = ScaleMode.ConstantPixelSize;
-		[SerializeField] protected float m_ScaleFactor = 1f;
-		[SerializeField] protected Vector2 m_ReferenceResolution = new Vector2(800, 600);
-		[SerializeField] protected ScreenMatchMode m_ScreenMatchMode = ScreenMatchMode.MatchWidthOrHeight;
-		[Range(0, 1)] [SerializeField] protected float m_MatchWidthOrHeight;
-		[SerializeField] protected float m_ReferencePixelsPerUnit = 100f;
-
-		public ScaleMode uiScaleMode { get => m_UiScaleMode; set { m_UiScaleMode = value; Do_Handle(); } }
-		public float scaleFactor { get => m_ScaleFactor; set { m_ScaleFactor = Mathf.Max(0.01f, value); Do_Handle(); } }
-		public Vector2 referenceResolution { get => m_ReferenceResolution; set { m_ReferenceResolution = value; Do_Handle(); } }
-		public ScreenMatchMode screenMatchMode { get => m_ScreenMatchMode; set { m_ScreenMatchMode = value; Do_Handle(); } }
-		public float matchWidthOrHeight { get => m_MatchWidthOrHeight; set { m_MatchWidthOrHeight = value; Do_Handle(); } }
-		public float referencePixelsPerUnit { get => m_ReferencePixelsPerUnit; set => m_ReferencePixelsPerUnit = value; }
-
-		protected override void OnEnable()
-		{
-			base.OnEnable();
-			Do_Handle();
-		}
-
-		protected virtual void Update() => Do_Handle();
-
-		/// <summary> Sets the canvas scale factor from the screen size as the scale mode says. </summary>
-		public void Do_Handle()
-		{
-			Canvas canvas = GetComponent<Canvas>();
-			if (canvas == null || !canvas.isRootCanvas || canvas.renderMode == RenderMode.WorldSpace)
-				return;
-			float factor = m_ScaleFactor;
-			if (m_UiScaleMode == ScaleMode.ScaleWithScreenSize && m_ReferenceResolution.x > 0f && m_ReferenceResolution.y > 0f)
-			{
-				float width = Screen.width / m_ReferenceResolution.x;
-				float height = Screen.height / m_ReferenceResolution.y;
-				switch (m_ScreenMatchMode)
-				{
-					case ScreenMatchMode.Expand: factor = Mathf.Min(width, height); break;
-					case ScreenMatchMode.Shrink: factor = Mathf.Max(width, height); break;
-					default:
-						factor = Mathf.Pow(2f, Mathf.Lerp(Mathf.Log(width, 2f), Mathf.Log(height, 2f), m_MatchWidthOrHeight));
-						break;
-				}
-			}
-			if (!Mathf.Approximately(canvas.scaleFactor, factor))
-				canvas.scaleFactor = factor;
-			else
-				canvas.Do_FitToScreen();
-			canvas.referencePixelsPerUnit = m_ReferencePixelsPerUnit;
 		}
 	}
 }

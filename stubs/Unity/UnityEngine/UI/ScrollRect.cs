@@ -18,13 +18,6 @@ namespace UnityEngine.UI
 			Clamped
 		}
 
-		public enum ScrollbarVisibility
-		{
-			Permanent,
-			AutoHide,
-			AutoHideAndExpandViewport
-		}
-
 		[Serializable]
 		public class ScrollRectEvent : UnityEvent<Vector2> { }
 
@@ -50,16 +43,9 @@ namespace UnityEngine.UI
 		public RectTransform content { get => m_Content; set => m_Content = value; }
 		public bool horizontal { get => m_Horizontal; set => m_Horizontal = value; }
 		public bool vertical { get => m_Vertical; set => m_Vertical = value; }
-		public MovementType movementType { get => m_MovementType; set => m_MovementType = value; }
-		public float elasticity { get => m_Elasticity; set => m_Elasticity = value; }
 		public bool inertia { get => m_Inertia; set => m_Inertia = value; }
-		public float decelerationRate { get => m_DecelerationRate; set => m_DecelerationRate = value; }
-		public float scrollSensitivity { get => m_ScrollSensitivity; set => m_ScrollSensitivity = value; }
 		public RectTransform viewport { get => m_Viewport; set => m_Viewport = value; }
-		public Scrollbar horizontalScrollbar { get => m_HorizontalScrollbar; set => m_HorizontalScrollbar = value; }
-		public Scrollbar verticalScrollbar { get => m_VerticalScrollbar; set => m_VerticalScrollbar = value; }
 		public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-		public Vector2 velocity { get => velocityValue; set => velocityValue = value; }
 
 		protected RectTransform viewRect => m_Viewport != null ? m_Viewport : transform as RectTransform;
 
@@ -194,8 +180,6 @@ namespace UnityEngine.UI
 			if (!m_Vertical) delta.y = 0f;
 			return delta;
 		}
-
-		public virtual void StopMovement() => velocityValue = Vector2.zero;
 
 		public virtual void OnScroll(PointerEventData data)
 		{

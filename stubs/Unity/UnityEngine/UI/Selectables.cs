@@ -92,9 +92,7 @@ namespace UnityEngine.UI
 		[NonSerialized] private bool hasSelection;
 
 		public Navigation navigation { get => m_Navigation; set => m_Navigation = value; }
-		public Transition transition { get => m_Transition; set { m_Transition = value; on_SetProperty(); } }
 		public ColorBlock colors { get => m_Colors; set { m_Colors = value; on_SetProperty(); } }
-		public Graphic targetGraphic { get => m_TargetGraphic; set { m_TargetGraphic = value; on_SetProperty(); } }
 		public Image image { get => m_TargetGraphic as Image; set => m_TargetGraphic = value; }
 
 		/// <summary> Called by the stand-in on a blank placeholder: as the editor's UI menu makes it, with an Image as its target graphic. </summary>
@@ -432,22 +430,6 @@ namespace UnityEngine.UI
 		public bool AnyTogglesOn() => m_Toggles.Find(t => t.isOn) != null;
 
 		public IEnumerable<Toggle> ActiveToggles() => m_Toggles.FindAll(t => t.isOn);
-
-		public Toggle GetFirstActiveToggle() => m_Toggles.Find(t => t.isOn);
-
-		public void SetAllTogglesOff(bool sendCallback = true)
-		{
-			bool oldAllowSwitchOff = m_AllowSwitchOff;
-			m_AllowSwitchOff = true;
-			foreach (Toggle toggle in m_Toggles.ToArray())
-			{
-				if (sendCallback)
-					toggle.isOn = false;
-				else
-					toggle.SetIsOnWithoutNotify(false);
-			}
-			m_AllowSwitchOff = oldAllowSwitchOff;
-		}
 	}
 
 	public class Slider : Selectable, IDragHandler, IInitializePotentialDragHandler
@@ -474,8 +456,6 @@ namespace UnityEngine.UI
 
 		private Vector2 offset = Vector2.zero;
 
-		public RectTransform fillRect { get => m_FillRect; set { m_FillRect = value; update_Visuals(); } }
-		public RectTransform handleRect { get => m_HandleRect; set { m_HandleRect = value; update_Visuals(); } }
 		public Direction direction { get => m_Direction; set { m_Direction = value; update_Visuals(); } }
 		public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
@@ -654,10 +634,8 @@ namespace UnityEngine.UI
 
 		private Vector2 offset = Vector2.zero;
 
-		public RectTransform handleRect { get => m_HandleRect; set { m_HandleRect = value; update_Visuals(); } }
 		public Direction direction { get => m_Direction; set { m_Direction = value; update_Visuals(); } }
 		public float size { get => m_Size; set { m_Size = Mathf.Clamp01(value); update_Visuals(); } }
-		public int numberOfSteps { get => m_NumberOfSteps; set { m_NumberOfSteps = value; Set(m_Value); update_Visuals(); } }
 		public ScrollEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
 		public float value

@@ -13,8 +13,6 @@ namespace UnityEngine
 		public Color32 color;
 		public Vector4 uv0;
 		public Vector4 uv1;
-		public Vector4 uv2;
-		public Vector4 uv3;
 
 		public static UIVertex simpleVert = new UIVertex
 		{
@@ -23,9 +21,7 @@ namespace UnityEngine
 			tangent = new Vector4(1f, 0f, 0f, -1f),
 			color = new Color32(255, 255, 255, 255),
 			uv0 = Vector4.zero,
-			uv1 = Vector4.zero,
-			uv2 = Vector4.zero,
-			uv3 = Vector4.zero
+			uv1 = Vector4.zero
 		};
 	}
 }
@@ -41,7 +37,6 @@ namespace UnityEngine.UI
 		public VertexHelper() { }
 
 		public int currentVertCount => vertices.Count;
-		public int currentIndexCount => indices.Count;
 
 		public void Clear()
 		{
@@ -69,31 +64,6 @@ namespace UnityEngine.UI
 			indices.Add(idx0);
 			indices.Add(idx1);
 			indices.Add(idx2);
-		}
-
-		public void AddUIVertexQuad(UIVertex[] verts)
-		{
-			int start = currentVertCount;
-			for (int i = 0; i < 4; i++)
-				AddVert(verts[i]);
-			AddTriangle(start, start + 1, start + 2);
-			AddTriangle(start + 2, start + 3, start);
-		}
-
-		public void AddUIVertexStream(List<UIVertex> verts, List<int> newIndices)
-		{
-			int start = currentVertCount;
-			vertices.AddRange(verts);
-			foreach (int index in newIndices)
-				indices.Add(start + index);
-		}
-
-		public void AddUIVertexTriangleStream(List<UIVertex> verts)
-		{
-			int start = currentVertCount;
-			vertices.AddRange(verts);
-			for (int i = 0; i < verts.Count; i++)
-				indices.Add(start + i);
 		}
 
 		/// <summary> One vertex per triangle corner. </summary>
@@ -143,23 +113,11 @@ namespace UnityEngine.UI
 	}
 
 	/// <summary> Finds the Graphics of its Canvas under a screen point: raycastTarget on, drawn, inside the rect, and not
-	/// filtered out by a Mask, RectMask2D or CanvasGroup (blocksRaycasts) above them; front-most first. </summary>
+	/// filtered out by a Mask or CanvasGroup (blocksRaycasts) above them; front-most first. </summary>
 	[RequireComponent(typeof(Canvas))]
 	public class GraphicRaycaster : BaseRaycaster
 	{
-		public enum BlockingObjects
-		{
-			None = 0,
-			TwoD = 1,
-			ThreeD = 2,
-			All = 3
-		}
-
 		[SerializeField] private bool m_IgnoreReversedGraphics = true;
-		[SerializeField] private BlockingObjects m_BlockingObjects = BlockingObjects.None;
-
-		public bool ignoreReversedGraphics { get => m_IgnoreReversedGraphics; set => m_IgnoreReversedGraphics = value; }
-		public BlockingObjects blockingObjects { get => m_BlockingObjects; set => m_BlockingObjects = value; }
 
 		private Canvas canvasValue;
 		private Canvas canvas => canvasValue != null ? canvasValue : (canvasValue = GetComponent<Canvas>());

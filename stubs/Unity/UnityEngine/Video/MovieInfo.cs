@@ -12,7 +12,6 @@ namespace UnityEngine.Video
 		public double length;
 		public ulong frameCount;
 		public float frameRate;
-		public ushort audioTracks;
 
 		/// <summary>The movie's facts, or null when the bytes are no playable MP4/MOV with a video track.</summary>
 		public static MovieInfo Read(byte[] data)
@@ -72,7 +71,7 @@ namespace UnityEngine.Video
 					}
 				}
 			}
-			if (handler == "soun") { info.audioTracks++; return false; }
+			if (handler == "soun") return false;
 			if (handler != "vide" || info.frameCount > 0) return false;
 			info.width = w;
 			info.height = h;

@@ -1,7 +1,7 @@
 // Stand-in for Unity: UnityEngine.Video.VideoPlayer. Nothing is decoded or shown: Prepare reads the movie's real header
 // (an MP4/MOV file from a local path, file:// URL or loopback http URL, or a VideoClip made from such a file) for its size,
-// length, frame count and frame rate, and playback then runs on the simulated unscaled clock, raising frameReady,
-// loopPointReached and seekCompleted as the time passes. Audio is not played: mute and volume are kept per track.
+// length, frame count and frame rate, and playback then runs on the simulated unscaled clock, raising frameReady and
+// loopPointReached as the time passes. Audio is not played: mute and volume are kept per track.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Networking;
@@ -24,7 +24,6 @@ namespace UnityEngine.Video
 		public event EventHandler prepareCompleted;
 		public event EventHandler started;
 		public event EventHandler loopPointReached;
-		public event EventHandler seekCompleted;
 		public event EventHandler frameDropped;
 		public event ErrorEventHandler errorReceived;
 		public event FrameReadyEventHandler frameReady;
@@ -38,7 +37,6 @@ namespace UnityEngine.Video
 		private double timeValue;
 		private long lastReadyFrame = -1;
 		private readonly Dictionary<ushort, bool> trackMute = new Dictionary<ushort, bool>();
-		private readonly Dictionary<ushort, float> trackVolume = new Dictionary<ushort, float>();
 		private readonly Dictionary<ushort, bool> trackEnabled = new Dictionary<ushort, bool>();
 		private readonly Dictionary<ushort, AudioSource> trackSource = new Dictionary<ushort, AudioSource>();
 		private string urlValue = "";
@@ -64,15 +62,11 @@ namespace UnityEngine.Video
 		public bool isPrepared => movie != null;
 		public bool isPlaying => playing;
 		public bool isPaused => movie != null && !playing;
-		public bool canStep => movie != null;
-		public bool canSetTime => movie != null;
-		public bool canSetPlaybackSpeed => true;
 		public uint width => movie?.width ?? 0;
 		public uint height => movie?.height ?? 0;
 		public float frameRate => movie?.frameRate ?? 0f;
 		public ulong frameCount => movie?.frameCount ?? 0;
 		public double length => movie?.length ?? 0.0;
-		public ushort audioTrackCount => movie?.audioTracks ?? 0;
 
 		public double time
 		{
@@ -94,12 +88,8 @@ namespace UnityEngine.Video
 
 		public void SetDirectAudioMute(ushort trackIndex, bool mute) => trackMute[trackIndex] = mute;
 		public bool GetDirectAudioMute(ushort trackIndex) => trackMute.TryGetValue(trackIndex, out bool m) && m;
-		public void SetDirectAudioVolume(ushort trackIndex, float volume) => trackVolume[trackIndex] = Mathf.Clamp01(volume);
-		public float GetDirectAudioVolume(ushort trackIndex) => trackVolume.TryGetValue(trackIndex, out float v) ? v : 1f;
 		public void EnableAudioTrack(ushort trackIndex, bool enabled) => trackEnabled[trackIndex] = enabled;
-		public bool IsAudioTrackEnabled(ushort trackIndex) => !trackEnabled.TryGetValue(trackIndex, out bool e) || e;
 		public void SetTargetAudioSource(ushort trackIndex, AudioSource source) => trackSource[trackIndex] = source;
-		public AudioSource GetTargetAudioSource(ushort trackIndex) => trackSource.TryGetValue(trackIndex, out AudioSource s) ? s : null;
 
 		#endregion
 
@@ -224,7 +214,6 @@ namespace UnityEngine.Video
 				seekPending = false;
 				lastReadyFrame = -1;
 				emitFrame();
-				seekCompleted?.Invoke(this);
 			}
 			if (!playing) return;
 			timeValue += Time.unscaledDeltaTime * playbackSpeed;
@@ -276,6 +265,5 @@ namespace UnityEngine.Video
 		public double frameRate => info?.frameRate ?? 0.0;
 		public uint width => info?.width ?? 0;
 		public uint height => info?.height ?? 0;
-		public ushort audioTrackCount => info?.audioTracks ?? 0;
 	}
 }

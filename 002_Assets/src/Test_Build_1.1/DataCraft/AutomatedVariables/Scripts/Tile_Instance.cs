@@ -61,7 +61,7 @@ namespace SELTAVEL
 
         public void Do_SetSeason(int season)
         {
-            renderer.material.SetColor("_Grass_Color", grassColors[season]);
+            renderer.material.SetColor("_Grass_Color", grassColors[Mathf.Clamp(season, 0, 3)]);
         }
         #endregion
 
