@@ -3,15 +3,20 @@ using System.Collections.Concurrent;
 using System.Linq;
 using System.Threading;
 using MiriNor;
+using TMPro;
 using UnityEngine;
 using SELTAVEL;
 using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 namespace Player
 {
 	/// <summary>The console's hand on the screen, since a console has no pointer: "buttons" lists the buttons shown,
-	/// "press N" (or "press name") presses one (the pointer events go to the button itself), "send object method [text]" sends
+	/// "press N" (or "press name") presses one (the pointer events go to the button itself), "hold", "type" and "set" work a
+	/// hold button, a text field and a slider or toggle; "objects" lists what takes touch in the world, "touch", "hold" and "drag"
+	/// put the mouse there through the main camera; "key" presses a key; "scene" loads a scene; "send object method [text]" sends
 	/// a message as the web page hosting the observer view does (its token, the selected node), "quit" quits.</summary>
 	public static class ConsoleInput
 	{
@@ -33,9 +38,15 @@ namespace Player
 		public static void Do_RunCommands()
 		{
 			while (lines.TryDequeue(out string line))
+				Do_Run(line);
+		}
+
+		/// <summary>Runs one typed command.</summary>
+		public static void Do_Run(string line)
+		{
 			{
 				string[] parts = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
-				if (parts.Length == 0) continue;
+				if (parts.Length == 0) return;
 				switch (parts[0])
 				{
 					case "buttons":
@@ -50,6 +61,49 @@ namespace Player
 						if (button == null) { Console.WriteLine("No such button; type 'buttons'"); break; }
 						Do_Press(button);
 						break;
+					case "objects":
+						TouchableEvents[] touchables = get_Touchables();
+						for (int i = 0; i < touchables.Length; i++)
+							if (parts.Length < 2 || get_Name(touchables[i]).Contains(parts[1], StringComparison.OrdinalIgnoreCase))
+								Console.WriteLine($"  {i}: {get_Name(touchables[i])} {get_Cell(touchables[i])}");
+						break;
+					case "touch":
+					case "hold":
+						string[] target = (parts.Length > 1 ? parts[1] : "").Split(' ', StringSplitOptions.RemoveEmptyEntries);
+						HoldButton holdButton = parts[0] == "hold" && target.Length > 0 ? get_Shown<HoldButton>(target[0]) : null;
+						int given = target.Length >= 2 && int.TryParse(target[0], out _) && int.TryParse(target[1], out _) ? 2 : 1;
+						float seconds = parts[0] == "touch" ? 0f : target.Length > given && float.TryParse(target[given], out float s) ? s : 1.5f;
+						if (holdButton != null) { Do_Hold(holdButton, seconds); break; }
+						if (!get_WorldPoint(target, out Vector2 point)) { Console.WriteLine("No such object or cell; type 'objects'"); break; }
+						Do_Touch(point, seconds);
+						break;
+					case "drag":
+						string[] cells = (parts.Length > 1 ? parts[1] : "").Split(' ', StringSplitOptions.RemoveEmptyEntries);
+						if (cells.Length != 4 || !get_WorldPoint(cells[..2], out Vector2 from) || !get_WorldPoint(cells[2..], out Vector2 to)) { Console.WriteLine("Usage: drag <x1> <z1> <x2> <z2>"); break; }
+						PointerHost.Do_Drag(from, to, 10);
+						break;
+					case "key":
+						if (parts.Length < 2 || !Enum.TryParse(parts[1], true, out Key key) || key == Key.None) { Console.WriteLine("Usage: key <name> (w, a, s, d, r, tab, pageup, ...)"); break; }
+						Keyboard.current[key].Do_SetPressed(true);
+						UnityHost.RunFrames(1);
+						Keyboard.current[key].Do_SetPressed(false);
+						UnityHost.RunFrames(1);
+						Console.WriteLine($"  camera at {Camera.main.transform.position}");
+						break;
+					case "type":
+						string[] typed = (parts.Length > 1 ? parts[1] : "").Split(' ', 2);
+						TMP_InputField field = get_Shown<TMP_InputField>(typed[0]);
+						if (field == null) { Console.WriteLine("No such text field"); break; }
+						Do_Type(field, typed.Length > 1 ? typed[1] : "");
+						break;
+					case "set":
+						string[] setting = (parts.Length > 1 ? parts[1] : "").Split(' ', 2);
+						if (setting.Length < 2 || !Do_Set(setting[0], setting[1])) Console.WriteLine("Usage: set <slider|toggle> <value> (0..1 for a slider, true/false for a toggle)");
+						break;
+					case "scene":
+						if (parts.Length < 2 || !int.TryParse(parts[1], out int scene)) { Console.WriteLine("Usage: scene <index>"); break; }
+						SceneManager.LoadScene(scene);
+						break;
 					case "send":
 						string[] message = (parts.Length > 1 ? parts[1] : "").Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
 						GameObject receiver = message.Length >= 2 ? GameObject.Find(message[0]) : null;
@@ -60,7 +114,8 @@ namespace Player
 						Application.Quit();
 						break;
 					default:
-						Console.WriteLine("Commands: buttons, press <number|name>, send <object> <method> [text], quit");
+						Console.WriteLine("Commands: buttons, press <number|name>, hold <button> <seconds>, type <field> <text>, set <slider|toggle> <value>, "
+							+ "objects [text], touch <object|x z>, hold <object|x z> [seconds], drag <x1> <z1> <x2> <z2>, key <name>, scene <index>, send <object> <method> [text], quit");
 						break;
 				}
 			}
@@ -73,6 +128,104 @@ namespace Player
 			ExecuteEvents.Execute(button.gameObject, pointer, ExecuteEvents.pointerDownHandler);
 			ExecuteEvents.Execute(button.gameObject, pointer, ExecuteEvents.pointerUpHandler);
 			ExecuteEvents.Execute(button.gameObject, pointer, ExecuteEvents.pointerClickHandler);
+		}
+
+		/// <summary>Holds the pointer down on a hold button for that long, then lets go.</summary>
+		public static void Do_Hold(MH_Button button, float seconds)
+		{
+			var pointer = new PointerEventData(EventSystem.current) { position = PointerHost.Get_ScreenPosition(button.gameObject) };
+			ExecuteEvents.Execute(button.gameObject, pointer, ExecuteEvents.pointerDownHandler);
+			UnityHost.RunFrames(Mathf.Max(1, Mathf.RoundToInt(seconds / UnityHost.FrameDeltaTime)));
+			ExecuteEvents.Execute(button.gameObject, pointer, ExecuteEvents.pointerUpHandler);
+			ExecuteEvents.Execute(button.gameObject, pointer, ExecuteEvents.pointerClickHandler);
+		}
+
+		/// <summary>Puts the mouse on a screen point, presses it (held that long) and lets go: the InputManager's raycast decides what is touched.</summary>
+		public static void Do_Touch(Vector2 point, float seconds = 0f)
+		{
+			PointerHost.Do_Press(point);
+			UnityHost.RunFrames(Mathf.RoundToInt(seconds / UnityHost.FrameDeltaTime));
+			PointerHost.Do_Release();
+		}
+
+		/// <summary>Clicks a text field, clears what it held and types the text, then Enter.</summary>
+		public static void Do_Type(TMP_InputField field, string text)
+		{
+			ExecuteEvents.Execute(field.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			field.Do_Type(new string('\b', field.text.Length) + text + "\n");
+		}
+
+		/// <summary>Sets a slider (a share 0..1 of its range, the pointer pressed on its rail) or a toggle.</summary>
+		public static bool Do_Set(string name, string value)
+		{
+			if (get_Shown<Toggle>(name) is Toggle toggle && bool.TryParse(value, out bool isOn))
+			{
+				if (toggle.isOn != isOn) ExecuteEvents.Execute(toggle.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+				return true;
+			}
+			if (!float.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float share)) return false;
+			if (get_Shown<Slider>(name) is Slider slider)
+			{
+				slider.value = Mathf.Lerp(slider.minValue, slider.maxValue, share);
+				return true;
+			}
+			if (!(get_Shown<MH_Slider>(name) is MH_Slider mhSlider)) return false;
+			var rail = (RectTransform)typeof(MH_Slider).GetField("railRectT", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(mhSlider);
+			Rect rect = rail.rect;
+			Mouse.current.Do_SetPosition(RectTransformUtility.WorldToScreenPoint(null, rail.TransformPoint(new Vector3(rect.xMin + share * rect.width, rect.center.y))));
+			Mouse.current.leftButton.Do_SetPressed(true);
+			UnityHost.RunFrames(1);
+			ExecuteEvents.Execute(mhSlider.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+			UnityHost.RunFrames(1);
+			Mouse.current.leftButton.Do_SetPressed(false);
+			UnityHost.RunFrames(1);
+			return true;
+		}
+
+		/// <summary>The screen point of a world object that takes touch (by name or number from "objects"), or of a grid cell "x z", through the main camera.</summary>
+		static bool get_WorldPoint(string[] target, out Vector2 point)
+		{
+			point = default;
+			if (target.Length >= 2 && int.TryParse(target[0], out int x) && int.TryParse(target[1], out int z) && Singleton<GridManager>.Instance != null)
+			{
+				point = Camera.main.WorldToScreenPoint(Singleton<GridManager>.Instance.Get_GridPositionToWorldPosition(new Vector2Int(x, z), true));
+				return true;
+			}
+			TouchableEvents[] touchables = get_Touchables();
+			string name = target.Length > 0 ? target[0] : "";
+			TouchableEvents touchable = int.TryParse(name, out int index) && index >= 0 && index < touchables.Length ? touchables[index]
+				: touchables.FirstOrDefault(t => get_Name(t).Equals(name, StringComparison.OrdinalIgnoreCase));
+			if (touchable == null) return false;
+			point = PointerHost.Get_ScreenPosition(touchable.gameObject);
+			return true;
+		}
+
+		/// <summary>The world's touchable parts that a ray can hit now.</summary>
+		static TouchableEvents[] get_Touchables()
+		{
+			return UnityEngine.Object.FindObjectsByType<TouchableEvents>(FindObjectsSortMode.None)
+				.Where(t => t.isActiveAndEnabled && t.GetComponent<Collider>() is Collider c && c.enabled && !(t.transform is RectTransform))
+				.OrderBy(t => get_Name(t)).ToArray();
+		}
+
+		/// <summary>The name of what a touchable part belongs to: the nearest object that listens to touch.</summary>
+		static string get_Name(TouchableEvents touchable)
+		{
+			Transform owner = touchable.transform;
+			while (owner.parent != null && !owner.GetComponents<MonoBehaviour>().Any(c => c is ITouchable)) owner = owner.parent;
+			return owner.name.Replace("(Clone)", "");
+		}
+
+		static string get_Cell(TouchableEvents touchable)
+		{
+			if (Singleton<GridManager>.Instance == null) return "";
+			Vector2Int cell = Singleton<GridManager>.Instance.Get_WorldPositionToGridPosition(touchable.GetComponent<Collider>().bounds.center);
+			return $"({cell.x}, {cell.y})";
+		}
+
+		static T get_Shown<T>(string name) where T : Component
+		{
+			return UnityEngine.Object.FindObjectsByType<T>(FindObjectsSortMode.None).LastOrDefault(c => c.gameObject.activeInHierarchy && c.name == name);
 		}
 
 		/// <summary>The shown button of that name (the newest when several are).</summary>

@@ -3,6 +3,7 @@ using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using SELTAVEL;
+using TouchableEvents = MiriNor.TouchableEvents;
 using UnityEngine;
 
 namespace Player
@@ -40,6 +41,9 @@ namespace Player
 		static T model<T>(string key) where T : CharacterModel
 		{
 			GameObject prefab = UnityHost.CreatePrefab(key, typeof(T));
+			TouchableEvents touchable = touch(prefab.transform, new Vector3(1, 2, 1));
+			Scenes.Set(prefab.GetComponent<T>(), "touchableEvents", touchable);
+			Scenes.Set(prefab.GetComponent<T>(), "colliderObject", touchable.GetComponent<ColliderObject>());
 			return Scenes.Set(prefab.GetComponent<T>(), "prefabKey", key);
 		}
 
@@ -104,13 +108,23 @@ namespace Player
 			return instance;
 		}
 
-		/// <summary>A grid object prefab with its movement (grid size) and building parts pointing at each other.</summary>
+		/// <summary>A grid object prefab with its movement (grid size), input and building parts pointing at each other; a tap lands on a
+		/// box over its cells, under the middle point so that it turns with it.</summary>
 		static GridObject gridObject(string name, Type type, Vector2Int size)
 		{
-			GameObject prefab = UnityHost.CreatePrefab(name, type, typeof(GridObjectMovement), typeof(GridBuilding));
+			GameObject prefab = UnityHost.CreatePrefab(name, type, typeof(GridObjectMovement), typeof(GridBuilding), typeof(GridObjectInput));
 			var instance = (GridObject)prefab.GetComponent(type);
 			GridObjectMovement movement = prefab.GetComponent<GridObjectMovement>();
 			GridBuilding gridBuilding = prefab.GetComponent<GridBuilding>();
+			GridObjectInput input = prefab.GetComponent<GridObjectInput>();
+			Transform middlePoint = child<Transform>(prefab, "middlePoint", new Vector3(size.x * 0.5f, 0, size.y * 0.5f));
+			TouchableEvents touchable = touch(middlePoint, new Vector3(size.x, 1, size.y));
+			Scenes.Set(input, "touchableEvents", new[] { touchable });
+			Scenes.Set(input, "middlePoint", middlePoint);
+			Scenes.Set(instance, "input", input);
+			Scenes.Set(instance, "touchableEvents", new[] { touchable });
+			Scenes.Set(instance, "colliderObjects", new[] { touchable.GetComponent<ColliderObject>() });
+			Scenes.Set(movement, "middlePoint", middlePoint);
 			Scenes.Set(movement, "size", size);
 			Scenes.Set(movement, "gridBuilding", gridBuilding);
 			Scenes.Set(gridBuilding, "gridObject", instance);
@@ -120,6 +134,19 @@ namespace Player
 
 		/// <summary>The overgrown grass patch the grass manager spreads over free tiles.</summary>
 		public static OvergrownGrass Grass() => (OvergrownGrass)gridObject("grass", typeof(OvergrownGrass), Vector2Int.one);
+
+		/// <summary>The part a tap lands on: a box collider standing on the parent's point, the TouchableEvents its ITouchable parts listen to,
+		/// and the ColliderObject that switches it off.</summary>
+		static TouchableEvents touch(Transform parent, Vector3 size)
+		{
+			var go = new GameObject("touch");
+			go.transform.SetParent(parent, false);
+			go.AddComponent<ColliderObject>();
+			BoxCollider box = go.AddComponent<BoxCollider>();
+			box.center = new Vector3(0, size.y * 0.5f, 0);
+			box.size = size;
+			return go.AddComponent<TouchableEvents>();
+		}
 
 		static T child<T>(GameObject parent, string name, Vector3 position) where T : Component
 		{
@@ -136,6 +163,9 @@ namespace Player
 			{
 				GameObject prefab = UnityHost.CreatePrefab("horse_" + variant, typeof(Instance_Horse));
 				var horse = prefab.GetComponent<Instance_Horse>();
+				TouchableEvents touchable = touch(prefab.transform, new Vector3(1, 2, 2));
+				Scenes.Set(horse, "touchableEvents", touchable);
+				Scenes.Set(horse, "colliderObject", touchable.GetComponent<ColliderObject>());
 				Scenes.Set(horse, "ridingGear", new[] { child<Transform>(prefab, "saddle", Vector3.up).gameObject });
 				return Scenes.Set(horse, "prefabKey", "horse_" + variant);
 			}).ToArray();

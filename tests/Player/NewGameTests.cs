@@ -27,6 +27,7 @@ namespace Tests.Player
 		{
 			this.backend = backend;
 			UnityHost.Reset();
+			PlayedGame.NewProcess();
 		}
 
 		public void Dispose() => UnityHost.Reset();

@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using MiriNor;
+using SELTAVEL;
+using UnityEngine;
+using ConsoleInput = Player.ConsoleInput;
+using PlayerProgram = Player.Program;
+using PlayerSettings = Player.PlayerSettings;
+
+namespace Tests.Player
+{
+	/// <summary>The Player started as a player starts it: the menu, a device login approved on the sign-in stand-in, a new game from the
+	/// template and the first day begun. Commands then go through the console as typed.</summary>
+	internal static class PlayedGame
+	{
+		public static string Start(string backendUrl, string username = "lotte", string password = "paard123", string data = null)
+		{
+			NewProcess();
+			data ??= Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
+			PlayerProgram.Start(new PlayerSettings { Backend = backendUrl, Data = data });
+			Require(UnityHost.RunUntil(() => Shown<Window_Menu_Login_Choose>() != null, 20000), "the login window");
+			UnityHost.RunFrames(60);
+			Type("press defaultButton");
+			Require(UnityHost.RunUntil(() => Shown<Window_Menu_Login_DeviceFlow>() != null, 20000), "the device login");
+			Approve(backendUrl, username, password);
+			Require(UnityHost.RunUntil(() => Shown<Window_MainMenu_SaveGames>() != null, 20000), "the save games");
+			UnityHost.RunFrames(120);
+			Type("press loadButton");
+			Require(UnityHost.RunUntil(() => UnityEngine.Object.FindAnyObjectByType<GameManager>() != null, 2000), "the game scene");
+			UnityHost.RunFrames(120);
+			Type("press continueButton");
+			Require(UnityHost.RunUntil(() => InputManager.Instance.Get_CurrentInputPhase() != InputManager.InputPhase.DISABLED, 1200), "the start of the day");
+			return data;
+		}
+
+		/// <summary>The game's static state as a new run of the program has it (the tests share one process): nobody logged in.</summary>
+		public static void NewProcess() => SessionManager.Do_LogOut();
+
+		/// <summary>Approves the device code the console printed last, as a user does on the sign-in page.</summary>
+		public static void Approve(string backendUrl, string username, string password, string action = "approve")
+		{
+			string code = UnityHost.Log.Select(l => l.message).Last(m => m.Length == 9 && m[4] == '-');
+			using var http = new HttpClient();
+			http.PostAsync(backendUrl + "/realms/telrevia/device", new FormUrlEncodedContent(new Dictionary<string, string>
+			{ ["user_code"] = code, ["username"] = username, ["password"] = password, ["action"] = action })).GetAwaiter().GetResult();
+		}
+
+		public static void Type(string line) => ConsoleInput.Do_Run(line);
+
+		public static T Shown<T>() where T : UnityEngine.Behaviour => UnityEngine.Object.FindObjectsByType<T>(FindObjectsSortMode.None).LastOrDefault(c => c.isActiveAndEnabled);
+
+		static void Require(bool done, string what)
+		{
+			if (!done) throw new InvalidOperationException("The Player did not reach " + what + ":\n" + string.Join("\n", UnityHost.Log.TakeLast(30).Select(l => l.type + " " + l.message)));
+		}
+	}
+}
