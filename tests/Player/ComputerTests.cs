@@ -1,0 +1,53 @@
+using System;
+using System.Linq;
+using SELTAVEL;
+using Tests.Support;
+using TMPro;
+using UnityEngine;
+using Xunit;
+using static Tests.Player.PlayedGame;
+
+namespace Tests.Player
+{
+	/// <summary>The house's computer and its programs, as a player opens them.</summary>
+	public class ComputerTests : IClassFixture<BackendFixture>, IDisposable
+	{
+		private readonly BackendFixture backend;
+
+		public ComputerTests(BackendFixture backend)
+		{
+			this.backend = backend;
+			UnityHost.Reset();
+		}
+
+		public void Dispose() => UnityHost.Reset();
+
+		static string Text(Component screen, string name) => screen.GetComponentsInChildren<TextMeshProUGUI>(true).First(t => t.name == name).text;
+
+		[Fact]
+		public void Computer_OpensFromTheHouse_SwitchesProgramsAndCloses()
+		{
+			Start(backend.Url);
+
+			Type("touch computer");
+			UnityHost.RunFrames(30);
+			Assert.NotNull(Shown<Window_Computer>());
+			Type("press startButton");
+			UnityHost.RunFrames(30);
+			Type("press openInfo");                                  // the start menu's icon
+			UnityHost.RunFrames(30);
+			Computer_Info info = Shown<Computer_Info>();
+			Assert.Equal("1", Text(info, "stableBuildingsText"));   // the template's small stable
+			Type("press openTest");
+			UnityHost.RunFrames(30);
+			Assert.NotNull(Shown<Computer_Test>());
+			Type("press closeInfo");
+			UnityHost.RunFrames(30);
+			Assert.Null(Shown<Computer_Info>());
+
+			Type("press screenPowerButton");
+			UnityHost.RunFrames(60);
+			Assert.Null(Shown<Window_Computer>());
+		}
+	}
+}
