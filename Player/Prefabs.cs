@@ -3,6 +3,7 @@ using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using SELTAVEL;
+using SELTAVEL.PortfolioApp;
 using TouchableEvents = MiriNor.TouchableEvents;
 using Touchable = MiriNor.Touchable;
 using MH_Button = MiriNor.MH_Button;
@@ -186,8 +187,8 @@ namespace Player
 		/// <summary>The computer's desktop: the start menu (its button shows and hides it) with an icon per program, and a screen per program with its close button.</summary>
 		static void computerScreens(Window_Computer computer)
 		{
-			Computer_Start start = child<Computer_Start>(computer.gameObject, "start", Vector3.zero);
-			UnityEventTools.AddPersistentListener(child<MH_Button>(computer.gameObject, "startButton", Vector3.zero).onInteracted, start.Do_ToggleShow);
+			Computer_Start start = uiChild<Computer_Start>(computer.gameObject, "start");
+			UnityEventTools.AddPersistentListener(uiChild<MH_Button>(computer.gameObject, "startButton").onInteracted, start.Do_ToggleShow);
 			Scenes.Set(computer, "start", start);
 			var programs = new (Type type, ComputerProgram program)[] { (typeof(Computer_SocialMedia), ComputerProgram.SocialMedia), (typeof(Computer_Info), ComputerProgram.Info),
 				(typeof(Computer_Employees), ComputerProgram.Employees), (typeof(Computer_Financials), ComputerProgram.Financials), (typeof(Computer_Bank), ComputerProgram.Bank),
@@ -197,12 +198,27 @@ namespace Player
 			Scenes.Set(computer, "computerPrograms", programs.Select(p =>
 			{
 				string name = p.type == typeof(Computer_Screen) ? p.program.ToString() : p.type.Name.Replace("Computer_", "");
-				var screen = (Computer_Screen)child<RectTransform>(computer.gameObject, name, Vector3.zero).gameObject.AddComponent(p.type);
+				var screen = (Computer_Screen)uiChild<RectTransform>(computer.gameObject, name).gameObject.AddComponent(p.type);
 				Scenes.Do_AddLayouts(screen);
 				Scenes.Set(screen, "program", p.program);
-				Scenes.Set(screen, "openButtons", new[] { child<MH_Button>(start.gameObject, "open" + name, Vector3.zero) });
-				return Scenes.Set(screen, "closeButtons", new[] { child<MH_Button>(screen.gameObject, "close" + name, Vector3.zero) });
+				if (screen is Computer_Portfolio)
+				{
+					LessonsOverviewController overview = uiChild<LessonsOverviewController>(screen.gameObject, "lessonsOverview");
+					Scenes.Set(overview, "selectionView", uiChild<LessonSelectionView>(overview.gameObject, "selectionView"));
+					Scenes.Set(overview, "detailView", uiChild<LessonDetailView>(overview.gameObject, "detailView"));
+					Scenes.Set(screen, "lessonsOverviewController", overview);
+				}
+				Scenes.Set(screen, "openButtons", new[] { uiChild<MH_Button>(start.gameObject, "open" + name) });
+				return Scenes.Set(screen, "closeButtons", new[] { uiChild<MH_Button>(screen.gameObject, "close" + name) });
 			}).ToArray());
+		}
+
+		/// <summary>A UI part of a window prefab (a RectTransform, so that what its fields hold is UI too).</summary>
+		static T uiChild<T>(GameObject parent, string name) where T : Component
+		{
+			var go = new GameObject(name, typeof(RectTransform));
+			go.transform.SetParent(parent.transform, false);
+			return go.GetComponent<T>() ?? go.AddComponent<T>();
 		}
 
 		/// <summary>One prefab per window class, its prefabKey its class name.</summary>

@@ -49,5 +49,24 @@ namespace Tests.Player
 			UnityHost.RunFrames(60);
 			Assert.Null(Shown<Window_Computer>());
 		}
+	
+
+		[Fact]
+		public void Portfolio_ShowsTheGroupsRouteWithItsPeriodsAndLessons()
+		{
+			Start(backend.Url);
+
+			Type("touch computer");
+			UnityHost.RunFrames(30);
+			Type("press startButton");
+			UnityHost.RunFrames(30);
+			Type("press openPortfolio");
+			Assert.True(UnityHost.RunUntil(() => UnityEngine.Object.FindObjectsByType<SELTAVEL.PortfolioApp.LessonCardView>(FindObjectsSortMode.None).Length > 0, 600));
+
+			var columns = UnityEngine.Object.FindObjectsByType<SELTAVEL.PortfolioApp.PeriodeColumnView>(FindObjectsSortMode.None);
+			Assert.Equal(new[] { "Periode 1", "Periode 2" }, columns.Select(c => Text(c, "labelText1")).OrderBy(t => t));
+			Assert.Equal(new[] { "Een paard verzorgen", "Stalbeheer", "Voer en water" },
+				columns.SelectMany(c => c.Cards).Select(card => Text(card, "titleText")).OrderBy(t => t));
+		}
 	}
 }
