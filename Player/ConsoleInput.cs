@@ -50,13 +50,13 @@ namespace Player
 				switch (parts[0])
 				{
 					case "buttons":
-						MH_Button[] shown = get_Buttons();
+						MH_InteractableUI[] shown = get_Buttons();
 						for (int i = 0; i < shown.Length; i++) Console.WriteLine($"  {i}: {get_Path(shown[i].transform)}");
 						break;
 					case "press":
-						MH_Button[] buttons = get_Buttons();
+						MH_InteractableUI[] buttons = get_Buttons();
 						string which = parts.Length > 1 ? parts[1] : "";
-						MH_Button button = int.TryParse(which, out int index) && index >= 0 && index < buttons.Length ? buttons[index]
+						MH_InteractableUI button = int.TryParse(which, out int index) && index >= 0 && index < buttons.Length ? buttons[index]
 							: buttons.FirstOrDefault(b => b.name == which);
 						if (button == null) { Console.WriteLine("No such button; type 'buttons'"); break; }
 						Do_Press(button);
@@ -122,7 +122,7 @@ namespace Player
 		}
 
 		/// <summary>Presses and releases the pointer on a button: the scenes' UI has no layout here, so the events go to the button itself.</summary>
-		public static void Do_Press(MH_Button button)
+		public static void Do_Press(MH_InteractableUI button)
 		{
 			var pointer = new PointerEventData(EventSystem.current) { position = PointerHost.Get_ScreenPosition(button.gameObject) };
 			ExecuteEvents.Execute(button.gameObject, pointer, ExecuteEvents.pointerDownHandler);
@@ -229,11 +229,11 @@ namespace Player
 		}
 
 		/// <summary>The shown button of that name (the newest when several are).</summary>
-		public static MH_Button Get_Button(string name) => get_Buttons().LastOrDefault(b => b.name == name);
+		public static MH_InteractableUI Get_Button(string name) => get_Buttons().LastOrDefault(b => b.name == name);
 
-		static MH_Button[] get_Buttons()
+		static MH_InteractableUI[] get_Buttons()
 		{
-			return UnityEngine.Object.FindObjectsByType<MH_Button>(FindObjectsSortMode.None)
+			return UnityEngine.Object.FindObjectsByType<MH_InteractableUI>(FindObjectsSortMode.None)
 				.Where(b => b.isActiveAndEnabled).OrderBy(b => get_Path(b.transform)).ToArray();
 		}
 

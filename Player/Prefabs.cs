@@ -7,6 +7,7 @@ using SELTAVEL.PortfolioApp;
 using TouchableEvents = MiriNor.TouchableEvents;
 using Touchable = MiriNor.Touchable;
 using MH_Button = MiriNor.MH_Button;
+using MH_ButtonColored = MiriNor.MH_ButtonColored;
 using UnityEditor.Events;
 using UnityEngine;
 
@@ -207,6 +208,16 @@ namespace Player
 					Scenes.Set(overview, "selectionView", uiChild<LessonSelectionView>(overview.gameObject, "selectionView"));
 					Scenes.Set(overview, "detailView", uiChild<LessonDetailView>(overview.gameObject, "detailView"));
 					Scenes.Set(screen, "lessonsOverviewController", overview);
+				}
+				if (screen is Computer_CameraRoll)
+				{
+					CameraRollController roll = uiChild<CameraRollController>(screen.gameObject, "cameraRoll");
+					CameraRollView view = Scenes.Set(uiChild<CameraRollView>(roll.gameObject, "view"), "photoEntryPrefab",
+						UnityHost.CreatePrefab("photoEntry", typeof(RectTransform), typeof(PhotoEntry), typeof(MH_ButtonColored)).GetComponent<PhotoEntry>());
+					CameraRollEditPopupView popup = uiChild<CameraRollEditPopupView>(roll.gameObject, "editPopupView");
+					Scenes.Set(roll, "view", view);
+					Scenes.Set(roll, "editPopupView", Scenes.Set(popup, "popup", popup.gameObject));
+					Scenes.Set(roll, "closePopupButton", uiChild<MH_Button>(roll.gameObject, "closePopupButton"));
 				}
 				Scenes.Set(screen, "openButtons", new[] { uiChild<MH_Button>(start.gameObject, "open" + name) });
 				return Scenes.Set(screen, "closeButtons", new[] { uiChild<MH_Button>(screen.gameObject, "close" + name) });

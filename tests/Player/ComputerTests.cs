@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using SELTAVEL;
+using Backend;
 using Tests.Support;
 using TMPro;
 using UnityEngine;
@@ -67,6 +68,37 @@ namespace Tests.Player
 			Assert.Equal(new[] { "Periode 1", "Periode 2" }, columns.Select(c => Text(c, "labelText1")).OrderBy(t => t));
 			Assert.Equal(new[] { "Een paard verzorgen", "Stalbeheer", "Voer en water" },
 				columns.SelectMany(c => c.Cards).Select(card => Text(card, "titleText")).OrderBy(t => t));
+		}
+	
+
+		[Fact]
+		public void CameraRoll_TakesAPhoto_UploadsItWithItsName_AndDeletesIt()
+		{
+			Start(backend.Url);
+			DataCraftStore store = DataCraftServer.StoreOf(backend.Url);
+			int Photos() { lock (store) return store.Nodes.Count(n => n.NodeDefinitionName == "Screenshot"); }
+
+			foreach (string command in new[] { "touch computer", "press startButton", "press openCameraRoll", "press openCameraButtonPrefab(Clone)", "press takeScreenshotButton", "press acceptButton" })
+			{
+				Type(command);
+				UnityHost.RunFrames(30);
+			}
+			Assert.NotNull(Shown<Computer_CameraRoll>());                                   // back on the roll, with the edit popup
+			Type("type nameInputField Mijn stal");
+			Type("type descriptionInputField De stal in de ochtend");
+			Type("press saveButton");
+			Assert.True(UnityHost.RunUntil(() => Photos() == 1 && Shown<PhotoEntry>() != null, 600));
+			lock (store)
+			{
+				DcNode photo = store.Nodes.Single(n => n.NodeDefinitionName == "Screenshot");
+				Assert.Equal("Mijn stal", photo.FieldsOf("Name").Single().Value);
+				Assert.NotNull(store.FileOf(photo.FieldsOf("File").Single().Value));
+			}
+
+			Type("press photoEntry(Clone)");                                               // the photo's edit popup, then delete
+			UnityHost.RunFrames(30);
+			Type("press deleteButton");
+			Assert.True(UnityHost.RunUntil(() => Photos() == 0, 600));
 		}
 	}
 }
