@@ -191,6 +191,7 @@ namespace Player
 			Computer_Start start = uiChild<Computer_Start>(computer.gameObject, "start");
 			UnityEventTools.AddPersistentListener(uiChild<MH_Button>(computer.gameObject, "startButton").onInteracted, start.Do_ToggleShow);
 			Scenes.Set(computer, "start", start);
+			uiChild<Computer_Clock>(computer.gameObject, "clock");
 			var programs = new (Type type, ComputerProgram program)[] { (typeof(Computer_SocialMedia), ComputerProgram.SocialMedia), (typeof(Computer_Info), ComputerProgram.Info),
 				(typeof(Computer_Employees), ComputerProgram.Employees), (typeof(Computer_Financials), ComputerProgram.Financials), (typeof(Computer_Bank), ComputerProgram.Bank),
 				(typeof(Computer_Screen), ComputerProgram.Certificates), (typeof(Computer_Deliveries), ComputerProgram.Deliveries), (typeof(Computer_Customers), ComputerProgram.Customers),
@@ -208,6 +209,12 @@ namespace Player
 					Scenes.Set(overview, "selectionView", uiChild<LessonSelectionView>(overview.gameObject, "selectionView"));
 					Scenes.Set(overview, "detailView", uiChild<LessonDetailView>(overview.gameObject, "detailView"));
 					Scenes.Set(screen, "lessonsOverviewController", overview);
+				}
+				if (screen is Computer_Browser)
+				{
+					Window_ViewToggler tabs = uiChild<Window_ViewToggler>(screen.gameObject, "viewToggler");
+					Scenes.Set(tabs, "buttons", Enumerable.Range(0, 6).Select(i => uiChild<MH_Button>(tabs.gameObject, "tab_" + i)).ToArray());
+					Scenes.Set(screen, "viewToggler", Scenes.Set(tabs, "viewObjects", Enumerable.Range(0, 6).Select(i => uiChild<RectTransform>(tabs.gameObject, "page_" + i).gameObject).ToArray()));
 				}
 				if (screen is Computer_CameraRoll)
 				{

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using SELTAVEL;
 using Backend;
+using MiriNor;
 using Tests.Support;
 using TMPro;
 using UnityEngine;
@@ -49,6 +50,9 @@ namespace Tests.Player
 			Type("press screenPowerButton");
 			UnityHost.RunFrames(60);
 			Assert.Null(Shown<Window_Computer>());
+			Type("press tabletButton");                              // the HUD's tablet opens it too
+			UnityHost.RunFrames(30);
+			Assert.NotNull(Shown<Window_Computer>());
 		}
 	
 
@@ -99,6 +103,31 @@ namespace Tests.Player
 			UnityHost.RunFrames(30);
 			Type("press deleteButton");
 			Assert.True(UnityHost.RunUntil(() => Photos() == 0, 600));
+		}
+	
+
+		[Fact]
+		public void SmallPrograms_ClockBrowserTabsAndCertificates()
+		{
+			Start(backend.Url);
+
+			Type("touch computer");
+			UnityHost.RunFrames(30);
+			Computer_Clock clock = Shown<Computer_Clock>();
+			UnityHost.RunFrames(60);
+			Assert.Equal(Singleton<TimeManager>.Instance.CurrentTime.Hour.ToString("00"), Text(clock, "timeHourText"));
+			Assert.Equal(Singleton<TimeManager>.Instance.CurrentTime.Minute.ToString("00"), Text(clock, "timeMinuteText"));
+
+			Type("press startButton");
+			UnityHost.RunFrames(30);
+			Type("press openBrowser");
+			UnityHost.RunFrames(30);
+			Type("press tab_2");
+			UnityHost.RunFrames(10);
+			Assert.EndsWith("pinchirp.com", Text(Shown<Computer_Browser>(), "urlText"));
+			Type("press openCertificates");
+			UnityHost.RunFrames(30);
+			Assert.Contains(UnityEngine.Object.FindObjectsByType<Computer_Screen>(FindObjectsSortMode.None), c => c.Program == ComputerProgram.Certificates && c.isActiveAndEnabled);
 		}
 	}
 }
