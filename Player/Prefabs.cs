@@ -231,6 +231,16 @@ namespace Player
 			}).ToArray());
 		}
 
+		/// <summary>The buttons a part's fields hold by their base class (MH_Interactable): an MH_Button named after the field, as the prefab held it.</summary>
+		static T buttons<T>(T part) where T : Component
+		{
+			for (Type t = part.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+					if (f.FieldType == typeof(MiriNor.MH_Interactable) && f.GetValue(part) as UnityEngine.Object == null)
+						f.SetValue(part, uiChild<MH_Button>(part.gameObject, f.Name));
+			return part;
+		}
+
 		/// <summary>A UI part of a window prefab (a RectTransform, so that what its fields hold is UI too).</summary>
 		static T uiChild<T>(GameObject parent, string name) where T : Component
 		{
@@ -253,6 +263,9 @@ namespace Player
 			var window = (Window)UnityHost.CreatePrefab(type.Name, typeof(RectTransform), type).GetComponent(type);
 			Scenes.Do_AddLayouts(window);
 			if (window is Window_Computer computer) computerScreens(computer);
+			if (window is Window_BugReportViewer viewer)
+				Scenes.Set(viewer, "listingPrefab", buttons(UnityHost.CreatePrefab("listing", typeof(RectTransform), typeof(Window_BugReportViewer_Listing)).GetComponent<Window_BugReportViewer_Listing>()));
+			buttons(window);
 			return Scenes.Set(window, "prefabKey", type.Name);
 		}
 	}

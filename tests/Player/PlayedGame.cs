@@ -18,6 +18,18 @@ namespace Tests.Player
 	{
 		public static string Start(string backendUrl, string username = "lotte", string password = "paard123", string data = null)
 		{
+			data = LogIn(backendUrl, username, password, data);
+			Type("press loadButton");
+			Require(UnityHost.RunUntil(() => UnityEngine.Object.FindAnyObjectByType<GameManager>() != null, 2000), "the game scene");
+			UnityHost.RunFrames(120);
+			Type("press continueButton");
+			Require(UnityHost.RunUntil(() => InputManager.Instance.Get_CurrentInputPhase() != InputManager.InputPhase.DISABLED, 1200), "the start of the day");
+			return data;
+		}
+
+		/// <summary>A new run of the Player up to the save games window, logged in through the device flow.</summary>
+		public static string LogIn(string backendUrl, string username, string password, string data = null)
+		{
 			NewProcess();
 			data ??= Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
 			PlayerProgram.Start(new PlayerSettings { Backend = backendUrl, Data = data });
@@ -28,11 +40,6 @@ namespace Tests.Player
 			Approve(backendUrl, username, password);
 			Require(UnityHost.RunUntil(() => Shown<Window_MainMenu_SaveGames>() != null, 20000), "the save games");
 			UnityHost.RunFrames(120);
-			Type("press loadButton");
-			Require(UnityHost.RunUntil(() => UnityEngine.Object.FindAnyObjectByType<GameManager>() != null, 2000), "the game scene");
-			UnityHost.RunFrames(120);
-			Type("press continueButton");
-			Require(UnityHost.RunUntil(() => InputManager.Instance.Get_CurrentInputPhase() != InputManager.InputPhase.DISABLED, 1200), "the start of the day");
 			return data;
 		}
 

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Text;
 using Backend;
+using MiriNor;
 using SELTAVEL;
 using Tests.Support;
 using UnityEngine;
@@ -23,26 +24,46 @@ namespace Tests.Player
 
 		public void Dispose() => UnityHost.Reset();
 
-		[Fact]
-		public void BugReporter_FromTheOptions_UploadsTheReportWithTheSave()
+		static void ReportABug()
 		{
-			Start(backend.Url);
-
 			foreach (string command in new[] { "press optionsButton", "press bugReportButton", "type inputField Het hek gaat niet open", "press submitButton" })
 			{
 				Type(command);
 				UnityHost.RunFrames(30);
 			}
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_Popup>() != null, 600));   // the thanks
+		}
+
+		[Fact]
+		public void BugReporter_FromTheOptions_UploadsTheReportWithTheSave()
+		{
+			Start(backend.Url);
+
+			ReportABug();
 
 			DataCraftStore store = DataCraftServer.StoreOf(backend.Url);
-			Assert.True(UnityHost.RunUntil(() => Shown<Window_Popup>() != null, 600));   // the thanks
 			lock (store)
 			{
-				DcNode report = store.Nodes.Single(n => n.NodeDefinitionName == "BugReport");
+				DcNode report = store.Nodes.Last(n => n.NodeDefinitionName == "BugReport");
 				Assert.Equal("Het hek gaat niet open", report.FieldsOf("Report").Single().Value);
 				SaveFile save = JsonUtility.FromJson<SaveFile>(Encoding.UTF8.GetString(store.DataOf(store.FileOf(report.FieldsOf("Save").Single().Value))));
 				Assert.Equal(5, save.Get_AllSaveData("building").Count());
 			}
+		}
+	
+
+		[Fact]
+		public void BugReportViewer_ListsTheReports_AndRunsTheReportedSave()
+		{
+			Start(backend.Url);
+			ReportABug();
+
+			LogIn(backend.Url, "beheer", "zadel");                                 // the GlobalAdmin, a new run
+			Type("scene 3");
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_BugReportViewer_Listing>() != null, 600));
+			Type("press openSaveFileButton");
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_BugReportViewer>() == null && Singleton<BuildingManager>.Instance.Get_Instances().Count() == 5, 600));
+			Assert.Equal(new[] { "house", "shed_0", "board", "mailbox", "stable_small_0" }, Singleton<BuildingManager>.Instance.Get_Instances().Select(b => b.TypeID));
 		}
 	}
 }
