@@ -3,7 +3,12 @@ using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using SELTAVEL;
+using SELTAVEL.PortfolioApp;
 using TouchableEvents = MiriNor.TouchableEvents;
+using Touchable = MiriNor.Touchable;
+using MH_Button = MiriNor.MH_Button;
+using MH_ButtonColored = MiriNor.MH_ButtonColored;
+using UnityEditor.Events;
 using UnityEngine;
 
 namespace Player
@@ -79,7 +84,11 @@ namespace Player
 			var instance = (Instance_Building)gridObject(id, type, entry.size);
 			GameObject prefab = instance.gameObject;
 			if (instance is Instance_House house)
-				Scenes.Set(house, "computer", Scenes.Set(child<ComputerInstance>(prefab, "computer", Vector3.zero), "building", house));
+			{
+				ComputerInstance computer = child<ComputerInstance>(prefab, "computer", new Vector3(entry.size.x * 0.25f, 1, entry.size.y * 0.5f));
+				Scenes.Set(touch(computer.transform, new Vector3(1, 0.5f, 1)), "listeningFor", new Touchable[] { computer });
+				Scenes.Set(house, "computer", Scenes.Set(computer, "building", house));
+			}
 			Scenes.Set(instance, "prefabKey", id);
 			if (instance is Instance_Stable stable)
 				Scenes.Set(stable, "horseAreas", Enumerable.Range(0, (id.StartsWith("stable_big") ? 8 : 4) + 2 * entry.stage).Select(i =>
@@ -176,6 +185,70 @@ namespace Player
 
 		public static Sprite Sprite() => UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
 
+		/// <summary>The computer's desktop: the start menu (its button shows and hides it) with an icon per program, and a screen per program with its close button.</summary>
+		static void computerScreens(Window_Computer computer)
+		{
+			Computer_Start start = uiChild<Computer_Start>(computer.gameObject, "start");
+			UnityEventTools.AddPersistentListener(uiChild<MH_Button>(computer.gameObject, "startButton").onInteracted, start.Do_ToggleShow);
+			Scenes.Set(computer, "start", start);
+			uiChild<Computer_Clock>(computer.gameObject, "clock");
+			var programs = new (Type type, ComputerProgram program)[] { (typeof(Computer_SocialMedia), ComputerProgram.SocialMedia), (typeof(Computer_Info), ComputerProgram.Info),
+				(typeof(Computer_Employees), ComputerProgram.Employees), (typeof(Computer_Financials), ComputerProgram.Financials), (typeof(Computer_Bank), ComputerProgram.Bank),
+				(typeof(Computer_Screen), ComputerProgram.Certificates), (typeof(Computer_Deliveries), ComputerProgram.Deliveries), (typeof(Computer_Customers), ComputerProgram.Customers),
+				(typeof(Computer_Portfolio), ComputerProgram.Portfolio), (typeof(Computer_Lessons), ComputerProgram.Lessons), (typeof(Computer_CameraRoll), ComputerProgram.CameraRoll),
+				(typeof(Computer_Browser), ComputerProgram.NONE), (typeof(Computer_Test), ComputerProgram.NONE) };
+			Scenes.Set(computer, "computerPrograms", programs.Select(p =>
+			{
+				string name = p.type == typeof(Computer_Screen) ? p.program.ToString() : p.type.Name.Replace("Computer_", "");
+				var screen = (Computer_Screen)uiChild<RectTransform>(computer.gameObject, name).gameObject.AddComponent(p.type);
+				Scenes.Do_AddLayouts(screen);
+				Scenes.Set(screen, "program", p.program);
+				if (screen is Computer_Portfolio)
+				{
+					LessonsOverviewController overview = uiChild<LessonsOverviewController>(screen.gameObject, "lessonsOverview");
+					Scenes.Set(overview, "selectionView", uiChild<LessonSelectionView>(overview.gameObject, "selectionView"));
+					Scenes.Set(overview, "detailView", uiChild<LessonDetailView>(overview.gameObject, "detailView"));
+					Scenes.Set(screen, "lessonsOverviewController", overview);
+				}
+				if (screen is Computer_Browser)
+				{
+					Window_ViewToggler tabs = uiChild<Window_ViewToggler>(screen.gameObject, "viewToggler");
+					Scenes.Set(tabs, "buttons", Enumerable.Range(0, 6).Select(i => uiChild<MH_Button>(tabs.gameObject, "tab_" + i)).ToArray());
+					Scenes.Set(screen, "viewToggler", Scenes.Set(tabs, "viewObjects", Enumerable.Range(0, 6).Select(i => uiChild<RectTransform>(tabs.gameObject, "page_" + i).gameObject).ToArray()));
+				}
+				if (screen is Computer_CameraRoll)
+				{
+					CameraRollController roll = uiChild<CameraRollController>(screen.gameObject, "cameraRoll");
+					CameraRollView view = Scenes.Set(uiChild<CameraRollView>(roll.gameObject, "view"), "photoEntryPrefab",
+						UnityHost.CreatePrefab("photoEntry", typeof(RectTransform), typeof(PhotoEntry), typeof(MH_ButtonColored)).GetComponent<PhotoEntry>());
+					CameraRollEditPopupView popup = uiChild<CameraRollEditPopupView>(roll.gameObject, "editPopupView");
+					Scenes.Set(roll, "view", view);
+					Scenes.Set(roll, "editPopupView", Scenes.Set(popup, "popup", popup.gameObject));
+					Scenes.Set(roll, "closePopupButton", uiChild<MH_Button>(roll.gameObject, "closePopupButton"));
+				}
+				Scenes.Set(screen, "openButtons", new[] { uiChild<MH_Button>(start.gameObject, "open" + name) });
+				return Scenes.Set(screen, "closeButtons", new[] { uiChild<MH_Button>(screen.gameObject, "close" + name) });
+			}).ToArray());
+		}
+
+		/// <summary>The buttons a part's fields hold by their base class (MH_Interactable): an MH_Button named after the field, as the prefab held it.</summary>
+		static T buttons<T>(T part) where T : Component
+		{
+			for (Type t = part.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+					if (f.FieldType == typeof(MiriNor.MH_Interactable) && f.GetValue(part) as UnityEngine.Object == null)
+						f.SetValue(part, uiChild<MH_Button>(part.gameObject, f.Name));
+			return part;
+		}
+
+		/// <summary>A UI part of a window prefab (a RectTransform, so that what its fields hold is UI too).</summary>
+		static T uiChild<T>(GameObject parent, string name) where T : Component
+		{
+			var go = new GameObject(name, typeof(RectTransform));
+			go.transform.SetParent(parent.transform, false);
+			return go.GetComponent<T>() ?? go.AddComponent<T>();
+		}
+
 		/// <summary>One prefab per window class, its prefabKey its class name.</summary>
 		public static Window[] Windows()
 		{
@@ -189,6 +262,10 @@ namespace Player
 		{
 			var window = (Window)UnityHost.CreatePrefab(type.Name, typeof(RectTransform), type).GetComponent(type);
 			Scenes.Do_AddLayouts(window);
+			if (window is Window_Computer computer) computerScreens(computer);
+			if (window is Window_BugReportViewer viewer)
+				Scenes.Set(viewer, "listingPrefab", buttons(UnityHost.CreatePrefab("listing", typeof(RectTransform), typeof(Window_BugReportViewer_Listing)).GetComponent<Window_BugReportViewer_Listing>()));
+			buttons(window);
 			return Scenes.Set(window, "prefabKey", type.Name);
 		}
 	}

@@ -1,0 +1,133 @@
+using System;
+using System.Linq;
+using SELTAVEL;
+using Backend;
+using MiriNor;
+using Tests.Support;
+using TMPro;
+using UnityEngine;
+using Xunit;
+using static Tests.Player.PlayedGame;
+
+namespace Tests.Player
+{
+	/// <summary>The house's computer and its programs, as a player opens them.</summary>
+	public class ComputerTests : IClassFixture<BackendFixture>, IDisposable
+	{
+		private readonly BackendFixture backend;
+
+		public ComputerTests(BackendFixture backend)
+		{
+			this.backend = backend;
+			UnityHost.Reset();
+		}
+
+		public void Dispose() => UnityHost.Reset();
+
+		static string Text(Component screen, string name) => screen.GetComponentsInChildren<TextMeshProUGUI>(true).First(t => t.name == name).text;
+
+		[Fact]
+		public void Computer_OpensFromTheHouse_SwitchesProgramsAndCloses()
+		{
+			Start(backend.Url);
+
+			Type("touch computer");
+			UnityHost.RunFrames(30);
+			Assert.NotNull(Shown<Window_Computer>());
+			Type("press startButton");
+			UnityHost.RunFrames(30);
+			Type("press openInfo");                                  // the start menu's icon
+			UnityHost.RunFrames(30);
+			Computer_Info info = Shown<Computer_Info>();
+			Assert.Equal("1", Text(info, "stableBuildingsText"));   // the template's small stable
+			Type("press openTest");
+			UnityHost.RunFrames(30);
+			Assert.NotNull(Shown<Computer_Test>());
+			Type("press closeInfo");
+			UnityHost.RunFrames(30);
+			Assert.Null(Shown<Computer_Info>());
+
+			Type("press screenPowerButton");
+			UnityHost.RunFrames(60);
+			Assert.Null(Shown<Window_Computer>());
+			Type("press tabletButton");                              // the HUD's tablet opens it too
+			UnityHost.RunFrames(30);
+			Assert.NotNull(Shown<Window_Computer>());
+		}
+	
+
+		[Fact]
+		public void Portfolio_ShowsTheGroupsRouteWithItsPeriodsAndLessons()
+		{
+			Start(backend.Url);
+
+			Type("touch computer");
+			UnityHost.RunFrames(30);
+			Type("press startButton");
+			UnityHost.RunFrames(30);
+			Type("press openPortfolio");
+			Assert.True(UnityHost.RunUntil(() => UnityEngine.Object.FindObjectsByType<SELTAVEL.PortfolioApp.LessonCardView>(FindObjectsSortMode.None).Length > 0, 600));
+
+			var columns = UnityEngine.Object.FindObjectsByType<SELTAVEL.PortfolioApp.PeriodeColumnView>(FindObjectsSortMode.None);
+			Assert.Equal(new[] { "Periode 1", "Periode 2" }, columns.Select(c => Text(c, "labelText1")).OrderBy(t => t));
+			Assert.Equal(new[] { "Een paard verzorgen", "Stalbeheer", "Voer en water" },
+				columns.SelectMany(c => c.Cards).Select(card => Text(card, "titleText")).OrderBy(t => t));
+		}
+	
+
+		[Fact]
+		public void CameraRoll_TakesAPhoto_UploadsItWithItsName_AndDeletesIt()
+		{
+			Start(backend.Url);
+			DataCraftStore store = DataCraftServer.StoreOf(backend.Url);
+			int Photos() { lock (store) return store.Nodes.Count(n => n.NodeDefinitionName == "Screenshot"); }
+
+			foreach (string command in new[] { "touch computer", "press startButton", "press openCameraRoll", "press openCameraButtonPrefab(Clone)", "press takeScreenshotButton", "press acceptButton" })
+			{
+				Type(command);
+				UnityHost.RunFrames(30);
+			}
+			Assert.NotNull(Shown<Computer_CameraRoll>());                                   // back on the roll, with the edit popup
+			Type("type nameInputField Mijn stal");
+			Type("type descriptionInputField De stal in de ochtend");
+			Type("press saveButton");
+			Assert.True(UnityHost.RunUntil(() => Photos() == 1 && Shown<PhotoEntry>() != null, 600));
+			lock (store)
+			{
+				DcNode photo = store.Nodes.Single(n => n.NodeDefinitionName == "Screenshot");
+				Assert.Equal("Mijn stal", photo.FieldsOf("Name").Single().Value);
+				Assert.NotNull(store.FileOf(photo.FieldsOf("File").Single().Value));
+			}
+
+			Type("press photoEntry(Clone)");                                               // the photo's edit popup, then delete
+			UnityHost.RunFrames(30);
+			Type("press deleteButton");
+			Assert.True(UnityHost.RunUntil(() => Photos() == 0, 600));
+		}
+	
+
+		[Fact]
+		public void SmallPrograms_ClockBrowserTabsAndCertificates()
+		{
+			Start(backend.Url);
+
+			Type("touch computer");
+			UnityHost.RunFrames(30);
+			Computer_Clock clock = Shown<Computer_Clock>();
+			UnityHost.RunFrames(60);
+			Assert.Equal(Singleton<TimeManager>.Instance.CurrentTime.Hour.ToString("00"), Text(clock, "timeHourText"));
+			Assert.Equal(Singleton<TimeManager>.Instance.CurrentTime.Minute.ToString("00"), Text(clock, "timeMinuteText"));
+
+			Type("press startButton");
+			UnityHost.RunFrames(30);
+			Type("press openBrowser");
+			UnityHost.RunFrames(30);
+			Type("press tab_2");
+			UnityHost.RunFrames(10);
+			Assert.EndsWith("pinchirp.com", Text(Shown<Computer_Browser>(), "urlText"));
+			Type("press openCertificates");
+			UnityHost.RunFrames(30);
+			Assert.Contains(UnityEngine.Object.FindObjectsByType<Computer_Screen>(FindObjectsSortMode.None), c => c.Program == ComputerProgram.Certificates && c.isActiveAndEnabled);
+		}
+	}
+}
