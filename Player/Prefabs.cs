@@ -78,6 +78,10 @@ namespace Player
 			};
 			var instance = (Instance_Building)gridObject(id, type, entry.size);
 			GameObject prefab = instance.gameObject;
+			Transform middlePoint = instance.Movement.Get_MiddlePoint();
+			Scenes.Set(instance, "entrancePoints", new[] { child<Transform>(middlePoint.gameObject, "entrance", new Vector3(0, 0, -entry.size.y * 0.5f - 0.5f)) });
+			if (instance is Instance_UnderConstruction)
+				Scenes.Set(instance, "areaParent", middlePoint);
 			if (instance is Instance_House house)
 				Scenes.Set(house, "computer", Scenes.Set(child<ComputerInstance>(prefab, "computer", Vector3.zero), "building", house));
 			Scenes.Set(instance, "prefabKey", id);
@@ -126,10 +130,21 @@ namespace Player
 			Scenes.Set(instance, "colliderObjects", new[] { touchable.GetComponent<ColliderObject>() });
 			Scenes.Set(movement, "middlePoint", middlePoint);
 			Scenes.Set(movement, "size", size);
+			Scenes.Set(movement, "gridAreaTransforms", new[] { area(middlePoint, size, type == typeof(OvergrownGrass) ? GridAreaPermission.Buildable : GridAreaPermission.BlockAll) });
 			Scenes.Set(movement, "gridBuilding", gridBuilding);
 			Scenes.Set(gridBuilding, "gridObject", instance);
 			Scenes.Set(instance, "movement", movement);
 			return Scenes.Set(instance, "gridBuilding", gridBuilding);
+		}
+
+		/// <summary>The footprint over a grid object's cells, under its middle point so that it turns with it: placed on buildable cells, blocking them as given.</summary>
+		static GridAreaTransform area(Transform middlePoint, Vector2Int size, GridAreaPermission blocking)
+		{
+			GridAreaTransform area = child<GridAreaTransform>(middlePoint.gameObject, "area", Vector3.zero);
+			Scenes.Set(area, "pointA", child<Transform>(area.gameObject, "pointA", new Vector3(-size.x * 0.5f, 0, -size.y * 0.5f)));
+			Scenes.Set(area, "pointB", child<Transform>(area.gameObject, "pointB", new Vector3(size.x * 0.5f, 0, size.y * 0.5f)));
+			area.Do_SetPermissions(GridAreaPermission.Buildable, blocking);
+			return area;
 		}
 
 		/// <summary>The overgrown grass patch the grass manager spreads over free tiles.</summary>

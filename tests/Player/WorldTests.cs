@@ -1,0 +1,107 @@
+using System;
+using System.Linq;
+using MiriNor;
+using SELTAVEL;
+using Tests.Support;
+using UnityEngine;
+using Xunit;
+using static Tests.Player.PlayedGame;
+
+namespace Tests.Player
+{
+	/// <summary>The world jobs played from the Player: building from the shed, upgrades, moving, tiles, grass, land, storage, decorations, gate and walls.</summary>
+	public class WorldTests : IClassFixture<BackendFixture>, IDisposable
+	{
+		private readonly BackendFixture backend;
+
+		public WorldTests(BackendFixture backend)
+		{
+			this.backend = backend;
+			UnityHost.Reset();
+		}
+
+		public void Dispose() => UnityHost.Reset();
+
+		/// <summary>The unlocks a player buys with talent points (Window_Unlocks) before these buildings show in the shed.</summary>
+		static void Unlock(params UnlockType[] unlocks)
+		{
+			foreach (UnlockType unlock in unlocks) Singleton<UnlockManager>.Instance.Do_AddUnlock(unlock);
+		}
+
+		/// <summary>Opens the shed's window and picks a building in its listing (the listings stand in the shed's order, after its other buttons).</summary>
+		static void OpenShedAndPick(string typeID)
+		{
+			Type("touch shed_0");
+			UnityHost.RunFrames(60);
+			Type("press openWindowButton");
+			UnityHost.RunFrames(60);
+			int listing = BuildingDatabase.Get_ViewableEntries(0).ToList().FindIndex(e => e.typeID == typeID);
+			Type("press " + (2 + listing));                          // 0: buildButton, 1: closeButton, then the listings
+			UnityHost.RunFrames(30);
+			Type("press buildButton");
+			UnityHost.RunFrames(120);
+		}
+
+		/// <summary>Pans the camera so that the corner of the building being placed comes to that cell, dragging again while it is not there yet.</summary>
+		static void MoveTo(string typeID, int x, int z)
+		{
+			for (int i = 0; i < 5 && Buildings(typeID).Last().Movement.Get_Position() != new Vector2Int(x, z); i++)
+			{
+				Vector2Int at = Buildings(typeID).Last().Movement.Get_Position();
+				Type($"drag {x} {z} {at.x} {at.y}");
+				UnityHost.RunFrames(30);
+			}
+			Assert.Equal(new Vector2Int(x, z), Buildings(typeID).Last().Movement.Get_Position());
+		}
+
+		static Instance_Building[] Buildings(string typeID) => Singleton<BuildingManager>.Instance.Get_Instances().Where(b => b.TypeID == typeID).ToArray();
+
+		[Fact]
+		public void BuildFromTheShed_RefusesTakenCellsAndTooLittleMoney_StandsUnderConstructionThenIsBuilt()
+		{
+			Start(backend.Url);
+			Unlock(UnlockType.Buildings_Storage, UnlockType.Buildings_StableBig);
+			int money = Singleton<FinanceManager>.Instance.Money;
+
+			OpenShedAndPick("stable_big_0");                        // 200 000
+			MoveTo("stable_big_0", 4, 6);
+			Type("press placeButton");
+			UnityHost.RunFrames(60);
+			Type("press acceptButton");                              // all on a mortgage, but none is open
+			UnityHost.RunFrames(10);
+			Assert.NotNull(Shown<Window_MortgageSlider>());          // refused: the window stays
+			Assert.Equal(money, Singleton<FinanceManager>.Instance.Money);
+			Type("press cancelButton");
+			UnityHost.RunFrames(30);
+			Assert.Empty(Buildings("stable_big_0"));
+
+			OpenShedAndPick("storage_0");
+			Instance_Building shed = Buildings("shed_0").Single();
+			MoveTo("storage_0", shed.Movement.Get_Position().x + 1, shed.Movement.Get_Position().y + 1);   // on the shed
+			Type("press placeButton");
+			UnityHost.RunFrames(10);
+			Assert.Null(Shown<Window_MortgageSlider>());             // refused: the cell is taken
+			Assert.True(Singleton<GridObjectPlacer>.Instance.isActiveAndEnabled);
+			MoveTo("storage_0", 4, 6);
+			Type("press rotateButton");
+			Type("press placeButton");
+			UnityHost.RunFrames(10);
+			Type("set slider 0");
+			Type("press acceptButton");
+			UnityHost.RunFrames(30);
+			Instance_Building site = Buildings("under_construction").Single();
+			Assert.Equal(new Vector2Int(4, 6), site.Movement.Get_Position());
+			Assert.Equal(1, site.Movement.Get_Rotation());
+			Assert.Equal(money - 10000, Singleton<FinanceManager>.Instance.Money);
+
+			UnityHost.FrameDeltaTime = 0.1f;                         // the day ends, the next begins
+			GameManager dayOne = UnityEngine.Object.FindAnyObjectByType<GameManager>();
+			Assert.True(UnityHost.RunUntil(() => dayOne == null, 20000));
+			UnityHost.RunFrames(120);
+			Type("press continueButton");
+			Assert.True(UnityHost.RunUntil(() => Buildings("storage_0").Length == 1, 3000));
+			Assert.Empty(Buildings("under_construction"));
+			Assert.Equal(new Vector2Int(4, 6), Buildings("storage_0").Single().Movement.Get_Position());
+		}
+	}
+}
