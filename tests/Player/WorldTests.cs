@@ -54,6 +54,17 @@ namespace Tests.Player
 			Assert.Equal(new Vector2Int(x, z), Buildings(typeID).Last().Movement.Get_Position());
 		}
 
+		/// <summary>Runs the day to its end and starts the next one.</summary>
+		static void NextDay()
+		{
+			UnityHost.FrameDeltaTime = 0.1f;
+			GameManager today = UnityEngine.Object.FindAnyObjectByType<GameManager>();
+			Assert.True(UnityHost.RunUntil(() => today == null, 20000));
+			UnityHost.RunFrames(120);
+			Type("press continueButton");
+			Assert.True(UnityHost.RunUntil(() => InputManager.Instance.Get_CurrentInputPhase() != InputManager.InputPhase.DISABLED, 3000));
+		}
+
 		static Instance_Building[] Buildings(string typeID) => Singleton<BuildingManager>.Instance.Get_Instances().Where(b => b.TypeID == typeID).ToArray();
 
 		[Fact]
@@ -94,14 +105,52 @@ namespace Tests.Player
 			Assert.Equal(1, site.Movement.Get_Rotation());
 			Assert.Equal(money - 10000, Singleton<FinanceManager>.Instance.Money);
 
-			UnityHost.FrameDeltaTime = 0.1f;                         // the day ends, the next begins
-			GameManager dayOne = UnityEngine.Object.FindAnyObjectByType<GameManager>();
-			Assert.True(UnityHost.RunUntil(() => dayOne == null, 20000));
-			UnityHost.RunFrames(120);
-			Type("press continueButton");
-			Assert.True(UnityHost.RunUntil(() => Buildings("storage_0").Length == 1, 3000));
+			NextDay();
+			Assert.Single(Buildings("storage_0"));
 			Assert.Empty(Buildings("under_construction"));
 			Assert.Equal(new Vector2Int(4, 6), Buildings("storage_0").Single().Movement.Get_Position());
+		}
+	
+		[Fact]
+		public void UpgradeThroughTheChain_FromTheRadialMenuAndTheShedsSelector_EndsTheUpgradeLoop()
+		{
+			Start(backend.Url);
+			Unlock(UnlockType.Buildings_Stage1, UnlockType.Buildings_StableSmall);
+
+			Type("touch shed_0");
+			UnityHost.RunFrames(60);
+			Type("press upgradeButton");
+			UnityHost.RunFrames(60);
+			Assert.NotNull(Shown<Window_Upgrade>());
+			Type("press buildButton");
+			UnityHost.RunFrames(30);
+			Type("set slider 0");
+			Type("press acceptButton");
+			UnityHost.RunFrames(30);
+			Instance_Building shed = Buildings("shed_0").Single();
+			Assert.Equal(2, shed.BuildTimeLeft);                     // shed_1 takes two days
+			NextDay();
+			Assert.Single(Buildings("shed_0"));
+			NextDay();                                               // the upgrade runs at the start of the day and ends
+			Assert.Single(Buildings("shed_1"));
+			Assert.Empty(Buildings("shed_0"));
+			Assert.Equal(-1, Buildings("shed_1").Single().BuildTimeLeft);
+
+			Type("touch shed_1");                                    // the shed's own listing of an upgrade picks the building on the grid
+			UnityHost.RunFrames(60);
+			Type("press openWindowButton");
+			UnityHost.RunFrames(60);
+			Type("press " + (2 + BuildingDatabase.Get_ViewableEntries(1).ToList().FindIndex(e => e.typeID == "stable_small_1")));
+			UnityHost.RunFrames(30);
+			Type("press buildButton");
+			UnityHost.RunFrames(30);
+			Assert.True(Singleton<UpgradeSelector>.Instance.isActiveAndEnabled);
+			Type("touch stable_small_0");
+			UnityHost.RunFrames(60);
+			Type("set slider 0");
+			Type("press acceptButton");
+			UnityHost.RunFrames(30);
+			Assert.Equal(2, Buildings("stable_small_0").Single().BuildTimeLeft);
 		}
 	}
 }
