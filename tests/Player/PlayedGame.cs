@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Reflection;
 using MiriNor;
 using SELTAVEL;
 using UnityEngine;
@@ -36,8 +37,29 @@ namespace Tests.Player
 			return data;
 		}
 
+		/// <summary>The Player started at the menu and logged in by device code (approved on the sign-in stand-in), up to the save games window.</summary>
+		public static string LogIn(string backendUrl, string username = "lotte", string password = "paard123", string data = null)
+		{
+			NewProcess();
+			data ??= Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
+			PlayerProgram.Start(new PlayerSettings { Backend = backendUrl, Data = data });
+			Require(UnityHost.RunUntil(() => Shown<Window_Menu_Login_Choose>() != null, 20000), "the login window");
+			UnityHost.RunFrames(60);
+			Type("press defaultButton");
+			Require(UnityHost.RunUntil(() => Shown<Window_Menu_Login_DeviceFlow>() != null, 20000), "the device login");
+			Approve(backendUrl, username, password);
+			Require(UnityHost.RunUntil(() => Shown<Window_MainMenu_SaveGames>() != null, 20000), "the save games");
+			UnityHost.RunFrames(120);
+			return data;
+		}
+
 		/// <summary>The game's static state as a new run of the program has it (the tests share one process): nobody logged in.</summary>
-		public static void NewProcess() => SessionManager.Do_LogOut();
+		public static void NewProcess()
+		{
+			SessionManager.Do_LogOut();
+			foreach ((Type type, string field) in new[] { (typeof(MainMenuManager), "hasPlayedSplashes"), (typeof(LogoScreen), "hasSeenLogos"), (typeof(Window_Dev_Access), "hasAccess"), (typeof(NewsManager), "newsNodes"), (typeof(NewsManager), "fetchTime") })
+				type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		}
 
 		/// <summary>Approves the device code the console printed last, as a user does on the sign-in page.</summary>
 		public static void Approve(string backendUrl, string username, string password, string action = "approve")

@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using System.Linq;
+using MiriNor;
+using SELTAVEL;
+using Tests.Support;
+using UnityEngine;
+using Xunit;
+using static Tests.Player.PlayedGame;
+using PlayerProgram = Player.Program;
+using PlayerSettings = Player.PlayerSettings;
+
+namespace Tests.Player
+{
+	/// <summary>The menu scene's jobs as a player does them from the Player: boot, login, session, save slots, log out, news, options,
+	/// the camera tour and the developer keypad.</summary>
+	public class MenuTests : IClassFixture<BackendFixture>, IDisposable
+	{
+		private readonly BackendFixture backend;
+
+		public MenuTests(BackendFixture backend)
+		{
+			this.backend = backend;
+			UnityHost.Reset();
+		}
+
+		public void Dispose() => UnityHost.Reset();
+
+		static string NewData() => Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
+
+		static T Named<T>(string name) where T : Component => UnityEngine.Object.FindObjectsByType<T>(FindObjectsInactive.Include, FindObjectsSortMode.None).FirstOrDefault(c => c.name == name);
+
+		[Fact]
+		public void Boot_LogoSplashPlays_LocalizationLoads_VersionGateOpensTheLogin()
+		{
+			NewProcess();
+			PlayerProgram.Start(new PlayerSettings { Backend = backend.Url, Data = NewData() });
+			UnityHost.RunFrames(1);
+			Splash logo = Named<Splash>("LogoSplash");
+			SplashPlayer splashes = Named<SplashPlayer>("SplashPlayer");
+
+			Assert.True(UnityHost.RunUntil(() => logo.gameObject.activeSelf, 600));                  // the logo splash plays
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_Menu_Login_Choose>() != null, 2000));  // then the version gate lets the login start
+
+			Assert.False(logo.gameObject.activeSelf);
+			Assert.True(splashes == null);                                                              // the splashes are done with
+			Assert.False(Named<Splash>("StakeholderSplash").gameObject.activeSelf);                     // its image can't be had offline
+			string[] log = UnityHost.Log.Select(l => l.message).ToArray();
+			Assert.True(Array.IndexOf(log, "Online index is null") < Array.IndexOf(log, "Saved index is null"));
+			Assert.Contains("Loading localization from streaming assets", log);
+			Assert.Equal("Nieuw spel", LocalizationManager.Get_Text("Localization_Menu", "[MENU_SAVE_NEW]"));
+		}
+	}
+}
