@@ -34,6 +34,7 @@ namespace Tests.Player
 		public void Boot_LogoSplashPlays_LocalizationLoads_VersionGateOpensTheLogin()
 		{
 			NewProcess();
+			int logged = UnityHost.Log.Count;
 			PlayerProgram.Start(new PlayerSettings { Backend = backend.Url, Data = NewData() });
 			UnityHost.RunFrames(1);
 			Splash logo = Named<Splash>("LogoSplash");
@@ -45,9 +46,9 @@ namespace Tests.Player
 			Assert.False(logo.gameObject.activeSelf);
 			Assert.True(splashes == null);                                                              // the splashes are done with
 			Assert.False(Named<Splash>("StakeholderSplash").gameObject.activeSelf);                     // its image can't be had offline
-			string[] log = UnityHost.Log.Select(l => l.message).ToArray();
-			Assert.True(Array.IndexOf(log, "Online index is null") < Array.IndexOf(log, "Saved index is null"));
-			Assert.Contains("Loading localization from streaming assets", log);
+			string[] log = UnityHost.Log.Skip(logged).Select(l => l.message).ToArray();
+			Assert.Equal(new[] { "Online index is null", "Saved index is null", "Loading localization from streaming assets", "LocalizationManager: Loaded" },
+				log.Where(m => m.EndsWith("index is null") || m.StartsWith("Loading localization") || m.StartsWith("LocalizationManager")));
 			Assert.Equal("Nieuw spel", LocalizationManager.Get_Text("Localization_Menu", "[MENU_SAVE_NEW]"));
 		}
 	}

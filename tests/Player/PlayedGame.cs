@@ -59,6 +59,7 @@ namespace Tests.Player
 			SessionManager.Do_LogOut();
 			foreach ((Type type, string field) in new[] { (typeof(MainMenuManager), "hasPlayedSplashes"), (typeof(LogoScreen), "hasSeenLogos"), (typeof(Window_Dev_Access), "hasAccess"), (typeof(NewsManager), "newsNodes"), (typeof(NewsManager), "fetchTime") })
 				type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			typeof(LocalizationManager).GetProperty(nameof(LocalizationManager.currentState)).SetValue(null, LocalizationManager.LocalizationState.NONE);
 		}
 
 		/// <summary>Approves the device code the console printed last, as a user does on the sign-in page.</summary>
