@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using MiriNor;
 using SELTAVEL;
+using Backend;
 using Tests.Support;
 using UnityEngine;
 using Xunit;
@@ -22,6 +23,7 @@ namespace Tests.Player
 		{
 			this.backend = backend;
 			UnityHost.Reset();
+			SignInServer.RealmOf(backend.Url).Settings.DevicePollInterval = 1;                             // the realm polled every second: shorter tests
 		}
 
 		public void Dispose() => UnityHost.Reset();
@@ -50,6 +52,31 @@ namespace Tests.Player
 			Assert.Equal(new[] { "Online index is null", "Saved index is null", "Loading localization from streaming assets", "LocalizationManager: Loaded" },
 				log.Where(m => m.EndsWith("index is null") || m.StartsWith("Loading localization") || m.StartsWith("LocalizationManager")));
 			Assert.Equal("Nieuw spel", LocalizationManager.Get_Text("Localization_Menu", "[MENU_SAVE_NEW]"));
+		}
+
+		[Fact]
+		public void Login_WrongPasswordThenDenied_ReturnsToChooseWithItsError_RetryLogsIn()
+		{
+			NewProcess();
+			PlayerProgram.Start(new PlayerSettings { Backend = backend.Url, Data = NewData() });
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_Menu_Login_Choose>() != null, 2000));
+			UnityHost.RunFrames(60);
+
+			Type("press defaultButton");                                                               // the preferred flow: device code
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_Menu_Login_DeviceFlow>() != null, 2000));
+			Approve(backend.Url, "lotte", "wrong");                                                     // refused on the sign-in page: the code stays open
+			Approve(backend.Url, "lotte", "paard123", "deny");
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_Menu_Login_DeviceFlow>() == null, 20000));
+			UnityHost.RunFrames(60);
+			Window_Menu_Login_Choose choose = Shown<Window_Menu_Login_Choose>();
+			Assert.True(choose.transform.Find("otherErrorMessage").gameObject.activeSelf);
+			Assert.False(choose.transform.Find("networkErrorMessage").gameObject.activeSelf);
+
+			Type("press backupButton");                                                                // the device flow again
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_Menu_Login_DeviceFlow>() != null, 2000));
+			Approve(backend.Url, "lotte", "paard123");
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_MainMenu_SaveGames>() != null, 20000));
+			Assert.Equal("lotte", Singleton<LoginStarter>.Instance.loginInfo.UserInfo.Username);
 		}
 	}
 }
