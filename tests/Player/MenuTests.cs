@@ -78,5 +78,25 @@ namespace Tests.Player
 			Assert.True(UnityHost.RunUntil(() => Shown<Window_MainMenu_SaveGames>() != null, 20000));
 			Assert.Equal("lotte", Singleton<LoginStarter>.Instance.loginInfo.UserInfo.Username);
 		}
+
+		[Fact]
+		public void SilentLogin_NextStartUsesTheStoredRefreshToken_RevokedFallsBackToChoose()
+		{
+			string data = LogIn(backend.Url);
+
+			NewProcess();                                                                               // the next start, same data folder
+			PlayerProgram.Start(new PlayerSettings { Backend = backend.Url, Data = data });
+			bool asked = false;
+			Assert.True(UnityHost.RunUntil(() => (asked |= Shown<Window_Menu_Login_Choose>() != null || Shown<Window_Menu_Login_DeviceFlow>() != null) || Shown<Window_MainMenu_SaveGames>() != null, 2000));
+			Assert.False(asked);
+			Assert.Equal("lotte", Singleton<LoginStarter>.Instance.loginInfo.UserInfo.Username);
+
+			SignInRealm realm = SignInServer.RealmOf(backend.Url);
+			lock (realm) realm.RefreshTokens.Clear();                                                   // the sign-in server ends the sessions
+			NewProcess();
+			PlayerProgram.Start(new PlayerSettings { Backend = backend.Url, Data = data });
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_Menu_Login_Choose>() != null, 2000));
+			Assert.False(Singleton<LoginStarter>.Instance.isLoggedIn);
+		}
 	}
 }
