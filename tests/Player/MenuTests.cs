@@ -8,6 +8,7 @@ using Tests.Support;
 using UnityEngine;
 using Xunit;
 using static Tests.Player.PlayedGame;
+using ConsoleInput = Player.ConsoleInput;
 using PlayerProgram = Player.Program;
 using PlayerSettings = Player.PlayerSettings;
 
@@ -17,6 +18,7 @@ namespace Tests.Player
 	/// the camera tour and the developer keypad.</summary>
 	public class MenuTests : IClassFixture<BackendFixture>, IDisposable
 	{
+		private const string lotte = "6f1c2a4e-1b7d-4c1e-9a3b-0a1e5c7d9b01";
 		private readonly BackendFixture backend;
 
 		public MenuTests(BackendFixture backend)
@@ -97,6 +99,21 @@ namespace Tests.Player
 			PlayerProgram.Start(new PlayerSettings { Backend = backend.Url, Data = data });
 			Assert.True(UnityHost.RunUntil(() => Shown<Window_Menu_Login_Choose>() != null, 2000));
 			Assert.False(Singleton<LoginStarter>.Instance.isLoggedIn);
+		}
+
+		[Fact]
+		public void Session_GroupAndUserNodeFetched_ShownOnTheSaveGames()
+		{
+			LogIn(backend.Url);
+
+			Assert.Equal("Klas 1A", SessionManager.mainGroup.Name);
+			Assert.True(SessionManager.mainGroup.Started);
+			Assert.Equal(lotte, SessionManager.user.AppIdentifier);
+			Window_MainMenu_SaveGames window = Shown<Window_MainMenu_SaveGames>();
+			Assert.Equal("Klas 1A", window.transform.Find("groupNameText").GetComponent<TMPro.TextMeshProUGUI>().text);
+			Assert.Equal("Manege College", window.transform.Find("organisationNameText").GetComponent<TMPro.TextMeshProUGUI>().text);
+			Assert.False(window.transform.Find("cantStartYet").gameObject.activeSelf);
+			Assert.NotNull(ConsoleInput.Get_Button("loadButton"));
 		}
 	}
 }
