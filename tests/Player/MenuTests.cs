@@ -30,6 +30,15 @@ namespace Tests.Player
 
 		public void Dispose() => UnityHost.Reset();
 
+		/// <summary>The next start of the Player with the same data folder: logged in with the stored refresh token, up to the save games.</summary>
+		void Restart(string data)
+		{
+			NewProcess();
+			PlayerProgram.Start(new PlayerSettings { Backend = backend.Url, Data = data });
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_MainMenu_SaveGames>() != null, 2000));
+			UnityHost.RunFrames(120);
+		}
+
 		static string NewData() => Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
 
 		static T Named<T>(string name) where T : Component => UnityEngine.Object.FindObjectsByType<T>(FindObjectsInactive.Include, FindObjectsSortMode.None).FirstOrDefault(c => c.name == name);
@@ -114,6 +123,40 @@ namespace Tests.Player
 			Assert.Equal("Manege College", window.transform.Find("organisationNameText").GetComponent<TMPro.TextMeshProUGUI>().text);
 			Assert.False(window.transform.Find("cantStartYet").gameObject.activeSelf);
 			Assert.NotNull(ConsoleInput.Get_Button("loadButton"));
+		}
+
+		[Fact]
+		public void SaveSlots_NewGame_PlayedSlotContinues_DeleteEmptiesIt()
+		{
+			string data = Start(backend.Url);                                                           // a new game from the new slot, day 1 begun
+			UnityHost.FrameDeltaTime = 0.1f;
+			GameManager dayOne = UnityEngine.Object.FindAnyObjectByType<GameManager>();
+			Assert.True(UnityHost.RunUntil(() => dayOne == null, 20000));                              // 20:00: saved online
+			UnityHost.RunFrames(120);
+			UnityHost.FrameDeltaTime = 1f / 60f;
+
+			Restart(data);                                                                              // the next start: the slot shows as played
+			SaveFileListing listing = UnityEngine.Object.FindAnyObjectByType<SaveFileListing>();
+			Assert.True(listing.transform.Find("notEmptyObject").gameObject.activeSelf);
+			Assert.False(listing.transform.Find("isEmptyObject").gameObject.activeSelf);
+			Assert.NotNull(ConsoleInput.Get_Button("deleteButton"));
+			Assert.Equal("02 Lente jaar 1", listing.transform.Find("saveText").GetComponent<TMPro.TextMeshProUGUI>().text);   // its level and day
+			Assert.Equal("1", listing.transform.Find("levelText").GetComponent<TMPro.TextMeshProUGUI>().text);
+			Type("press loadButton");                                                                   // continue
+			Assert.True(UnityHost.RunUntil(() => UnityEngine.Object.FindAnyObjectByType<GameManager>() != null, 2000));
+			UnityHost.RunFrames(120);
+			Assert.Equal(1, Singleton<TimeManager>.Instance.CurrentDay);
+
+			Restart(data);
+			listing = UnityEngine.Object.FindAnyObjectByType<SaveFileListing>();
+			Type("press deleteButton");
+			UnityHost.RunFrames(60);
+			Type("press yesButton");                                                                    // the confirm popup
+			Assert.True(UnityHost.RunUntil(() => listing.transform.Find("isEmptyObject").gameObject.activeSelf, 600));
+			Assert.Null(ConsoleInput.Get_Button("deleteButton"));
+			Assert.Null(SessionManager.Get_PlayerSaveFile());
+			DataCraftStore store = DataCraftServer.StoreOf(backend.Url);
+			Assert.True(UnityHost.RunUntil(() => { lock (store) return store.Find("User", lotte).FieldsOf("Save").All(f => string.IsNullOrEmpty(f.Value) || store.FileOf(f.Value) == null); }, 600));
 		}
 	}
 }
