@@ -158,5 +158,27 @@ namespace Tests.Player
 			DataCraftStore store = DataCraftServer.StoreOf(backend.Url);
 			Assert.True(UnityHost.RunUntil(() => { lock (store) return store.Find("User", lotte).FieldsOf("Save").All(f => string.IsNullOrEmpty(f.Value) || store.FileOf(f.Value) == null); }, 600));
 		}
+
+		[Fact]
+		public void LogOut_BackToChoose_NextLoginAnotherUserWithoutAGroupCantStart()
+		{
+			LogIn(backend.Url);
+
+			Type("press logoutButton");
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_MainMenu_SaveGames>() == null && Shown<Window_Menu_Login_Choose>() != null, 2000));   // the menu again
+			Assert.Null(SessionManager.user);
+			Assert.Empty(SessionManager.groups);
+			UnityHost.RunFrames(60);
+			Type("press defaultButton");
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_Menu_Login_DeviceFlow>() != null, 2000));
+			Approve(backend.Url, "beheer", "zadel");                                                    // a user in no group
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_MainMenu_SaveGames>() != null, 20000));
+			UnityHost.RunFrames(60);
+
+			Assert.Equal("9d0a1b2c-3e4f-4a5b-9c6d-7e8f9a0b1c03", SessionManager.user.AppIdentifier);
+			Assert.Empty(SessionManager.groups);
+			Assert.True(Shown<Window_MainMenu_SaveGames>().transform.Find("cantStartYet").gameObject.activeSelf);   // can't start yet
+			Assert.Null(ConsoleInput.Get_Button("loadButton"));
+		}
 	}
 }
