@@ -185,10 +185,23 @@ namespace Player
 				.ToArray();
 		}
 
+		/// <summary>The news page with its layout and a listing prefab that colours the status by NewsNode.ColorType.</summary>
+		static NewsPage newsPage(GameObject window)
+		{
+			NewsPage page = child<NewsPage>(window, "newsPage", Vector3.zero);
+			var listing = (NewsListing)UnityHost.CreatePrefab("NewsListing", typeof(RectTransform), typeof(NewsListing)).GetComponent(typeof(NewsListing));
+			Scenes.Do_AddLayouts(page);
+			Scenes.Do_AddLayouts(listing);
+			Scenes.Set(listing, "statusColors", new[] { Color.white, Color.blue, Color.yellow, Color.green, Color.red });
+			return Scenes.Set(page, "listingPrefab", listing);
+		}
+
 		static Window window(Type type)
 		{
 			var window = (Window)UnityHost.CreatePrefab(type.Name, typeof(RectTransform), type).GetComponent(type);
 			Scenes.Do_AddLayouts(window);
+			if (window is Window_News)
+				Scenes.Set(window, "newsPage", newsPage(window.gameObject));
 			return Scenes.Set(window, "prefabKey", type.Name);
 		}
 	}

@@ -180,5 +180,50 @@ namespace Tests.Player
 			Assert.True(Shown<Window_MainMenu_SaveGames>().transform.Find("cantStartYet").gameObject.activeSelf);   // can't start yet
 			Assert.Null(ConsoleInput.Get_Button("loadButton"));
 		}
+
+		[Fact]
+		public void News_FilteredByPlatformAndVersion_AFailedFetchDoesNotHoldBackLaterOnes()
+		{
+			DataCraftStore store = DataCraftServer.StoreOf(backend.Url);
+			lock (store)                                                                                // published by the editors
+				foreach ((string id, string title, string mac, string windows, string minimum) in new[] { ("news-mac", "Alleen voor Mac", "true", "false", ""),
+					("news-windows", "Alleen voor Windows", "false", "true", ""), ("news-v9", "Voor versie 9", "true", "true", "9.0.0") })
+				{
+					DcNode node = store.Find("News", id) ?? store.Create("News", id, "global", null);
+					node.Fields.Clear();
+					foreach ((string key, string value) in new[] { ("IsPublished", "true"), ("Title", title), ("ShowForMac", mac), ("ShowForWindows", windows),
+						("MinimumGameVersion", minimum), ("Date", "2026-10-01T08:00:00Z"), ("Text", "Nieuws"), ("Type", "1") })
+						node.Fields.Add(new DcField { Key = key, Value = value, ValueType = "String" });
+				}
+			LogIn(backend.Url);                                                                         // on Windows, version 1.0.0
+
+			Type("press newsButton");
+			Assert.True(UnityHost.RunUntil(() => Titles().Length > 0, 600));
+			Assert.Equal(new[] { "Alleen voor Windows", "Welkom bij Stable Success" }, Titles());
+			UnityHost.RunFrames(60);
+			ConsoleInput.Do_Press(Shown<Window_News>().transform.Find("closeButton").GetComponent<MH_Button>());
+
+			string token = Singleton<LoginStarter>.Instance.loginInfo.AccessToken;
+			UnityHost.FrameDeltaTime = Time.fixedDeltaTime = 3601f;                                     // an hour on, in one step: the news is fetched again
+			UnityHost.RunFrames(1);
+			UnityHost.FrameDeltaTime = 1f / 60f;
+			Time.fixedDeltaTime = 0.02f;
+			Assert.True(UnityHost.RunUntil(() => Singleton<LoginStarter>.Instance.loginInfo.AccessToken != token, 600));   // (the token was refreshed meanwhile)
+			SignInRealm realm = SignInServer.RealmOf(backend.Url);
+			lock (realm) realm.RevokedAccessTokens.Add((string)realm.ReadAccessToken(Singleton<LoginStarter>.Instance.loginInfo.AccessToken)["jti"]);   // signed out elsewhere
+			UnityHost.RunFrames(60);
+			int logged = UnityHost.Log.Count;
+			Type("press newsButton");                                                                   // the fetch fails
+			Assert.True(UnityHost.RunUntil(() => UnityHost.Log.Skip(logged).Any(l => l.message.Contains("Api returned 401")), 600));
+			Assert.Empty(Titles());
+			UnityHost.RunFrames(60);
+			ConsoleInput.Do_Press(Shown<Window_News>().transform.Find("closeButton").GetComponent<MH_Button>());
+			UnityHost.RunFrames(60);
+			Type("press newsButton");                                                                   // a later one is not held back
+			Assert.True(UnityHost.RunUntil(() => Titles().Length > 0, 600));
+		}
+
+		static string[] Titles() => UnityEngine.Object.FindObjectsByType<NewsListing>(FindObjectsSortMode.None).Where(l => l.isActiveAndEnabled)
+			.Select(l => l.transform.Find("titleText").GetComponent<TMPro.TextMeshProUGUI>().text).ToArray();
 	}
 }

@@ -101,7 +101,7 @@ namespace SELTAVEL
 		//========================================================
 		private static bool get_ShowForPlatform(NewsNode newsNode)
 		{
-			return newsNode.ShowForMac;
+			return AppVersion.Get_PlatformKey() switch { "windows" => newsNode.ShowForWindows, "ios" => newsNode.ShowForIOS, "android" => newsNode.ShowForAndroid, _ => newsNode.ShowForMac };
 		}
 
 		private static async Awaitable<IEnumerable<NewsNode>> do_FetchNews()
