@@ -176,6 +176,18 @@ namespace Player
 
 		public static Sprite Sprite() => UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
 
+		/// <summary>The popup a resource display shows a change in: the money popup for cash and mortgage.</summary>
+		public static ResourcePopup ResourcePopup(bool money)
+		{
+			GameObject prefab = UnityHost.CreatePrefab(money ? "MoneyPopup" : "ResourcePopup", typeof(RectTransform), typeof(CanvasGroup), typeof(ResourcePopup));
+			if (money) prefab.AddComponent<MoneyPopup>();
+			ResourcePopup popup = prefab.GetComponent<ResourcePopup>();
+			Scenes.Set(popup, "thisRectT", prefab.GetComponent<RectTransform>());
+			Scenes.Set(popup, "canvasGroup", prefab.GetComponent<CanvasGroup>());
+			Scenes.Set(popup, "amountText", child<TMPro.TextMeshProUGUI>(prefab, "amountText", Vector3.zero));
+			return Scenes.Set(popup, "isDisplayingMoney", money);
+		}
+
 		/// <summary>One prefab per window class, its prefabKey its class name.</summary>
 		public static Window[] Windows()
 		{

@@ -22,6 +22,15 @@ namespace SELTAVEL
             on_PauseChange(TimeManager.Instance.IsTimePaused);
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            TimeManager.onTimePauseChange.RemoveListener(on_PauseChange);
+            TimeManager.onNewMinuteStep.RemoveListener(Do_UpdateTime);
+            if (timeTextRoutine != null)
+                Coroutines.StopCoroutine(timeTextRoutine);
+        }
+
         public void Do_UpdateTime()
         {
             timeHourText.text = TimeManager.Instance.CurrentTime.Hour.ToString("00");
