@@ -34,6 +34,43 @@ namespace Tests.Player
 
 		static int Steps(TimeManager time) => time.CurrentTime.Hour * TimeManager.minuteStepsPerHour + time.CurrentTime.MinuteStep;
 
+		/// <summary>Listeners of the game's static events whose object was destroyed with the last day's scene.</summary>
+		static string[] DestroyedListeners()
+		{
+			var events = new (string name, UnityEngine.Events.UnityEventBase e)[] { ("onTimePauseChange", TimeManager.onTimePauseChange), ("onTimeMultiplierChange", TimeManager.onTimeMultiplierChange),
+				("onNewMinuteStep", TimeManager.onNewMinuteStep), ("onNewHourStep", TimeManager.onNewHourStep), ("onStartOfDay", TimeManager.onStartOfDay), ("onEndOfDay", TimeManager.onEndOfDay),
+				("onMoneyChange", FinanceManager.onMoneyChange), ("onSeasonSet", EnvironmentManager.onSeasonSet), ("onWindowAdded", SELTAVEL.WindowManager.onWindowAdded),
+				("onLocalizationLoaded", LocalizationManager.onLocalizationLoaded), ("onStateChange", WallState.onStateChange) };
+			FieldInfo listeners = typeof(UnityEngine.Events.UnityEventBase).GetField("listeners", BindingFlags.Instance | BindingFlags.NonPublic);
+			return events.SelectMany(e => ((System.Collections.Generic.List<Delegate>)listeners.GetValue(e.e))
+				.Where(d => d.Target is UnityEngine.Object o && o == null).Select(d => e.name + ": " + d.Method.DeclaringType.Name + "." + d.Method.Name)).ToArray();
+		}
+
+		/// <summary>The errors logged since then, but the ground plane's missing LOD material ("lod, season": its materials are the world's part).</summary>
+		static string[] Errors(int from) => UnityHost.Log.Skip(from).Where(l => (l.type == LogType.Error || l.type == LogType.Exception)
+			&& !System.Text.RegularExpressions.Regex.IsMatch(l.message, @"^\d+, -?\d+$")).Select(l => l.message).ToArray();
+
+		[Fact]
+		public void ThreeDays_EachEndsSavedOnlineAndTheNextStartsWithoutStaleListeners()
+		{
+			Start(backend.Url);
+			int logFrom = UnityHost.Log.Count;
+			UnityHost.FrameDeltaTime = 0.1f;
+			for (int day = 1; day <= 3; day++)
+			{
+				GameManager today = UnityEngine.Object.FindAnyObjectByType<GameManager>();
+				Assert.True(UnityHost.RunUntil(() => today == null, 20000));       // 20:00, the end-of-day screen, the save, the reload
+				UnityHost.RunFrames(120);
+				Assert.NotNull(Shown<EndOfDayScreen>());                            // the start-of-day screen
+				Assert.Equal(day, Singleton<TimeManager>.Instance.CurrentDay);
+				Assert.Empty(DestroyedListeners());
+				Type("press continueButton");
+				Assert.True(UnityHost.RunUntil(() => InputManager.Instance.Get_CurrentInputPhase() != InputManager.InputPhase.DISABLED, 1200));
+			}
+			Assert.Equal(3, UnityHost.Log.Skip(logFrom).Count(l => l.message == "SaveFile uploaded"));
+			Assert.Empty(Errors(logFrom));
+		}
+
 		[Fact]
 		public void Time_ClockRunsFastForwardsWhileHeldAndPausesUnderAWindow()
 		{
