@@ -3,6 +3,7 @@ using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using SELTAVEL;
+using MH_Button = MiriNor.MH_Button;
 using TouchableEvents = MiriNor.TouchableEvents;
 using UnityEngine;
 
@@ -48,7 +49,7 @@ namespace Player
 		}
 
 		/// <summary>A prefab per building type of the BuildingDatabase, prefabKey its typeID, with the grid size of its entry and the parts its Instance class uses:
-		/// a stable's boxes, a storage's bale slots, a field's ride anchors, a manure storage's layers.</summary>
+		/// a stable's boxes in two rows (each with the trigger a placed horse finds and its money bag), a storage's bale slots, a field's ride anchors, a manure storage's layers.</summary>
 		public static Instance_Building[] Buildings()
 		{
 			return BuildingDatabase.Get_AllEntries().Select(building).ToArray();
@@ -82,13 +83,21 @@ namespace Player
 				Scenes.Set(house, "computer", Scenes.Set(child<ComputerInstance>(prefab, "computer", Vector3.zero), "building", house));
 			Scenes.Set(instance, "prefabKey", id);
 			if (instance is Instance_Stable stable)
-				Scenes.Set(stable, "horseAreas", Enumerable.Range(0, (id.StartsWith("stable_big") ? 8 : 4) + 2 * entry.stage).Select(i =>
+			{
+				int count = (id.StartsWith("stable_big") ? 8 : 4) + 2 * entry.stage;
+				float width = entry.size.x / ((count + 1) / 2f), depth = entry.size.y / 2f;
+				Scenes.Set(stable, "horseAreas", Enumerable.Range(0, count).Select(i =>
 				{
-					HorseArea_Stable box = child<HorseArea_Stable>(prefab, "box_" + i, new Vector3(i, 0, 0));
+					HorseArea_Stable box = child<HorseArea_Stable>(prefab, "box_" + i, new Vector3((i / 2 + 0.5f) * width, 0, (i % 2 + 0.5f) * depth));
 					Scenes.Set(box, "stable", stable);
 					Scenes.Set(box, "horseAnchor", box.transform);
+					horseArea(box, new Vector3(width, 2, depth));
+					MoneyBag bag = child<MoneyBag>(box.gameObject, "moneyBag", Vector3.up);
+					Scenes.Set(bag, "touchableEvents", touch(bag.transform, Vector3.one * 0.5f));
+					Scenes.Set(box, "moneyBag", bag);
 					return box;
 				}).ToArray());
+			}
 			if (instance is Instance_Storage storage)
 			{
 				Type layerType = typeof(Instance_Storage).GetNestedType("StorageLayer", System.Reflection.BindingFlags.NonPublic);
@@ -132,6 +141,16 @@ namespace Player
 			return Scenes.Set(instance, "gridBuilding", gridBuilding);
 		}
 
+		/// <summary>The trigger a horse area is found by when a horse is placed over it (on the Ignore Raycast layer, so taps go through it).</summary>
+		static void horseArea(HorseArea area, Vector3 size)
+		{
+			BoxCollider trigger = area.gameObject.AddComponent<BoxCollider>();
+			trigger.isTrigger = true;
+			trigger.size = size;
+			area.gameObject.layer = 2;
+			Scenes.Set(area, "collider", trigger);
+		}
+
 		/// <summary>The overgrown grass patch the grass manager spreads over free tiles.</summary>
 		public static OvergrownGrass Grass() => (OvergrownGrass)gridObject("grass", typeof(OvergrownGrass), Vector2Int.one);
 
@@ -156,7 +175,7 @@ namespace Player
 			return go.GetComponent<T>() ?? go.AddComponent<T>();
 		}
 
-		/// <summary>The horses by variant (horse_0 is the unicorn), with the riding gear their care and rides switch.</summary>
+		/// <summary>The horses by variant (horse_0 is the unicorn), with the riding gear their care and rides switch, and the emoji and care parts pointing back at the horse.</summary>
 		public static Instance_Horse[] Horses()
 		{
 			return Enumerable.Range(0, HorseManager.horseVariants + 1).Select(variant =>
@@ -167,6 +186,8 @@ namespace Player
 				Scenes.Set(horse, "touchableEvents", touchable);
 				Scenes.Set(horse, "colliderObject", touchable.GetComponent<ColliderObject>());
 				Scenes.Set(horse, "ridingGear", new[] { child<Transform>(prefab, "saddle", Vector3.up).gameObject });
+				Scenes.Set(horse, "emoji", Scenes.Set(child<HorseEmoji>(prefab, "emoji", Vector3.up * 2), "horse", horse));
+				Scenes.Set(horse, "care", Scenes.Set(child<HorseCare>(prefab, "care", Vector3.zero), "horseInstance", horse));
 				return Scenes.Set(horse, "prefabKey", "horse_" + variant);
 			}).ToArray();
 		}
@@ -189,6 +210,14 @@ namespace Player
 		{
 			var window = (Window)UnityHost.CreatePrefab(type.Name, typeof(RectTransform), type).GetComponent(type);
 			Scenes.Do_AddLayouts(window);
+			if (window is Window_Board)
+			{
+				var listing = UnityHost.CreatePrefab("Window_Board_Listing", typeof(RectTransform), typeof(Window_Board_Listing)).GetComponent<Window_Board_Listing>();
+				Scenes.Set(listing, "horseAvatars", Enumerable.Range(0, HorseManager.horseVariants + 1).Select(i => Sprite()).ToArray());
+				Scenes.Set(window, "listingPrefab", listing);
+			}
+			foreach (string field in window is Window_Horse ? new[] { "cameraButton", "cancelContractButton", "sellHorseButton", "placeHorseButton" } : new string[0])
+				Scenes.Set(window, field, child<MH_Button>(window.gameObject, field, Vector3.zero));
 			return Scenes.Set(window, "prefabKey", type.Name);
 		}
 	}

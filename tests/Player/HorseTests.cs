@@ -1,0 +1,110 @@
+using System;
+using System.Linq;
+using MiriNor;
+using SELTAVEL;
+using Tests.Support;
+using UnityEngine;
+using Xunit;
+using static Tests.Player.PlayedGame;
+
+namespace Tests.Player
+{
+	/// <summary>The horse jobs as a player does them: buying from the board, care, paddock, the horse window, rent and the lost-horse repair.</summary>
+	public class HorseTests : IClassFixture<BackendFixture>, IDisposable
+	{
+		private readonly BackendFixture backend;
+
+		public HorseTests(BackendFixture backend)
+		{
+			this.backend = backend;
+			UnityHost.Reset();
+		}
+
+		public void Dispose() => UnityHost.Reset();
+
+		static HorseManager Horses => Singleton<HorseManager>.Instance;
+		static int Money => Singleton<FinanceManager>.Instance.Money;
+
+		/// <summary>The stable further on: horses bought on the board (an unlock of level 5) and the board filled as the day's end fills it.</summary>
+		static void BoardOpen()
+		{
+			Singleton<UnlockManager>.Instance.Do_AddUnlock(UnlockType.Horses_Buy);
+			Horses.On_EndOfDay(Singleton<TimeManager>.Instance.CurrentDay);
+		}
+
+		/// <summary>Drags the camera (and so the placer's point) onto a horse area, a few drags as a player corrects the aim.</summary>
+		static void DragCameraOnto(HorseArea area)
+		{
+			GridManager grid = Singleton<GridManager>.Instance;
+			Transform camera = Singleton<CameraControls>.Instance.transform;
+			Vector2 perCell = Vector2.one;
+			for (int i = 0; i < 5 && !area.GetComponent<Collider>().bounds.Contains(camera.position); i++)
+			{
+				Vector3 miss = area.transform.position - camera.position, before = camera.position;
+				Vector2Int cells = new Vector2Int(Mathf.RoundToInt(miss.x / perCell.x), Mathf.RoundToInt(miss.z / perCell.y)), at = grid.Get_WorldPositionToGridPosition(camera.position);
+				Type($"drag {at.x + cells.x} {at.y + cells.y} {at.x} {at.y}");
+				UnityHost.RunFrames(30);
+				Vector3 moved = camera.position - before;
+				perCell = new Vector2(cells.x != 0 && moved.x != 0 ? moved.x / cells.x : perCell.x, cells.y != 0 && moved.z != 0 ? moved.z / cells.y : perCell.y);
+			}
+		}
+
+		[Fact]
+		public void BoardBuy_PlacesTheHorseInAFreeBox_AndChargesTheShownPrice()
+		{
+			Start(backend.Url);
+			BoardOpen();
+			UnityHost.RunFrames(30);
+			Type("touch board");
+			UnityHost.RunFrames(60);
+			Type("press openWindowButton");
+			UnityHost.RunFrames(30);
+			Window_Board_Listing[] listings = UnityEngine.Object.FindObjectsByType<Window_Board_Listing>(FindObjectsSortMode.None);
+			Assert.Equal(Horses.Get_AvailableHorseData().Count(), listings.Length);
+			HorseData_Available shown = Horses.Get_AvailableHorseData().First();
+			int money = Money, listed = listings.Length;
+			Type("press selectButton");                            // the first listing: a popup asks to buy it for its price
+			UnityHost.RunFrames(30);
+			Type("press okayButton");                              // the placer holds the horse over the stable
+			UnityHost.RunFrames(120);
+			Type("press cancelButton");                            // cancelled: nothing bought
+			UnityHost.RunFrames(30);
+			Assert.Equal(money, Money);
+			Assert.Equal(listed, Horses.Get_AvailableHorseData().Count());
+
+			Type("touch board");
+			UnityHost.RunFrames(60);
+			Type("press openWindowButton");
+			UnityHost.RunFrames(30);
+			Type("press selectButton");
+			UnityHost.RunFrames(30);
+			Type("press okayButton");
+			UnityHost.RunFrames(120);
+			Type("press placeButton");                             // no box under the placer: refused
+			UnityHost.RunFrames(30);
+			Assert.Equal(0, Horses.Get_HorseCount());
+			Instance_Stable stable = Singleton<BuildingManager>.Instance.Get_Buildings<Instance_Stable>().Single();
+			HorseArea_Stable box = stable.GetComponentInChildren<HorseArea_Stable>();
+			DragCameraOnto(box);
+			Type("press placeButton");
+			UnityHost.RunFrames(60);
+			Assert.Equal(1, Horses.Get_HorseCount());
+			Assert.Equal(box.Get_Horse().Get_HorseData(), Horses.Get_StabledHorseData().Single());
+			Assert.Equal(money - shown.Price, Money);            // the price the board showed
+			Assert.Equal(listed - 1, Horses.Get_AvailableHorseData().Count());
+
+			Type("touch board");                                   // a second horse over the taken box: refused
+			UnityHost.RunFrames(60);
+			Type("press openWindowButton");
+			UnityHost.RunFrames(30);
+			Type("press selectButton");
+			UnityHost.RunFrames(30);
+			Type("press okayButton");
+			UnityHost.RunFrames(120);
+			DragCameraOnto(box);
+			Type("press placeButton");
+			UnityHost.RunFrames(30);
+			Assert.Equal(1, Horses.Get_HorseCount());
+		}
+	}
+}
