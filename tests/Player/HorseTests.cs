@@ -49,6 +49,31 @@ namespace Tests.Player
 			}
 		}
 
+		/// <summary>Buys the board's first horse and places it in the stable's first free box; returns that box.</summary>
+		static HorseArea_Stable BuyHorse()
+		{
+			HorseArea_Stable box = UnityEngine.Object.FindObjectsByType<HorseArea_Stable>(FindObjectsSortMode.None).OrderBy(b => b.name).First(b => b.Get_HasRoom());
+			Type("touch board");
+			UnityHost.RunFrames(60);
+			Type("press openWindowButton");
+			UnityHost.RunFrames(30);
+			Type("press selectButton");
+			UnityHost.RunFrames(30);
+			Type("press okayButton");
+			UnityHost.RunFrames(120);
+			DragCameraOnto(box);
+			Type("press placeButton");
+			UnityHost.RunFrames(60);
+			return box;
+		}
+
+		/// <summary>Taps a horse by its name in "objects": its radial menu opens.</summary>
+		static void TapHorse(Instance_Horse horse)
+		{
+			Type("touch " + horse.name.Replace("(Clone)", ""));
+			UnityHost.RunFrames(60);
+		}
+
 		[Fact]
 		public void BoardBuy_PlacesTheHorseInAFreeBox_AndChargesTheShownPrice()
 		{
@@ -105,6 +130,34 @@ namespace Tests.Player
 			Type("press placeButton");
 			UnityHost.RunFrames(30);
 			Assert.Equal(1, Horses.Get_HorseCount());
+		}
+	
+		[Fact]
+		public void Care_FromTheRadialMenu_ResetsTheTimers_ThatCountDownAndAreSaved()
+		{
+			Start(backend.Url);
+			BoardOpen();
+			Instance_Horse horse = BuyHorse().Get_Horse();
+			HorseData_Stabled data = horse.Get_HorseData();
+			int brushTimer() => data.Get_TimerState(HorseCareType.Brush, out _, out GameTime t) ? t.Get_TotalMinuteSteps() : -1;
+			Assert.Equal(0, Horses.Get_CaredForHorsesByPlayer());
+
+			TapHorse(horse);
+			Type("press brushContextButton");
+			UnityHost.RunFrames(30);
+			Assert.True(data.Get_TimerState(HorseCareType.Brush, out HorseCarePhase phase, out _));
+			Assert.Equal(HorseCarePhase.Satisfied, phase);
+			int untilTomorrow = (20 - 2 - Singleton<TimeManager>.Instance.CurrentTime.Hour + 10) * 6 + 1;
+			Assert.InRange(brushTimer(), untilTomorrow - 2, untilTomorrow + 6);        // satisfied until the next day
+			Assert.Equal(1, Horses.Get_CaredForHorsesByPlayer());
+			int brushed = brushTimer();
+			UnityHost.FrameDeltaTime = 0.1f;
+			Assert.True(UnityHost.RunUntil(() => brushTimer() < brushed, 3000));        // counts down by the minute steps
+
+			var save = new SaveFile();
+			Horses.Do_WriteData(save);
+			Assert.True(save.Get_FirstSaveData(HorseData_Stabled.dataKey, out SaveFileData saved));
+			Assert.EndsWith($"&&{(int)HorseCarePhase.Satisfied}&&{brushTimer()}", saved.Get_Value("care_Brush", ""));
 		}
 	}
 }
