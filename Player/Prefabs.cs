@@ -49,7 +49,7 @@ namespace Player
 		}
 
 		/// <summary>A prefab per building type of the BuildingDatabase, prefabKey its typeID, with the grid size of its entry and the parts its Instance class uses:
-		/// a stable's boxes in two rows (each with the trigger a placed horse finds and its money bag), a storage's bale slots, a field's ride anchors, a manure storage's layers.</summary>
+		/// a stable's boxes in two rows (each with the trigger a placed horse finds and its money bag), a storage's bale slots, a paddock's area with its anchors, a field's ride anchors, a manure storage's layers.</summary>
 		public static Instance_Building[] Buildings()
 		{
 			return BuildingDatabase.Get_AllEntries().Select(building).ToArray();
@@ -110,6 +110,17 @@ namespace Player
 				}
 				Scenes.Set(storage, "storageLayers", layers);
 			}
+			if (instance is Instance_Paddock paddock)
+			{
+				HorseArea_Outside area = child<HorseArea_Outside>(prefab, "horseArea", new Vector3(entry.size.x * 0.5f, 0, entry.size.y * 0.5f));
+				horseArea(area, new Vector3(entry.size.x, 2, entry.size.y));
+				Transform[] anchors = Enumerable.Range(0, 4).Select(i => child<Transform>(area.gameObject, "anchor_" + i, new Vector3((i % 2 - 0.5f) * entry.size.x * 0.5f, 0, (i / 2 - 0.5f) * entry.size.y * 0.5f))).ToArray();
+				Scenes.Set(area, "placePositions", anchors);
+				Scenes.Set(area, "maxHorseCount", anchors.Length);
+				Scenes.Set(paddock, "horseArea", area);
+			}
+			if (instance is Instance_Stable)
+				Scenes.Set(instance, "rentColorRanges", new Vector3Int(15, 25, 40));
 			if (instance is Instance_Field field)
 				Scenes.Set(field, "horseAnchors", Enumerable.Range(0, 4).Select(i => child<Transform>(prefab, "ride_" + i, new Vector3(i, 0, 0))).ToArray());
 			if (instance is Instance_ManureStorage manure)
@@ -215,6 +226,13 @@ namespace Player
 				var listing = UnityHost.CreatePrefab("Window_Board_Listing", typeof(RectTransform), typeof(Window_Board_Listing)).GetComponent<Window_Board_Listing>();
 				Scenes.Set(listing, "horseAvatars", Enumerable.Range(0, HorseManager.horseVariants + 1).Select(i => Sprite()).ToArray());
 				Scenes.Set(window, "listingPrefab", listing);
+			}
+			if (window is Window_Stable)
+			{
+				Scenes.Set(window, "sliderFeedbackColors", new[] { Color.green, Color.yellow, new Color(1, 0.5f, 0), Color.red });
+				UnityEngine.UI.Slider rentSlider = child<UnityEngine.UI.Slider>(window.gameObject, "rentSlider", Vector3.zero);
+				rentSlider.maxValue = 60;
+				Scenes.Set(window, "rentSlider", rentSlider);
 			}
 			foreach (string field in window is Window_Horse ? new[] { "cameraButton", "cancelContractButton", "sellHorseButton", "placeHorseButton" } : new string[0])
 				Scenes.Set(window, field, child<MH_Button>(window.gameObject, field, Vector3.zero));

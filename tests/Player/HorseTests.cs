@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using Backend;
 using MiriNor;
 using SELTAVEL;
 using Tests.Support;
@@ -24,6 +26,27 @@ namespace Tests.Player
 
 		static HorseManager Horses => Singleton<HorseManager>.Instance;
 		static int Money => Singleton<FinanceManager>.Instance.Money;
+
+		private const string lotte = "6f1c2a4e-1b7d-4c1e-9a3b-0a1e5c7d9b01";
+
+		/// <summary>Lotte's online save before she logs in: the new game's template with the data a stable further on holds.</summary>
+		static void SaveOnline(string backendUrl, params SaveFileData[] data)
+		{
+			SaveFile save = JsonUtility.FromJson<SaveFile>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "NewGame", "newSaveFile.json")));
+			save.Do_PutData(Data("idgenerator", ("nextid", "100")));
+			save.Do_AddData(data);
+			DataCraftStore store = DataCraftServer.StoreOf(backendUrl);
+			lock (store)
+			{
+				DcNode user = store.Find("User", lotte) ?? store.Create("User", lotte, "user", lotte);
+				user.Fields.RemoveAll(f => f.Key == "Save");
+				user.Fields.Add(new DcField { Key = "Save", ValueType = "File", Value = store.AddFile(SaveFile.saveFileName, "application/json", SaveFile.Do_SerializeToBytes(save)).Value });
+			}
+		}
+
+		static SaveFileData Data(string key, params (string key, string value)[] values) => new SaveFileData(key, values.Select(v => new SaveFileValue(v.key, v.value)));
+
+		static SaveFileData Paddock() => Data("building", ("id", "50"), ("type", "paddock_small_0"), ("buildtime", "-1"), ("buildtype", ""), ("x", "2"), ("y", "-2"), ("r", "0"));
 
 		/// <summary>The stable further on: horses bought on the board (an unlock of level 5) and the board filled as the day's end fills it.</summary>
 		static void BoardOpen()
@@ -158,6 +181,41 @@ namespace Tests.Player
 			Horses.Do_WriteData(save);
 			Assert.True(save.Get_FirstSaveData(HorseData_Stabled.dataKey, out SaveFileData saved));
 			Assert.EndsWith($"&&{(int)HorseCarePhase.Satisfied}&&{brushTimer()}", saved.Get_Value("care_Brush", ""));
+		}
+	
+		[Fact]
+		public void Paddock_HorseGoesOutAndComesBackIn()
+		{
+			SaveOnline(backend.Url, Paddock());
+			Start(backend.Url);
+			BoardOpen();
+			HorseArea_Stable box = BuyHorse();
+			Instance_Horse horse = box.Get_Horse();
+			Instance_Paddock paddock = Singleton<BuildingManager>.Instance.Get_Buildings<Instance_Paddock>().Single();
+
+			TapHorse(horse);
+			Type("press outsideContextButton");                    // the placer takes the horse to a paddock
+			UnityHost.RunFrames(120);
+			DragCameraOnto(paddock.GetComponentInChildren<HorseArea_Outside>());
+			Type("press placeButton");
+			UnityHost.RunFrames(60);
+			Assert.True(horse.Get_IsOutside(out HorseArea_Outside outside));
+			Assert.Equal(1, paddock.Get_HorseCount());
+			Type("touch paddock_small_0");
+			UnityHost.RunFrames(60);
+			Type("press openWindowButton");
+			UnityHost.RunFrames(30);
+			Assert.NotNull(Shown<Window_Paddock>());
+			UnityHost.RunFrames(30);
+			Type("press closeButton");
+			UnityHost.RunFrames(30);
+
+			TapHorse(horse);
+			Type("press outsideContextButton");                    // and back in its box
+			UnityHost.RunFrames(60);
+			Assert.False(horse.Get_IsOutside(out _));
+			Assert.Equal(0, paddock.Get_HorseCount());
+			Assert.Equal(box.transform, horse.transform.parent);
 		}
 	}
 }
