@@ -217,5 +217,34 @@ namespace Tests.Player
 			Assert.Equal(0, paddock.Get_HorseCount());
 			Assert.Equal(box.transform, horse.transform.parent);
 		}
+	
+		[Fact]
+		public void HorseWindow_ShowsTheHorse_AndSellsIt()
+		{
+			Start(backend.Url);
+			BoardOpen();
+			HorseArea_Stable box = BuyHorse();
+			HorseData_Stabled data = box.Get_Horse().Get_HorseData();
+
+			TapHorse(box.Get_Horse());
+			Type("press infoContextButton");
+			UnityHost.RunFrames(60);
+			Window_Horse window = Shown<Window_Horse>();
+			Assert.NotNull(window);
+			string[] texts = window.GetComponentsInChildren<TMPro.TextMeshProUGUI>(true).Select(t => t.text).ToArray();
+			Assert.Contains(data.Name, texts);
+			Assert.Contains(data.Get_RideProductivity().ToString(), texts);
+
+			int money = Money, price = Horses.Get_HorseSellPrice(data);
+			Assert.Equal(data.BaseProductivity * 300, price);
+			Type("press sellHorseButton");                         // a popup asks to sell it for its price
+			UnityHost.RunFrames(30);
+			Type("press okayButton");
+			UnityHost.RunFrames(60);
+			Assert.Equal(money + price, Money);
+			Assert.Equal(0, Horses.Get_HorseCount());
+			Assert.True(box.Get_HasRoom());
+			Assert.Null(Shown<Window_Horse>());
+		}
 	}
 }
