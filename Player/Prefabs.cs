@@ -92,7 +92,7 @@ namespace Player
 					Scenes.Set(box, "stable", stable);
 					Scenes.Set(box, "horseAnchor", box.transform);
 					horseArea(box, new Vector3(width, 2, depth));
-					MoneyBag bag = child<MoneyBag>(box.gameObject, "moneyBag", Vector3.up);
+					MoneyBag bag = child<MoneyBag>(box.gameObject, "moneyBag", Vector3.up * 3);
 					Scenes.Set(bag, "touchableEvents", touch(bag.transform, Vector3.one * 0.5f));
 					Scenes.Set(box, "moneyBag", bag);
 					return box;

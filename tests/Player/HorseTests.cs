@@ -20,6 +20,8 @@ namespace Tests.Player
 		{
 			this.backend = backend;
 			UnityHost.Reset();
+			DataCraftStore store = DataCraftServer.StoreOf(backend.Url);
+			lock (store) store.Find("User", lotte)?.Fields.RemoveAll(f => f.Key == "Save");   // a new game unless the test saves one
 		}
 
 		public void Dispose() => UnityHost.Reset();
@@ -34,7 +36,9 @@ namespace Tests.Player
 		{
 			SaveFile save = JsonUtility.FromJson<SaveFile>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "NewGame", "newSaveFile.json")));
 			save.Do_PutData(Data("idgenerator", ("nextid", "100")));
-			save.Do_AddData(data);
+			save.Do_AddData(data.Where(d => d.Get_Key() != "stabled_horses"));
+			foreach (SaveFileData boxes in data.Where(d => d.Get_Key() == "stabled_horses"))          // the template's stable holds these horses
+				save.Get_AllSaveData("building").Single(b => b.Get_Value("type") == "stable_small_0").Do_PutValue(new SaveFileValue("stabled_horses", boxes.Get_Value("value")));
 			DataCraftStore store = DataCraftServer.StoreOf(backendUrl);
 			lock (store)
 			{
@@ -47,6 +51,10 @@ namespace Tests.Player
 		static SaveFileData Data(string key, params (string key, string value)[] values) => new SaveFileData(key, values.Select(v => new SaveFileValue(v.key, v.value)));
 
 		static SaveFileData Paddock() => Data("building", ("id", "50"), ("type", "paddock_small_0"), ("buildtime", "-1"), ("buildtype", ""), ("x", "2"), ("y", "-2"), ("r", "0"));
+
+		/// <summary>A horse of the stable as saved (its care timers as a new horse's).</summary>
+		static SaveFileData Horse(int id, HorseType type, int variant, int unclaimedRent = 0) => Data("horse_stabled", ("id", id.ToString()), ("variant", variant.ToString()),
+			("gender", "1"), ("name", "Bella"), ("type", ((int)type).ToString()), ("productivity", "2"), ("joined_since", "0"), ("unclaimed_money", unclaimedRent.ToString()));
 
 		/// <summary>The stable further on: horses bought on the board (an unlock of level 5) and the board filled as the day's end fills it.</summary>
 		static void BoardOpen()
@@ -245,6 +253,37 @@ namespace Tests.Player
 			Assert.Equal(0, Horses.Get_HorseCount());
 			Assert.True(box.Get_HasRoom());
 			Assert.Null(Shown<Window_Horse>());
+		}
+	
+		[Fact]
+		public void StableRent_SetInTheStableWindow_AndTheMoneyBagCollectedByATap()
+		{
+			SaveOnline(backend.Url, Horse(60, HorseType.Pension, 2, unclaimedRent: 50), Data("stabled_horses", ("value", "4;;60&&0&&0&&0")));
+			Start(backend.Url);
+			Instance_Stable stable = Singleton<BuildingManager>.Instance.Get_Buildings<Instance_Stable>().Single();
+			Assert.Equal(50, stable.Get_UnclaimedMoney());
+
+			Type("touch stable_small_0");
+			UnityHost.RunFrames(60);
+			Type("press openWindowButton");
+			UnityHost.RunFrames(30);
+			Assert.NotNull(Shown<Window_Stable>());
+			Type("set rentSlider 0.5");                            // the box rent: half of the slider's €60
+			UnityHost.RunFrames(30);
+			Assert.Equal(30, stable.BoxDailyRent);
+			int vat = VAT.Get_VAT(30, VAT.Get_Type(FinancialHistoryType.Inc_Rec_Pension), true, out int excVat);
+			string[] texts = Shown<Window_Stable>().GetComponentsInChildren<TMPro.TextMeshProUGUI>(true).Select(t => t.text).ToArray();
+			Assert.Contains(FinanceManager.Do_FormatMoney(vat), texts);
+			Assert.Contains(FinanceManager.Do_FormatMoney(excVat), texts);
+			Type("press closeButton");
+			UnityHost.RunFrames(30);
+
+			int money = Money;
+			Type("touch moneyBag");                                // the bag over the box holds the rent
+			UnityHost.RunFrames(30);
+			Assert.Equal(money + 50, Money);
+			Assert.Equal(0, stable.Get_UnclaimedMoney());
+			Assert.False(stable.GetComponentInChildren<MoneyBag>(true).gameObject.activeSelf);
 		}
 	}
 }
