@@ -87,6 +87,7 @@ namespace Player
 					HorseArea_Stable box = child<HorseArea_Stable>(prefab, "box_" + i, new Vector3(i, 0, 0));
 					Scenes.Set(box, "stable", stable);
 					Scenes.Set(box, "horseAnchor", box.transform);
+					Scenes.Set(box, "collider", box.gameObject.AddComponent<BoxCollider>()).GetComponent<BoxCollider>().center = new Vector3(0.5f, 0, 0.5f);
 					return box;
 				}).ToArray());
 			if (instance is Instance_Storage storage)
