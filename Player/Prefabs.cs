@@ -103,7 +103,7 @@ namespace Player
 				Scenes.Set(storage, "storageLayers", layers);
 			}
 			if (instance is Instance_Field field)
-				Scenes.Set(field, "horseAnchors", Enumerable.Range(0, 4).Select(i => child<Transform>(prefab, "ride_" + i, new Vector3(i, 0, 0))).ToArray());
+				Scenes.Set(Scenes.Set(field, "horseAnchors", Enumerable.Range(0, RideBlock.ridersPerBlock).Select(i => child<Transform>(prefab, "ride_" + i, new Vector3(i, 0, 0))).ToArray()), "costsColorRanges", new Vector3Int(45, 60, 75));
 			if (instance is Instance_ManureStorage manure)
 				Scenes.Set(manure, "manureLayers", Enumerable.Range(0, 3).Select(i => child<Transform>(prefab, "manure_" + i, new Vector3(0, i, 0)).gameObject).ToArray());
 			return instance;
@@ -168,6 +168,7 @@ namespace Player
 				Scenes.Set(horse, "touchableEvents", touchable);
 				Scenes.Set(horse, "colliderObject", touchable.GetComponent<ColliderObject>());
 				Scenes.Set(horse, "ridingGear", new[] { child<Transform>(prefab, "saddle", Vector3.up).gameObject });
+				Scenes.Set(horse, "riderAnchor", child<Transform>(prefab, "riderAnchor", Vector3.up));
 				return Scenes.Set(horse, "prefabKey", "horse_" + variant);
 			}).ToArray();
 		}
@@ -176,6 +177,17 @@ namespace Player
 		public static Texture2D[] Textures(int count) => Enumerable.Range(0, count).Select(i => new Texture2D(4, 4)).ToArray();
 
 		public static Sprite Sprite() => UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
+
+		/// <summary>The field window's price slider (whole euros) and its colours from cheap to too dear.</summary>
+		static void fieldParts(Window_Field window)
+		{
+			UnityEngine.UI.Slider slider = child<UnityEngine.UI.Slider>(window.gameObject, "costsSlider", Vector3.zero);
+			slider.minValue = 0;
+			slider.maxValue = 100;
+			slider.wholeNumbers = true;
+			Scenes.Set(window, "costsSlider", slider);
+			Scenes.Set(window, "sliderFeedbackColors", new[] { Color.green, Color.yellow, new Color(1, 0.5f, 0), Color.red });
+		}
 
 		/// <summary>One prefab per window class, its prefabKey its class name.</summary>
 		public static Window[] Windows()
@@ -190,6 +202,8 @@ namespace Player
 		{
 			var window = (Window)UnityHost.CreatePrefab(type.Name, typeof(RectTransform), type).GetComponent(type);
 			Scenes.Do_AddLayouts(window);
+			if (window is Window_Field field)
+				fieldParts(field);
 			return Scenes.Set(window, "prefabKey", type.Name);
 		}
 	}

@@ -35,16 +35,75 @@ namespace Tests.Player
 			Assert.True(UnityHost.RunUntil(() => { Type("touch " + customerModel().Get_PrefabKey()); UnityHost.RunFrames(20); return shown("response_0"); }, 3000));
 			Type("press response_0");                                                   // yes
 			UnityHost.RunFrames(60);
-			Type("press continueButton");                                              // the horse is placed with the horse placer
-			UnityHost.RunFrames(120);
-			Transform box = UnityEngine.Object.FindAnyObjectByType<HorseArea_Stable>().transform;
-			Assert.True(UnityHost.RunUntil(() => { drag(box.position); return cell(CameraControls.Instance.transform.position) == cell(box.position); }, 100));   // the box under the middle of the screen
-			Type("press placeButton");
+			Type("press continueButton");
+			HorseArea_Stable box = place();
 			UnityHost.RunFrames(30);
 
 			Assert.Equal(1, Singleton<CustomerManager>.Instance.Get_CustomerCount(CustomerType.Pension));
 			Assert.Equal(1, Singleton<HorseManager>.Instance.Get_HorseCount(HorseType.Pension));
-			Assert.NotNull(box.GetComponent<HorseArea_Stable>().Get_Horse());
+			Assert.NotNull(box.Get_Horse());
+		}
+
+		[Fact]
+		public void Riders_RideInBlocksOnTheField_PayOnlyForRides_ComplainWhenTooExpensive()
+		{
+			Start(backend.Url);
+			UnityHost.FrameDeltaTime = 0.1f;
+			// what the save of a player with a field, a trainer, a riding horse and two riders holds
+			Singleton<BuildingManager>.Instance.Get_NewBuilding(new SaveFileData("building", new SaveFileValue("id", SingletonCreator<IDGenerator>.Instance.Get_NewID()),
+				new SaveFileValue("type", "field_0"), new SaveFileValue("buildtime", -1), new SaveFileValue("buildtype", ""), new SaveFileValue("x", 0), new SaveFileValue("y", 2), new SaveFileValue("r", 0)));
+			Singleton<EmployeeManager>.Instance.Do_HireEmployee(new EmployeeData_Available(EmployeeType.Trainer, 0, 7), 400);
+			Singleton<HorseManager>.Instance.Do_BuyHorse(Singleton<HorseManager>.Instance.get_NewAvailableHorse(), null, null);
+			place();
+			CustomerData[] riders = Enumerable.Range(0, 5).Select(i => new CustomerData(CustomerType.Rider, 0)).ToArray();
+			foreach (CustomerData rider in riders) Singleton<CustomerManager>.Instance.Do_AcceptNewCustomer(rider, null);
+			Instance_Field field = Singleton<BuildingManager>.Instance.Get_Buildings<Instance_Field>().Single();
+
+			Type("touch field_0");                                                       // the field's price
+			UnityHost.RunFrames(30);
+			Type("press openWindowButton");
+			UnityHost.RunFrames(30);
+			Type("set costsSlider 0.3");
+			Assert.Equal(30, field.RideCosts);
+			Type("press closeButton");
+			CustomerManager_Riders.Do_SimRiders();                                       // the start of the day's rides
+			RideBlock[] blocks = field.Get_RideBlocks().ToArray();                       // one horse: a rider a block, at 8, 11, 14, 17 h
+			Assert.All(blocks, b => Assert.Equal((8 + 3 * Array.IndexOf(blocks, b), 1), (b.time.Hour, b.riders.Length)));
+			RideBlock block = blocks[0];
+
+			Assert.True(UnityHost.RunUntil(() => Singleton<TimeManager>.Instance.CurrentTime.Hour >= 8 && objectNamed(block.riders[0].Get_PrefabKey()), 3000));
+			Type("touch " + block.riders[0].Get_PrefabKey());                            // the rider on the field
+			UnityHost.RunFrames(30);
+			Assert.NotNull(Shown<Window_Customer_Rider>());
+			Type("press closeButton");
+			Assert.True(UnityHost.RunUntil(() => field.Get_UnclaimedMoney() > 0, 3000));
+			Assert.Equal(30, field.Get_UnclaimedMoney());                                // paid for the one ride there was
+
+			Type("touch field_0");                                                       // too dear: nobody rides the next day
+			UnityHost.RunFrames(30);
+			Type("press openWindowButton");
+			UnityHost.RunFrames(30);
+			Type("set costsSlider 1");
+			Type("press closeButton");
+			for (int day = 0; day < 5; day++) CustomerManager_Riders.Do_SimRiders();     // five more days' rides
+			Assert.Equal(blocks.Length, field.Get_RideBlocks().Count());
+			Singleton<UnlockManager>.Instance.Do_AddUnlock(UnlockType.Customers_Pension);
+			CustomerData[] withoutRide = riders.Where(r => !blocks.Any(b => b.riders.Contains(r))).ToArray();
+			Assert.NotEmpty(withoutRide);
+			Assert.All(withoutRide, rider => Assert.True(rider.Get_WantsToLeave()));     // no ride, then too dear: more strikes than they allow (3..10)
+		}
+
+		static bool objectNamed(string name) => UnityEngine.Object.FindObjectsByType<CharacterModel>(FindObjectsSortMode.None).Any(m => m.Get_PrefabKey() == name && m.isActiveAndEnabled);
+
+		/// <summary>Places the horse the horse placer holds into the first stable box, as a player does: the camera dragged over the box, then Place.</summary>
+		static HorseArea_Stable place()
+		{
+			UnityHost.RunFrames(120);
+			HorseArea_Stable box = UnityEngine.Object.FindObjectsByType<HorseArea_Stable>(FindObjectsSortMode.None).OrderBy(b => b.name).First(b => b.Get_HasRoom());
+			Assert.True(UnityHost.RunUntil(() => { drag(box.transform.position); return cell(CameraControls.Instance.transform.position) == cell(box.transform.position); }, 100));
+			Type("press placeButton");
+			UnityHost.RunFrames(30);
+			return box;
 		}
 
 		static Vector2Int cell(Vector3 position) => Singleton<GridManager>.Instance.Get_WorldPositionToGridPosition(position);
