@@ -90,6 +90,8 @@ namespace Player
 					Scenes.Set(box, "collider", box.gameObject.AddComponent<BoxCollider>()).GetComponent<BoxCollider>().center = new Vector3(0.5f, 0, 0.5f);
 					return box;
 				}).ToArray());
+			if (instance is Instance_Stable rented)
+				Scenes.Set(rented, "rentColorRanges", new Vector3Int(25, 35, 45));
 			if (instance is Instance_Storage storage)
 			{
 				Type layerType = typeof(Instance_Storage).GetNestedType("StorageLayer", System.Reflection.BindingFlags.NonPublic);
@@ -178,14 +180,14 @@ namespace Player
 
 		public static Sprite Sprite() => UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
 
-		/// <summary>The field window's price slider (whole euros) and its colours from cheap to too dear.</summary>
-		static void fieldParts(Window_Field window)
+		/// <summary>A price window's slider (whole euros, a field's ride or a stable's box rent) and its colours from cheap to too dear.</summary>
+		static void priceSlider(Window window, string name)
 		{
-			UnityEngine.UI.Slider slider = child<UnityEngine.UI.Slider>(window.gameObject, "costsSlider", Vector3.zero);
+			UnityEngine.UI.Slider slider = child<UnityEngine.UI.Slider>(window.gameObject, name, Vector3.zero);
 			slider.minValue = 0;
 			slider.maxValue = 100;
 			slider.wholeNumbers = true;
-			Scenes.Set(window, "costsSlider", slider);
+			Scenes.Set(window, name, slider);
 			Scenes.Set(window, "sliderFeedbackColors", new[] { Color.green, Color.yellow, new Color(1, 0.5f, 0), Color.red });
 		}
 
@@ -202,8 +204,8 @@ namespace Player
 		{
 			var window = (Window)UnityHost.CreatePrefab(type.Name, typeof(RectTransform), type).GetComponent(type);
 			Scenes.Do_AddLayouts(window);
-			if (window is Window_Field field)
-				fieldParts(field);
+			if (window is Window_Field || window is Window_Stable)
+				priceSlider(window, window is Window_Field ? "costsSlider" : "rentSlider");
 			return Scenes.Set(window, "prefabKey", type.Name);
 		}
 	}

@@ -93,6 +93,37 @@ namespace Tests.Player
 			Assert.All(withoutRide, rider => Assert.True(rider.Get_WantsToLeave()));     // no ride, then too dear: more strikes than they allow (3..10)
 		}
 
+		[Fact]
+		public void PensionCustomer_PaysWhileThePriceSuits_ComplainsAndLeavesWhenUnhappy()
+		{
+			Start(backend.Url);
+			UnityHost.FrameDeltaTime = 0.1f;
+			var customer = new CustomerData(CustomerType.Pension, 1);
+			Singleton<CustomerManager>.Instance.Do_AcceptNewCustomer(customer, null);    // a walk-in said yes to
+			Instance_Horse horse = place().Get_Horse();
+			float satisfaction = Singleton<CustomerManager>.Instance.Get_CustomerSatisfaction().PercentageValue;
+
+			CustomerManager_Pension.Do_SimPensionRent();                                 // the end of the day: care, rent
+			Assert.Equal(25, horse.Get_HorseData().UnclaimedRent);
+
+			Type("touch stable_small_0");                                                // the box rent too dear
+			UnityHost.RunFrames(30);
+			Type("press openWindowButton");
+			UnityHost.RunFrames(30);
+			Type("set rentSlider 1");
+			Type("press closeButton");
+			for (int day = 0; day < 4; day++) CustomerManager_Pension.Do_SimPensionRent();  // four days too dear: more strikes than allowed (3..10)
+			Assert.Equal(25, horse.Get_HorseData().UnclaimedRent);                       // no more rent paid
+			var mail = (System.Collections.Generic.List<Letter>)typeof(ScheduleManager_Mail).GetField("allMail", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Singleton<ScheduleManager_Mail>.Instance);
+			Letter complaint = mail.Last(l => l.SenderName == customer.CharacterName);  // a letter that says so
+			Assert.DoesNotContain("CUSTOMER_", complaint.Get_LocString().Get_String());
+			Singleton<UnlockManager>.Instance.Do_AddUnlock(UnlockType.Customers_Pension);
+			Singleton<CustomerManager>.Instance.On_StartOfDay(1);                        // the next morning the customer leaves with the horse
+			Assert.Empty(Singleton<CustomerManager>.Instance.Get_Customers(CustomerType.Pension));
+			Assert.Equal(0, Singleton<HorseManager>.Instance.Get_HorseCount(HorseType.Pension));
+			Assert.True(Singleton<CustomerManager>.Instance.Get_CustomerSatisfaction().PercentageValue < satisfaction);
+		}
+
 		static bool objectNamed(string name) => UnityEngine.Object.FindObjectsByType<CharacterModel>(FindObjectsSortMode.None).Any(m => m.Get_PrefabKey() == name && m.isActiveAndEnabled);
 
 		/// <summary>Places the horse the horse placer holds into the first stable box, as a player does: the camera dragged over the box, then Place.</summary>
