@@ -3,6 +3,7 @@ using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using SELTAVEL;
+using MH_Button = MiriNor.MH_Button;
 using TouchableEvents = MiriNor.TouchableEvents;
 using UnityEngine;
 
@@ -48,7 +49,7 @@ namespace Player
 		}
 
 		/// <summary>A prefab per building type of the BuildingDatabase, prefabKey its typeID, with the grid size of its entry and the parts its Instance class uses:
-		/// a stable's boxes, a storage's bale slots, a field's ride anchors, a manure storage's layers.</summary>
+		/// a stable's boxes in two rows (each with the trigger a placed horse finds and its money bag), a storage's bale slots, a field's ride anchors, a manure storage's layers.</summary>
 		public static Instance_Building[] Buildings()
 		{
 			return BuildingDatabase.Get_AllEntries().Select(building).ToArray();
@@ -82,16 +83,21 @@ namespace Player
 				Scenes.Set(house, "computer", Scenes.Set(child<ComputerInstance>(prefab, "computer", Vector3.zero), "building", house));
 			Scenes.Set(instance, "prefabKey", id);
 			if (instance is Instance_Stable stable)
-				Scenes.Set(stable, "horseAreas", Enumerable.Range(0, (id.StartsWith("stable_big") ? 8 : 4) + 2 * entry.stage).Select(i =>
+			{
+				int count = (id.StartsWith("stable_big") ? 8 : 4) + 2 * entry.stage;
+				float width = entry.size.x / ((count + 1) / 2f), depth = entry.size.y / 2f;
+				Scenes.Set(stable, "horseAreas", Enumerable.Range(0, count).Select(i =>
 				{
-					HorseArea_Stable box = child<HorseArea_Stable>(prefab, "box_" + i, new Vector3(i, 0, 0));
+					HorseArea_Stable box = child<HorseArea_Stable>(prefab, "box_" + i, new Vector3((i / 2 + 0.5f) * width, 0, (i % 2 + 0.5f) * depth));
 					Scenes.Set(box, "stable", stable);
 					Scenes.Set(box, "horseAnchor", box.transform);
-					Scenes.Set(box, "collider", box.gameObject.AddComponent<BoxCollider>()).GetComponent<BoxCollider>().center = new Vector3(0.5f, 0, 0.5f);
+					horseArea(box, new Vector3(width, 2, depth));
+					MoneyBag bag = child<MoneyBag>(box.gameObject, "moneyBag", Vector3.up);
+					Scenes.Set(bag, "touchableEvents", touch(bag.transform, Vector3.one * 0.5f));
+					Scenes.Set(box, "moneyBag", bag);
 					return box;
 				}).ToArray());
-			if (instance is Instance_Stable rented)
-				Scenes.Set(rented, "rentColorRanges", new Vector3Int(25, 35, 45));
+			}
 			if (instance is Instance_Storage storage)
 			{
 				Type layerType = typeof(Instance_Storage).GetNestedType("StorageLayer", System.Reflection.BindingFlags.NonPublic);
@@ -108,6 +114,8 @@ namespace Player
 				Scenes.Set(Scenes.Set(field, "horseAnchors", Enumerable.Range(0, RideBlock.ridersPerBlock).Select(i => child<Transform>(prefab, "ride_" + i, new Vector3(i, 0, 0))).ToArray()), "costsColorRanges", new Vector3Int(45, 60, 75));
 			if (instance is Instance_ManureStorage manure)
 				Scenes.Set(manure, "manureLayers", Enumerable.Range(0, 3).Select(i => child<Transform>(prefab, "manure_" + i, new Vector3(0, i, 0)).gameObject).ToArray());
+			if (instance is Instance_Stable rented)
+				Scenes.Set(rented, "rentColorRanges", new Vector3Int(25, 35, 45));
 			return instance;
 		}
 
@@ -133,6 +141,16 @@ namespace Player
 			Scenes.Set(gridBuilding, "gridObject", instance);
 			Scenes.Set(instance, "movement", movement);
 			return Scenes.Set(instance, "gridBuilding", gridBuilding);
+		}
+
+		/// <summary>The trigger a horse area is found by when a horse is placed over it (on the Ignore Raycast layer, so taps go through it).</summary>
+		static void horseArea(HorseArea area, Vector3 size)
+		{
+			BoxCollider trigger = area.gameObject.AddComponent<BoxCollider>();
+			trigger.isTrigger = true;
+			trigger.size = size;
+			area.gameObject.layer = 2;
+			Scenes.Set(area, "collider", trigger);
 		}
 
 		/// <summary>The overgrown grass patch the grass manager spreads over free tiles.</summary>
@@ -167,10 +185,10 @@ namespace Player
 				GameObject prefab = UnityHost.CreatePrefab("horse_" + variant, typeof(Instance_Horse));
 				var horse = prefab.GetComponent<Instance_Horse>();
 				TouchableEvents touchable = touch(prefab.transform, new Vector3(1, 2, 2));
+				Scenes.Set(horse, "riderAnchor", child<Transform>(prefab, "riderAnchor", Vector3.up));
 				Scenes.Set(horse, "touchableEvents", touchable);
 				Scenes.Set(horse, "colliderObject", touchable.GetComponent<ColliderObject>());
 				Scenes.Set(horse, "ridingGear", new[] { child<Transform>(prefab, "saddle", Vector3.up).gameObject });
-				Scenes.Set(horse, "riderAnchor", child<Transform>(prefab, "riderAnchor", Vector3.up));
 				return Scenes.Set(horse, "prefabKey", "horse_" + variant);
 			}).ToArray();
 		}
@@ -179,17 +197,6 @@ namespace Player
 		public static Texture2D[] Textures(int count) => Enumerable.Range(0, count).Select(i => new Texture2D(4, 4)).ToArray();
 
 		public static Sprite Sprite() => UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
-
-		/// <summary>A price window's slider (whole euros, a field's ride or a stable's box rent) and its colours from cheap to too dear.</summary>
-		static void priceSlider(Window window, string name)
-		{
-			UnityEngine.UI.Slider slider = child<UnityEngine.UI.Slider>(window.gameObject, name, Vector3.zero);
-			slider.minValue = 0;
-			slider.maxValue = 100;
-			slider.wholeNumbers = true;
-			Scenes.Set(window, name, slider);
-			Scenes.Set(window, "sliderFeedbackColors", new[] { Color.green, Color.yellow, new Color(1, 0.5f, 0), Color.red });
-		}
 
 		/// <summary>One prefab per window class, its prefabKey its class name.</summary>
 		public static Window[] Windows()
@@ -203,10 +210,21 @@ namespace Player
 		static Window window(Type type)
 		{
 			var window = (Window)UnityHost.CreatePrefab(type.Name, typeof(RectTransform), type).GetComponent(type);
-			Scenes.Do_AddLayouts(window);
 			if (window is Window_Field || window is Window_Stable)
 				priceSlider(window, window is Window_Field ? "costsSlider" : "rentSlider");
+			Scenes.Do_AddLayouts(window);
 			return Scenes.Set(window, "prefabKey", type.Name);
+		}
+
+		/// <summary>A price window's slider (whole euros, a field's ride or a stable's box rent) and its colours from cheap to too dear.</summary>
+		static void priceSlider(Window window, string name)
+		{
+			UnityEngine.UI.Slider slider = child<UnityEngine.UI.Slider>(window.gameObject, name, Vector3.zero);
+			slider.minValue = 0;
+			slider.maxValue = 100;
+			slider.wholeNumbers = true;
+			Scenes.Set(window, name, slider);
+			Scenes.Set(window, "sliderFeedbackColors", new[] { Color.green, Color.yellow, new Color(1, 0.5f, 0), Color.red });
 		}
 	}
 }
