@@ -5,6 +5,8 @@ using System.Linq;
 using SELTAVEL;
 using MH_Button = MiriNor.MH_Button;
 using TouchableEvents = MiriNor.TouchableEvents;
+using Touchable = MiriNor.Touchable;
+using UnityEditor.Events;
 using UnityEngine;
 
 namespace Player
@@ -80,7 +82,11 @@ namespace Player
 			var instance = (Instance_Building)gridObject(id, type, entry.size);
 			GameObject prefab = instance.gameObject;
 			if (instance is Instance_House house)
-				Scenes.Set(house, "computer", Scenes.Set(child<ComputerInstance>(prefab, "computer", Vector3.zero), "building", house));
+			{
+				ComputerInstance computer = child<ComputerInstance>(prefab, "computer", new Vector3(entry.size.x * 0.25f, 1, entry.size.y * 0.5f));
+				Scenes.Set(touch(computer.transform, new Vector3(1, 0.5f, 1)), "listeningFor", new Touchable[] { computer });
+				Scenes.Set(house, "computer", Scenes.Set(computer, "building", house));
+			}
 			Scenes.Set(instance, "prefabKey", id);
 			if (instance is Instance_Stable stable)
 			{
@@ -198,6 +204,28 @@ namespace Player
 
 		public static Sprite Sprite() => UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
 
+		/// <summary>The computer's desktop: the start menu (its button shows and hides it) with an icon per program, and a screen per program with its close button.</summary>
+		static void computerScreens(Window_Computer computer)
+		{
+			Computer_Start start = child<Computer_Start>(computer.gameObject, "start", Vector3.zero);
+			UnityEventTools.AddPersistentListener(child<MH_Button>(computer.gameObject, "startButton", Vector3.zero).onInteracted, start.Do_ToggleShow);
+			Scenes.Set(computer, "start", start);
+			var programs = new (Type type, ComputerProgram program)[] { (typeof(Computer_SocialMedia), ComputerProgram.SocialMedia), (typeof(Computer_Info), ComputerProgram.Info),
+				(typeof(Computer_Employees), ComputerProgram.Employees), (typeof(Computer_Financials), ComputerProgram.Financials), (typeof(Computer_Bank), ComputerProgram.Bank),
+				(typeof(Computer_Screen), ComputerProgram.Certificates), (typeof(Computer_Deliveries), ComputerProgram.Deliveries), (typeof(Computer_Customers), ComputerProgram.Customers),
+				(typeof(Computer_Portfolio), ComputerProgram.Portfolio), (typeof(Computer_Lessons), ComputerProgram.Lessons), (typeof(Computer_CameraRoll), ComputerProgram.CameraRoll),
+				(typeof(Computer_Browser), ComputerProgram.NONE), (typeof(Computer_Test), ComputerProgram.NONE) };
+			Scenes.Set(computer, "computerPrograms", programs.Select(p =>
+			{
+				string name = p.type == typeof(Computer_Screen) ? p.program.ToString() : p.type.Name.Replace("Computer_", "");
+				var screen = (Computer_Screen)child<RectTransform>(computer.gameObject, name, Vector3.zero).gameObject.AddComponent(p.type);
+				Scenes.Do_AddLayouts(screen);
+				Scenes.Set(screen, "program", p.program);
+				Scenes.Set(screen, "openButtons", new[] { child<MH_Button>(start.gameObject, "open" + name, Vector3.zero) });
+				return Scenes.Set(screen, "closeButtons", new[] { child<MH_Button>(screen.gameObject, "close" + name, Vector3.zero) });
+			}).ToArray());
+		}
+
 		/// <summary>One prefab per window class, its prefabKey its class name.</summary>
 		public static Window[] Windows()
 		{
@@ -213,6 +241,8 @@ namespace Player
 			if (window is Window_Field || window is Window_Stable)
 				priceSlider(window, window is Window_Field ? "costsSlider" : "rentSlider");
 			Scenes.Do_AddLayouts(window);
+			if (window is Window_Computer computer) computerScreens(computer);
+			if (window is Window_Computer desk) staffAndCustomerPrograms(desk.GetComponentInChildren<Computer_Customers>(true));
 			return Scenes.Set(window, "prefabKey", type.Name);
 		}
 
@@ -225,6 +255,23 @@ namespace Player
 			slider.wholeNumbers = true;
 			Scenes.Set(window, name, slider);
 			Scenes.Set(window, "sliderFeedbackColors", new[] { Color.green, Color.yellow, new Color(1, 0.5f, 0), Color.red });
+		}
+
+		/// <summary>The customers program's accept toggles and its customer row (remove button).</summary>
+		static void staffAndCustomerPrograms(Computer_Customers customers)
+		{
+			foreach (string name in new[] { "allowNewPensionCustomersToggle", "allowNewRiderCustomersToggle" })
+				Scenes.Set(customers, name, toggle(customers.gameObject, name));
+			Computer_Customers_CustomerListing listing = UnityHost.CreatePrefab("Computer_Customers_CustomerListing", typeof(RectTransform), typeof(Computer_Customers_CustomerListing)).GetComponent<Computer_Customers_CustomerListing>();
+			Scenes.Set(listing, "removeCustomerButton", child<MH_Button>(listing.gameObject, "removeCustomerButton", Vector3.zero));
+			Scenes.Set(customers, "customerListingPrefab", listing);
+		}
+
+		/// <summary>A toggle button pressed through its MH_Button of the same name.</summary>
+		static ToggleButton toggle(GameObject parent, string name)
+		{
+			ToggleButton toggle = child<ToggleButton>(parent, name, Vector3.zero);
+			return Scenes.Set(toggle, "button", child<MH_Button>(toggle.gameObject, name, Vector3.zero));
 		}
 	}
 }

@@ -124,6 +124,46 @@ namespace Tests.Player
 			Assert.True(Singleton<CustomerManager>.Instance.Get_CustomerSatisfaction().PercentageValue < satisfaction);
 		}
 
+		[Fact]
+		public void CustomersProgram_AcceptToggles_Counts_ListWithRemove()
+		{
+			Start(backend.Url);
+			CustomerData rider = new CustomerData(CustomerType.Rider, 0);
+			Singleton<CustomerManager>.Instance.Do_AcceptNewCustomer(rider, null);       // a rider a walk-in brought
+			Singleton<UnlockManager>.Instance.Do_AddUnlock(UnlockType.Customers_Pension);
+
+			Computer_Customers program = open<Computer_Customers>("openCustomers");
+			Assert.Equal("1", program.GetComponentsInChildren<TMPro.TextMeshProUGUI>(true).First(t => t.name == "riderCustomersText").text);
+			Type("press allowNewPensionCustomersToggle");
+			UnityHost.RunFrames(10);
+			Type("press allowNewRiderCustomersToggle");
+			UnityHost.RunFrames(10);
+			Assert.True(Singleton<CustomerManager>.Instance.Get_IsAcceptingCustomers(CustomerType.Pension));
+			Assert.True(Singleton<CustomerManager>.Instance.Get_IsAcceptingCustomers(CustomerType.Rider));
+
+			Assert.Single(listings());
+			Type("press removeCustomerButton");                                          // remove, confirmed
+			UnityHost.RunFrames(30);
+			Type("press yesButton");
+			UnityHost.RunFrames(30);
+			Assert.Empty(Singleton<CustomerManager>.Instance.Get_Customers());
+			Assert.Empty(listings());                                                     // the list shows the customers there are now
+		}
+
+		static Computer_Customers_CustomerListing[] listings() => UnityEngine.Object.FindObjectsByType<Computer_Customers_CustomerListing>(FindObjectsSortMode.None).Where(l => l.gameObject.activeInHierarchy).ToArray();
+
+		/// <summary>Opens a program of the house's computer from its start menu.</summary>
+		static T open<T>(string button) where T : Computer_Screen
+		{
+			Type("touch computer");
+			UnityHost.RunFrames(30);
+			Type("press startButton");
+			UnityHost.RunFrames(30);
+			Type("press " + button);
+			UnityHost.RunFrames(30);
+			return Shown<T>();
+		}
+
 		static bool objectNamed(string name) => UnityEngine.Object.FindObjectsByType<CharacterModel>(FindObjectsSortMode.None).Any(m => m.Get_PrefabKey() == name && m.isActiveAndEnabled);
 
 		/// <summary>Places the horse the horse placer holds into the first stable box, as a player does: the camera dragged over the box, then Place.</summary>

@@ -9,3 +9,13 @@ namespace UnityEditorInternal
 {
 	internal static class EditorInternalNamespace { }
 }
+
+namespace UnityEditor.Events
+{
+	/// <summary> The editor's hand on an event in a scene or prefab: a call that is kept with it (the start builds scenes and prefabs in code). </summary>
+	public static class UnityEventTools
+	{
+		public static void AddPersistentListener(UnityEngine.Events.UnityEvent unityEvent, UnityEngine.Events.UnityAction call)
+			=> unityEvent.persistentCalls.Add(new UnityEngine.Events.UnityEventBase.PersistentCall { target = (UnityEngine.Object)call.Target, methodName = call.Method.Name });
+	}
+}

@@ -14,12 +14,27 @@ namespace UnityEngine.Events
 	public abstract class UnityEventBase
 	{
 		[NonSerialized] internal readonly List<Delegate> listeners = new List<Delegate>();
+		/// <summary> The calls a scene or prefab held (set in the editor, copied by Instantiate with the target remapped): a method without arguments on an object. </summary>
+		[SerializeField] internal List<PersistentCall> persistentCalls = new List<PersistentCall>();
+
+		[Serializable]
+		internal class PersistentCall
+		{
+			public Object target;
+			public string methodName;
+		}
 
 		public void RemoveAllListeners() => listeners.Clear();
 		protected void add(Delegate d) { if (d != null) listeners.Add(d); }
 		protected void remove(Delegate d) { int i = listeners.LastIndexOf(d); if (i >= 0) listeners.RemoveAt(i); }
 		protected void each<T>(Action<T> call) where T : Delegate
 		{
+			foreach (PersistentCall persistent in persistentCalls.ToArray())
+			{
+				if (persistent.target == null) continue;
+				try { persistent.target.GetType().GetMethod(persistent.methodName, Type.EmptyTypes).Invoke(persistent.target, null); }
+				catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException); }
+			}
 			foreach (Delegate d in listeners.ToArray())
 			{
 				try { call((T)d); }
