@@ -242,7 +242,7 @@ namespace Player
 				priceSlider(window, window is Window_Field ? "costsSlider" : "rentSlider");
 			Scenes.Do_AddLayouts(window);
 			if (window is Window_Computer computer) computerScreens(computer);
-			if (window is Window_Computer desk) staffAndCustomerPrograms(desk.GetComponentInChildren<Computer_Customers>(true));
+			if (window is Window_Computer desk) staffAndCustomerPrograms(desk.GetComponentInChildren<Computer_Customers>(true), desk.GetComponentInChildren<Computer_Employees>(true));
 			return Scenes.Set(window, "prefabKey", type.Name);
 		}
 
@@ -257,21 +257,38 @@ namespace Player
 			Scenes.Set(window, "sliderFeedbackColors", new[] { Color.green, Color.yellow, new Color(1, 0.5f, 0), Color.red });
 		}
 
-		/// <summary>The customers program's accept toggles and its customer row (remove button).</summary>
-		static void staffAndCustomerPrograms(Computer_Customers customers)
+		/// <summary>The customers program's accept toggles and customer rows (remove button); the employees program's pages, vacancy form
+		/// (type toggles, salary slider) and rows: hired (fire), vacancy (delete) with its applicants (hire).</summary>
+		static void staffAndCustomerPrograms(Computer_Customers customers, Computer_Employees employees)
 		{
-			foreach (string name in new[] { "allowNewPensionCustomersToggle", "allowNewRiderCustomersToggle" })
-				Scenes.Set(customers, name, toggle(customers.gameObject, name));
-			Computer_Customers_CustomerListing listing = UnityHost.CreatePrefab("Computer_Customers_CustomerListing", typeof(RectTransform), typeof(Computer_Customers_CustomerListing)).GetComponent<Computer_Customers_CustomerListing>();
-			Scenes.Set(listing, "removeCustomerButton", child<MH_Button>(listing.gameObject, "removeCustomerButton", Vector3.zero));
-			Scenes.Set(customers, "customerListingPrefab", listing);
+			parts(customers, "allowNewPensionCustomersToggle", "allowNewRiderCustomersToggle");
+			Scenes.Set(customers, "customerListingPrefab", listing<Computer_Customers_CustomerListing>("removeCustomerButton"));
+			parts(employees, "showVacanciesButton", "showHiredButton", "createVacancyButton", "caregiverToggle", "trainerToggle", "salarySlider");
+			Scenes.Set(employees, "hiredListingPrefab", listing<Computer_Employees_HiredListing>("fireButton"));
+			Computer_Employees_VacancyListing vacancy = listing<Computer_Employees_VacancyListing>("deleteButton");
+			Scenes.Set(vacancy, "responseListingPrefab", listing<Computer_Employees_AvailableListing>("hireButton"));
+			Scenes.Set(employees, "vacancyListingPrefab", vacancy);
 		}
 
-		/// <summary>A toggle button pressed through its MH_Button of the same name.</summary>
-		static ToggleButton toggle(GameObject parent, string name)
+		/// <summary>A list row prefab with its buttons named after their fields.</summary>
+		static T listing<T>(params string[] buttons) where T : Component
 		{
-			ToggleButton toggle = child<ToggleButton>(parent, name, Vector3.zero);
-			return Scenes.Set(toggle, "button", child<MH_Button>(toggle.gameObject, name, Vector3.zero));
+			T listing = UnityHost.CreatePrefab(typeof(T).Name, typeof(RectTransform), typeof(T)).GetComponent<T>();
+			Scenes.Do_AddLayouts(listing);
+			return parts(listing, buttons);
+		}
+
+		/// <summary>Buttons, toggle buttons (pressed through their MH_Button) and sliders named after the fields that hold them.</summary>
+		static T parts<T>(T owner, params string[] names) where T : Component
+		{
+			foreach (string name in names)
+			{
+				Type type = owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).FieldType;
+				Component part = child<RectTransform>(owner.gameObject, name, Vector3.zero).gameObject.AddComponent(type);
+				if (part is ToggleButton toggle) Scenes.Set(toggle, "button", child<MH_Button>(toggle.gameObject, name, Vector3.zero));
+				Scenes.Set(owner, name, part);
+			}
+			return owner;
 		}
 	}
 }

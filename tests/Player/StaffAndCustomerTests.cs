@@ -152,6 +152,42 @@ namespace Tests.Player
 
 		static Computer_Customers_CustomerListing[] listings() => UnityEngine.Object.FindObjectsByType<Computer_Customers_CustomerListing>(FindObjectsSortMode.None).Where(l => l.gameObject.activeInHierarchy).ToArray();
 
+		[Fact]
+		public void Vacancy_ApplicantsRespond_HireOne()
+		{
+			Start(backend.Url);
+			UnityHost.FrameDeltaTime = 0.1f;
+			Singleton<UnlockManager>.Instance.Do_AddUnlock(UnlockType.Employees_Caregivers);
+			int money = Singleton<FinanceManager>.Instance.Money;
+
+			open<Computer_Employees>("openEmployees");
+			Type("press showVacanciesButton");
+			UnityHost.RunFrames(10);
+			Type("set salarySlider 1");                                                  // 600 a week
+			Type("press createVacancyButton");
+			UnityHost.RunFrames(30);
+			Type("press okayButton");                                                    // it costs 20
+			UnityHost.RunFrames(30);
+			EmployeeVacancy vacancy = Singleton<EmployeeManager>.Instance.Get_Vacancies().Single();
+			Assert.Equal((EmployeeType.Caregiver, 600), (vacancy.Type, vacancy.WeekSalary));
+			Assert.Equal(money - 20, Singleton<FinanceManager>.Instance.Money);
+
+			Type("press screenPowerButton");                                             // the computer off: the day runs on
+			Assert.True(UnityHost.RunUntil(() => vacancy.Get_CurrentApplicantCount() > 0, 3000));   // applicants respond
+			open<Computer_Employees>("openEmployees");
+			Type("press showVacanciesButton");
+			UnityHost.RunFrames(10);
+			EmployeeData_Available applicant = vacancy.Get_CurrentApplicants().First();
+			Type("press hireButton");
+			UnityHost.RunFrames(30);
+			EmployeeData_Hired hired = Singleton<EmployeeManager>.Instance.Get_EmployeesHired().Single();
+			Assert.Equal((applicant.CharacterName, 600), (hired.CharacterName, hired.WeeklySalary));
+			Assert.Empty(Singleton<EmployeeManager>.Instance.Get_Vacancies());
+			Type("press okayButton");
+			UnityHost.RunFrames(30);
+			Assert.NotNull(Shown<Computer_Employees_HiredListing>());                    // the hired list shows the new caregiver
+		}
+
 		/// <summary>Opens a program of the house's computer from its start menu.</summary>
 		static T open<T>(string button) where T : Computer_Screen
 		{
