@@ -240,6 +240,8 @@ namespace Player
 			var window = (Window)UnityHost.CreatePrefab(type.Name, typeof(RectTransform), type).GetComponent(type);
 			if (window is Window_Field || window is Window_Stable)
 				priceSlider(window, window is Window_Field ? "costsSlider" : "rentSlider");
+			if (window is Window_Employee)
+				parts(window, "followButton", "fireButton");
 			Scenes.Do_AddLayouts(window);
 			if (window is Window_Computer computer) computerScreens(computer);
 			if (window is Window_Computer desk) staffAndCustomerPrograms(desk.GetComponentInChildren<Computer_Customers>(true), desk.GetComponentInChildren<Computer_Employees>(true));

@@ -188,6 +188,36 @@ namespace Tests.Player
 			Assert.NotNull(Shown<Computer_Employees_HiredListing>());                    // the hired list shows the new caregiver
 		}
 
+		[Fact]
+		public void FireCaregiver_FromTheEmployeeWindow_LeavesTheYard()
+		{
+			Start(backend.Url);
+			UnityHost.FrameDeltaTime = 0.1f;
+			Singleton<EmployeeManager>.Instance.Do_HireEmployee(new EmployeeData_Available(EmployeeType.Caregiver, 0, 7), 400);   // hired on the computer
+			Singleton<HorseManager>.Instance.Do_BuyHorse(Singleton<HorseManager>.Instance.get_NewAvailableHorse(), null, null);
+			place();
+			EmployeeData_Hired caregiver = Singleton<EmployeeManager>.Instance.Get_EmployeesHired().Single();
+			int money = Singleton<FinanceManager>.Instance.Money;
+			Singleton<EmployeeManager>.Instance.On_StartOfDay(1);                          // the morning's care round
+
+			Assert.True(UnityHost.RunUntil(() => model(caregiver.Get_PrefabKey()) is CharacterModel m && m.IsInteractable, 3000));
+			Type("touch " + caregiver.Get_PrefabKey());                                  // the caregiver's radial menu, its info
+			UnityHost.RunFrames(30);
+			Type("press infoButton");
+			UnityHost.RunFrames(30);
+			Assert.NotNull(Shown<Window_Employee>());
+			Type("press fireButton");
+			UnityHost.RunFrames(30);
+			Type("press yesButton");
+			UnityHost.RunFrames(30);
+
+			Assert.Empty(Singleton<EmployeeManager>.Instance.Get_EmployeesHired());      // no more salary
+			Assert.Equal(money - 800, Singleton<FinanceManager>.Instance.Money);         // two weeks' salary to part
+			Assert.Null(model(caregiver.Get_PrefabKey()));                               // gone from the yard
+		}
+
+		static CharacterModel model(string key) => UnityEngine.Object.FindObjectsByType<CharacterModel>(FindObjectsSortMode.None).FirstOrDefault(m => m.Get_PrefabKey() == key && m.isActiveAndEnabled);
+
 		/// <summary>Opens a program of the house's computer from its start menu.</summary>
 		static T open<T>(string button) where T : Computer_Screen
 		{
