@@ -131,12 +131,12 @@ namespace Player
 				Scenes.Set(area, "maxHorseCount", anchors.Length);
 				Scenes.Set(paddock, "horseArea", area);
 			}
-			if (instance is Instance_Stable)
-				Scenes.Set(instance, "rentColorRanges", new Vector3Int(15, 25, 40));
 			if (instance is Instance_Field field)
-				Scenes.Set(field, "horseAnchors", Enumerable.Range(0, 4).Select(i => child<Transform>(prefab, "ride_" + i, new Vector3(i, 0, 0))).ToArray());
+				Scenes.Set(Scenes.Set(field, "horseAnchors", Enumerable.Range(0, RideBlock.ridersPerBlock).Select(i => child<Transform>(prefab, "ride_" + i, new Vector3(i, 0, 0))).ToArray()), "costsColorRanges", new Vector3Int(45, 60, 75));
 			if (instance is Instance_ManureStorage manure)
 				Scenes.Set(manure, "manureLayers", Enumerable.Range(0, 3).Select(i => child<Transform>(prefab, "manure_" + i, new Vector3(0, i, 0)).gameObject).ToArray());
+			if (instance is Instance_Stable rented)
+				Scenes.Set(rented, "rentColorRanges", new Vector3Int(25, 35, 45));
 			return instance;
 		}
 
@@ -217,6 +217,7 @@ namespace Player
 				GameObject prefab = UnityHost.CreatePrefab("horse_" + variant, typeof(Instance_Horse));
 				var horse = prefab.GetComponent<Instance_Horse>();
 				TouchableEvents touchable = touch(prefab.transform, new Vector3(1, 2, 2));
+				Scenes.Set(horse, "riderAnchor", child<Transform>(prefab, "riderAnchor", Vector3.up));
 				Scenes.Set(horse, "touchableEvents", touchable);
 				Scenes.Set(horse, "colliderObject", touchable.GetComponent<ColliderObject>());
 				Scenes.Set(horse, "ridingGear", new[] { child<Transform>(prefab, "saddle", Vector3.up).gameObject });
@@ -330,6 +331,10 @@ namespace Player
 		static Window window(Type type)
 		{
 			var window = (Window)UnityHost.CreatePrefab(type.Name, typeof(RectTransform), type).GetComponent(type);
+			if (window is Window_Field || window is Window_Stable)
+				priceSlider(window, window is Window_Field ? "costsSlider" : "rentSlider", window is Window_Field ? 100 : 60);
+			if (window is Window_Employee)
+				parts(window, "followButton", "fireButton");
 			Scenes.Do_AddLayouts(window);
 			if (window is Window_Computer computer) computerScreens(computer);
 			if (window is Window_BugReportViewer viewer)
@@ -343,16 +348,55 @@ namespace Player
 				Scenes.Set(listing, "horseAvatars", Enumerable.Range(0, HorseManager.horseVariants + 1).Select(i => Sprite()).ToArray());
 				Scenes.Set(window, "listingPrefab", listing);
 			}
-			if (window is Window_Stable)
-			{
-				Scenes.Set(window, "sliderFeedbackColors", new[] { Color.green, Color.yellow, new Color(1, 0.5f, 0), Color.red });
-				UnityEngine.UI.Slider rentSlider = child<UnityEngine.UI.Slider>(window.gameObject, "rentSlider", Vector3.zero);
-				rentSlider.maxValue = 60;
-				Scenes.Set(window, "rentSlider", rentSlider);
-			}
 			foreach (string field in window is Window_Horse ? new[] { "cameraButton", "cancelContractButton", "sellHorseButton", "placeHorseButton" } : new string[0])
 				Scenes.Set(window, field, child<MH_Button>(window.gameObject, field, Vector3.zero));
+			if (window is Window_Computer desk) staffAndCustomerPrograms(desk.GetComponentInChildren<Computer_Customers>(true), desk.GetComponentInChildren<Computer_Employees>(true));
 			return Scenes.Set(window, "prefabKey", type.Name);
+		}
+
+		/// <summary>A price window's slider (whole euros, a field's ride or a stable's box rent) and its colours from cheap to too dear.</summary>
+		static void priceSlider(Window window, string name, float max)
+		{
+			UnityEngine.UI.Slider slider = child<UnityEngine.UI.Slider>(window.gameObject, name, Vector3.zero);
+			slider.minValue = 0;
+			slider.maxValue = max;
+			slider.wholeNumbers = true;
+			Scenes.Set(window, name, slider);
+			Scenes.Set(window, "sliderFeedbackColors", new[] { Color.green, Color.yellow, new Color(1, 0.5f, 0), Color.red });
+		}
+
+		/// <summary>The customers program's accept toggles and customer rows (remove button); the employees program's pages, vacancy form
+		/// (type toggles, salary slider) and rows: hired (fire), vacancy (delete) with its applicants (hire).</summary>
+		static void staffAndCustomerPrograms(Computer_Customers customers, Computer_Employees employees)
+		{
+			parts(customers, "allowNewPensionCustomersToggle", "allowNewRiderCustomersToggle");
+			Scenes.Set(customers, "customerListingPrefab", listing<Computer_Customers_CustomerListing>("removeCustomerButton"));
+			parts(employees, "showVacanciesButton", "showHiredButton", "createVacancyButton", "caregiverToggle", "trainerToggle", "salarySlider");
+			Scenes.Set(employees, "hiredListingPrefab", listing<Computer_Employees_HiredListing>("fireButton"));
+			Computer_Employees_VacancyListing vacancy = listing<Computer_Employees_VacancyListing>("deleteButton");
+			Scenes.Set(vacancy, "responseListingPrefab", listing<Computer_Employees_AvailableListing>("hireButton"));
+			Scenes.Set(employees, "vacancyListingPrefab", vacancy);
+		}
+
+		/// <summary>A list row prefab with its buttons named after their fields.</summary>
+		static T listing<T>(params string[] buttons) where T : Component
+		{
+			T listing = UnityHost.CreatePrefab(typeof(T).Name, typeof(RectTransform), typeof(T)).GetComponent<T>();
+			Scenes.Do_AddLayouts(listing);
+			return parts(listing, buttons);
+		}
+
+		/// <summary>Buttons, toggle buttons (pressed through their MH_Button) and sliders named after the fields that hold them.</summary>
+		static T parts<T>(T owner, params string[] names) where T : Component
+		{
+			foreach (string name in names)
+			{
+				Type type = owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).FieldType;
+				Component part = child<RectTransform>(owner.gameObject, name, Vector3.zero).gameObject.AddComponent(type);
+				if (part is ToggleButton toggle) Scenes.Set(toggle, "button", child<MH_Button>(toggle.gameObject, name, Vector3.zero));
+				Scenes.Set(owner, name, part);
+			}
+			return owner;
 		}
 	}
 }
