@@ -79,7 +79,11 @@ namespace Player
 			var instance = (Instance_Building)gridObject(id, type, entry.size);
 			GameObject prefab = instance.gameObject;
 			if (instance is Instance_House house)
+			{
 				Scenes.Set(house, "computer", Scenes.Set(child<ComputerInstance>(prefab, "computer", Vector3.zero), "building", house));
+				Instance_Phone phone = child<Instance_Phone>(prefab, "phone", new Vector3(1, 1, 1));
+				Scenes.Set(touch(phone.transform, Vector3.one), "listeningFor", new MiriNor.Touchable[] { phone });
+			}
 			Scenes.Set(instance, "prefabKey", id);
 			if (instance is Instance_Stable stable)
 				Scenes.Set(stable, "horseAreas", Enumerable.Range(0, (id.StartsWith("stable_big") ? 8 : 4) + 2 * entry.stage).Select(i =>
@@ -189,6 +193,9 @@ namespace Player
 		{
 			var window = (Window)UnityHost.CreatePrefab(type.Name, typeof(RectTransform), type).GetComponent(type);
 			Scenes.Do_AddLayouts(window);
+			if (type == typeof(Window_Phone))
+				foreach (string button in new[] { "realtorButton", "doctorButton", "hoofSmithButton", "grandmaButton", "manuremanButton" })
+					Scenes.Set(window, button, child<MiriNor.MH_Button>(window.gameObject, button, Vector3.zero));
 			return Scenes.Set(window, "prefabKey", type.Name);
 		}
 	}

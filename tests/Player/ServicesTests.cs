@@ -1,0 +1,110 @@
+using System;
+using System.Linq;
+using MiriNor;
+using SELTAVEL;
+using Tests.Support;
+using UnityEngine;
+using Xunit;
+using static Tests.Player.PlayedGame;
+using ConsoleInput = Player.ConsoleInput;
+
+namespace Tests.Player
+{
+	/// <summary>The services of the stable as a player reaches them: the phone in the house, hay and straw orders, mail and dev messages.</summary>
+	public class ServicesTests : IClassFixture<BackendFixture>, IDisposable
+	{
+		private readonly BackendFixture backend;
+
+		public ServicesTests(BackendFixture backend)
+		{
+			this.backend = backend;
+			UnityHost.Reset();
+		}
+
+		public void Dispose() => UnityHost.Reset();
+
+		/// <summary>Presses the speech's continue button until the player's answers show.</summary>
+		static void Answer(string response)
+		{
+			Assert.True(UnityHost.RunUntil(() =>
+			{
+				if (ConsoleInput.Get_Button(response) != null) return true;
+				if (UnityEngine.Time.frameCount % 20 == 0 && ConsoleInput.Get_Button("continueButton") != null) Type("press continueButton");
+				return false;
+			}, 2000), "the answer " + response);
+			Type("press " + response);
+		}
+
+		/// <summary>Presses the speech's continue button until the speech is done.</summary>
+		static void FinishSpeech()
+		{
+			UnityHost.RunFrames(30);
+			Assert.True(UnityHost.RunUntil(() =>
+			{
+				if (ConsoleInput.Get_Button("continueButton") == null) return true;
+				if (UnityEngine.Time.frameCount % 20 == 0) Type("press continueButton");
+				return false;
+			}, 2000));
+		}
+
+		static void Call(string button)
+		{
+			UnityHost.RunFrames(60);
+			Type("touch phone");
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_Phone>() != null, 120));
+			UnityHost.RunFrames(30);
+			Type("press " + button);
+		}
+
+		[Fact]
+		public void Phone_BooksGrandma_SheComesWithTheBailout_NothingToDoAndTwiceAreRefused()
+		{
+			Start(backend.Url);
+			int tomorrow = Singleton<TimeManager>.Instance.CurrentDay + 1;
+
+			Call("hoofSmithButton");                               // no horses: nothing to do
+			Answer("response_0");
+			FinishSpeech();
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_HorseCareSelection>() != null, 300));
+			Type("press acceptButton");
+			Type("press closeButton");
+			FinishSpeech();
+			Assert.False(Singleton<ScheduleManager_Hoofsmith>.Instance.Get_HasVisitScheduled(tomorrow));
+
+			Call("grandmaButton");                                 // money in the bank: no bailout
+			Answer("response_2");
+			FinishSpeech();
+			Assert.False(Singleton<ScheduleManager_Grandma>.Instance.Get_HasVisitScheduled(tomorrow));
+
+			Singleton<FinanceManager>.Instance.Do_ForceSubtractMoney(30000, FinancialHistoryType.Exp_Construction);
+			Call("grandmaButton");
+			Answer("response_2");
+			FinishSpeech();
+			Assert.True(Singleton<ScheduleManager_Grandma>.Instance.Get_HasVisitScheduled(tomorrow));
+			Call("grandmaButton");                                 // booked: the bailout is not offered twice
+			Answer("response_0");
+			Assert.Null(ConsoleInput.Get_Button("response_3"));
+			FinishSpeech();
+
+			UnityHost.FrameDeltaTime = 0.1f;
+			GameManager dayOne = UnityEngine.Object.FindAnyObjectByType<GameManager>();
+			Assert.True(UnityHost.RunUntil(() => dayOne == null, 20000));
+			UnityHost.RunFrames(120);
+			Type("press continueButton");
+			Assert.True(UnityHost.RunUntil(() => Touchable("grandma"), 20000));       // she walks in and waits for a tap
+			UnityHost.FrameDeltaTime = 0.02f;
+			int money = Singleton<FinanceManager>.Instance.Money;
+			Assert.True(UnityHost.RunUntil(() =>
+			{
+				if (UnityEngine.Time.frameCount % 100 == 0) Type("touch grandma");
+				return ConsoleInput.Get_Button("continueButton") != null;
+			}, 5000));
+			Answer("response_0");
+			FinishSpeech();
+			Assert.Equal(1, Singleton<ScheduleManager_Grandma>.Instance.TotalBailouts);
+			Assert.Equal(money + 20000, Singleton<FinanceManager>.Instance.Money);
+		}
+
+		static bool Touchable(string name) => UnityEngine.Object.FindObjectsByType<CharacterModel>(FindObjectsSortMode.None).Any(m => m.Get_PrefabKey() == name);
+	}
+}
