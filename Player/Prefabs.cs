@@ -80,11 +80,14 @@ namespace Player
 			GameObject prefab = instance.gameObject;
 			if (instance is Instance_House house)
 			{
-				Scenes.Set(house, "computer", Scenes.Set(child<ComputerInstance>(prefab, "computer", Vector3.zero), "building", house));
+				ComputerInstance computer = Scenes.Set(child<ComputerInstance>(prefab, "computer", new Vector3(2, 1, 1)), "building", house);
+				Scenes.Set(house, "computer", computer);
+				Scenes.Set(touch(computer.transform, Vector3.one), "listeningFor", new MiriNor.Touchable[] { computer });
 				Instance_Phone phone = child<Instance_Phone>(prefab, "phone", new Vector3(1, 1, 1));
 				Scenes.Set(touch(phone.transform, Vector3.one), "listeningFor", new MiriNor.Touchable[] { phone });
 			}
 			Scenes.Set(instance, "prefabKey", id);
+			Scenes.Set(instance, "usePerimeterEntrancePoints", true);
 			if (instance is Instance_Stable stable)
 				Scenes.Set(stable, "horseAreas", Enumerable.Range(0, (id.StartsWith("stable_big") ? 8 : 4) + 2 * entry.stage).Select(i =>
 				{
@@ -130,6 +133,10 @@ namespace Player
 			Scenes.Set(instance, "colliderObjects", new[] { touchable.GetComponent<ColliderObject>() });
 			Scenes.Set(movement, "middlePoint", middlePoint);
 			Scenes.Set(movement, "size", size);
+			GridAreaTransform area = child<GridAreaTransform>(prefab, "gridArea", Vector3.zero);
+			Scenes.Set(area, "pointA", child<Transform>(area.gameObject, "pointA", Vector3.zero));
+			Scenes.Set(area, "pointB", child<Transform>(area.gameObject, "pointB", new Vector3(size.x, 0, size.y)));
+			Scenes.Set(movement, "gridAreaTransforms", new[] { Scenes.Set(area, "blockingPermission", type == typeof(OvergrownGrass) ? GridAreaPermission.Walkable : GridAreaPermission.BlockAll) });
 			Scenes.Set(movement, "gridBuilding", gridBuilding);
 			Scenes.Set(gridBuilding, "gridObject", instance);
 			Scenes.Set(instance, "movement", movement);
@@ -189,13 +196,32 @@ namespace Player
 				.ToArray();
 		}
 
+		/// <summary>The computer's delivery shop: its desktop button and a buy listing per amount of hay and straw, the bigger the cheaper per kg.</summary>
+		static Computer_Deliveries deliveries(GameObject computer)
+		{
+			Computer_Deliveries shop = child<Computer_Deliveries>(computer, "Computer_Deliveries", Vector3.zero);
+			Scenes.Do_AddLayouts(shop);
+			Scenes.Set(shop, "program", ComputerProgram.Deliveries);
+			Scenes.Set(shop, "openButtons", new[] { child<MiriNor.MH_Button>(computer, "deliveriesButton", Vector3.zero) });
+			return Scenes.Set(shop, "buy_listings", new[] { (StorageType.Hay, "hay"), (StorageType.Straw, "straw") }.SelectMany(t => new[] { (10, 1f), (30, 0.95f), (90, 0.9f) }.Select(a =>
+			{
+				var listing = child<Computer_Deliveries_BuyListing>(shop.gameObject, $"{t.Item2}_{a.Item1}", Vector3.zero);
+				Scenes.Set(listing, "button", child<MiriNor.MH_Button>(listing.gameObject, $"{t.Item2}_{a.Item1}", Vector3.zero));
+				Scenes.Set(listing, "type", t.Item1);
+				Scenes.Set(listing, "amount", a.Item1);
+				return Scenes.Set(listing, "bulkPriceMultiplier", a.Item2);
+			})).ToArray());
+		}
+
 		static Window window(Type type)
 		{
 			var window = (Window)UnityHost.CreatePrefab(type.Name, typeof(RectTransform), type).GetComponent(type);
 			Scenes.Do_AddLayouts(window);
-			if (type == typeof(Window_Phone))
-				foreach (string button in new[] { "realtorButton", "doctorButton", "hoofSmithButton", "grandmaButton", "manuremanButton" })
-					Scenes.Set(window, button, child<MiriNor.MH_Button>(window.gameObject, button, Vector3.zero));
+			for (Type t = type; t != typeof(Window); t = t.BaseType)
+				foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly).Where(f => f.FieldType == typeof(MiriNor.MH_Interactable)))
+					f.SetValue(window, child<MiriNor.MH_Button>(window.gameObject, f.Name, Vector3.zero));
+			if (type == typeof(Window_Computer))
+				Scenes.Set(window, "computerPrograms", new Computer_Screen[] { deliveries(window.gameObject) });
 			return Scenes.Set(window, "prefabKey", type.Name);
 		}
 	}

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using MiriNor;
 using SELTAVEL;
+using Backend;
 using Tests.Support;
 using UnityEngine;
 using Xunit;
@@ -103,6 +104,55 @@ namespace Tests.Player
 			FinishSpeech();
 			Assert.Equal(1, Singleton<ScheduleManager_Grandma>.Instance.TotalBailouts);
 			Assert.Equal(money + 20000, Singleton<FinanceManager>.Instance.Money);
+		}
+
+		[Fact]
+		public void DevMessage_ArrivesOnceAsALetter_ThePostmanBringsIt_TheMailboxReadsAndClaimsIt()
+		{
+			const string lotte = "6f1c2a4e-1b7d-4c1e-9a3b-0a1e5c7d9b01", message = "devmessage-lotte-1";
+			DataCraftStore store = DataCraftServer.StoreOf(backend.Url);
+			lock (store)
+				if (store.Find("DevMessage", message) == null)                       // an earlier test's day took the seed's one
+				{
+					DcNode node = store.Create("DevMessage", message, "user", lotte);
+					node.Fields.Add(new DcField { Key = "Message", Value = "Bedankt voor je foutmelding! Hier is een beloning." });
+					node.Fields.Add(new DcField { Key = "Reward", Value = "1000" });
+				}
+			Start(backend.Url);
+
+			UnityHost.FrameDeltaTime = 0.1f;                                       // the day ends: the message becomes tomorrow's letter
+			GameManager dayOne = UnityEngine.Object.FindAnyObjectByType<GameManager>();
+			Assert.True(UnityHost.RunUntil(() => dayOne == null, 20000));
+			UnityHost.RunFrames(120);
+			lock (store) Assert.Null(store.Find("DevMessage", message));
+			int today = Singleton<TimeManager>.Instance.CurrentDay;
+			Assert.True(Singleton<ScheduleManager_Mail>.Instance.Get_HasVisitScheduled(today));
+			Assert.False(Singleton<ScheduleManager_Mail>.Instance.Get_HasUnreadMail());
+
+			Type("press continueButton");                                          // the postman brings it at 9-10
+			Assert.True(UnityHost.RunUntil(() => Singleton<ScheduleManager_Mail>.Instance.Get_HasUnreadMail(), 20000));
+			Instance_Mailbox mailbox = Singleton<BuildingManager>.Instance.Get_Buildings<Instance_Mailbox>().Single();
+			Assert.True(mailbox.ExcIcon.gameObject.activeSelf);
+			UnityHost.FrameDeltaTime = 0.02f;
+			UnityHost.RunFrames(60);
+
+			int money = Singleton<FinanceManager>.Instance.Money;
+			Type("touch mailbox");
+			UnityHost.RunFrames(60);
+			Type("press openWindowButton");
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_Mailbox>() != null, 120));
+			UnityHost.RunFrames(30);
+			ConsoleInput.Do_Press(Shown<Window_Mailbox_Listing>().GetComponentInChildren<MH_Button>());   // the letter
+			UnityHost.RunFrames(30);
+			Assert.Equal(money + 1000, Singleton<FinanceManager>.Instance.Money);
+			Assert.Equal(LetterStatus.Read, Singleton<ScheduleManager_Mail>.Instance.Get_DeliveredMail().Single().Status);
+			Assert.False(mailbox.ExcIcon.gameObject.activeSelf);
+			Type("press backButton");
+			Type("press cleanUpButton");
+			UnityHost.RunFrames(30);
+			Type("press yesButton");
+			UnityHost.RunFrames(30);
+			Assert.Empty(Singleton<ScheduleManager_Mail>.Instance.Get_DeliveredMail());
 		}
 
 		static bool Touchable(string name) => UnityEngine.Object.FindObjectsByType<CharacterModel>(FindObjectsSortMode.None).Any(m => m.Get_PrefabKey() == name);
