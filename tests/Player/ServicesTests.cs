@@ -20,7 +20,11 @@ namespace Tests.Player
 		{
 			this.backend = backend;
 			UnityHost.Reset();
+			DataCraftStore store = DataCraftServer.StoreOf(backend.Url);
+			lock (store) store.Find("User", lotte)?.Fields.RemoveAll(f => f.Key == "Save");   // each test plays a new game
 		}
+
+		const string lotte = "6f1c2a4e-1b7d-4c1e-9a3b-0a1e5c7d9b01";
 
 		public void Dispose() => UnityHost.Reset();
 
@@ -109,7 +113,7 @@ namespace Tests.Player
 		[Fact]
 		public void DevMessage_ArrivesOnceAsALetter_ThePostmanBringsIt_TheMailboxReadsAndClaimsIt()
 		{
-			const string lotte = "6f1c2a4e-1b7d-4c1e-9a3b-0a1e5c7d9b01", message = "devmessage-lotte-1";
+			const string message = "devmessage-lotte-1";
 			DataCraftStore store = DataCraftServer.StoreOf(backend.Url);
 			lock (store)
 				if (store.Find("DevMessage", message) == null)                       // an earlier test's day took the seed's one
@@ -154,6 +158,34 @@ namespace Tests.Player
 			UnityHost.RunFrames(30);
 			Assert.Empty(Singleton<ScheduleManager_Mail>.Instance.Get_DeliveredMail());
 		}
+
+		[Fact]
+		public void Postman_WithoutAMailbox_WaitsMarkedAndLeavesWithAWarning()
+		{
+			Start(backend.Url);
+			int today = Singleton<TimeManager>.Instance.CurrentDay;
+			Singleton<BuildingManager>.Instance.Do_DestroyInstance(Singleton<BuildingManager>.Instance.Get_Buildings<Instance_Mailbox>().Single());
+			var letter = new Letter(today, "Klant", LocString.SKIP("Een brief"));
+			Singleton<ScheduleManager_Mail>.Instance.Do_SendLetterToDeliver(letter);
+			Assert.True(Singleton<ScheduleManager_Mail>.Instance.Get_IsVisitingToday());    // planned for 9-10
+
+			UnityHost.FrameDeltaTime = 0.1f;
+			CharacterModel postman = null;
+			Assert.True(UnityHost.RunUntil(() => (postman = Postman()) != null && postman.GetComponentInChildren<ExclemationIcon>(true).gameObject.activeSelf, 20000));
+			Assert.True(UnityHost.RunUntil(() => GameObject.Find("warningPopup") != null, 20000));   // two hours later: the warning
+			UnityHost.FrameDeltaTime = 0.02f;
+			UnityHost.RunFrames(150);
+			Type("press closeWarningButton");
+			Assert.True(UnityHost.RunUntil(() => Postman() == null, 3000));           // and he leaves
+			Assert.Equal(LetterStatus.NotDelivered, letter.Status);
+
+			Type("press historyButton");
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_NotificationHistory>() != null, 120));
+			UnityHost.RunFrames(30);
+			Assert.NotNull(Shown<NotificationHistoryListing>());
+		}
+
+		static CharacterModel Postman() => UnityEngine.Object.FindObjectsByType<CharacterModel>(FindObjectsSortMode.None).FirstOrDefault(m => m.Get_PrefabKey() == "postman");
 
 		static bool Touchable(string name) => UnityEngine.Object.FindObjectsByType<CharacterModel>(FindObjectsSortMode.None).Any(m => m.Get_PrefabKey() == name);
 	}
