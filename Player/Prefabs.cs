@@ -92,8 +92,11 @@ namespace Player
 				ComputerInstance computer = child<ComputerInstance>(prefab, "computer", new Vector3(entry.size.x * 0.25f, 1, entry.size.y * 0.5f));
 				Scenes.Set(touch(computer.transform, new Vector3(1, 0.5f, 1)), "listeningFor", new Touchable[] { computer });
 				Scenes.Set(house, "computer", Scenes.Set(computer, "building", house));
+				Instance_Phone phone = child<Instance_Phone>(prefab, "phone", new Vector3(1, 1, 1));
+				Scenes.Set(touch(phone.transform, Vector3.one), "listeningFor", new MiriNor.Touchable[] { phone });
 			}
 			Scenes.Set(instance, "prefabKey", id);
+			Scenes.Set(instance, "usePerimeterEntrancePoints", true);
 			if (instance is Instance_Stable stable)
 			{
 				int count = (id.StartsWith("stable_big") ? 8 : 4) + 2 * entry.stage;
@@ -328,6 +331,19 @@ namespace Player
 			return Scenes.Set(page, "listingPrefab", listing);
 		}
 
+		/// <summary>The computer's delivery shop: a buy listing per amount of hay and straw, the bigger the cheaper per kg.</summary>
+		static void deliveries(Computer_Deliveries shop)
+		{
+			Scenes.Set(shop, "buy_listings", new[] { (StorageType.Hay, "hay"), (StorageType.Straw, "straw") }.SelectMany(t => new[] { (10, 1f), (30, 0.95f), (90, 0.9f) }.Select(a =>
+			{
+				var listing = child<Computer_Deliveries_BuyListing>(shop.gameObject, $"{t.Item2}_{a.Item1}", Vector3.zero);
+				Scenes.Set(listing, "button", child<MiriNor.MH_Button>(listing.gameObject, $"{t.Item2}_{a.Item1}", Vector3.zero));
+				Scenes.Set(listing, "type", t.Item1);
+				Scenes.Set(listing, "amount", a.Item1);
+				return Scenes.Set(listing, "bulkPriceMultiplier", a.Item2);
+			})).ToArray());
+		}
+
 		static Window window(Type type)
 		{
 			var window = (Window)UnityHost.CreatePrefab(type.Name, typeof(RectTransform), type).GetComponent(type);
@@ -350,7 +366,11 @@ namespace Player
 			}
 			foreach (string field in window is Window_Horse ? new[] { "cameraButton", "cancelContractButton", "sellHorseButton", "placeHorseButton" } : new string[0])
 				Scenes.Set(window, field, child<MH_Button>(window.gameObject, field, Vector3.zero));
-			if (window is Window_Computer desk) staffAndCustomerPrograms(desk.GetComponentInChildren<Computer_Customers>(true), desk.GetComponentInChildren<Computer_Employees>(true));
+			if (window is Window_Computer desk)
+			{
+				staffAndCustomerPrograms(desk.GetComponentInChildren<Computer_Customers>(true), desk.GetComponentInChildren<Computer_Employees>(true));
+				deliveries(desk.GetComponentInChildren<Computer_Deliveries>(true));
+			}
 			return Scenes.Set(window, "prefabKey", type.Name);
 		}
 

@@ -1,0 +1,192 @@
+using System;
+using System.Linq;
+using MiriNor;
+using SELTAVEL;
+using Backend;
+using Tests.Support;
+using UnityEngine;
+using Xunit;
+using static Tests.Player.PlayedGame;
+using ConsoleInput = Player.ConsoleInput;
+
+namespace Tests.Player
+{
+	/// <summary>The services of the stable as a player reaches them: the phone in the house, hay and straw orders, mail and dev messages.</summary>
+	public class ServicesTests : IClassFixture<BackendFixture>, IDisposable
+	{
+		private readonly BackendFixture backend;
+
+		public ServicesTests(BackendFixture backend)
+		{
+			this.backend = backend;
+			UnityHost.Reset();
+			DataCraftStore store = DataCraftServer.StoreOf(backend.Url);
+			lock (store) store.Find("User", lotte)?.Fields.RemoveAll(f => f.Key == "Save");   // each test plays a new game
+		}
+
+		const string lotte = "6f1c2a4e-1b7d-4c1e-9a3b-0a1e5c7d9b01";
+
+		public void Dispose() => UnityHost.Reset();
+
+		/// <summary>Presses the speech's continue button until the player's answers show.</summary>
+		static void Answer(string response)
+		{
+			Assert.True(UnityHost.RunUntil(() =>
+			{
+				if (ConsoleInput.Get_Button(response) != null) return true;
+				if (UnityEngine.Time.frameCount % 20 == 0 && ConsoleInput.Get_Button("continueButton") != null) Type("press continueButton");
+				return false;
+			}, 2000), "the answer " + response);
+			Type("press " + response);
+		}
+
+		/// <summary>Presses the speech's continue button until the speech is done.</summary>
+		static void FinishSpeech()
+		{
+			UnityHost.RunFrames(30);
+			Assert.True(UnityHost.RunUntil(() =>
+			{
+				if (ConsoleInput.Get_Button("continueButton") == null) return true;
+				if (UnityEngine.Time.frameCount % 20 == 0) Type("press continueButton");
+				return false;
+			}, 2000));
+		}
+
+		static void Call(string button)
+		{
+			UnityHost.RunFrames(60);
+			Type("touch phone");
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_Phone>() != null, 120));
+			UnityHost.RunFrames(30);
+			Type("press " + button);
+		}
+
+		[Fact]
+		public void Phone_BooksGrandma_SheComesWithTheBailout_NothingToDoAndTwiceAreRefused()
+		{
+			Start(backend.Url);
+			int tomorrow = Singleton<TimeManager>.Instance.CurrentDay + 1;
+
+			Call("hoofSmithButton");                               // no horses: nothing to do
+			Answer("response_0");
+			FinishSpeech();
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_HorseCareSelection>() != null, 300));
+			Type("press acceptButton");
+			Type("press closeButton");
+			FinishSpeech();
+			Assert.False(Singleton<ScheduleManager_Hoofsmith>.Instance.Get_HasVisitScheduled(tomorrow));
+
+			Call("grandmaButton");                                 // money in the bank: no bailout
+			Answer("response_2");
+			FinishSpeech();
+			Assert.False(Singleton<ScheduleManager_Grandma>.Instance.Get_HasVisitScheduled(tomorrow));
+
+			Singleton<FinanceManager>.Instance.Do_ForceSubtractMoney(30000, FinancialHistoryType.Exp_Construction);
+			Call("grandmaButton");
+			Answer("response_2");
+			FinishSpeech();
+			Assert.True(Singleton<ScheduleManager_Grandma>.Instance.Get_HasVisitScheduled(tomorrow));
+			Call("grandmaButton");                                 // booked: the bailout is not offered twice
+			Answer("response_0");
+			Assert.Null(ConsoleInput.Get_Button("response_3"));
+			FinishSpeech();
+
+			UnityHost.FrameDeltaTime = 0.1f;
+			GameManager dayOne = UnityEngine.Object.FindAnyObjectByType<GameManager>();
+			Assert.True(UnityHost.RunUntil(() => dayOne == null, 20000));
+			UnityHost.RunFrames(120);
+			Type("press continueButton");
+			Assert.True(UnityHost.RunUntil(() => Touchable("grandma"), 20000));       // she walks in and waits for a tap
+			UnityHost.FrameDeltaTime = 0.02f;
+			int money = Singleton<FinanceManager>.Instance.Money;
+			Assert.True(UnityHost.RunUntil(() =>
+			{
+				if (UnityEngine.Time.frameCount % 100 == 0) Type("touch grandma");
+				return ConsoleInput.Get_Button("continueButton") != null;
+			}, 5000));
+			Answer("response_0");
+			FinishSpeech();
+			Assert.Equal(1, Singleton<ScheduleManager_Grandma>.Instance.TotalBailouts);
+			Assert.Equal(money + 20000, Singleton<FinanceManager>.Instance.Money);
+		}
+
+		[Fact]
+		public void DevMessage_ArrivesOnceAsALetter_ThePostmanBringsIt_TheMailboxReadsAndClaimsIt()
+		{
+			const string message = "devmessage-lotte-1";
+			DataCraftStore store = DataCraftServer.StoreOf(backend.Url);
+			lock (store)
+				if (store.Find("DevMessage", message) == null)                       // an earlier test's day took the seed's one
+				{
+					DcNode node = store.Create("DevMessage", message, "user", lotte);
+					node.Fields.Add(new DcField { Key = "Message", Value = "Bedankt voor je foutmelding! Hier is een beloning." });
+					node.Fields.Add(new DcField { Key = "Reward", Value = "1000" });
+				}
+			Start(backend.Url);
+
+			UnityHost.FrameDeltaTime = 0.1f;                                       // the day ends: the message becomes tomorrow's letter
+			GameManager dayOne = UnityEngine.Object.FindAnyObjectByType<GameManager>();
+			Assert.True(UnityHost.RunUntil(() => dayOne == null, 20000));
+			UnityHost.RunFrames(120);
+			lock (store) Assert.Null(store.Find("DevMessage", message));
+			int today = Singleton<TimeManager>.Instance.CurrentDay;
+			Assert.True(Singleton<ScheduleManager_Mail>.Instance.Get_HasVisitScheduled(today));
+			Assert.False(Singleton<ScheduleManager_Mail>.Instance.Get_HasUnreadMail());
+
+			Type("press continueButton");                                          // the postman brings it at 9-10
+			Assert.True(UnityHost.RunUntil(() => Singleton<ScheduleManager_Mail>.Instance.Get_HasUnreadMail(), 20000));
+			Instance_Mailbox mailbox = Singleton<BuildingManager>.Instance.Get_Buildings<Instance_Mailbox>().Single();
+			Assert.True(mailbox.ExcIcon.gameObject.activeSelf);
+			UnityHost.FrameDeltaTime = 0.02f;
+			UnityHost.RunFrames(60);
+
+			int money = Singleton<FinanceManager>.Instance.Money;
+			Type("touch mailbox");
+			UnityHost.RunFrames(60);
+			Type("press openWindowButton");
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_Mailbox>() != null, 120));
+			UnityHost.RunFrames(30);
+			ConsoleInput.Do_Press(Shown<Window_Mailbox_Listing>().GetComponentInChildren<MH_Button>());   // the letter
+			UnityHost.RunFrames(30);
+			Assert.Equal(money + 1000, Singleton<FinanceManager>.Instance.Money);
+			Assert.Equal(LetterStatus.Read, Singleton<ScheduleManager_Mail>.Instance.Get_DeliveredMail().Single().Status);
+			Assert.False(mailbox.ExcIcon.gameObject.activeSelf);
+			Type("press backButton");
+			Type("press cleanUpButton");
+			UnityHost.RunFrames(30);
+			Type("press yesButton");
+			UnityHost.RunFrames(30);
+			Assert.Empty(Singleton<ScheduleManager_Mail>.Instance.Get_DeliveredMail());
+		}
+
+		[Fact]
+		public void Postman_WithoutAMailbox_WaitsMarkedAndLeavesWithAWarning()
+		{
+			Start(backend.Url);
+			int today = Singleton<TimeManager>.Instance.CurrentDay;
+			Singleton<BuildingManager>.Instance.Do_DestroyInstance(Singleton<BuildingManager>.Instance.Get_Buildings<Instance_Mailbox>().Single());
+			var letter = new Letter(today, "Klant", LocString.SKIP("Een brief"));
+			Singleton<ScheduleManager_Mail>.Instance.Do_SendLetterToDeliver(letter);
+			Assert.True(Singleton<ScheduleManager_Mail>.Instance.Get_IsVisitingToday());    // planned for 9-10
+
+			UnityHost.FrameDeltaTime = 0.1f;
+			CharacterModel postman = null;
+			Assert.True(UnityHost.RunUntil(() => (postman = Postman()) != null && postman.GetComponentInChildren<ExclemationIcon>(true).gameObject.activeSelf, 20000));
+			Assert.True(UnityHost.RunUntil(() => GameObject.Find("warningPopup") != null, 20000));   // two hours later: the warning
+			UnityHost.FrameDeltaTime = 0.02f;
+			UnityHost.RunFrames(150);
+			Type("press closeWarningButton");
+			Assert.True(UnityHost.RunUntil(() => Postman() == null, 3000));           // and he leaves
+			Assert.Equal(LetterStatus.NotDelivered, letter.Status);
+
+			Type("press historyButton");
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_NotificationHistory>() != null, 120));
+			UnityHost.RunFrames(30);
+			Assert.NotNull(Shown<NotificationHistoryListing>());
+		}
+
+		static CharacterModel Postman() => UnityEngine.Object.FindObjectsByType<CharacterModel>(FindObjectsSortMode.None).FirstOrDefault(m => m.Get_PrefabKey() == "postman");
+
+		static bool Touchable(string name) => UnityEngine.Object.FindObjectsByType<CharacterModel>(FindObjectsSortMode.None).Any(m => m.Get_PrefabKey() == name);
+	}
+}
