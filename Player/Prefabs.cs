@@ -82,6 +82,11 @@ namespace Player
 			Scenes.Set(instance, "entrancePoints", new[] { child<Transform>(middlePoint.gameObject, "entrance", new Vector3(0, 0, -entry.size.y * 0.5f - 0.5f)) });
 			if (instance is Instance_UnderConstruction)
 				Scenes.Set(instance, "areaParent", middlePoint);
+			var colorMaterial = new InstancedSharedMaterial();
+			Scenes.Set(colorMaterial, "renderers", new Renderer[] { child<MeshRenderer>(middlePoint.gameObject, "walls", Vector3.zero) });
+			Scenes.Set(colorMaterial, "originalMaterial", new Material(Shader.Find("Standard")) { color = Color.white });
+			Scenes.Set(instance.GridBuilding, "colorMaterials", new[] { colorMaterial });
+			Scenes.Set(instance.GridBuilding, "defaultColor", Color.white);
 			if (instance is Instance_House house)
 				Scenes.Set(house, "computer", Scenes.Set(child<ComputerInstance>(prefab, "computer", Vector3.zero), "building", house));
 			Scenes.Set(instance, "prefabKey", id);

@@ -18,9 +18,9 @@ namespace Tests.Player
 	{
 		public static string Start(string backendUrl, string username = "lotte", string password = "paard123", string data = null)
 		{
-			NewProcess();
 			data ??= Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
 			PlayerProgram.Start(new PlayerSettings { Backend = backendUrl, Data = data });
+			NewProcess();
 			Require(UnityHost.RunUntil(() => Shown<Window_Menu_Login_Choose>() != null, 20000), "the login window");
 			UnityHost.RunFrames(60);
 			Type("press defaultButton");
@@ -36,8 +36,15 @@ namespace Tests.Player
 			return data;
 		}
 
-		/// <summary>The game's static state as a new run of the program has it (the tests share one process): nobody logged in.</summary>
-		public static void NewProcess() => SessionManager.Do_LogOut();
+		/// <summary>The game's static state as a new run of the program has it (the tests share one process): nobody logged in, an empty
+		/// object pool that empties itself on each scene load (the host's reset dropped its listener).</summary>
+		public static void NewProcess()
+		{
+			SessionManager.Do_LogOut();
+			var pool = (System.Collections.IList)typeof(Recycler).GetField("recyclerData", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+			pool.Clear();
+			UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => pool.Clear();
+		}
 
 		/// <summary>Approves the device code the console printed last, as a user does on the sign-in page.</summary>
 		public static void Approve(string backendUrl, string username, string password, string action = "approve")

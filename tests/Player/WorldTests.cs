@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Backend;
 using MiriNor;
 using SELTAVEL;
 using Tests.Support;
@@ -20,7 +21,13 @@ namespace Tests.Player
 			UnityHost.Reset();
 		}
 
-		public void Dispose() => UnityHost.Reset();
+		/// <summary>A day played to its end leaves lotte's save online, and the next start would continue it: each test starts a new game.</summary>
+		public void Dispose()
+		{
+			UnityHost.Reset();
+			DataCraftStore store = DataCraftServer.StoreOf(backend.Url);
+			lock (store) store.Find("User", "6f1c2a4e-1b7d-4c1e-9a3b-0a1e5c7d9b01")?.Fields.RemoveAll(f => string.Equals(f.Key, "Save", StringComparison.OrdinalIgnoreCase));
+		}
 
 		/// <summary>The unlocks a player buys with talent points (Window_Unlocks) before these buildings show in the shed.</summary>
 		static void Unlock(params UnlockType[] unlocks)
@@ -151,6 +158,51 @@ namespace Tests.Player
 			Type("press acceptButton");
 			UnityHost.RunFrames(30);
 			Assert.Equal(2, Buildings("stable_small_0").Single().BuildTimeLeft);
+		}
+	
+		[Fact]
+		public void MoveRotatePaintAndDestroy_FromTheBuildingsRadialMenu()
+		{
+			Start(backend.Url);
+			Unlock(UnlockType.Decoration_Trees);
+			OpenShedAndPick("deco_tree_pine_small");                // built at once
+			MoveTo("deco_tree_pine_small", 6, 6);
+			Type("press placeButton");
+			UnityHost.RunFrames(60);
+			Type("set slider 0");
+			Type("press acceptButton");
+			UnityHost.RunFrames(60);
+			Instance_Building tree = Buildings("deco_tree_pine_small").Single();
+			Assert.Equal(-1, tree.BuildTimeLeft);
+
+			Type("hold board 1.5");                                  // a held building moves
+			UnityHost.RunFrames(60);
+			Assert.True(Singleton<GridObjectPlacer>.Instance.isActiveAndEnabled);
+			MoveTo("board", 10, -5);
+			Type("press rotateButton");
+			Type("press placeButton");
+			UnityHost.RunFrames(30);
+			Instance_Building board = Buildings("board").Single();
+			Assert.Equal(new Vector2Int(10, -5), board.Movement.Get_Position());
+			Assert.Equal(1, board.Movement.Get_Rotation());
+
+			Type("touch board");
+			UnityHost.RunFrames(60);
+			Type("press paintButton");
+			UnityHost.RunFrames(30);
+			Type("press palette_0");
+			Type("press doneButton");
+			UnityHost.RunFrames(10);
+			Assert.True(board.Get_Color(out Color color));
+			Assert.Equal(Color.red, color);
+
+			Type("touch deco_tree_pine_small");
+			UnityHost.RunFrames(60);
+			Type("press destroyButton");
+			UnityHost.RunFrames(60);
+			Type("press yesButton");
+			UnityHost.RunFrames(30);
+			Assert.Empty(Buildings("deco_tree_pine_small"));
 		}
 	}
 }
