@@ -87,6 +87,11 @@ namespace Player
 			Scenes.Set(instance, "entrancePoints", new[] { child<Transform>(middlePoint.gameObject, "entrance", new Vector3(0, 0, -entry.size.y * 0.5f - 0.5f)) });
 			if (instance is Instance_UnderConstruction)
 				Scenes.Set(instance, "areaParent", middlePoint);
+			var colorMaterial = new InstancedSharedMaterial();
+			Scenes.Set(colorMaterial, "renderers", new Renderer[] { child<MeshRenderer>(middlePoint.gameObject, "walls", Vector3.zero) });
+			Scenes.Set(colorMaterial, "originalMaterial", new Material(Shader.Find("Standard")) { color = Color.white });
+			Scenes.Set(instance.GridBuilding, "colorMaterials", new[] { colorMaterial });
+			Scenes.Set(instance.GridBuilding, "defaultColor", Color.white);
 			if (instance is Instance_House house)
 			{
 				ComputerInstance computer = child<ComputerInstance>(prefab, "computer", new Vector3(entry.size.x * 0.25f, 1, entry.size.y * 0.5f));

@@ -28,28 +28,12 @@ namespace Tests.Player
 			return data;
 		}
 
-		/// <summary>A new run of the Player up to the save games window, logged in through the device flow.</summary>
-		public static string LogIn(string backendUrl, string username, string password, string data = null)
-		{
-			NewProcess();
-			data ??= Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
-			PlayerProgram.Start(new PlayerSettings { Backend = backendUrl, Data = data });
-			Require(UnityHost.RunUntil(() => Shown<Window_Menu_Login_Choose>() != null, 20000), "the login window");
-			UnityHost.RunFrames(60);
-			Type("press defaultButton");
-			Require(UnityHost.RunUntil(() => Shown<Window_Menu_Login_DeviceFlow>() != null, 20000), "the device login");
-			Approve(backendUrl, username, password);
-			Require(UnityHost.RunUntil(() => Shown<Window_MainMenu_SaveGames>() != null, 20000), "the save games");
-			UnityHost.RunFrames(120);
-			return data;
-		}
-
-		/// <summary>The Player started at the menu and logged in by device code (approved on the sign-in stand-in), up to the save games window.</summary>
+		/// <summary>A new run of the Player up to the save games window, logged in through the device flow (approved on the sign-in stand-in).</summary>
 		public static string LogIn(string backendUrl, string username = "lotte", string password = "paard123", string data = null)
 		{
-			NewProcess();
 			data ??= Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
 			PlayerProgram.Start(new PlayerSettings { Backend = backendUrl, Data = data });
+			NewProcess();
 			Require(UnityHost.RunUntil(() => Shown<Window_Menu_Login_Choose>() != null, 20000), "the login window");
 			UnityHost.RunFrames(60);
 			Type("press defaultButton");
@@ -60,12 +44,16 @@ namespace Tests.Player
 			return data;
 		}
 
-		/// <summary>The game's static state as a new run of the program has it (the tests share one process): nobody logged in.</summary>
+		/// <summary>The game's static state as a new run of the program has it (the tests share one process): nobody logged in, an empty object pool
+		/// that empties itself on each scene load (the host's reset dropped its listener).</summary>
 		public static void NewProcess()
 		{
 			SessionManager.Do_LogOut();
 			foreach ((Type type, string field) in new[] { (typeof(MainMenuManager), "hasPlayedSplashes"), (typeof(LogoScreen), "hasSeenLogos"), (typeof(Window_Dev_Access), "hasAccess"), (typeof(NewsManager), "newsNodes"), (typeof(NewsManager), "fetchTime") })
 				type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			var pool = (System.Collections.IList)typeof(Recycler).GetField("recyclerData", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+			pool.Clear();
+			UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => pool.Clear();
 			typeof(LocalizationManager).GetProperty(nameof(LocalizationManager.currentState)).SetValue(null, LocalizationManager.LocalizationState.NONE);
 		}
 
