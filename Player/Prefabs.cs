@@ -176,6 +176,14 @@ namespace Player
 
 		public static Sprite Sprite() => UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
 
+		/// <summary>The quest panel's listing with its objectives' listing.</summary>
+		public static QuestListing QuestListing()
+		{
+			var listing = UnityHost.CreatePrefab("QuestListing", typeof(RectTransform), typeof(QuestListing)).GetComponent<QuestListing>();
+			Scenes.Do_AddLayouts(listing);
+			return Scenes.Set(listing, "stepListingPrefab", UnityHost.CreatePrefab("QuestStepListing", typeof(RectTransform), typeof(QuestStepListing)).GetComponent<QuestStepListing>());
+		}
+
 		/// <summary>One prefab per window class, its prefabKey its class name.</summary>
 		public static Window[] Windows()
 		{
