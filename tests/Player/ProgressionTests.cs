@@ -65,5 +65,63 @@ namespace Tests.Player
 			UnityHost.RunFrames(30);
 			Assert.True(Field<GameObject>(quests, "isShowingObject").activeSelf);
 		}
+
+		/// <summary>Plays on to the start of that day (days count from 0) as a player does: each evening's end-of-day screen, then continue.</summary>
+		static void PlayToDay(int day)
+		{
+			UnityHost.FrameDeltaTime = 0.5f;
+			while (Singleton<TimeManager>.Instance.CurrentDay < day)
+			{
+				GameManager today = UnityEngine.Object.FindAnyObjectByType<GameManager>();
+				Assert.True(UnityHost.RunUntil(() => today == null, 20000));                 // the evening's save reloads the scene
+				UnityHost.RunFrames(60);
+				Type("press continueButton");
+				Assert.True(UnityHost.RunUntil(() => InputManager.Instance.Get_CurrentInputPhase() != InputManager.InputPhase.DISABLED, 1200));
+			}
+			UnityHost.FrameDeltaTime = 0.1f;
+		}
+
+		static string[] Characters() => UnityEngine.Object.FindObjectsByType<CharacterModel>(FindObjectsSortMode.None).Select(m => m.Get_PrefabKey()).ToArray();
+
+		[Fact]
+		public void SpecialEvents_TheVetBringsTheDogOnDayFive_TheSalesmanUnlocksTheLawnmowerOnDayEight()
+		{
+			Start(backend.Url);
+			PlayToDay(5);
+			Assert.True(UnityHost.RunUntil(() => Characters().Contains("doctor") && Characters().Contains("dog"), 300));
+			UnityHost.RunFrames(100);                                           // the vet walks up
+			int money = Singleton<FinanceManager>.Instance.Money;
+
+			Type("touch doctor");
+			UnityHost.RunFrames(60);
+			Talk();                                                              // yes, the dog stays
+			UnityHost.RunFrames(60);
+			Type("press placeButton");                                          // the free doghouse where the camera looks
+			UnityHost.RunFrames(300);
+
+			Assert.Contains("doghouse", Singleton<BuildingManager>.Instance.Get_Instances().Select(b => b.TypeID));
+			Assert.Equal(money, Singleton<FinanceManager>.Instance.Money);
+			Assert.DoesNotContain("doctor", Characters());                      // the vet left
+			Assert.Contains("dog", Characters());
+
+			PlayToDay(8);
+			Assert.True(UnityHost.RunUntil(() => Characters().Contains("salesman"), 300));
+			UnityHost.RunFrames(150);                                           // he walks up
+			Assert.False(Singleton<UnlockManager>.Instance.Get_HasUnlock(UnlockType.Buildings_Lawnmower));
+			Type("touch salesman");
+			UnityHost.RunFrames(60);
+			Type("press continueButton");
+			UnityHost.RunFrames(30);
+			Type("press response_1");                                            // no, thanks
+			UnityHost.RunFrames(30);
+			Talk();
+			UnityHost.RunFrames(300);
+
+			Assert.True(Singleton<UnlockManager>.Instance.Get_HasUnlock(UnlockType.Buildings_Lawnmower));
+			Assert.True(Singleton<QuestManager>.Instance.Get_IsQuestTriggerable("quest_buildings_lawnmower"));
+			Assert.DoesNotContain("lawnmowerbase", Singleton<BuildingManager>.Instance.Get_Instances().Select(b => b.TypeID));
+			Assert.DoesNotContain("salesman", Characters());                    // he left
+			Assert.DoesNotContain(UnityHost.Log, l => l.type == LogType.Exception && l.message.Contains("SpecialEventManager"));
+		}
 	}
 }
