@@ -39,7 +39,7 @@ namespace Tests.Player
 		static T Field<T>(object target, string name) => (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
 
 		[Fact]
-		public void Boss_GivesTheFirstTutorialQuest_ShownInTheQuestPanel()
+		public void Tutorial_TheBossGivesAQuest_ShownInThePanel_PlacingHisHorsesFinishesIt_TheNextOneFollows()
 		{
 			Start(backend.Url);
 			QuestManager quests = Singleton<QuestManager>.Instance;
@@ -64,6 +64,26 @@ namespace Tests.Player
 			Type("press showButton");
 			UnityHost.RunFrames(30);
 			Assert.True(Field<GameObject>(quests, "isShowingObject").activeSelf);
+
+			foreach (string box in new[] { "", "drag -1 0 0 0" })                  // each horse into a box of the stable: the camera's middle picks it
+			{
+				foreach (string command in new[] { "key a", "key a", "key a", "drag 0 -1 0 0", "drag 0 -1 0 0", "drag 0 -1 0 0", box, "press placeButton" })
+				{
+					Type(command);
+					UnityHost.RunFrames(60);
+				}
+			}
+			Assert.Equal(2, Singleton<HorseManager>.Instance.Get_HorseCount());
+			Assert.True(UnityHost.RunUntil(() => quests.Get_IsQuestFinished(Quest.tutorialStartQuestID), 300));
+			Assert.Null(Shown<QuestListing>());
+
+			UnityHost.RunFrames(100);
+			Type("touch boss");                                                  // the next quest
+			UnityHost.RunFrames(60);
+			Talk();
+			Assert.True(quests.Get_IsQuestActive("quest_tutorial2"));
+			Assert.True(Singleton<UnlockManager>.Instance.Get_HasUnlock(UnlockType.Service_Manure));
+			Assert.True(quests.Get_IsQuestTriggerable("quest_tutorial3"));
 		}
 
 		/// <summary>Plays on to the start of that day (days count from 0) as a player does: each evening's end-of-day screen, then continue.</summary>
