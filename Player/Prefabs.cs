@@ -316,6 +316,14 @@ namespace Player
 			return Scenes.Set(popup, "isDisplayingMoney", money);
 		}
 
+		/// <summary>The quest panel's listing with its objectives' listing.</summary>
+		public static QuestListing QuestListing()
+		{
+			var listing = UnityHost.CreatePrefab("QuestListing", typeof(RectTransform), typeof(QuestListing)).GetComponent<QuestListing>();
+			Scenes.Do_AddLayouts(listing);
+			return Scenes.Set(listing, "stepListingPrefab", UnityHost.CreatePrefab("QuestStepListing", typeof(RectTransform), typeof(QuestStepListing)).GetComponent<QuestStepListing>());
+		}
+
 		/// <summary>One prefab per window class, its prefabKey its class name.</summary>
 		public static Window[] Windows()
 		{
