@@ -223,6 +223,37 @@ namespace Tests.Player
 			Assert.True(UnityHost.RunUntil(() => Titles().Length > 0, 600));
 		}
 
+		[Fact]
+		public void Options_Volume_BugReport_BackToTheMenu_Quit()
+		{
+			Start(backend.Url);                                                                         // in a played day
+			Type("press optionsButton");
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_OptionsPopup>() != null, 120));
+			UnityHost.RunFrames(60);
+			Type("set volumeSlider 0.5");
+			Assert.Equal(0.5f, SELTAVEL.AudioManager.Get_Volume(SELTAVEL.AudioManager.Channel.Master), 2);
+			Type("press bugReportButton");
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_BugReporter>() != null, 120));
+			UnityHost.RunFrames(60);
+			ConsoleInput.Do_Press(Shown<Window_BugReporter>().transform.Find("closeButton").GetComponent<MH_Button>());
+			UnityHost.RunFrames(60);
+
+			Type("press optionsButton");
+			UnityHost.RunFrames(60);
+			Type("press mainMenuButton");
+			UnityHost.RunFrames(60);
+			Type("press yesButton");                                                                    // back to the menu? yes
+			Assert.True(UnityHost.RunUntil(() => UnityEngine.Object.FindAnyObjectByType<MainMenuManager>() != null && Shown<Window_MainMenu_SaveGames>() != null, 2000));
+			Assert.False(GameSession.isInGame);
+			UnityHost.RunFrames(60);
+
+			Type("press optionsButton");
+			UnityHost.RunFrames(60);
+			Assert.Null(ConsoleInput.Get_Button("mainMenuButton"));                                     // already in the menu
+			Type("press quitButton");                                                                   // quits at once from the menu
+			Assert.True(UnityHost.RunUntil(() => UnityHost.HasQuit, 120));
+		}
+
 		static string[] Titles() => UnityEngine.Object.FindObjectsByType<NewsListing>(FindObjectsSortMode.None).Where(l => l.isActiveAndEnabled)
 			.Select(l => l.transform.Find("titleText").GetComponent<TMPro.TextMeshProUGUI>().text).ToArray();
 	}
