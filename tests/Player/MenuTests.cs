@@ -254,6 +254,18 @@ namespace Tests.Player
 			Assert.True(UnityHost.RunUntil(() => UnityHost.HasQuit, 120));
 		}
 
+		[Fact]
+		public void CameraTour_RunsBehindTheMenu()
+		{
+			LogIn(backend.Url);
+			Transform focus = Singleton<CameraControls>.Instance.transform;
+			bool front = false, back = false;
+			UnityHost.FrameDeltaTime = 0.1f;
+			Assert.True(UnityHost.RunUntil(() => (front |= along(-20)) & (back |= along(20)), 600));    // along one tour and on to the other, within a minute
+
+			bool along(float z) => Mathf.Abs(focus.position.z - z) < 1 && Mathf.Abs(focus.position.x) < 5;
+		}
+
 		static string[] Titles() => UnityEngine.Object.FindObjectsByType<NewsListing>(FindObjectsSortMode.None).Where(l => l.isActiveAndEnabled)
 			.Select(l => l.transform.Find("titleText").GetComponent<TMPro.TextMeshProUGUI>().text).ToArray();
 	}
