@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SELTAVEL;
 using TouchableEvents = MiriNor.TouchableEvents;
+using MH_Button = MiriNor.MH_Button;
 using UnityEngine;
 
 namespace Player
@@ -196,12 +197,29 @@ namespace Player
 			return Scenes.Set(page, "listingPrefab", listing);
 		}
 
+		/// <summary>The developer keypad: six input digits and a key per digit, each pressed through an MH_Button named key_N.</summary>
+		static Keypad keypad(GameObject window)
+		{
+			Keypad keypad = child<Keypad>(window, "keypad", Vector3.zero);
+			Scenes.Set(keypad, "inputText", Enumerable.Range(0, 6).Select(i => child<TMPro.TextMeshProUGUI>(keypad.gameObject, "input_" + i, Vector3.zero)).ToArray());
+			return Scenes.Set(keypad, "characterButtons", Enumerable.Range(0, 10).Select(i =>
+			{
+				Keypad_Button key = Scenes.Set(child<Keypad_Button>(keypad.gameObject, "key_" + i, Vector3.zero), "character", i.ToString());
+				return Scenes.Set(key, "button", child<MH_Button>(key.gameObject, "key_" + i, Vector3.zero));
+			}).ToArray());
+		}
+
 		static Window window(Type type)
 		{
 			var window = (Window)UnityHost.CreatePrefab(type.Name, typeof(RectTransform), type).GetComponent(type);
 			Scenes.Do_AddLayouts(window);
 			if (window is Window_News)
 				Scenes.Set(window, "newsPage", newsPage(window.gameObject));
+			if (window is Window_Dev_Access)
+				Scenes.Set(window, "keypad", keypad(window.gameObject));
+			if (window is Window_Dev_Backends)
+				foreach (string field in new[] { "selectLiveButton", "selectAcceptationButton", "selectTestButton" })
+					Scenes.Set(window, field, child<MH_Button>(window.gameObject, field, Vector3.zero));
 			return Scenes.Set(window, "prefabKey", type.Name);
 		}
 	}

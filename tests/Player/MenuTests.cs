@@ -266,6 +266,54 @@ namespace Tests.Player
 			bool along(float z) => Mathf.Abs(focus.position.z - z) < 1 && Mathf.Abs(focus.position.x) < 5;
 		}
 
+		[Fact]
+		public void DevAccess_KeypadRefusesAWrongCode_DeleteRemovesOneDigit_TestBackendUsedNextStart()
+		{
+			string data = LogIn(backend.Url);
+			for (int i = 0; i < 5; i++) Type("press backendButton");                                     // five quick taps
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_Dev_Access>() != null, 120));
+			UnityHost.RunFrames(60);
+			TypeCode("123");
+			Type("press enterKey");
+			UnityHost.RunFrames(60);
+			Assert.NotNull(Shown<Window_Dev_Access>());                                                 // refused
+			Assert.Null(Shown<Window_Dev_Backends>());
+			Type("press deleteKey");
+			UnityHost.RunFrames(10);
+			Assert.Equal(new[] { "1", "2", "-", "-", "-", "-" }, Enumerable.Range(0, 6).Select(i => Named<TMPro.TextMeshProUGUI>("input_" + i).text));   // one digit less
+			Type("press deleteKey");
+			UnityHost.RunFrames(10);
+			Type("press deleteKey");
+			UnityHost.RunFrames(10);
+			TypeCode("201180");
+			Type("press enterKey");
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_Dev_Backends>() != null, 120));
+			UnityHost.RunFrames(60);
+			Type("press selectTestButton");
+			UnityHost.RunFrames(30);
+			Assert.NotNull(Shown<Window_Popup>());                                                      // start the app again
+
+			NewProcess();
+			PlayerProgram.Start(new PlayerSettings { Backend = backend.Url, Data = data });
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_Menu_Login_Choose>() != null, 2000));    // a new login, with the test backend's starter
+			Assert.Equal(BackendManager.BackendType.Test, Singleton<LoginStarter>.Instance.BackendType);
+			Assert.Equal("MHDataCraftClient_Test", Telrevia.DataCraft.Unity.MHDataCraftClient.Instance.name);
+			UnityHost.RunFrames(60);
+			Type("press defaultButton");                                                                // (the device's refresh token still holds)
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_MainMenu_SaveGames>() != null, 2000));
+			Assert.Equal(lotte, SessionManager.user.AppIdentifier);
+		}
+
+		/// <summary>Presses the keypad's keys one by one, as fingers do.</summary>
+		static void TypeCode(string code)
+		{
+			foreach (char digit in code)
+			{
+				Type("press key_" + digit);
+				UnityHost.RunFrames(10);
+			}
+		}
+
 		static string[] Titles() => UnityEngine.Object.FindObjectsByType<NewsListing>(FindObjectsSortMode.None).Where(l => l.isActiveAndEnabled)
 			.Select(l => l.transform.Find("titleText").GetComponent<TMPro.TextMeshProUGUI>().text).ToArray();
 	}
