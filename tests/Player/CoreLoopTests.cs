@@ -68,11 +68,89 @@ namespace Tests.Player
 				Assert.True(UnityHost.RunUntil(() => InputManager.Instance.Get_CurrentInputPhase() != InputManager.InputPhase.DISABLED, 1200));
 			}
 			Assert.Equal(3, UnityHost.Log.Skip(logFrom).Count(l => l.message == "SaveFile uploaded"));
+			Assert.Equal(3, Events(backend.Url, "game_endofday").Length);       // the day's figures, pushed at each end of day
 			Assert.Empty(Errors(logFrom));
 		}
 
+		/// <summary>What a save brings back: day, money, buildings where they stand, horses and the tutorial quest's state.</summary>
+		static string Saved()
+		{
+			QuestManager quests = Singleton<QuestManager>.Instance;
+			return string.Join("; ", new object[] { Singleton<TimeManager>.Instance.CurrentDay, Singleton<FinanceManager>.Instance.Money,
+				string.Join(",", Singleton<BuildingManager>.Instance.Get_Instances().Select(b => b.TypeID + b.transform.position)), Singleton<HorseManager>.Instance.Get_HorseCount(),
+				quests.Get_IsQuestTriggerable(Quest.tutorialStartQuestID), quests.Get_IsQuestActive(Quest.tutorialStartQuestID), quests.Get_IsQuestFinished(Quest.tutorialStartQuestID) });
+		}
+
 		[Fact]
-		public void Time_ClockRunsFastForwardsWhileHeldAndPausesUnderAWindow()
+		public void Save_NewGameFromTheTemplateThenTheOnlineSaveLoadsBackInANewRun()
+		{
+			var fresh = new BackendFixture();                                  // lotte without a save (it stays up: stopping it waits on the Player's requests)
+			Start(fresh.Url);
+			Assert.Equal(new[] { "house", "shed_0", "board", "mailbox", "stable_small_0" }, Singleton<BuildingManager>.Instance.Get_Instances().Select(b => b.TypeID));
+			Assert.Equal(25000, Singleton<FinanceManager>.Instance.Money);
+			Assert.Equal(0, Singleton<TimeManager>.Instance.CurrentDay);
+			Assert.False(global::Player.Prefabs.NewSaveFile().Get().Get_FirstSaveData(EventManager.dataKey, out _));   // the template has no event record
+			Assert.DoesNotContain(UnityHost.Log, l => l.type == LogType.Exception);                                    // and loads without a crash
+
+			UnityHost.FrameDeltaTime = 0.1f;
+			GameManager dayOne = UnityEngine.Object.FindAnyObjectByType<GameManager>();
+			Assert.True(UnityHost.RunUntil(() => dayOne == null, 20000));
+			UnityHost.RunFrames(120);
+			Type("press continueButton");
+			Assert.True(UnityHost.RunUntil(() => InputManager.Instance.Get_CurrentInputPhase() != InputManager.InputPhase.DISABLED, 1200));
+			string dayTwo = Saved();
+
+			Start(fresh.Url);                                                  // a new run: the save games window loads the online save
+			Assert.Equal(dayTwo, Saved());
+			Assert.StartsWith("1; ", dayTwo);
+		}
+
+		/// <summary>The analytics events of that type the DataCraft replacement stored.</summary>
+		static System.Text.Json.Nodes.JsonObject[] Events(string url, string type)
+		{
+			Backend.DataCraftStore store = Backend.DataCraftServer.StoreOf(url);
+			lock (store) return store.Events.Where(e => e.Any(p => p.Key.Equals("type", StringComparison.OrdinalIgnoreCase) && p.Value?.ToString() == type)).ToArray();
+		}
+
+		[Fact]
+		public void Analytics_TheSessionsEventsArePushedAndStored()
+		{
+			int before = Events(backend.Url, "gamesession_start").Length;
+			Start(backend.Url);
+			Assert.True(UnityHost.RunUntil(() => Events(backend.Url, "gamesession_start").Length > before, 600));
+			Assert.NotEmpty(Events(backend.Url, "logged_in"));
+		}
+
+		[Fact]
+		public void ResourceBar_ShowsTheMoneyAndLevelOfTheDay()
+		{
+			Start(backend.Url);
+			ResourceUI bar = Singleton<ResourceUI>.Instance;
+			ResourceDisplay cash = Field<ResourceDisplay>(bar, "cashDisplay"), level = Field<ResourceDisplay>(bar, "levelDisplay");
+
+			Assert.True(cash.gameObject.activeSelf);                                               // held shown for the day
+			Assert.Equal(FinanceManager.Do_FormatMoney(Singleton<FinanceManager>.Instance.Money), Field<TextMeshProUGUI>(cash, "amountText").text);
+			Assert.Equal(Singleton<LevelManager>.Instance.Get_Level().ToString(), Field<TextMeshProUGUI>(level, "amountText").text);
+			Assert.False(Field<ResourceDisplay>(bar, "strawDisplay").gameObject.activeSelf);       // no horses: no straw warning
+		}
+
+		[Fact]
+		public void Markers_TheBossShowsOneAndTakesATap()
+		{
+			Start(backend.Url);
+			CharacterModel boss = null;
+			Assert.True(UnityHost.RunUntil(() => (boss = UnityEngine.Object.FindObjectsByType<CharacterModel>(FindObjectsSortMode.None).FirstOrDefault(m => m.Get_PrefabKey() == "boss")) != null
+				&& Field<ExclemationIcon>(boss, "exclemationIcon").gameObject.activeSelf, 3000));   // he comes with a quest to give
+			Assert.False(Singleton<TimeManager>.Instance.IsTimePaused);
+
+			Type("touch boss");
+			UnityHost.RunFrames(120);
+
+			Assert.True(Singleton<TimeManager>.Instance.IsTimePaused);          // his quest dialogue holds the time
+		}
+
+		[Fact]
+		public void Time_ClockRunsFastForwardsWhileHeldAndPausesUnderTheNotificationHistory()
 		{
 			Start(backend.Url);
 			TimeManager time = Singleton<TimeManager>.Instance;
@@ -91,10 +169,9 @@ namespace Tests.Player
 			Assert.InRange(Steps(time) - before, 3, 4);         // x1 would make 2
 			Assert.Equal(1f, time.TimeMultiplier);
 
-			Type("touch board");
+			Type("press historyButton");                            // the notification history, a window that pauses time
 			UnityHost.RunFrames(10);
-			Type("press openWindowButton");
-			UnityHost.RunFrames(10);
+			Assert.NotNull(Shown<Window_NotificationHistory>());
 			Assert.True(time.IsTimePaused);
 			before = Steps(time);
 			UnityHost.RunFrames(100);
