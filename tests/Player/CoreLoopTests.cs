@@ -84,7 +84,7 @@ namespace Tests.Player
 		[Fact]
 		public void Save_NewGameFromTheTemplateThenTheOnlineSaveLoadsBackInANewRun()
 		{
-			var fresh = new BackendFixture();                                  // lotte without a save (it stays up: stopping it waits on the Player's requests)
+			var fresh = new BackendFixture();                                  // lotte without a save (it stays up: stopping it waits on the Player's open requests)
 			Start(fresh.Url);
 			Assert.Equal(new[] { "house", "shed_0", "board", "mailbox", "stable_small_0" }, Singleton<BuildingManager>.Instance.Get_Instances().Select(b => b.TypeID));
 			Assert.Equal(25000, Singleton<FinanceManager>.Instance.Money);
@@ -132,6 +132,35 @@ namespace Tests.Player
 			Assert.Equal(FinanceManager.Do_FormatMoney(Singleton<FinanceManager>.Instance.Money), Field<TextMeshProUGUI>(cash, "amountText").text);
 			Assert.Equal(Singleton<LevelManager>.Instance.Get_Level().ToString(), Field<TextMeshProUGUI>(level, "amountText").text);
 			Assert.False(Field<ResourceDisplay>(bar, "strawDisplay").gameObject.activeSelf);       // no horses: no straw warning
+		}
+
+		[Fact]
+		public void AWeek_TheWeeklyCostsShowAsNotificationsListedInTheHistoryAndTheCashChangesWithAPopup()
+		{
+			Start(new BackendFixture().Url);                                       // a save of its own (the backend stays up, see above)
+			UnityHost.FrameDeltaTime = 0.5f;
+			while (Singleton<TimeManager>.Instance.CurrentDay < 7)                 // the week's costs are paid the morning of day 8
+			{
+				GameManager today = UnityEngine.Object.FindAnyObjectByType<GameManager>();
+				Assert.True(UnityHost.RunUntil(() => today == null, 5000));
+				UnityHost.RunFrames(60);
+				if (Singleton<TimeManager>.Instance.CurrentDay < 7) Type("press continueButton");
+			}
+			UnityHost.FrameDeltaTime = 0.1f;
+			ResourceDisplay cash = Field<ResourceDisplay>(Singleton<ResourceUI>.Instance, "cashDisplay");
+			int money = Singleton<FinanceManager>.Instance.Money;
+			Type("press continueButton");
+			Assert.True(UnityHost.RunUntil(() => Singleton<FinanceManager>.Instance.Money < money, 600));
+
+			Assert.NotEmpty(UnityEngine.Object.FindObjectsByType<NotificationPopup>(FindObjectsSortMode.None).Where(p => p.isActiveAndEnabled));   // the costs' toasts
+			Assert.NotNull(cash.GetComponentInChildren<MoneyPopup>());                 // the change's popup
+			Assert.Equal(FinanceManager.Do_FormatMoney(Singleton<FinanceManager>.Instance.Money), Field<TextMeshProUGUI>(cash, "amountText").text);
+			UnityHost.RunFrames(100);                                               // 5 s: they close
+			Assert.Empty(UnityEngine.Object.FindObjectsByType<NotificationPopup>(FindObjectsSortMode.None).Where(p => p.isActiveAndEnabled));
+
+			Type("press historyButton");
+			UnityHost.RunFrames(10);
+			Assert.Equal(2, Shown<Window_NotificationHistory>().GetComponentsInChildren<NotificationHistoryListing>().Length);   // energy and insurance
 		}
 
 		[Fact]
