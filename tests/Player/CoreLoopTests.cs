@@ -122,19 +122,6 @@ namespace Tests.Player
 		}
 
 		[Fact]
-		public void ResourceBar_ShowsTheMoneyAndLevelOfTheDay()
-		{
-			Start(backend.Url);
-			ResourceUI bar = Singleton<ResourceUI>.Instance;
-			ResourceDisplay cash = Field<ResourceDisplay>(bar, "cashDisplay"), level = Field<ResourceDisplay>(bar, "levelDisplay");
-
-			Assert.True(cash.gameObject.activeSelf);                                               // held shown for the day
-			Assert.Equal(FinanceManager.Do_FormatMoney(Singleton<FinanceManager>.Instance.Money), Field<TextMeshProUGUI>(cash, "amountText").text);
-			Assert.Equal(Singleton<LevelManager>.Instance.Get_Level().ToString(), Field<TextMeshProUGUI>(level, "amountText").text);
-			Assert.False(Field<ResourceDisplay>(bar, "strawDisplay").gameObject.activeSelf);       // no horses: no straw warning
-		}
-
-		[Fact]
 		public void AWeek_TheWeeklyCostsShowAsNotificationsListedInTheHistoryAndTheCashChangesWithAPopup()
 		{
 			Start(new BackendFixture().Url);                                       // a save of its own (the backend stays up, see above)
@@ -155,6 +142,8 @@ namespace Tests.Player
 			Assert.NotEmpty(UnityEngine.Object.FindObjectsByType<NotificationPopup>(FindObjectsSortMode.None).Where(p => p.isActiveAndEnabled));   // the costs' toasts
 			Assert.NotNull(cash.GetComponentInChildren<MoneyPopup>());                 // the change's popup
 			Assert.Equal(FinanceManager.Do_FormatMoney(Singleton<FinanceManager>.Instance.Money), Field<TextMeshProUGUI>(cash, "amountText").text);
+			Assert.Equal(Singleton<LevelManager>.Instance.Get_Level().ToString(), Field<TextMeshProUGUI>(Field<ResourceDisplay>(Singleton<ResourceUI>.Instance, "levelDisplay"), "amountText").text);
+			Assert.False(Field<ResourceDisplay>(Singleton<ResourceUI>.Instance, "strawDisplay").gameObject.activeSelf);   // no horses: no straw warning
 			UnityHost.RunFrames(100);                                               // 5 s: they close
 			Assert.Empty(UnityEngine.Object.FindObjectsByType<NotificationPopup>(FindObjectsSortMode.None).Where(p => p.isActiveAndEnabled));
 
