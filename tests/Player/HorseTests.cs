@@ -53,7 +53,7 @@ namespace Tests.Player
 		static SaveFileData Paddock() => Data("building", ("id", "50"), ("type", "paddock_small_0"), ("buildtime", "-1"), ("buildtype", ""), ("x", "2"), ("y", "-2"), ("r", "0"));
 
 		/// <summary>A horse of the stable as saved (its care timers as a new horse's).</summary>
-		static SaveFileData Horse(int id, HorseType type, int variant, int unclaimedRent = 0) => Data("horse_stabled", ("id", id.ToString()), ("variant", variant.ToString()),
+		static SaveFileData Horse(int id, HorseType type, int variant, int unclaimedRent = 0, string key = HorseData_Stabled.dataKey) => Data(key, ("id", id.ToString()), ("variant", variant.ToString()),
 			("gender", "1"), ("name", "Bella"), ("type", ((int)type).ToString()), ("productivity", "2"), ("joined_since", "0"), ("unclaimed_money", unclaimedRent.ToString()));
 
 		/// <summary>The stable further on: horses bought on the board (an unlock of level 5) and the board filled as the day's end fills it.</summary>
@@ -284,6 +284,32 @@ namespace Tests.Player
 			Assert.Equal(money + 50, Money);
 			Assert.Equal(0, stable.Get_UnclaimedMoney());
 			Assert.False(stable.GetComponentInChildren<MoneyBag>(true).gameObject.activeSelf);
+		}
+	
+		[Fact]
+		public void GhostHorses_AtTheStartOfDay_AreLost_ShownAndPlacedAgain_AndKeptAsLostWhenNotPlaced()
+		{
+			SaveOnline(backend.Url, Horse(70, HorseType.Personal, 3), Horse(71, HorseType.Personal, 4, key: "horses_lost"));
+			Assert.Throws<InvalidOperationException>(() => Start(backend.Url));     // horse 70 has no box: lost with 71, and a popup holds the day
+			Assert.NotNull(Shown<Window_Popup>());
+			Assert.Equal(0, Horses.Get_HorseCount());
+			UnityHost.RunFrames(30);
+			Type("press okayButton");
+			UnityHost.RunFrames(120);
+			HorseArea_Stable box = UnityEngine.Object.FindObjectsByType<HorseArea_Stable>(FindObjectsSortMode.None).OrderBy(b => b.name).First();
+			DragCameraOnto(box);
+			Type("press placeButton");                             // the first is placed again
+			UnityHost.RunFrames(120);
+			Assert.Equal(1, Horses.Get_HorseCount());
+			Assert.Equal(box.Get_Horse().Get_HorseData(), Horses.Get_StabledHorseData().Single());
+			Type("press cancelButton");                            // the second is not
+			UnityHost.RunFrames(30);
+
+			var save = new SaveFile();
+			Horses.Do_WriteData(save);
+			Assert.Equal(new[] { box.Get_HorseID().Get_IntValue().ToString() }, save.Get_AllSaveData(HorseData_Stabled.dataKey).Select(d => d.Get_Value("id")));
+			Assert.Single(save.Get_AllSaveData("horses_lost"));
+			Assert.NotEqual(box.Get_HorseID().Get_IntValue().ToString(), save.Get_AllSaveData("horses_lost").Single().Get_Value("id"));
 		}
 	}
 }

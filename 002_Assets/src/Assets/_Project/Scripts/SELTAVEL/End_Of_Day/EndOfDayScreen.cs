@@ -135,10 +135,10 @@ namespace SELTAVEL
             gameObject.SetActive(false);
 
             // Call logic
+            ActionToken.Do_Return(ref disableInputToken);
             await Singleton<GameManagerBase>.Instance.On_StartOfDayAsync();
 
             // --------------------------------------------------
-            ActionToken.Do_Return(ref disableInputToken);
             ActionToken.Do_Return(ref pauseToken);
         }
 
