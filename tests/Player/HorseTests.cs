@@ -311,5 +311,25 @@ namespace Tests.Player
 			Assert.Single(save.Get_AllSaveData("horses_lost"));
 			Assert.NotEqual(box.Get_HorseID().Get_IntValue().ToString(), save.Get_AllSaveData("horses_lost").Single().Get_Value("id"));
 		}
+	
+		[Fact]
+		public void Unicorn_TheUnlockPutsItOnTheBoard_AndItsQuestCountsIt()
+		{
+			Start(backend.Url);
+			Singleton<UnlockManager>.Instance.Do_AddUnlock(UnlockType.Horses_Buy);
+			Singleton<UnlockManager>.Instance.Do_AddUnlock(UnlockType.Horses_Unicorn);   // as the unlock (level 7) gives it
+			HorseData_Available unicorn = Horses.Get_AvailableHorseData().Single();
+			Assert.Equal(0, unicorn.Variant);
+			Assert.True(Singleton<QuestManager>.Instance.Get_IsQuestTriggerable("quest_horses_unicorn"));
+			QuestObjective counted = Quest.Get_Quest("quest_horses_unicorn").objectives.Single();
+			Assert.False(counted.Get_IsComplete());
+
+			int money = Money;
+			Instance_Horse horse = BuyHorse().Get_Horse();
+			Assert.Equal("horse_0", horse.Get_PrefabKey());
+			Assert.Equal(money - unicorn.Price, Money);
+			Assert.Equal(1, Horses.Get_HorseCount(0));
+			Assert.True(counted.Get_IsComplete());
+		}
 	}
 }
