@@ -111,6 +111,58 @@ namespace Tests.Player
 		}
 
 		[Fact]
+		public void HayOrder_OnTheComputer_TheDeliverymanComesTomorrowAndUnloadsIntoTheChosenStorage()
+		{
+			Start(backend.Url);
+			Singleton<UnlockManager>.Instance.Do_AddUnlock(UnlockType.Service_Delivery);          // the third tutorial quest's reward
+			Window_Shed.Do_Build(BuildingDatabase.Get_Entry("storage_0"), null, null, true);     // a storage, ready tomorrow
+			UnityHost.RunFrames(120);
+			Type("press placeButton");
+			UnityHost.RunFrames(30);
+			Assert.Single(Singleton<BuildingManager>.Instance.Get_Buildings<Instance_UnderConstruction>());
+
+			int money = Singleton<FinanceManager>.Instance.Money, tomorrow = Singleton<TimeManager>.Instance.CurrentDay + 1;
+			Type("touch computer");
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_Computer>() != null, 120));
+			UnityHost.RunFrames(30);
+			Type("press deliveriesButton");
+			UnityHost.RunFrames(30);
+			Type("press hay_30");                                                    // 30 kg x 0.142 x 0.95 bulk = 4
+			Type("press buy_continueButton");
+			UnityHost.RunFrames(30);
+			Type("press cart_buyButton");
+			UnityHost.RunFrames(30);
+			Type("press yesButton");                                                 // no finished storage yet: order all the same
+			UnityHost.RunFrames(30);
+			Assert.Equal(money - 4, Singleton<FinanceManager>.Instance.Money);
+			Assert.True(Singleton<ScheduleManager_Delivery>.Instance.Get_HasVisitScheduled(tomorrow));
+			Type("press closeButton");
+
+			UnityHost.FrameDeltaTime = 0.1f;
+			GameManager dayOne = UnityEngine.Object.FindAnyObjectByType<GameManager>();
+			Assert.True(UnityHost.RunUntil(() => dayOne == null, 20000));
+			UnityHost.RunFrames(120);
+			Type("press continueButton");
+			Assert.True(UnityHost.RunUntil(() => Deliveryman() != null, 20000));
+			UnityHost.FrameDeltaTime = 0.02f;
+			Assert.True(UnityHost.RunUntil(() =>
+			{
+				if (UnityEngine.Time.frameCount % 100 == 0) Type("touch " + Deliveryman().name.Replace("(Clone)", ""));
+				return ConsoleInput.Get_Button("continueButton") != null;
+			}, 5000));
+			FinishSpeech();
+			Assert.True(UnityHost.RunUntil(() => Singleton<DeliverySelector>.Instance.gameObject.activeSelf, 300));
+			Instance_Storage storage = Singleton<BuildingManager>.Instance.Get_Buildings<Instance_Storage>().Single();
+			Type("touch " + storage.name.Replace("(Clone)", ""));
+			UnityHost.RunFrames(30);
+			Assert.Equal(StorageType.Hay, storage.StoredType);
+			Assert.Equal(30, storage.StoredAmount);
+			Assert.Equal(1, Singleton<ScheduleManager_Delivery>.Instance.TotalDeliveries);
+			UnityHost.FrameDeltaTime = 0.1f;
+			Assert.True(UnityHost.RunUntil(() => Deliveryman() == null, 20000));     // and he leaves
+		}
+
+		[Fact]
 		public void DevMessage_ArrivesOnceAsALetter_ThePostmanBringsIt_TheMailboxReadsAndClaimsIt()
 		{
 			const string message = "devmessage-lotte-1";
@@ -184,6 +236,8 @@ namespace Tests.Player
 			UnityHost.RunFrames(30);
 			Assert.NotNull(Shown<NotificationHistoryListing>());
 		}
+
+		static CharacterModel Deliveryman() => UnityEngine.Object.FindObjectsByType<CharacterModel>(FindObjectsSortMode.None).FirstOrDefault(m => m.Get_PrefabKey() == CharacterIdentity.Deliveryman.Get_PrefabKey());
 
 		static CharacterModel Postman() => UnityEngine.Object.FindObjectsByType<CharacterModel>(FindObjectsSortMode.None).FirstOrDefault(m => m.Get_PrefabKey() == "postman");
 
