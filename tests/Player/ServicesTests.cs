@@ -67,6 +67,12 @@ namespace Tests.Player
 			Start(backend.Url);
 			int tomorrow = Singleton<TimeManager>.Instance.CurrentDay + 1;
 
+			Call("realtorButton");                                 // the realtor needs the first ring of land
+			UnityHost.RunFrames(30);
+			Assert.NotNull(Shown<Window_Phone>());
+			Assert.Null(ConsoleInput.Get_Button("continueButton"));
+			Type("press closeButton");
+
 			Call("hoofSmithButton");                               // no horses: nothing to do
 			Answer("response_0");
 			FinishSpeech();
