@@ -5,7 +5,6 @@ using MiriNor;
 using Tests.Support;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 using static Tests.Player.PlayedGame;
 using ConsoleInput = Player.ConsoleInput;
 
@@ -15,12 +14,10 @@ namespace Tests.Player
 	public class ProgressionTests : IClassFixture<BackendFixture>, IDisposable
 	{
 		private readonly BackendFixture backend;
-		private readonly ITestOutputHelper output;
 
-		public ProgressionTests(BackendFixture backend, ITestOutputHelper output)
+		public ProgressionTests(BackendFixture backend)
 		{
 			this.backend = backend;
-			this.output = output;
 			UnityHost.Reset();
 		}
 
@@ -29,7 +26,7 @@ namespace Tests.Player
 		/// <summary>Goes through a dialogue as a player does: the first answer where answers are shown, else on.</summary>
 		static void Talk()
 		{
-			for (int i = 0; i < 30 && Shown<AvatarSpeech>() is AvatarSpeech speech && ConsoleInput.Get_Button("continueButton") != null; i++)
+			for (int i = 0; i < 30 && Shown<AvatarSpeech>() != null && ConsoleInput.Get_Button("continueButton") != null; i++)
 			{
 				Type(ConsoleInput.Get_Button("response_0") != null ? "press response_0" : "press continueButton");
 				UnityHost.RunFrames(30);
