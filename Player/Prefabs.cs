@@ -389,8 +389,6 @@ namespace Player
 				Scenes.Set(listing, "horseAvatars", Enumerable.Range(0, HorseManager.horseVariants + 1).Select(i => Sprite()).ToArray());
 				Scenes.Set(window, "listingPrefab", listing);
 			}
-			foreach (string field in window is Window_Horse ? new[] { "cameraButton", "cancelContractButton", "sellHorseButton", "placeHorseButton" } : new string[0])
-				Scenes.Set(window, field, child<MH_Button>(window.gameObject, field, Vector3.zero));
 			if (window is Window_Computer desk)
 			{
 				staffAndCustomerPrograms(desk.GetComponentInChildren<Computer_Customers>(true), desk.GetComponentInChildren<Computer_Employees>(true));
@@ -398,9 +396,6 @@ namespace Player
 			}
 			if (window is Window_Dev_Access)
 				Scenes.Set(window, "keypad", keypad(window.gameObject));
-			if (window is Window_Dev_Backends)
-				foreach (string field in new[] { "selectLiveButton", "selectAcceptationButton", "selectTestButton" })
-					Scenes.Set(window, field, child<MH_Button>(window.gameObject, field, Vector3.zero));
 			return Scenes.Set(window, "prefabKey", type.Name);
 		}
 
