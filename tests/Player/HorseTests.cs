@@ -63,23 +63,6 @@ namespace Tests.Player
 			Horses.On_EndOfDay(Singleton<TimeManager>.Instance.CurrentDay);
 		}
 
-		/// <summary>Drags the camera (and so the placer's point) onto a horse area, a few drags as a player corrects the aim.</summary>
-		static void DragCameraOnto(HorseArea area)
-		{
-			GridManager grid = Singleton<GridManager>.Instance;
-			Transform camera = Singleton<CameraControls>.Instance.transform;
-			Vector2 perCell = Vector2.one;
-			for (int i = 0; i < 5 && !area.GetComponent<Collider>().bounds.Contains(camera.position); i++)
-			{
-				Vector3 miss = area.transform.position - camera.position, before = camera.position;
-				Vector2Int cells = new Vector2Int(Mathf.RoundToInt(miss.x / perCell.x), Mathf.RoundToInt(miss.z / perCell.y)), at = grid.Get_WorldPositionToGridPosition(camera.position);
-				Type($"drag {at.x + cells.x} {at.y + cells.y} {at.x} {at.y}");
-				UnityHost.RunFrames(30);
-				Vector3 moved = camera.position - before;
-				perCell = new Vector2(cells.x != 0 && moved.x != 0 ? moved.x / cells.x : perCell.x, cells.y != 0 && moved.z != 0 ? moved.z / cells.y : perCell.y);
-			}
-		}
-
 		/// <summary>Buys the board's first horse and places it in the stable's first free box; returns that box.</summary>
 		static HorseArea_Stable BuyHorse()
 		{

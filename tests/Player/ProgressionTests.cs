@@ -62,13 +62,11 @@ namespace Tests.Player
 			UnityHost.RunFrames(30);
 			Assert.True(Field<GameObject>(quests, "isShowingObject").activeSelf);
 
-			foreach (string box in new[] { "", "drag -1 0 0 0" })                  // each horse into a box of the stable: the camera's middle picks it
+			for (int i = 0; i < 2; i++)                                          // each horse into a free box of the stable: the camera's middle picks it
 			{
-				foreach (string command in new[] { "key a", "key a", "key a", "drag 0 -1 0 0", "drag 0 -1 0 0", "drag 0 -1 0 0", box, "press placeButton" })
-				{
-					Type(command);
-					UnityHost.RunFrames(60);
-				}
+				DragCameraOnto(UnityEngine.Object.FindObjectsByType<HorseArea_Stable>(FindObjectsSortMode.None).OrderBy(b => b.name).First(b => b.Get_HasRoom()));
+				Type("press placeButton");
+				UnityHost.RunFrames(60);
 			}
 			Assert.Equal(2, Singleton<HorseManager>.Instance.Get_HorseCount());
 			Assert.True(UnityHost.RunUntil(() => quests.Get_IsQuestFinished(Quest.tutorialStartQuestID), 300));
