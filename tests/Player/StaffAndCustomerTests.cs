@@ -112,7 +112,7 @@ namespace Tests.Player
 			UnityHost.RunFrames(30);
 			Type("set rentSlider 1");
 			Type("press closeButton");
-			for (int day = 0; day < 4; day++) CustomerManager_Pension.Do_SimPensionRent();  // four days too dear: more strikes than allowed (3..10)
+			for (int day = 0; day < 11; day++) CustomerManager_Pension.Do_SimPensionRent(); // eleven days too dear: more strikes than allowed (3..10)
 			Assert.Equal(25, horse.Get_HorseData().UnclaimedRent);                       // no more rent paid
 			var mail = (System.Collections.Generic.List<Letter>)typeof(ScheduleManager_Mail).GetField("allMail", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Singleton<ScheduleManager_Mail>.Instance);
 			Letter complaint = mail.Last(l => l.SenderName == customer.CharacterName);  // a letter that says so
