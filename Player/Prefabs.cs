@@ -81,6 +81,10 @@ namespace Player
 			};
 			var instance = (Instance_Building)gridObject(id, type, entry.size);
 			GameObject prefab = instance.gameObject;
+			Transform middlePoint = instance.Movement.Get_MiddlePoint();
+			Scenes.Set(instance, "entrancePoints", new[] { child<Transform>(middlePoint.gameObject, "entrance", new Vector3(0, 0, -entry.size.y * 0.5f - 0.5f)) });
+			if (instance is Instance_UnderConstruction)
+				Scenes.Set(instance, "areaParent", middlePoint);
 			if (instance is Instance_House house)
 			{
 				ComputerInstance computer = child<ComputerInstance>(prefab, "computer", new Vector3(entry.size.x * 0.25f, 1, entry.size.y * 0.5f));

@@ -216,6 +216,48 @@ namespace Tests.Player
 			Assert.Null(model(caregiver.Get_PrefabKey()));                               // gone from the yard
 		}
 
+		[Fact]
+		public void CaregiverRound_HayStorageStableManure_ThenTrainerBlocks()
+		{
+			Start(backend.Url);
+			UnityHost.FrameDeltaTime = 0.1f;
+			// what the save of a player with a hay storage, a manure storage, a field, a caregiver and a trainer holds
+			build("storage_0", 6, -6, new SaveFileValue(Instance_Storage.storageTypeKey, (int)StorageType.Hay), new SaveFileValue(Instance_Storage.storedAmountKey, 20));
+			build("manure_0", -4, 6);
+			build("field_0", 0, 2);
+			Singleton<EmployeeManager>.Instance.Do_HireEmployee(new EmployeeData_Available(EmployeeType.Caregiver, 0, 7), 400);
+			Singleton<EmployeeManager>.Instance.Do_HireEmployee(new EmployeeData_Available(EmployeeType.Trainer, 0, 7), 400);
+			Singleton<HorseManager>.Instance.Do_BuyHorse(Singleton<HorseManager>.Instance.get_NewAvailableHorse(), null, null);
+			place();
+			EmployeeData_Hired caregiver = Singleton<EmployeeManager>.Instance.Get_EmployeesHired(EmployeeType.Caregiver).Single();
+			Singleton<EmployeeManager>.Instance.On_StartOfDay(1);                          // the morning's care round
+
+			var visited = new System.Collections.Generic.List<string>();
+			Assert.True(UnityHost.RunUntil(() =>
+			{
+				if (model(caregiver.Get_PrefabKey()) is not CharacterModel m) return visited.Count > 0;
+				string at = Singleton<BuildingManager>.Instance.Get_Instances().Where(b => b.Get_EntranceGridPoints(out var e) && e.Contains(m.Get_GridPosition())).Select(b => b.TypeID).FirstOrDefault();
+				if (at != null && (visited.Count == 0 || visited[^1] != at)) visited.Add(at);
+				return false;
+			}, 6000));                                                                    // the round done, the caregiver leaves
+			Assert.Equal(new[] { "storage_0", "stable_small_0", "manure_0", "stable_small_0" }, visited.Take(4));
+
+			Singleton<CustomerManager>.Instance.Do_AcceptNewCustomer(new CustomerData(CustomerType.Rider, 0), null);
+			CustomerManager_Riders.Do_SimRiders();                                       // the trainer gives the day's rides
+			EmployeeData_Hired trainer = Singleton<EmployeeManager>.Instance.Get_EmployeesHired(EmployeeType.Trainer).Single();
+			Assert.True(UnityHost.RunUntil(() => model(trainer.Get_PrefabKey()) != null, 3000));
+			Type("touch " + trainer.Get_PrefabKey());
+			UnityHost.RunFrames(30);
+			Type("press infoButton");
+			UnityHost.RunFrames(30);
+			int blocks = Singleton<BuildingManager>.Instance.Get_Buildings<Instance_Field>().Single().Get_RideBlocks().Count();   // the one trainer gives every block
+			Assert.InRange(blocks, 1, 4);
+			Assert.Equal($"{blocks} / 4", Shown<Window_Employee>().GetComponentsInChildren<TMPro.TextMeshProUGUI>(true).First(t => t.name == "productivityText").text);
+		}
+
+		static void build(string type, int x, int y, params SaveFileValue[] values) => Singleton<BuildingManager>.Instance.Get_NewBuilding(new SaveFileData("building", new[] { new SaveFileValue("id", SingletonCreator<IDGenerator>.Instance.Get_NewID()),
+			new SaveFileValue("type", type), new SaveFileValue("buildtime", -1), new SaveFileValue("buildtype", ""), new SaveFileValue("x", x), new SaveFileValue("y", y), new SaveFileValue("r", 0) }.Concat(values).ToArray()));
+
 		static CharacterModel model(string key) => UnityEngine.Object.FindObjectsByType<CharacterModel>(FindObjectsSortMode.None).FirstOrDefault(m => m.Get_PrefabKey() == key && m.isActiveAndEnabled);
 
 		/// <summary>Opens a program of the house's computer from its start menu.</summary>
