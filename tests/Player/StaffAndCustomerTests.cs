@@ -255,6 +255,26 @@ namespace Tests.Player
 			Assert.Equal($"{blocks} / 4", Shown<Window_Employee>().GetComponentsInChildren<TMPro.TextMeshProUGUI>(true).First(t => t.name == "productivityText").text);
 		}
 
+		[Fact]
+		public void Dog_WalksTheYard_TapForItsMenu()
+		{
+			Start(backend.Url);
+			UnityHost.FrameDeltaTime = 0.1f;
+			build("doghouse", 6, -6);                                                    // what the save of a player with a doghouse holds
+			Singleton<BuildingManager>.Instance.Get_Buildings<Instance_Doghouse>().Single().On_StartOfDay(1);   // the dog comes out in the morning
+
+			Assert.True(UnityHost.RunUntil(() => model("dog") != null, 600));
+			Vector2Int start = model("dog").Get_GridPosition();
+			Assert.True(UnityHost.RunUntil(() => model("dog").Get_GridPosition() != start, 3000));   // it walks the yard
+			Type("touch dog");
+			UnityHost.RunFrames(30);
+			Assert.NotNull(global::Player.ConsoleInput.Get_Button("petButton"));
+			Type("press petButton");                                                    // it begs, hearts over it
+			UnityHost.RunFrames(30);
+			Type("press closeButton");
+			Assert.DoesNotContain(UnityHost.Log, l => l.type == LogType.Exception);
+		}
+
 		static void build(string type, int x, int y, params SaveFileValue[] values) => Singleton<BuildingManager>.Instance.Get_NewBuilding(new SaveFileData("building", new[] { new SaveFileValue("id", SingletonCreator<IDGenerator>.Instance.Get_NewID()),
 			new SaveFileValue("type", type), new SaveFileValue("buildtime", -1), new SaveFileValue("buildtype", ""), new SaveFileValue("x", x), new SaveFileValue("y", y), new SaveFileValue("r", 0) }.Concat(values).ToArray()));
 
