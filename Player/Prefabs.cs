@@ -157,7 +157,7 @@ namespace Player
 
 		/// <summary>The part a tap lands on: a box collider standing on the parent's point, the TouchableEvents its ITouchable parts listen to,
 		/// and the ColliderObject that switches it off.</summary>
-		static TouchableEvents touch(Transform parent, Vector3 size)
+		internal static TouchableEvents touch(Transform parent, Vector3 size)
 		{
 			var go = new GameObject("touch");
 			go.transform.SetParent(parent, false);

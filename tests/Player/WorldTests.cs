@@ -204,5 +204,35 @@ namespace Tests.Player
 			UnityHost.RunFrames(30);
 			Assert.Empty(Buildings("deco_tree_pine_small"));
 		}
+	
+		[Fact]
+		public void RenameTheStableAtTheGate()
+		{
+			Start(backend.Url);
+			Type("touch gate");
+			UnityHost.RunFrames(60);
+			Assert.NotNull(Shown<Window_Gate>());
+			Type("type nameField Manege Zonnehoeve");
+			Type("press saveButton");
+			UnityHost.RunFrames(30);
+			Assert.Equal("Manege Zonnehoeve", Singleton<GameManagerBase>.Instance.Get_CompanyName());
+			Assert.Null(Shown<Window_Gate>());
+		}
+
+		[Fact]
+		public void WallStateButton_CyclesTheWallViews()
+		{
+			Start(backend.Url);
+			Type("hold board 1.5");                                  // placing shows the wall button
+			UnityHost.RunFrames(60);
+			WallState.Value first = WallState.state;
+			Type("press button");
+			UnityHost.RunFrames(10);
+			Assert.NotEqual(first, WallState.state);
+			Type("press button");
+			UnityHost.RunFrames(10);
+			Assert.Equal(first, WallState.state);
+			Type("press cancelButton");
+		}
 	}
 }
