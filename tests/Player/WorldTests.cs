@@ -75,7 +75,7 @@ namespace Tests.Player
 		static Instance_Building[] Buildings(string typeID) => Singleton<BuildingManager>.Instance.Get_Instances().Where(b => b.TypeID == typeID).ToArray();
 
 		[Fact]
-		public void BuildFromTheShed_RefusesTakenCellsAndTooLittleMoney_StandsUnderConstructionThenIsBuilt()
+		public void BuildFromTheShed_RefusesTakenCellsAndTooLittleMoney_StandsUnderConstructionThenIsBuilt_StorageTakesHayOrStraw()
 		{
 			Start(backend.Url);
 			Unlock(UnlockType.Buildings_Storage, UnlockType.Buildings_StableBig);
@@ -116,6 +116,18 @@ namespace Tests.Player
 			Assert.Single(Buildings("storage_0"));
 			Assert.Empty(Buildings("under_construction"));
 			Assert.Equal(new Vector2Int(4, 6), Buildings("storage_0").Single().Movement.Get_Position());
+
+			Type("touch storage_0");                                 // the empty storage asks what it holds
+			UnityHost.RunFrames(60);
+			Type("press openWindowButton");
+			UnityHost.RunFrames(60);
+			Type("press yesButton");                                 // hay
+			UnityHost.RunFrames(60);
+			var storage = (Instance_Storage)Buildings("storage_0").Single();
+			Assert.Equal(StorageType.Hay, storage.StoredType);
+			Type("press switchToStrawButton");
+			UnityHost.RunFrames(30);
+			Assert.Equal(StorageType.Straw, storage.StoredType);
 		}
 	
 		[Fact]
