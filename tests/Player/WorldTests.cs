@@ -246,5 +246,27 @@ namespace Tests.Player
 			Assert.Equal(first, WallState.state);
 			Type("press cancelButton");
 		}
+	
+		[Fact]
+		public void LampFromTheShed_LightsUpInTheEvening()
+		{
+			Start(backend.Url);
+			Unlock(UnlockType.Decoration_Lights);
+			OpenShedAndPick("deco_lamp_wood");                      // built at once
+			MoveTo("deco_lamp_wood", 6, 6);
+			Type("press placeButton");
+			UnityHost.RunFrames(60);
+			Type("set slider 0");
+			Type("press acceptButton");
+			UnityHost.RunFrames(60);
+			var lamp = (Instance_Decoration_Lamp)Buildings("deco_lamp_wood").Single();
+			var light = (GameObject)typeof(Instance_Decoration_Lamp).GetField("light", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(lamp);
+			UnityHost.FrameDeltaTime = 0.1f;
+			Assert.True(UnityHost.RunUntil(() => Singleton<TimeManager>.Instance.CurrentTime.Hour == 12, 20000));
+			Assert.False(light.activeSelf);
+			Assert.True(UnityHost.RunUntil(() => Singleton<TimeManager>.Instance.CurrentTime.Hour == 18, 20000));
+			UnityHost.RunFrames(5);
+			Assert.True(light.activeSelf);
+		}
 	}
 }
