@@ -152,6 +152,18 @@ namespace Player
 			return area;
 		}
 
+		/// <summary>A path tile: its grid position, renderer and the looks of each tile variant (0 is no tile) and season.</summary>
+		public static Tile_Instance Tile()
+		{
+			GameObject prefab = UnityHost.CreatePrefab("tile", typeof(Tile_Instance), typeof(GridObjectMovement), typeof(MeshRenderer));
+			Tile_Instance tile = prefab.GetComponent<Tile_Instance>();
+			Scenes.Set(tile, "gridObject", prefab.GetComponent<GridObjectMovement>());
+			Scenes.Set(tile, "renderer", prefab.GetComponent<MeshRenderer>());
+			Scenes.Set(tile, "textures", Textures(4));
+			Scenes.Set(tile, "tileColors", new[] { Color.clear, Color.gray, Color.yellow, Color.white });
+			return Scenes.Set(tile, "grassColors", new[] { Color.green, Color.green, Color.yellow, Color.white });
+		}
+
 		/// <summary>The overgrown grass patch the grass manager spreads over free tiles.</summary>
 		public static OvergrownGrass Grass() => (OvergrownGrass)gridObject("grass", typeof(OvergrownGrass), Vector2Int.one);
 

@@ -268,5 +268,42 @@ namespace Tests.Player
 			UnityHost.RunFrames(5);
 			Assert.True(light.activeSelf);
 		}
+	
+		[Fact]
+		public void TilesFromTheShed_LaidAndRemoved_TheCostIsCharged()
+		{
+			Start(backend.Url);
+			int money = Singleton<FinanceManager>.Instance.Money;
+			Type("touch shed_0");
+			UnityHost.RunFrames(60);
+			Type("press openWindowButton");
+			UnityHost.RunFrames(60);
+			Type("press tileButton");
+			UnityHost.RunFrames(60);
+			Assert.True(Singleton<GridTilePlacer>.Instance.isActiveAndEnabled);
+			Type("touch 6 6");                                       // the path brush is chosen first
+			UnityHost.RunFrames(30);
+			Type("touch 7 6");
+			UnityHost.RunFrames(30);
+			Type("press buildButton");
+			UnityHost.RunFrames(30);
+			Assert.Equal(2, Singleton<TileManager>.Instance.Get_Tiles().Count());
+			Assert.Equal(money - 20, Singleton<FinanceManager>.Instance.Money);
+
+			Type("touch shed_0");
+			UnityHost.RunFrames(60);
+			Type("press openWindowButton");
+			UnityHost.RunFrames(60);
+			Type("press tileButton");
+			UnityHost.RunFrames(60);
+			Type("press tile_0");                                    // the eraser
+			UnityHost.RunFrames(10);
+			Type("touch 6 6");
+			UnityHost.RunFrames(30);
+			Type("press buildButton");
+			UnityHost.RunFrames(30);
+			Assert.Equal(new Vector3Int(7, 6, 1), Singleton<TileManager>.Instance.Get_Tiles().Single());
+			Assert.Equal(money - 25, Singleton<FinanceManager>.Instance.Money);
+		}
 	}
 }
