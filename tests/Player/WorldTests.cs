@@ -75,7 +75,7 @@ namespace Tests.Player
 		static Instance_Building[] Buildings(string typeID) => Singleton<BuildingManager>.Instance.Get_Instances().Where(b => b.TypeID == typeID).ToArray();
 
 		[Fact]
-		public void BuildFromTheShed_RefusesTakenCellsAndTooLittleMoney_StandsUnderConstructionThenIsBuilt()
+		public void BuildFromTheShed_RefusesTakenCellsAndTooLittleMoney_StandsUnderConstructionThenIsBuilt_StorageTakesHayOrStraw()
 		{
 			Start(backend.Url);
 			Unlock(UnlockType.Buildings_Storage, UnlockType.Buildings_StableBig);
@@ -116,6 +116,18 @@ namespace Tests.Player
 			Assert.Single(Buildings("storage_0"));
 			Assert.Empty(Buildings("under_construction"));
 			Assert.Equal(new Vector2Int(4, 6), Buildings("storage_0").Single().Movement.Get_Position());
+
+			Type("touch storage_0");                                 // the empty storage asks what it holds
+			UnityHost.RunFrames(60);
+			Type("press openWindowButton");
+			UnityHost.RunFrames(60);
+			Type("press yesButton");                                 // hay
+			UnityHost.RunFrames(60);
+			var storage = (Instance_Storage)Buildings("storage_0").Single();
+			Assert.Equal(StorageType.Hay, storage.StoredType);
+			Type("press switchToStrawButton");
+			UnityHost.RunFrames(30);
+			Assert.Equal(StorageType.Straw, storage.StoredType);
 		}
 	
 		[Fact]
@@ -203,6 +215,95 @@ namespace Tests.Player
 			Type("press yesButton");
 			UnityHost.RunFrames(30);
 			Assert.Empty(Buildings("deco_tree_pine_small"));
+		}
+	
+		[Fact]
+		public void RenameTheStableAtTheGate()
+		{
+			Start(backend.Url);
+			Type("touch gate");
+			UnityHost.RunFrames(60);
+			Assert.NotNull(Shown<Window_Gate>());
+			Type("type nameField Manege Zonnehoeve");
+			Type("press saveButton");
+			UnityHost.RunFrames(30);
+			Assert.Equal("Manege Zonnehoeve", Singleton<GameManagerBase>.Instance.Get_CompanyName());
+			Assert.Null(Shown<Window_Gate>());
+		}
+
+		[Fact]
+		public void WallStateButton_CyclesTheWallViews()
+		{
+			Start(backend.Url);
+			Type("hold board 1.5");                                  // placing shows the wall button
+			UnityHost.RunFrames(60);
+			WallState.Value first = WallState.state;
+			Type("press button");
+			UnityHost.RunFrames(10);
+			Assert.NotEqual(first, WallState.state);
+			Type("press button");
+			UnityHost.RunFrames(10);
+			Assert.Equal(first, WallState.state);
+			Type("press cancelButton");
+		}
+	
+		[Fact]
+		public void LampFromTheShed_LightsUpInTheEvening()
+		{
+			Start(backend.Url);
+			Unlock(UnlockType.Decoration_Lights);
+			OpenShedAndPick("deco_lamp_wood");                      // built at once
+			MoveTo("deco_lamp_wood", 6, 6);
+			Type("press placeButton");
+			UnityHost.RunFrames(60);
+			Type("set slider 0");
+			Type("press acceptButton");
+			UnityHost.RunFrames(60);
+			var lamp = (Instance_Decoration_Lamp)Buildings("deco_lamp_wood").Single();
+			var light = (GameObject)typeof(Instance_Decoration_Lamp).GetField("light", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(lamp);
+			UnityHost.FrameDeltaTime = 0.1f;
+			Assert.True(UnityHost.RunUntil(() => Singleton<TimeManager>.Instance.CurrentTime.Hour == 12, 20000));
+			Assert.False(light.activeSelf);
+			Assert.True(UnityHost.RunUntil(() => Singleton<TimeManager>.Instance.CurrentTime.Hour == 18, 20000));
+			UnityHost.RunFrames(5);
+			Assert.True(light.activeSelf);
+		}
+	
+		[Fact]
+		public void TilesFromTheShed_LaidAndRemoved_TheCostIsCharged()
+		{
+			Start(backend.Url);
+			int money = Singleton<FinanceManager>.Instance.Money;
+			Type("touch shed_0");
+			UnityHost.RunFrames(60);
+			Type("press openWindowButton");
+			UnityHost.RunFrames(60);
+			Type("press tileButton");
+			UnityHost.RunFrames(60);
+			Assert.True(Singleton<GridTilePlacer>.Instance.isActiveAndEnabled);
+			Type("touch 6 6");                                       // the path brush is chosen first
+			UnityHost.RunFrames(30);
+			Type("touch 7 6");
+			UnityHost.RunFrames(30);
+			Type("press buildButton");
+			UnityHost.RunFrames(30);
+			Assert.Equal(2, Singleton<TileManager>.Instance.Get_Tiles().Count());
+			Assert.Equal(money - 20, Singleton<FinanceManager>.Instance.Money);
+
+			Type("touch shed_0");
+			UnityHost.RunFrames(60);
+			Type("press openWindowButton");
+			UnityHost.RunFrames(60);
+			Type("press tileButton");
+			UnityHost.RunFrames(60);
+			Type("press tile_0");                                    // the eraser
+			UnityHost.RunFrames(10);
+			Type("touch 6 6");
+			UnityHost.RunFrames(30);
+			Type("press buildButton");
+			UnityHost.RunFrames(30);
+			Assert.Equal(new Vector3Int(7, 6, 1), Singleton<TileManager>.Instance.Get_Tiles().Single());
+			Assert.Equal(money - 25, Singleton<FinanceManager>.Instance.Money);
 		}
 	}
 }
