@@ -1,4 +1,4 @@
-// Stand-in for Unity: UnityEngine.Events (UnityEvent with listeners added in code, UnityAction delegates).
+// Stand-in for Unity: UnityEngine.Events (UnityEvent with listeners added in code and the calls a scene or prefab held, UnityAction delegates).
 using System;
 using System.Collections.Generic;
 
