@@ -83,6 +83,10 @@ namespace Tests.Player
 			}
 		}
 
+		/// <summary>The character of that key, once it has walked in past the gate it came by (a tap at the gate is the gate's).</summary>
+		public static bool PastTheGate(string key) => UnityEngine.Object.FindObjectsByType<CharacterModel>(FindObjectsSortMode.None).FirstOrDefault(m => m.Get_PrefabKey() == key) is CharacterModel model
+			&& model.IsInteractable && Vector3.Distance(model.transform.position, UnityEngine.Object.FindAnyObjectByType<Env_Gate>().transform.position) > 4;
+
 		public static void Type(string line) => ConsoleInput.Do_Run(line);
 
 		public static T Shown<T>() where T : UnityEngine.Behaviour => UnityEngine.Object.FindObjectsByType<T>(FindObjectsSortMode.None).LastOrDefault(c => c.isActiveAndEnabled);

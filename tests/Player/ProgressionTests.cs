@@ -104,7 +104,7 @@ namespace Tests.Player
 			Start(backend.Url);
 			PlayToDay(5);
 			Assert.True(UnityHost.RunUntil(() => Characters().Contains("doctor") && Characters().Contains("dog"), 300));
-			UnityHost.RunFrames(100);                                           // the vet walks up
+			Assert.True(UnityHost.RunUntil(() => PastTheGate("doctor"), 600));  // the vet walks up
 			int money = Singleton<FinanceManager>.Instance.Money;
 
 			Type("touch doctor");
@@ -121,7 +121,7 @@ namespace Tests.Player
 
 			PlayToDay(8);
 			Assert.True(UnityHost.RunUntil(() => Characters().Contains("salesman"), 300));
-			UnityHost.RunFrames(150);                                           // he walks up
+			Assert.True(UnityHost.RunUntil(() => PastTheGate("salesman"), 600)); // he walks up
 			Assert.False(Singleton<UnlockManager>.Instance.Get_HasUnlock(UnlockType.Buildings_Lawnmower));
 			Type("touch salesman");
 			UnityHost.RunFrames(60);

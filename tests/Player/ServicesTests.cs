@@ -131,7 +131,9 @@ namespace Tests.Player
 			Type("touch computer");
 			Assert.True(UnityHost.RunUntil(() => Shown<Window_Computer>() != null, 120));
 			UnityHost.RunFrames(30);
-			Type("press deliveriesButton");
+			Type("press startButton");
+			UnityHost.RunFrames(30);
+			Type("press openDeliveries");
 			UnityHost.RunFrames(30);
 			Type("press hay_30");                                                    // 30 kg x 0.142 x 0.95 bulk = 4
 			Type("press buy_continueButton");

@@ -200,7 +200,7 @@ namespace Tests.Player
 			int money = Singleton<FinanceManager>.Instance.Money;
 			Singleton<EmployeeManager>.Instance.On_StartOfDay(1);                          // the morning's care round
 
-			Assert.True(UnityHost.RunUntil(() => model(caregiver.Get_PrefabKey()) is CharacterModel m && m.IsInteractable, 3000));
+			Assert.True(UnityHost.RunUntil(() => PastTheGate(caregiver.Get_PrefabKey()), 3000));
 			Type("touch " + caregiver.Get_PrefabKey());                                  // the caregiver's radial menu, its info
 			UnityHost.RunFrames(30);
 			Type("press infoButton");
