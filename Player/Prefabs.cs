@@ -46,7 +46,7 @@ namespace Player
 		static T model<T>(string key) where T : CharacterModel
 		{
 			GameObject prefab = UnityHost.CreatePrefab(key, typeof(T));
-			TouchableEvents touchable = touch(prefab.transform, new Vector3(1, 2, 1));
+			TouchableEvents touchable = Touch(prefab.transform, new Vector3(1, 2, 1));
 			Scenes.Set(prefab.GetComponent<T>(), "touchableEvents", touchable);
 			Scenes.Set(prefab.GetComponent<T>(), "colliderObject", touchable.GetComponent<ColliderObject>());
 			return Scenes.Set(prefab.GetComponent<T>(), "prefabKey", key);
@@ -95,10 +95,10 @@ namespace Player
 			if (instance is Instance_House house)
 			{
 				ComputerInstance computer = child<ComputerInstance>(prefab, "computer", new Vector3(entry.size.x * 0.25f, 1, entry.size.y * 0.5f));
-				Scenes.Set(touch(computer.transform, new Vector3(1, 0.5f, 1)), "listeningFor", new Touchable[] { computer });
+				Scenes.Set(Touch(computer.transform, new Vector3(1, 0.5f, 1)), "listeningFor", new Touchable[] { computer });
 				Scenes.Set(house, "computer", Scenes.Set(computer, "building", house));
 				Instance_Phone phone = child<Instance_Phone>(prefab, "phone", new Vector3(1, 1, 1));
-				Scenes.Set(touch(phone.transform, Vector3.one), "listeningFor", new MiriNor.Touchable[] { phone });
+				Scenes.Set(Touch(phone.transform, Vector3.one), "listeningFor", new MiriNor.Touchable[] { phone });
 			}
 			Scenes.Set(instance, "prefabKey", id);
 			Scenes.Set(instance, "usePerimeterEntrancePoints", true);
@@ -113,7 +113,7 @@ namespace Player
 					Scenes.Set(box, "horseAnchor", box.transform);
 					horseArea(box, new Vector3(width, 2, depth));
 					MoneyBag bag = child<MoneyBag>(box.gameObject, "moneyBag", Vector3.up * 3);
-					Scenes.Set(bag, "touchableEvents", touch(bag.transform, Vector3.one * 0.5f));
+					Scenes.Set(bag, "touchableEvents", Touch(bag.transform, Vector3.one * 0.5f));
 					Scenes.Set(box, "moneyBag", bag);
 					return box;
 				}).ToArray());
@@ -158,7 +158,7 @@ namespace Player
 			GridBuilding gridBuilding = prefab.GetComponent<GridBuilding>();
 			GridObjectInput input = prefab.GetComponent<GridObjectInput>();
 			Transform middlePoint = child<Transform>(prefab, "middlePoint", new Vector3(size.x * 0.5f, 0, size.y * 0.5f));
-			TouchableEvents touchable = touch(middlePoint, new Vector3(size.x, 1, size.y));
+			TouchableEvents touchable = Touch(middlePoint, new Vector3(size.x, 1, size.y));
 			Scenes.Set(input, "touchableEvents", new[] { touchable });
 			Scenes.Set(input, "middlePoint", middlePoint);
 			Scenes.Set(instance, "input", input);
@@ -198,7 +198,7 @@ namespace Player
 
 		/// <summary>The part a tap lands on: a box collider standing on the parent's point, the TouchableEvents its ITouchable parts listen to,
 		/// and the ColliderObject that switches it off.</summary>
-		static TouchableEvents touch(Transform parent, Vector3 size)
+		internal static TouchableEvents Touch(Transform parent, Vector3 size)
 		{
 			var go = new GameObject("touch");
 			go.transform.SetParent(parent, false);
@@ -224,7 +224,7 @@ namespace Player
 			{
 				GameObject prefab = UnityHost.CreatePrefab("horse_" + variant, typeof(Instance_Horse));
 				var horse = prefab.GetComponent<Instance_Horse>();
-				TouchableEvents touchable = touch(prefab.transform, new Vector3(1, 2, 2));
+				TouchableEvents touchable = Touch(prefab.transform, new Vector3(1, 2, 2));
 				Scenes.Set(horse, "riderAnchor", child<Transform>(prefab, "riderAnchor", Vector3.up));
 				Scenes.Set(horse, "touchableEvents", touchable);
 				Scenes.Set(horse, "colliderObject", touchable.GetComponent<ColliderObject>());

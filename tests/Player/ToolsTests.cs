@@ -11,7 +11,7 @@ using static Tests.Player.PlayedGame;
 
 namespace Tests.Player
 {
-	/// <summary>The tools around a played game: the bug reporter.</summary>
+	/// <summary>The tools around a played game: the bug reporter and viewer, the cheats.</summary>
 	public class ToolsTests : IClassFixture<BackendFixture>, IDisposable
 	{
 		private readonly BackendFixture backend;
@@ -64,6 +64,31 @@ namespace Tests.Player
 			Type("press openSaveFileButton");
 			Assert.True(UnityHost.RunUntil(() => Shown<Window_BugReportViewer>() == null && Singleton<BuildingManager>.Instance.Get_Instances().Count() == 5, 600));
 			Assert.Equal(new[] { "house", "shed_0", "board", "mailbox", "stable_small_0" }, Singleton<BuildingManager>.Instance.Get_Instances().Select(b => b.TypeID));
+		}
+
+		static void Press(string button)
+		{
+			Type("press " + button);
+			UnityHost.RunFrames(10);
+		}
+
+		[Fact]
+		public void Cheats_FromTheCheatTreeAndKeypad_GiveMoneyTalentAndFinishTheTutorial()
+		{
+			Start(backend.Url);
+			Type("hold cheatTree 2");
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_Dev_Access>() != null, 300));
+			foreach (string key in "201180".Select(digit => "key_" + digit).Append("enterKey"))
+				Press(key);
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_Dev_Cheats>() != null, 300));
+			int money = Singleton<FinanceManager>.Instance.Money, talent = Singleton<UnlockManager>.Instance.UnclaimedTalentPoints;
+
+			Press("giveMoneyButton");
+			Assert.Equal(money + 10000, Singleton<FinanceManager>.Instance.Money);
+			Press("giveTalentPointButton");
+			Assert.Equal(talent + 1, Singleton<UnlockManager>.Instance.UnclaimedTalentPoints);
+			Press("finishTutorialButton");
+			Assert.True(Singleton<QuestManager>.Instance.Get_IsTutorialFinished());
 		}
 	}
 }
