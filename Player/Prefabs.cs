@@ -99,6 +99,9 @@ namespace Player
 				Scenes.Set(house, "computer", Scenes.Set(computer, "building", house));
 				Instance_Phone phone = child<Instance_Phone>(prefab, "phone", new Vector3(1, 1, 1));
 				Scenes.Set(Touch(phone.transform, Vector3.one), "listeningFor", new MiriNor.Touchable[] { phone });
+				RadioInstance radio = child<RadioInstance>(prefab, "radio", new Vector3(entry.size.x * 0.75f, 1, entry.size.y * 0.5f));
+				Scenes.Set(Touch(radio.transform, Vector3.one * 0.5f), "listeningFor", new MiriNor.Touchable[] { radio });
+				Scenes.Set(radio, "animateTransform", child<Transform>(radio.gameObject, "model", Vector3.zero));
 			}
 			Scenes.Set(instance, "prefabKey", id);
 			Scenes.Set(instance, "usePerimeterEntrancePoints", true);
@@ -395,6 +398,11 @@ namespace Player
 			{
 				staffAndCustomerPrograms(desk.GetComponentInChildren<Computer_Customers>(true), desk.GetComponentInChildren<Computer_Employees>(true));
 				deliveries(desk.GetComponentInChildren<Computer_Deliveries>(true));
+			}
+			if (window is Window_OptionsPopup)
+			{
+				VolumeControl volume = parts(child<VolumeControl>(window.gameObject, "volumeControl", Vector3.zero), "toggleSliderButton", "volumeSlider");
+				Scenes.Set(window, "volumeControl", volume);
 			}
 			if (window is Window_Dev_Access)
 				Scenes.Set(window, "keypad", keypad(window.gameObject));

@@ -8,10 +8,11 @@ using Tests.Support;
 using UnityEngine;
 using Xunit;
 using static Tests.Player.PlayedGame;
+using AudioManager = SELTAVEL.AudioManager;
 
 namespace Tests.Player
 {
-	/// <summary>The tools around a played game: the bug reporter and viewer, the cheats.</summary>
+	/// <summary>The tools around a played game: the bug reporter and viewer, the cheats, music and volume.</summary>
 	public class ToolsTests : IClassFixture<BackendFixture>, IDisposable
 	{
 		private readonly BackendFixture backend;
@@ -89,6 +90,31 @@ namespace Tests.Player
 			Assert.Equal(talent + 1, Singleton<UnlockManager>.Instance.UnclaimedTalentPoints);
 			Press("finishTutorialButton");
 			Assert.True(Singleton<QuestManager>.Instance.Get_IsTutorialFinished());
+		}
+
+		[Fact]
+		public void Music_TheRadioChangesTracks_VolumeAndMuteSetTheMasterVolume()
+		{
+			Start(backend.Url);
+			AudioSource music = Singleton<MusicManager>.Instance.GetComponentInChildren<AudioSource>();
+			string[] tracks = { "country", "pop", "classic" };
+			Assert.True(UnityHost.RunUntil(() => music.isPlaying, 60));                           // the day fades the radio in
+			int track = Array.IndexOf(tracks, music.clip.name);
+			Type("touch radio");
+			Assert.True(UnityHost.RunUntil(() => track + 1 == tracks.Length ? !music.isPlaying : music.clip.name == tracks[track + 1], 60));
+
+			foreach (string command in new[] { "press optionsButton", "set volumeSlider 0.4" })
+			{
+				Type(command);
+				UnityHost.RunFrames(30);
+			}
+			Assert.Equal(0.4f, AudioManager.Get_Volume(AudioManager.Channel.Master), 2);
+			Assert.Equal(0.4f, music.volume, 2);
+			Press("muteButton");
+			Assert.Equal(0f, AudioManager.Get_Volume(AudioManager.Channel.Master));
+			Assert.Equal(0f, music.volume);
+			Press("muteButton");
+			Assert.Equal(1f, AudioManager.Get_Volume(AudioManager.Channel.Master));
 		}
 	}
 }
