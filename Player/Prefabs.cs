@@ -3,6 +3,7 @@ using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using SELTAVEL;
+using MH_Button = MiriNor.MH_Button;
 using TouchableEvents = MiriNor.TouchableEvents;
 using UnityEngine;
 
@@ -150,7 +151,7 @@ namespace Player
 
 		static T child<T>(GameObject parent, string name, Vector3 position) where T : Component
 		{
-			var go = new GameObject(name);
+			var go = typeof(T) == typeof(RectTransform) ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
 			go.transform.SetParent(parent.transform, false);
 			go.transform.localPosition = position;
 			return go.GetComponent<T>() ?? go.AddComponent<T>();
@@ -189,7 +190,32 @@ namespace Player
 		{
 			var window = (Window)UnityHost.CreatePrefab(type.Name, typeof(RectTransform), type).GetComponent(type);
 			Scenes.Do_AddLayouts(window);
+			if (window is Window_Computer) computer(window);
 			return Scenes.Set(window, "prefabKey", type.Name);
+		}
+
+		/// <summary>The computer's income statement (a row per history type) and bank (its new-mortgage screen holding accept and close), each opened by its button on the desktop.</summary>
+		static void computer(Window window)
+		{
+			Computer_Financials financials = program<Computer_Financials>(window, ComputerProgram.Financials, "financialsButton");
+			Computer_IncomeStatement statement = child<Computer_IncomeStatement>(financials.gameObject, "incomeStatement", Vector3.zero);
+			Scenes.Do_AddLayouts(statement);
+			Scenes.Set(statement, "typeStatements", Enum.GetValues<FinancialHistoryType>().Where(t => (int)t > 1)
+				.Select(t => Scenes.Set(child<Computer_IncomeStatement_Listing>(statement.gameObject, t.ToString(), Vector3.zero), "type", t)).ToArray());
+			Computer_Bank bank = program<Computer_Bank>(window, ComputerProgram.Bank, "bankButton");
+			GameObject newMortgageScreen = child<RectTransform>(bank.gameObject, "newMortgageScreen", Vector3.zero).gameObject;
+			Scenes.Set(bank, "newMortgageScreen", newMortgageScreen);
+			foreach (string button in new[] { "newMortgageAcceptButton", "newMortgageCloseButton" })
+				Scenes.Set(bank, button, child<MH_Button>(newMortgageScreen, button, Vector3.zero));
+			Scenes.Set(window, "computerPrograms", new Computer_Screen[] { Scenes.Set(financials, "incomeStatement", statement), bank });
+		}
+
+		static T program<T>(Window window, ComputerProgram kind, string openButton) where T : Computer_Screen
+		{
+			T screen = child<RectTransform>(window.gameObject, typeof(T).Name, Vector3.zero).gameObject.AddComponent<T>();
+			Scenes.Do_AddLayouts(screen);
+			Scenes.Set(screen, "openButtons", new[] { child<MH_Button>(window.gameObject, openButton, Vector3.zero) });
+			return Scenes.Set(screen, "program", kind);
 		}
 	}
 }

@@ -103,13 +103,13 @@ namespace SELTAVEL
 
         protected float get_PositionX(int dataIndex)
         {
-            float pct = dataIndex / (values.Length - 1f);
+            float pct = dataIndex / Mathf.Max(values.Length - 1f, 1f);
             return areaRect.x + (pct * areaRect.width);
         }
 
         protected float get_PositionY(int value)
         {
-            float pct = (value - minValue) / (float)(maxValue - minValue);
+            float pct = (value - minValue) / (float)Mathf.Max(maxValue - minValue, 1);
             return areaRect.y + (pct * areaRect.height);
         }
 

@@ -88,7 +88,7 @@ namespace SELTAVEL
             }
 
             // Find 0; (y)...
-            var zeroPoint = ((0f - range.x) / (range.y - range.x) * fullRect.rect.height);
+            var zeroPoint = ((0f - range.x) / Mathf.Max(range.y - range.x, float.Epsilon) * fullRect.rect.height);
 
             // Create a bar for each day; Then set it up...
             Recycler.MatchCount(values.Length, ref bars, barPrefab, barParent);
@@ -97,8 +97,8 @@ namespace SELTAVEL
             for (int i = 0; i < bars.Count; i++)
             {   // Figure out position; setting y-position...
                 var ii = i;
-                bars[i].Do_SetPosition(new Vector2((((float)i / ((float)bars.Count - 1f)) * fullRect.rect.width), zeroPoint));
-                bars[i].Do_SetSize(new Vector2(minSpacing, ((values[i].value - range.x) / (range.y - range.x) * (float)fullRect.rect.height) - zeroPoint));
+                bars[i].Do_SetPosition(new Vector2((((float)i / Mathf.Max((float)bars.Count - 1f, 1f)) * fullRect.rect.width), zeroPoint));
+                bars[i].Do_SetSize(new Vector2(minSpacing, ((values[i].value - range.x) / Mathf.Max(range.y - range.x, float.Epsilon) * (float)fullRect.rect.height) - zeroPoint));
                 bars[i].Do_Subscribe(() => { this.on_BarPressed(ii); });
             }
         }
