@@ -408,6 +408,7 @@ namespace Player
 			{
 				staffAndCustomerPrograms(desk.GetComponentInChildren<Computer_Customers>(true), desk.GetComponentInChildren<Computer_Employees>(true));
 				deliveries(desk.GetComponentInChildren<Computer_Deliveries>(true));
+				finance(desk.GetComponentInChildren<Computer_Financials>(true), desk.GetComponentInChildren<Computer_Bank>(true));
 			}
 			if (window is Window_OptionsPopup)
 			{
@@ -441,6 +442,20 @@ namespace Player
 			Computer_Employees_VacancyListing vacancy = listing<Computer_Employees_VacancyListing>("deleteButton");
 			Scenes.Set(vacancy, "responseListingPrefab", listing<Computer_Employees_AvailableListing>("hireButton"));
 			Scenes.Set(employees, "vacancyListingPrefab", vacancy);
+		}
+
+		/// <summary>The income statement (a row per history type) and the bank's new-mortgage screen holding its accept and close buttons.</summary>
+		static void finance(Computer_Financials financials, Computer_Bank bank)
+		{
+			Computer_IncomeStatement statement = uiChild<Computer_IncomeStatement>(financials.gameObject, "incomeStatement");
+			Scenes.Do_AddLayouts(statement);
+			Scenes.Set(statement, "typeStatements", Enum.GetValues<FinancialHistoryType>().Where(t => (int)t > 1)
+				.Select(t => Scenes.Set(uiChild<Computer_IncomeStatement_Listing>(statement.gameObject, t.ToString()), "type", t)).ToArray());
+			Scenes.Set(financials, "incomeStatement", statement);
+			GameObject newMortgageScreen = uiChild<RectTransform>(bank.gameObject, "newMortgageScreen").gameObject;
+			Scenes.Set(bank, "newMortgageScreen", newMortgageScreen);
+			foreach (string button in new[] { "newMortgageAcceptButton", "newMortgageCloseButton" })
+				Scenes.Set(bank, button, uiChild<MH_Button>(newMortgageScreen, button));
 		}
 
 		/// <summary>A list row prefab with its buttons named after their fields.</summary>
