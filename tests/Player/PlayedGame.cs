@@ -44,16 +44,13 @@ namespace Tests.Player
 			return data;
 		}
 
-		/// <summary>The game's static state as a new run of the program has it (the tests share one process): nobody logged in, an empty object pool
-		/// that empties itself on each scene load (the host's reset dropped its listener).</summary>
+		/// <summary>The game's static state as a new run of the program has it (the tests share one process): nobody logged in, the splash,
+		/// logo and dev-access flags, the news cache and the localization state.</summary>
 		public static void NewProcess()
 		{
 			SessionManager.Do_LogOut();
 			foreach ((Type type, string field) in new[] { (typeof(MainMenuManager), "hasPlayedSplashes"), (typeof(LogoScreen), "hasSeenLogos"), (typeof(Window_Dev_Access), "hasAccess"), (typeof(NewsManager), "newsNodes"), (typeof(NewsManager), "fetchTime") })
 				type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-			var pool = (System.Collections.IList)typeof(Recycler).GetField("recyclerData", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
-			pool.Clear();
-			UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => pool.Clear();
 			typeof(LocalizationManager).GetProperty(nameof(LocalizationManager.currentState)).SetValue(null, LocalizationManager.LocalizationState.NONE);
 		}
 

@@ -47,11 +47,15 @@ namespace UnityEngine.SceneManagement
 			registered.Clear();
 			scenes.Clear();
 			pending.Clear();
-			sceneLoaded = null; activeSceneChanged = null;
+			sceneLoaded = keepStatic(sceneLoaded); activeSceneChanged = keepStatic(activeSceneChanged);
 			nextHandle = 0;
 			scenes[DontDestroyOnLoadHandle] = new Entry { handle = DontDestroyOnLoadHandle, name = "DontDestroyOnLoad", buildIndex = -1, loaded = true };
 			activeHandle = newEntry("", -1).handle;
 		}
+
+		/// <summary>The listeners a static class hooked up once (in its static constructor) stay, as they do for the life of a player's process.</summary>
+		static T keepStatic<T>(T listeners) where T : Delegate
+			=> (T)Delegate.Combine(listeners?.GetInvocationList().Where(d => d.Target == null).ToArray() ?? Array.Empty<Delegate>());
 
 		static Entry newEntry(string name, int buildIndex)
 		{
