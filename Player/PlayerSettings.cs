@@ -5,11 +5,13 @@ using UnityEngine;
 
 namespace Player
 {
-	/// <summary>The Player's settings: player.json beside the program, each overridable by an argument (--backend, --data, --scene, --platform).</summary>
+	/// <summary>The Player's settings: player.json beside the program, each overridable by an argument (--backend, --downloads, --data, --scene, --platform).</summary>
 	public class PlayerSettings
 	{
 		/// <summary>Address of the backend (sign-in realm, DataCraft and licence bridge).</summary>
 		[JsonProperty("backend")] public string Backend = "http://127.0.0.1:5080";
+		/// <summary>Address that stands for the game's download host (downloads.example: the latest version per platform); the backend when not set.</summary>
+		[JsonProperty("downloads")] public string Downloads;
 		/// <summary>Data folder: Application.persistentDataPath and PlayerPrefs.</summary>
 		[JsonProperty("data")] public string Data = "./playerdata";
 		/// <summary>Build index of the scene to open.</summary>
@@ -36,10 +38,11 @@ namespace Player
 				switch (args[i])
 				{
 					case "--backend": settings.Backend = value; break;
+					case "--downloads": settings.Downloads = value; break;
 					case "--data": settings.Data = Path.GetFullPath(value); break;
 					case "--scene": settings.Scene = int.Parse(value); break;
 					case "--platform": settings.Platform = Enum.Parse<RuntimePlatform>(value, true); break;
-					default: throw new ArgumentException("Unknown setting " + args[i] + " (use --backend, --data, --scene, --platform)");
+					default: throw new ArgumentException("Unknown setting " + args[i] + " (use --backend, --downloads, --data, --scene, --platform)");
 				}
 			}
 			return settings;

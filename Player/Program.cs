@@ -31,6 +31,7 @@ namespace Player
 			UnityHost.Reset(settings.DataFolder, Path.Combine(AppContext.BaseDirectory, "StreamingAssets"));
 			UnityHost.Platform = settings.Platform;
 			UnityHost.Version = "1.0.0";
+			UnityHost.Hosts["downloads.example"] = settings.Downloads ?? settings.Backend;
 			Scenes.Register(settings);
 			SceneManager.LoadScene(settings.Scene);
 		}

@@ -1,10 +1,12 @@
 // Backend stand-in: one small program that plays the servers the game talks to, on loopback only:
 // the sign-in server (SignIn/, a plain stand-in for Keycloak and the licence bridge) and the
-// DataCraft server (DataCraft/, a small working replacement). Start: dotnet run --project stubs/Backend -- [url] [dataFolder]
+// DataCraft server (DataCraft/, a small working replacement), and the game's download host (seed/downloads: the latest version per platform). Start: dotnet run --project stubs/Backend -- [url] [dataFolder]
 using System;
+using System.IO;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
+using Microsoft.Extensions.FileProviders;
 using Microsoft.Extensions.Logging;
 
 namespace Backend
@@ -22,6 +24,7 @@ namespace Backend
 			var app = builder.Build();
 			SignInServer.Map(app, url, dataFolder);
 			DataCraftServer.Map(app, url, dataFolder);
+			app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Path.Combine(AppContext.BaseDirectory, "seed", "downloads")) });
 			return app;
 		}
 

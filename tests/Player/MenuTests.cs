@@ -66,6 +66,19 @@ namespace Tests.Player
 		}
 
 		[Fact]
+		public void VersionGate_OlderVersionThanTheDownloadHostsLatest_ShowsTheUpdateNoticeAndNoLogin()
+		{
+			NewProcess();
+			PlayerProgram.Start(new PlayerSettings { Backend = backend.Url, Data = NewData() });
+			UnityHost.Version = "0.9.0";                                                              // the download host's latest is 1.0.0
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_Popup>() != null, 2000));
+
+			Assert.Contains(Shown<Window_Popup>().GetComponentsInChildren<TMPro.TextMeshProUGUI>(true), t => t.text.StartsWith("Versie 1.0.0 is uit"));
+			UnityHost.RunFrames(120);
+			Assert.Null(Shown<Window_Menu_Login_Choose>());
+		}
+
+		[Fact]
 		public void Login_WrongPasswordThenDenied_ReturnsToChooseWithItsError_RetryLogsIn()
 		{
 			NewProcess();

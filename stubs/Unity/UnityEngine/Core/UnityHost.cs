@@ -205,6 +205,9 @@ namespace UnityEngine
 		public static string Version { get => Application.versionValue; set => Application.versionValue = value; }
 		public static RuntimePlatform Platform { get => Application.platformValue; set => Application.platformValue = value; }
 
+		/// <summary>Named hosts that stand on this machine (host name -> loopback base address), as a hosts file does; others stay offline.</summary>
+		public static readonly Dictionary<string, string> Hosts = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
 		public static string LastOpenedUrl => openedUrls.Count == 0 ? null : openedUrls[openedUrls.Count - 1];
 
 		/// <summary>Sets Application.absoluteURL and raises Application.deepLinkActivated, as when the OS opens the app with a link.</summary>

@@ -1,6 +1,7 @@
 // Stand-in for Unity: UnityWebRequest and UnityWebRequestAsyncOperation. Requests go over real HTTP (HttpClient) on a
 // worker thread; the outcome is handed over on the main thread inside a frame, as Unity does. Only the loopback exists
-// here: a request to any other host is refused without sending anything and fails as it would offline (ConnectionError).
+// here: a request to any other host (unless UnityHost.Hosts puts it on this machine) is refused without sending anything
+// and fails as it would offline (ConnectionError).
 // file:// URLs and plain local paths read the file.
 using System;
 using System.Collections.Generic;
@@ -187,6 +188,7 @@ namespace UnityEngine.Networking
 			{
 				for (int redirects = 0; ; redirects++)
 				{
+					if (UnityHost.Hosts.TryGetValue(target.IdnHost, out string address)) target = new Uri(new Uri(address), target.PathAndQuery);
 					if (!is_Loopback(target)) return offline(target);
 					using HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(verb), target);
 					if (body != null && body.Length > 0)
