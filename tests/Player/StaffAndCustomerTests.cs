@@ -299,20 +299,10 @@ namespace Tests.Player
 		{
 			UnityHost.RunFrames(120);
 			HorseArea_Stable box = UnityEngine.Object.FindObjectsByType<HorseArea_Stable>(FindObjectsSortMode.None).OrderBy(b => b.name).First(b => b.Get_HasRoom());
-			Assert.True(UnityHost.RunUntil(() => { drag(box.transform.position); return cell(CameraControls.Instance.transform.position) == cell(box.transform.position); }, 100));
+			DragCameraOnto(box);
 			Type("press placeButton");
 			UnityHost.RunFrames(30);
 			return box;
-		}
-
-		static Vector2Int cell(Vector3 position) => Singleton<GridManager>.Instance.Get_WorldPositionToGridPosition(position);
-
-		/// <summary>Drags the camera so that this point comes under the middle of the screen.</summary>
-		static void drag(Vector3 position)
-		{
-			Vector2Int from = cell(position), to = cell(CameraControls.Instance.transform.position);
-			Type($"drag {from.x} {from.y} {to.x} {to.y}");
-			UnityHost.RunFrames(30);
 		}
 
 		static bool shown(string button) => global::Player.ConsoleInput.Get_Button(button) != null;
