@@ -198,5 +198,84 @@ namespace Tests.Player
 			UnityHost.RunFrames(30);
 			Assert.False(time.IsTimePaused);
 		}
+
+		/// <summary>Ends the played day at 20:00 and starts the next one from the start-of-day screen.</summary>
+		static void NextDay()
+		{
+			GameManager today = UnityEngine.Object.FindAnyObjectByType<GameManager>();
+			Assert.True(UnityHost.RunUntil(() => today == null, 20000));
+			UnityHost.RunFrames(120);
+			Type("press continueButton");
+		}
+
+		[Fact]
+		public void Notifications_ACustomerWhoLeavesInTheMorningRaisesAWarningThatHoldsTheDayClosesAndIsListed()
+		{
+			Start(new BackendFixture().Url);
+			var rider = new CustomerData(CustomerType.Rider, 0);                  // a rider who complained more than allowed (days of complaints in play, so game calls)
+			Singleton<CustomerManager>.Instance.Do_AcceptNewCustomer(rider, null);
+			rider.Do_Complain(ComplaintType.Unaffordable, LocString.SKIP("Te duur"), 11, false);
+			Singleton<UnlockManager>.Instance.Do_AddUnlock(UnlockType.Customers_Pension);
+			UnityHost.FrameDeltaTime = 0.1f;
+			NextDay();                                                             // the next morning the rider leaves
+			UnityHost.FrameDeltaTime = 0.02f;
+
+			GameObject popup = Field<GameObject>(Singleton<NotificationManager>.Instance, "warningPopup");
+			Assert.True(UnityHost.RunUntil(() => popup.activeSelf, 120));
+			Assert.Empty(Singleton<CustomerManager>.Instance.Get_Customers(CustomerType.Rider));
+			Assert.True(Singleton<TimeManager>.Instance.IsTimePaused);
+			Type("press closeWarningButton");                                      // not yet: it takes a close after 2 s
+			UnityHost.RunFrames(10);
+			Assert.True(popup.activeSelf);
+			UnityHost.RunFrames(100);
+			Type("press closeWarningButton");
+			UnityHost.RunFrames(10);
+			Assert.False(popup.activeSelf);
+			Assert.False(Singleton<TimeManager>.Instance.IsTimePaused);
+
+			Type("press historyButton");
+			UnityHost.RunFrames(10);
+			NotificationHistoryListing listing = Shown<Window_NotificationHistory>().GetComponentsInChildren<NotificationHistoryListing>().Single();
+			Assert.True(Field<GameObject>(listing, "warningObject").activeSelf);
+			Assert.False(Field<GameObject>(listing, "infoObject").activeSelf);
+		}
+
+		[Fact]
+		public void HorsesOfTheTutorial_NextMorningTheStrawBarWarnsAndTheStableShowsAMarkerThatTakesATap()
+		{
+			Start(new BackendFixture().Url);
+			UnityHost.FrameDeltaTime = 0.1f;
+			UnityHost.RunFrames(200);                                              // the boss walks in with his two horses
+			Type("touch boss");
+			UnityHost.RunFrames(60);
+			for (int i = 0; i < 30 && global::Player.ConsoleInput.Get_Button("continueButton") != null; i++)
+			{
+				Type(global::Player.ConsoleInput.Get_Button("response_0") != null ? "press response_0" : "press continueButton");
+				UnityHost.RunFrames(30);
+			}
+			for (int i = 0; i < 2; i++)
+			{
+				DragCameraOnto(UnityEngine.Object.FindObjectsByType<HorseArea_Stable>(FindObjectsSortMode.None).OrderBy(b => b.name).First(b => b.Get_HasRoom()));
+				Type("press placeButton");
+				UnityHost.RunFrames(60);
+			}
+			Assert.Equal(2, Singleton<HorseManager>.Instance.Get_HorseCount());
+			ResourceDisplay straw = Field<ResourceDisplay>(Singleton<ResourceUI>.Instance, "strawDisplay");
+			Assert.False(Field<bool>(straw, "isGivingWarning"));                   // no straw, but no check before the next session
+
+			NextDay();
+			Assert.True(UnityHost.RunUntil(() => InputManager.Instance.Get_CurrentInputPhase() != InputManager.InputPhase.DISABLED, 1200));
+			straw = Field<ResourceDisplay>(Singleton<ResourceUI>.Instance, "strawDisplay");
+			Assert.True(Field<bool>(straw, "isGivingWarning"));                    // 0 straw below two horses' 24
+			Assert.True(straw.gameObject.activeSelf);
+			Assert.Equal("0", Field<TextMeshProUGUI>(straw, "amountText").text);
+
+			Instance_Stable stable = Singleton<BuildingManager>.Instance.Get_Buildings<Instance_Stable>().Single();
+			Assert.True(UnityHost.RunUntil(() => stable.ExcIcon.gameObject.activeSelf, 3000));   // the horses' care runs out: the stable's marker
+			Assert.Contains(Singleton<HorseManager>.Instance.Get_StabledHorseData(), h => h.Get_ExclemationState() != ExclemationState.NONE);
+			Type("touch stable_small_0");
+			UnityHost.RunFrames(30);
+			Assert.NotNull(global::Player.ConsoleInput.Get_Button("openWindowButton"));           // the tap opens the stable's radial menu
+		}
 	}
 }
