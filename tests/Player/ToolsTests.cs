@@ -67,6 +67,104 @@ namespace Tests.Player
 			Assert.Equal(new[] { "house", "shed_0", "board", "mailbox", "stable_small_0" }, Singleton<BuildingManager>.Instance.Get_Instances().Select(b => b.TypeID));
 		}
 
+		static string TeacherToken(string backendUrl)
+		{
+			using var http = new System.Net.Http.HttpClient();
+			var form = new System.Net.Http.FormUrlEncodedContent(new System.Collections.Generic.Dictionary<string, string>
+			{ ["grant_type"] = "password", ["client_id"] = "stable-success", ["scope"] = "openid", ["username"] = "docent", ["password"] = "hoefijzer" });
+			string json = http.PostAsync(backendUrl + "/realms/telrevia/protocol/openid-connect/token", form).GetAwaiter().GetResult().Content.ReadAsStringAsync().GetAwaiter().GetResult();
+			return Newtonsoft.Json.Linq.JObject.Parse(json)["access_token"].ToString();
+		}
+
+		/// <summary>The observer view as its web page drives it: the scene, the teacher's token, then the student to view.</summary>
+		static void Observe(string token, string student = "[\"User\",\"6f1c2a4e-1b7d-4c1e-9a3b-0a1e5c7d9b01\"]")
+		{
+			int from = UnityHost.Log.Count;
+			Type("scene 4");
+			Assert.True(UnityHost.RunUntil(() => UnityHost.Log.Skip(from).Any(l => l.message == "succesfully retrieved wellknown info"), 600));
+			Type("send loginHandler OnNewJavascriptTokenReceived " + token);
+			UnityHost.RunFrames(60);
+			if (student != null) Type("send ObserverManager OnSelectedNode " + student);
+		}
+
+		[Fact]
+		public void Observer_TheTeacherSeesTheStudentsLatestSave_NoSaveShowsANewGame_ABadTokenFails()
+		{
+			Start(backend.Url);                                                    // lotte has logged in, not saved yet
+			Observe(TeacherToken(backend.Url));
+			Assert.True(UnityHost.RunUntil(() => ObserverManager.ObserverInstance.CurrentLoadType == GameManagerBase.LoadType.Static, 600));
+			Assert.Equal(0, Singleton<TimeManager>.Instance.CurrentDay);          // the new-game template
+
+			Start(backend.Url);                                                    // her first day, saved online at 20:00
+			UnityHost.FrameDeltaTime = 0.1f;
+			GameManager dayOne = UnityEngine.Object.FindAnyObjectByType<GameManager>();
+			Assert.True(UnityHost.RunUntil(() => dayOne == null && UnityHost.Log.Any(l => l.message == "SaveFile uploaded"), 20000));
+			UnityHost.FrameDeltaTime = 1f / 60f;
+			Observe(TeacherToken(backend.Url));
+			Assert.True(UnityHost.RunUntil(() => ObserverManager.ObserverInstance.CurrentLoadType == GameManagerBase.LoadType.Static, 600));
+			Assert.Equal(1, Singleton<TimeManager>.Instance.CurrentDay);
+			Assert.Equal(5, Singleton<BuildingManager>.Instance.Get_Instances().Count());
+
+			Observe("not-a-token", null);
+			Assert.Equal("NetworkError", UnityHost.Log.Last(l => l.type == LogType.Error).message);
+		}
+
+		/// <summary>A new run of the Player opened on a scene of its own (the editor's scenes), as `--scene` does.</summary>
+		static void Open(string backendUrl, int scene)
+		{
+			global::Player.Program.Start(new global::Player.PlayerSettings { Backend = backendUrl, Data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N")), Scene = scene });
+			NewProcess();
+		}
+
+		/// <summary>The start-of-day screen's continue, then the day running to its end and the scene's reload.</summary>
+		static void PlayADay<T>() where T : GameManagerBase
+		{
+			Assert.True(UnityHost.RunUntil(() => UnityEngine.Object.FindAnyObjectByType<T>()?.CurrentLoadType == GameManagerBase.LoadType.Simulated, 1200));
+			UnityHost.RunFrames(120);
+			Type("press continueButton");
+			T today = UnityEngine.Object.FindAnyObjectByType<T>();
+			UnityHost.FrameDeltaTime = 0.1f;
+			Assert.True(UnityHost.RunUntil(() => today == null, 20000));
+			UnityHost.FrameDeltaTime = 1f / 60f;
+		}
+
+		[Fact]
+		public void Simulation_TheEditorsSaveRunsDayAfterDay()
+		{
+			Open(backend.Url, 2);
+			PlayADay<GameManager_GameSimulation>();
+			PlayADay<GameManager_GameSimulation>();
+			Assert.True(UnityHost.RunUntil(() => UnityEngine.Object.FindAnyObjectByType<GameManager_GameSimulation>()?.CurrentLoadType == GameManagerBase.LoadType.Simulated, 1200));
+			Assert.Equal(2, Singleton<TimeManager>.Instance.CurrentDay);          // read back from the autosaved asset
+			Assert.Equal(GameManagerBase.LoadType.Simulated, Singleton<GameManagerBase>.Instance.CurrentLoadType);
+			Assert.Equal(5, Singleton<BuildingManager>.Instance.Get_Instances().Count());
+		}
+
+		[Fact]
+		public void EditorTools_TheSimulationSavesToItsEditorSaveFileAndLoadsItBack_TheScreenshotterWritesBlueprints()
+		{
+			Open(backend.Url, 2);
+			Func<bool> loaded = () => UnityEngine.Object.FindAnyObjectByType<GameManager_GameSimulation>()?.CurrentLoadType == GameManagerBase.LoadType.Simulated;
+			Assert.True(UnityHost.RunUntil(loaded, 1200));
+			int money = Singleton<FinanceManager>.Instance.Money;
+			Type("send GameManager_GameSimulation do_AddMoney");                   // the inspector's buttons
+			Type("send GameManager_GameSimulation do_EditorSave");
+			Type("scene 2");
+			UnityHost.RunFrames(2);
+			Assert.True(UnityHost.RunUntil(loaded, 1200));
+			Assert.Equal(money + 100000, Singleton<FinanceManager>.Instance.Money);
+
+			Type("scene 5");
+			UnityHost.RunFrames(30);
+			Type("send BlueprintScreenshotter do_Snap");
+			Type("send BlueprintScreenshotter do_Snap");
+			string[] blueprints = System.IO.Directory.GetFiles(Application.persistentDataPath, "blueprint_*.png").Select(System.IO.Path.GetFileName).Order().ToArray();
+			Assert.Equal(BuildingDatabase.Get_AllEntries().Take(2).Select(b => "blueprint_" + b.typeID + ".png").Order(), blueprints);
+			var png = new Texture2D(2, 2);
+			Assert.True(png.LoadImage(System.IO.File.ReadAllBytes(System.IO.Path.Combine(Application.persistentDataPath, blueprints[0]))));
+			Assert.Equal(256, png.width);
+		}
+
 		static void Press(string button)
 		{
 			Type("press " + button);
