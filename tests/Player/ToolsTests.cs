@@ -129,15 +129,20 @@ namespace Tests.Player
 		}
 
 		[Fact]
-		public void Simulation_TheEditorsSaveRunsDayAfterDay()
+		public void Simulation_TheEditorsSaveRunsDayAfterDay_ThePrototypesInItsSaveFile()
 		{
 			Open(backend.Url, 2);
 			PlayADay<GameManager_GameSimulation>();
 			PlayADay<GameManager_GameSimulation>();
 			Assert.True(UnityHost.RunUntil(() => UnityEngine.Object.FindAnyObjectByType<GameManager_GameSimulation>()?.CurrentLoadType == GameManagerBase.LoadType.Simulated, 1200));
 			Assert.Equal(2, Singleton<TimeManager>.Instance.CurrentDay);          // read back from the autosaved asset
-			Assert.Equal(GameManagerBase.LoadType.Simulated, Singleton<GameManagerBase>.Instance.CurrentLoadType);
 			Assert.Equal(5, Singleton<BuildingManager>.Instance.Get_Instances().Count());
+
+			Open(backend.Url, 6);
+			PlayADay<GameManagerPrototype>();
+			Assert.True(UnityHost.RunUntil(() => UnityEngine.Object.FindAnyObjectByType<GameManagerPrototype>()?.CurrentLoadType == GameManagerBase.LoadType.Simulated, 1200));
+			Assert.Equal(1, Singleton<TimeManager>.Instance.CurrentDay);          // read back from prototypesave.MH
+			Assert.True(SaveManager.Get_HasSaveFile("prototypesave"));
 		}
 
 		[Fact]
