@@ -39,7 +39,7 @@ namespace Player
 			models.Add(model<CharacterModel_Human_Old>("grandma"));
 			models.Add(model<CharacterModel_Dog>("dog"));
 			models.Add(model<CharacterModel_Lawnmower>("lawnmower"));
-			models.Add(model<CharacterModel_Lawnmower>("lawnmowerpro"));
+			models.Add(Scenes.Set(model<CharacterModel_Lawnmower>("lawnmowerpro"), "isProLawnmower", true));
 			return models.ToArray();
 		}
 
@@ -53,7 +53,7 @@ namespace Player
 		}
 
 		/// <summary>A prefab per building type of the BuildingDatabase, prefabKey its typeID, with the grid size of its entry and the parts its Instance class uses:
-		/// a stable's boxes in two rows (each with the trigger a placed horse finds and its money bag), a storage's bale slots, a paddock's area with its anchors, a field's ride anchors, a manure storage's layers.</summary>
+		/// a stable's boxes in two rows (each with the trigger a placed horse finds and its money bag), a storage's bale slots (a bale per unit), a paddock's area with its anchors, a field's ride anchors, a manure storage's layers, a lawnmower base's spawn point and the cell its robot starts from.</summary>
 		public static Instance_Building[] Buildings()
 		{
 			return BuildingDatabase.Get_AllEntries().Select(building).ToArray();
@@ -132,6 +132,7 @@ namespace Player
 					layers.SetValue(layer, l);
 				}
 				Scenes.Set(storage, "storageLayers", layers);
+				Scenes.Set(storage, "unitsPerFillObject", 1f);
 			}
 			if (instance is Instance_Paddock paddock)
 			{
@@ -146,6 +147,12 @@ namespace Player
 				Scenes.Set(Scenes.Set(field, "horseAnchors", Enumerable.Range(0, RideBlock.ridersPerBlock).Select(i => child<Transform>(prefab, "ride_" + i, new Vector3(i, 0, 0))).ToArray()), "costsColorRanges", new Vector3Int(45, 60, 75));
 			if (instance is Instance_ManureStorage manure)
 				Scenes.Set(manure, "manureLayers", Enumerable.Range(0, 3).Select(i => child<Transform>(prefab, "manure_" + i, new Vector3(0, i, 0)).gameObject).ToArray());
+			if (instance is Instance_LawnmowerBase mowerBase)
+			{
+				Scenes.Set(mowerBase, "spawnPoint", child<Transform>(middlePoint.gameObject, "spawnPoint", Vector3.zero));
+				Scenes.Set(mowerBase, "startPoint", child<Transform>(middlePoint.gameObject, "startPoint", new Vector3(0, 0, -1)));
+				Scenes.Set(mowerBase, "givesProLawnmower", id == "lawnmowerpro");
+			}
 			if (instance is Instance_Stable rented)
 				Scenes.Set(rented, "rentColorRanges", new Vector3Int(25, 35, 45));
 			return instance;
@@ -414,6 +421,12 @@ namespace Player
 			{
 				VolumeControl volume = parts(child<VolumeControl>(window.gameObject, "volumeControl", Vector3.zero), "toggleSliderButton", "volumeSlider");
 				Scenes.Set(window, "volumeControl", volume);
+			}
+			if (window is Window_ManureStorageSelection)
+			{
+				Window_ManureStorageSelection_Listing storage = listing<Window_ManureStorageSelection_Listing>("toggleButton");
+				Scenes.Set(storage, "filledText", new[] { uiChild<TMPro.TextMeshProUGUI>(storage.gameObject, "filledText") });
+				Scenes.Set(parts(window, "speedVisitToggle"), "listingPrefab", storage);
 			}
 			if (window is Window_Dev_Access)
 				Scenes.Set(window, "keypad", keypad(window.gameObject));

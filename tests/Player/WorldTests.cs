@@ -305,5 +305,98 @@ namespace Tests.Player
 			Assert.Equal(new Vector3Int(7, 6, 1), Singleton<TileManager>.Instance.Get_Tiles().Single());
 			Assert.Equal(money - 25, Singleton<FinanceManager>.Instance.Money);
 		}
+
+		[Fact]
+		public void GrassGrowsDayByDay_TheLawnmowersRobotMowsIt_AMownCellIsFreeAgain()
+		{
+			Start(backend.Url);
+			GrassManager grass = Singleton<GrassManager>.Instance;
+			int firstDay = grass.GrassCount;
+			Assert.True(firstDay > 0);
+			NextDay();
+			grass = Singleton<GrassManager>.Instance;
+			Assert.True(grass.GrassCount > firstDay);
+
+			Unlock(UnlockType.Buildings_Lawnmower);                  // level 4 in Window_Unlocks, or the salesman of day 8
+			OpenShedAndPick("lawnmowerbase");                        // built at once
+			MoveTo("lawnmowerbase", 6, 6);
+			Type("press placeButton");
+			UnityHost.RunFrames(60);
+			Type("set slider 0");
+			Type("press acceptButton");
+			UnityHost.RunFrames(10);
+			Assert.Single(Buildings("lawnmowerbase"));
+			Vector2Int[] grown = grass.Get_GrassPositions().ToArray();
+			UnityHost.FrameDeltaTime = 0.1f;
+			Assert.True(UnityHost.RunUntil(() => grass.GrassCount < grown.Length, 20000));
+			Vector2Int mown = grown.Except(grass.Get_GrassPositions()).First();
+			Assert.True(GridMask.Construct().Get_HasRequiredPermission(mown, GridAreaPermission.Buildable));
+		}
+
+		[Fact]
+		public void StorageWindowShowsItsHayAndBales_ManureStoragesShowTheirFill_TheManuremanTakesTheChosenOnes()
+		{
+			Start(backend.Url);
+			// what the save of a player with a hay storage and two manure storages holds
+			var storage = (Instance_Storage)Saved("storage_0", 6, -6, new SaveFileValue(Instance_Storage.storageTypeKey, (int)StorageType.Hay), new SaveFileValue(Instance_Storage.storedAmountKey, 20));
+			var full = (Instance_ManureStorage)Saved("manure_0", -4, 6, new SaveFileValue("storedamount", 60));
+			var low = (Instance_ManureStorage)Saved("manure_0", 8, 4, new SaveFileValue("storedamount", 20));
+			UnityHost.RunFrames(30);
+
+			Type("touch storage_0");
+			UnityHost.RunFrames(60);
+			Type("press openWindowButton");
+			UnityHost.RunFrames(60);
+			Window_Storage window = Shown<Window_Storage>();
+			Assert.Equal("20 / 30", Text(window, "amountText"));
+			Assert.True(window.transform.Find("hayTitle").gameObject.activeSelf);
+			Assert.False(window.transform.Find("strawTitle").gameObject.activeSelf);
+			Assert.Equal(20, storage.GetComponentsInChildren<Transform>().Count(t => t.name.StartsWith("hayBalePrefab")));   // a bale per unit on the slots
+			Type("press closeButton");
+			UnityHost.RunFrames(30);
+
+			Type("touch " + full.Movement.Get_Position().x + " " + full.Movement.Get_Position().y);
+			UnityHost.RunFrames(60);
+			Type("press openWindowButton");
+			UnityHost.RunFrames(60);
+			Assert.Equal("60 / 100", Text(Shown<Window_ManureStorage>(), "amountText"));
+			Type("press closeButton");
+			UnityHost.RunFrames(30);
+
+			Type("touch phone");                                     // the manureman: which storages he empties
+			UnityHost.RunFrames(60);
+			Type("press manuremanButton");
+			Assert.True(UnityHost.RunUntil(() =>
+			{
+				if (global::Player.ConsoleInput.Get_Button("response_0") != null) return true;
+				if (UnityEngine.Time.frameCount % 20 == 0) Type("press continueButton");
+				return false;
+			}, 2000));
+			Type("press response_0");
+			Assert.True(UnityHost.RunUntil(() =>
+			{
+				if (Shown<Window_ManureStorageSelection>() != null) return true;
+				if (UnityEngine.Time.frameCount % 20 == 0) Type("press continueButton");
+				return false;
+			}, 2000));
+			UnityHost.RunFrames(30);
+			Window_ManureStorageSelection_Listing[] listings = Shown<Window_ManureStorageSelection>().GetComponentsInChildren<Window_ManureStorageSelection_Listing>();
+			Assert.Equal(new[] { true, false }, listings.Select(l => l.IsSelected));   // the one half full is chosen
+			Assert.Equal(new[] { "60 / 100", "20 / 100" }, listings.Select(l => Text(l, "filledText")));
+			var shown = (MH_InteractableUI[])typeof(global::Player.ConsoleInput).GetMethod("get_Buttons", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
+			Type("press " + Array.IndexOf(shown, listings[1].GetComponentInChildren<MH_Button>()));   // the listings' toggles share a name: by their number
+			UnityHost.RunFrames(10);
+			Assert.Equal(new[] { true, true }, listings.Select(l => l.IsSelected));
+			Type("press acceptButton");
+			UnityHost.RunFrames(30);
+			int tomorrow = Singleton<TimeManager>.Instance.CurrentDay + 1;
+			Assert.True(Singleton<ScheduleManager_Manure>.Instance.Get_IsStorageScheduled(low));
+			Assert.True(Singleton<ScheduleManager_Manure>.Instance.Get_HasVisitScheduled(tomorrow));
+		}
+
+		static Instance_Building Saved(string type, int x, int y, params SaveFileValue[] values) => Singleton<BuildingManager>.Instance.Get_NewBuilding(new SaveFileData("building", new[] { new SaveFileValue("id", SingletonCreator<IDGenerator>.Instance.Get_NewID()),
+			new SaveFileValue("type", type), new SaveFileValue("buildtime", -1), new SaveFileValue("buildtype", ""), new SaveFileValue("x", x), new SaveFileValue("y", y), new SaveFileValue("r", 0) }.Concat(values).ToArray()));
+
+		static string Text(Component window, string name) => window.GetComponentsInChildren<TMPro.TextMeshProUGUI>(true).First(t => t.name == name).text;
 	}
 }
