@@ -394,6 +394,70 @@ namespace Tests.Player
 			Assert.True(Singleton<ScheduleManager_Manure>.Instance.Get_HasVisitScheduled(tomorrow));
 		}
 
+		[Fact]
+		public void Decorations_WindmillFromTheShed_ItsWindow_TheFenceOpenAtTheGate_SeasonsChangeTreesAndGround()
+		{
+			Start(backend.Url);
+			Unlock(UnlockType.Buildings_Windmill);
+			Env_FenceManager fence = UnityEngine.Object.FindAnyObjectByType<Env_FenceManager>();
+			Vector3[] posts = fence.transform.Cast<Transform>().Where(t => t.name.StartsWith("fence_")).Select(t => t.position).ToArray();
+			Assert.Equal(4 * 40 + 4 - 3, posts.Length);                                                     // around the 40 x 40 yard, three cells open
+			Assert.DoesNotContain(posts, p => p.x > 16 && p.x < 19 && p.z < -20);                           // at the gate
+
+			int money = Singleton<FinanceManager>.Instance.Money;
+			OpenShedAndPick("windmill");
+			MoveTo("windmill", 6, 6);
+			Type("press placeButton");
+			UnityHost.RunFrames(60);
+			Type("set slider 0");
+			Type("press acceptButton");
+			UnityHost.RunFrames(30);
+			Assert.Equal(3, Buildings("under_construction").Single().BuildTimeLeft);
+			Assert.Equal(money - 10000, Singleton<FinanceManager>.Instance.Money);
+
+			// what the save of a player with a built windmill and a tree holds, on the last day of the first month
+			Saved("windmill", -14, 10);
+			Saved("deco_tree_pine_small", 12, 10);
+			UnityHost.RunFrames(30);
+			Type("touch -12 12");
+			UnityHost.RunFrames(60);
+			Type("press openWindowButton");
+			UnityHost.RunFrames(60);
+			Assert.Equal("€440", Text(Shown<Window_Windmill>(), "revenueText"));                         // the power it gives less its insurance, over the four days
+			Type("press closeButton");
+			Assert.Equal(0, Singleton<EnvironmentManager>.Instance.season);
+			var day = (SavableInt)typeof(TimeManager).GetField("currentDay", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Singleton<TimeManager>.Instance);
+			day.value = GameDate.daysInMonth - 1;
+
+			NextDay();                                                                                      // the second month: the second season
+			Assert.Equal(1, Singleton<EnvironmentManager>.Instance.season);
+			Renderer tree = (Renderer)typeof(Instance_Decoration_Tree).GetField("treeRenderer", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Buildings("deco_tree_pine_small").Single());
+			Assert.Equal(new Vector4(1, 1, 0.25f, 0), tree.material.GetVector("_BaseMap_ST"));
+			Assert.All(UnityEngine.Object.FindObjectsByType<Env_Tree_Instance>(FindObjectsSortMode.None), t => Assert.Equal(new[] { "season_1" }, t.transform.Cast<Transform>().Where(v => v.gameObject.activeSelf).Select(v => v.name)));
+			Assert.Equal("plane_1_1", UnityEngine.Object.FindAnyObjectByType<Env_Plane>().GetComponent<Renderer>().sharedMaterial.name);
+		}
+
+		[Fact]
+		public void ViewToggler_TheBrowsersTabsShowOnePageEach()
+		{
+			Start(backend.Url);
+			Type("touch computer");                                  // the toggler's one holder: the computer's browser
+			UnityHost.RunFrames(30);
+			Type("press startButton");
+			UnityHost.RunFrames(30);
+			Type("press openBrowser");
+			UnityHost.RunFrames(30);
+			Window_ViewToggler toggler = Shown<Window_ViewToggler>();
+			string[] Pages() => toggler.transform.Cast<Transform>().Where(t => t.name.StartsWith("page_") && t.gameObject.activeSelf).Select(t => t.name).ToArray();
+			Assert.Equal(new[] { "page_0" }, Pages());
+			Type("press tab_4");
+			UnityHost.RunFrames(10);
+			Assert.Equal(new[] { "page_4" }, Pages());
+			Type("press tab_1");
+			UnityHost.RunFrames(10);
+			Assert.Equal(new[] { "page_1" }, Pages());
+		}
+
 		static Instance_Building Saved(string type, int x, int y, params SaveFileValue[] values) => Singleton<BuildingManager>.Instance.Get_NewBuilding(new SaveFileData("building", new[] { new SaveFileValue("id", SingletonCreator<IDGenerator>.Instance.Get_NewID()),
 			new SaveFileValue("type", type), new SaveFileValue("buildtime", -1), new SaveFileValue("buildtype", ""), new SaveFileValue("x", x), new SaveFileValue("y", y), new SaveFileValue("r", 0) }.Concat(values).ToArray()));
 

@@ -69,6 +69,7 @@ namespace UnityEngine
 		public int GetInt(string name) => (int)GetFloat(name);
 		public void SetVector(string name, Vector4 value) => properties[Shader.PropertyToID(name)] = value;
 		public void SetVector(int nameID, Vector4 value) => properties[nameID] = value;
+		public Vector4 GetVector(string name) => get(Shader.PropertyToID(name), Vector4.zero);
 		public void SetTexture(string name, Texture value) => properties[Shader.PropertyToID(name)] = value;
 		public void SetTexture(int nameID, Texture value) => properties[nameID] = value;
 		public Texture GetTexture(string name) => get<Texture>(Shader.PropertyToID(name), null);
