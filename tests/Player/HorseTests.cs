@@ -8,6 +8,7 @@ using Tests.Support;
 using UnityEngine;
 using Xunit;
 using static Tests.Player.PlayedGame;
+using ConsoleInput = Player.ConsoleInput;
 
 namespace Tests.Player
 {
@@ -32,7 +33,7 @@ namespace Tests.Player
 		private const string lotte = "6f1c2a4e-1b7d-4c1e-9a3b-0a1e5c7d9b01";
 
 		/// <summary>Lotte's online save before she logs in: the new game's template with the data a stable further on holds.</summary>
-		static void SaveOnline(string backendUrl, params SaveFileData[] data)
+		internal static void SaveOnline(string backendUrl, params SaveFileData[] data)
 		{
 			SaveFile save = JsonUtility.FromJson<SaveFile>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "NewGame", "newSaveFile.json")));
 			save.Do_PutData(Data("idgenerator", ("nextid", "100")));
@@ -48,7 +49,7 @@ namespace Tests.Player
 			}
 		}
 
-		static SaveFileData Data(string key, params (string key, string value)[] values) => new SaveFileData(key, values.Select(v => new SaveFileValue(v.key, v.value)));
+		internal static SaveFileData Data(string key, params (string key, string value)[] values) => new SaveFileData(key, values.Select(v => new SaveFileValue(v.key, v.value)));
 
 		static SaveFileData Paddock() => Data("building", ("id", "50"), ("type", "paddock_small_0"), ("buildtime", "-1"), ("buildtype", ""), ("x", "2"), ("y", "-2"), ("r", "0"));
 
@@ -57,14 +58,14 @@ namespace Tests.Player
 			("gender", "1"), ("name", "Bella"), ("type", ((int)type).ToString()), ("productivity", "2"), ("joined_since", "0"), ("unclaimed_money", unclaimedRent.ToString()));
 
 		/// <summary>The stable further on: horses bought on the board (an unlock of level 5) and the board filled as the day's end fills it.</summary>
-		static void BoardOpen()
+		internal static void BoardOpen()
 		{
 			Singleton<UnlockManager>.Instance.Do_AddUnlock(UnlockType.Horses_Buy);
 			Horses.On_EndOfDay(Singleton<TimeManager>.Instance.CurrentDay);
 		}
 
 		/// <summary>Buys the board's first horse and places it in the stable's first free box; returns that box.</summary>
-		static HorseArea_Stable BuyHorse()
+		internal static HorseArea_Stable BuyHorse()
 		{
 			HorseArea_Stable box = UnityEngine.Object.FindObjectsByType<HorseArea_Stable>(FindObjectsSortMode.None).OrderBy(b => b.name).First(b => b.Get_HasRoom());
 			Type("touch board");
@@ -149,6 +150,8 @@ namespace Tests.Player
 		[Fact]
 		public void Care_FromTheRadialMenu_ResetsTheTimers_ThatCountDownAndAreSaved()
 		{
+			SaveOnline(backend.Url, Data("building", ("id", "50"), ("type", "storage_0"), ("buildtime", "-1"), ("buildtype", ""), ("x", "2"), ("y", "-2"), ("r", "0"), ("storagetype", "1"), ("storedamount", "30")),
+				Data("building", ("id", "51"), ("type", "manure_0"), ("buildtime", "-1"), ("buildtype", ""), ("x", "8"), ("y", "-2"), ("r", "0"), ("storedamount", "0")));
 			Start(backend.Url);
 			BoardOpen();
 			Instance_Horse horse = BuyHorse().Get_Horse();
@@ -172,6 +175,48 @@ namespace Tests.Player
 			Horses.Do_WriteData(save);
 			Assert.True(save.Get_FirstSaveData(HorseData_Stabled.dataKey, out SaveFileData saved));
 			Assert.EndsWith($"&&{(int)HorseCarePhase.Satisfied}&&{brushTimer()}", saved.Get_Value("care_Brush", ""));
+
+			GameManager dayOne = UnityEngine.Object.FindAnyObjectByType<GameManager>();      // the next day food and manure are due
+			Assert.True(UnityHost.RunUntil(() => dayOne == null, 20000));
+			UnityHost.RunFrames(120);
+			Type("press continueButton");
+			UnityHost.FrameDeltaTime = 1f / 60f;
+			data = Horses.Get_StabledHorseData().Single();
+			Assert.True(Horses.Get_Instance(data.Get_ID(), out horse));
+			HorseCarePhase phaseOf(HorseCareType care) => data.Get_TimerState(care, out HorseCarePhase p, out _) ? p : HorseCarePhase.NONE;
+			Assert.True(UnityHost.RunUntil(() => phaseOf(HorseCareType.PrimaryFood) == HorseCarePhase.NeedsAttention, 600));
+			Assert.Equal(HorseCarePhase.NeedsAttention, phaseOf(HorseCareType.PrimaryFood));
+			Assert.Equal(HorseCarePhase.NeedsAttention, phaseOf(HorseCareType.RemoveManure));
+			Instance_Storage hay = Singleton<BuildingManager>.Instance.Get_Buildings<Instance_Storage>().Single();
+			Instance_ManureStorage manure = Singleton<BuildingManager>.Instance.Get_Buildings<Instance_ManureStorage>().Single();
+			int bales = hay.StoredAmount, dung = manure.StoredAmount;
+			TapHorse(horse);
+			Type("press foodContextButton");                       // fed from the hay storage
+			UnityHost.RunFrames(30);
+			Type("press manureContextButton");                     // mucked out into the manure storage
+			UnityHost.RunFrames(30);
+			Assert.Equal(HorseCarePhase.Satisfied, phaseOf(HorseCareType.PrimaryFood));
+			Assert.Equal(HorseCarePhase.Satisfied, phaseOf(HorseCareType.RemoveManure));
+			Assert.Equal(bales - 10, hay.StoredAmount);
+			Assert.Equal(dung + 8, manure.StoredAmount);
+
+			Singleton<HorseContextMenu>.Instance.Do_CloseUI();
+			UnityHost.RunFrames(60);
+			Type("touch phone");                                   // the hoofsmith's care window lists the horse and its state
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_Phone>() != null, 120));
+			UnityHost.RunFrames(30);
+			Type("press hoofSmithButton");
+			Assert.True(UnityHost.RunUntil(() =>
+			{
+				if (Shown<Window_HorseCareSelection>() != null) return true;
+				if (UnityEngine.Time.frameCount % 20 == 0) Type(ConsoleInput.Get_Button("response_0") != null ? "press response_0" : "press continueButton");
+				return false;
+			}, 2000));
+			UnityHost.RunFrames(30);
+			Window_HorseCareSelection_Listing listing = Shown<Window_HorseCareSelection_Listing>();
+			Assert.Equal(data.Get_ID(), listing.HorseID);
+			Assert.False(listing.IsSelected);                      // shod a day ago: not due
+			Assert.Contains(listing.GetComponentsInChildren<TMPro.TextMeshProUGUI>(true), t => t.text == data.Name);
 		}
 	
 		[Fact]

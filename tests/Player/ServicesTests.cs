@@ -117,6 +117,73 @@ namespace Tests.Player
 		}
 
 		[Fact]
+		public void Phone_BooksTheVetHoofsmithAndManureRemoval_TheyComeTomorrow_DoTheirWorkAndLeave_ABookedDayIsNotBookedTwice()
+		{
+			HorseTests.SaveOnline(backend.Url, HorseTests.Data("building", ("id", "50"), ("type", "manure_0"), ("buildtime", "-1"), ("buildtype", ""), ("x", "2"), ("y", "-2"), ("r", "0"), ("storedamount", "60")));
+			Start(backend.Url);
+			HorseTests.BoardOpen();
+			HorseData_Stabled horse = HorseTests.BuyHorse().Get_Horse().Get_HorseData();
+			int tomorrow = Singleton<TimeManager>.Instance.CurrentDay + 1;
+
+			Call("doctorButton");
+			Answer("response_1");                                  // the dentist
+			FinishSpeech();
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_HorseCareSelection>() != null, 300));
+			Type("press toggleButton");                            // the horse: its teeth are not due yet, so not chosen
+			UnityHost.RunFrames(10);
+			Assert.Contains(Shown<Window_HorseCareSelection>().GetComponentsInChildren<TMPro.TextMeshProUGUI>(true), t => t.text == FinanceManager.Do_FormatMoney(ScheduleManager_Doctor.Get_CostForVisit(HorseCareType.Dentist, 1)));
+			Type("press acceptButton");
+			FinishSpeech();
+			Assert.Equal(HorseCareType.Dentist, Singleton<ScheduleManager_Doctor>.Instance.Get_VisitType(tomorrow));
+
+			Call("hoofSmithButton");
+			Answer("response_0");
+			FinishSpeech();
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_HorseCareSelection>() != null, 300));
+			Type("press toggleButton");
+			UnityHost.RunFrames(10);
+			Type("press acceptButton");
+			FinishSpeech();
+			Assert.Equal(new[] { horse.Get_ID() }, Singleton<ScheduleManager_Hoofsmith>.Instance.Get_HorsesToVisit(tomorrow));
+			Call("hoofSmithButton");                               // booked for tomorrow: no second visit, only keep, change or cancel
+			Answer("response_0");
+			FinishSpeech();
+			Assert.Null(Shown<Window_HorseCareSelection>());
+			Assert.Equal(new[] { horse.Get_ID() }, Singleton<ScheduleManager_Hoofsmith>.Instance.Get_HorsesToVisit(tomorrow));
+
+			Call("manuremanButton");
+			Answer("response_0");
+			FinishSpeech();
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_ManureStorageSelection>() != null, 300));
+			UnityHost.RunFrames(10);
+			Type("press acceptButton");                            // the storage more than half full is chosen
+			FinishSpeech();
+			Assert.True(Singleton<ScheduleManager_Manure>.Instance.Get_HasVisitScheduled(tomorrow));
+
+			UnityHost.FrameDeltaTime = 0.1f;
+			GameManager dayOne = UnityEngine.Object.FindAnyObjectByType<GameManager>();
+			Assert.True(UnityHost.RunUntil(() => dayOne == null, 20000));
+			UnityHost.RunFrames(120);
+			horse = Singleton<HorseManager>.Instance.Get_StabledHorseData().Single();
+			int dentist() => horse.Get_TimerState(HorseCareType.Dentist, out _, out GameTime t) ? t.Get_TotalMinuteSteps() : -1;
+			int hoofs() => horse.Get_TimerState(HorseCareType.HoofSmith, out _, out GameTime t) ? t.Get_TotalMinuteSteps() : -1;
+			int dentistBefore = dentist(), hoofsBefore = hoofs();
+			Instance_ManureStorage manure = Singleton<BuildingManager>.Instance.Get_Buildings<Instance_ManureStorage>().Single();
+			Assert.True(manure.StoredAmount >= 60);
+			Type("press continueButton");
+			string[] visitors = { "doctor", "hoofsmith", CharacterIdentity.Manureman.Get_PrefabKey() };
+			Assert.True(UnityHost.RunUntil(() => visitors.All(Touchable), 3000));                   // they come at six
+			Assert.True(UnityHost.RunUntil(() => !visitors.Any(Touchable), 20000));                  // do their work and leave
+			Assert.True(dentist() > dentistBefore);
+			Assert.True(hoofs() > hoofsBefore);
+			Assert.Equal(0, manure.StoredAmount);
+			Assert.Equal(1, Singleton<ScheduleManager_Manure>.Instance.TotalVisits);
+			Assert.Equal(1, Singleton<ScheduleManager_Doctor>.Instance.TotalHorsesHandledDentist);
+			Assert.Equal(1, Singleton<ScheduleManager_Hoofsmith>.Instance.TotalHorsesHandled);
+			Assert.Equal(25, Math.Abs(Singleton<FinanceManager>.Instance.Get_FinancialHistory().Single(h => h.Type == FinancialHistoryType.Exp_Rec_ManureRemoval).Amount));
+		}
+
+		[Fact]
 		public void HayOrder_OnTheComputer_TheDeliverymanComesTomorrowAndUnloadsIntoTheChosenStorage()
 		{
 			Start(backend.Url);
