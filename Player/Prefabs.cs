@@ -432,8 +432,6 @@ namespace Player
 				Scenes.Set(window, "keypad", keypad(window.gameObject));
 			if (window is Window_HorseCareSelection)
 				Scenes.Set(window, "listingPrefab", listing<Window_HorseCareSelection_Listing>("toggleButton"));
-			if (window is Window_ManureStorageSelection)
-				Scenes.Set(window, "listingPrefab", listing<Window_ManureStorageSelection_Listing>("toggleButton"));
 			return Scenes.Set(window, "prefabKey", type.Name);
 		}
 
