@@ -13,17 +13,9 @@ namespace Tests.Player
 {
 	/// <summary>The core loop of a played day, driven through the Player's console: clock and fast forward, the end of the day,
 	/// the resource bar, notifications, markers, analytics and loading a save.</summary>
-	public class CoreLoopTests : IClassFixture<BackendFixture>, IDisposable
+	public class CoreLoopTests : PlayedGameTests
 	{
-		private readonly BackendFixture backend;
-
-		public CoreLoopTests(BackendFixture backend)
-		{
-			this.backend = backend;
-			UnityHost.Reset();
-		}
-
-		public void Dispose() => UnityHost.Reset();
+		public CoreLoopTests(BackendFixture backend) : base(backend) { }
 
 		static T Field<T>(object target, string name)
 		{

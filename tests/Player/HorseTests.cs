@@ -13,24 +13,15 @@ using ConsoleInput = Player.ConsoleInput;
 namespace Tests.Player
 {
 	/// <summary>The horse jobs as a player does them: buying from the board, care, paddock, the horse window, rent and the lost-horse repair.</summary>
-	public class HorseTests : IClassFixture<BackendFixture>, IDisposable
+	public class HorseTests : PlayedGameTests
 	{
-		private readonly BackendFixture backend;
-
-		public HorseTests(BackendFixture backend)
+		public HorseTests(BackendFixture backend) : base(backend)
 		{
-			this.backend = backend;
-			UnityHost.Reset();
-			DataCraftStore store = DataCraftServer.StoreOf(backend.Url);
-			lock (store) store.Find("User", lotte)?.Fields.RemoveAll(f => f.Key == "Save");   // a new game unless the test saves one
+			RemoveTheSave();   // a new game unless the test saves one
 		}
-
-		public void Dispose() => UnityHost.Reset();
 
 		static HorseManager Horses => Singleton<HorseManager>.Instance;
 		static int Money => Singleton<FinanceManager>.Instance.Money;
-
-		private const string lotte = "6f1c2a4e-1b7d-4c1e-9a3b-0a1e5c7d9b01";
 
 		/// <summary>Lotte's online save before she logs in: the new game's template with the data a stable further on holds.</summary>
 		internal static void SaveOnline(string backendUrl, params SaveFileData[] data)

@@ -16,19 +16,12 @@ namespace Tests.Player
 {
 	/// <summary>The menu scene's jobs as a player does them from the Player: boot, login, session, save slots, log out, news, options,
 	/// the camera tour and the developer keypad.</summary>
-	public class MenuTests : IClassFixture<BackendFixture>, IDisposable
+	public class MenuTests : PlayedGameTests
 	{
-		private const string lotte = "6f1c2a4e-1b7d-4c1e-9a3b-0a1e5c7d9b01";
-		private readonly BackendFixture backend;
-
-		public MenuTests(BackendFixture backend)
+		public MenuTests(BackendFixture backend) : base(backend)
 		{
-			this.backend = backend;
-			UnityHost.Reset();
 			SignInServer.RealmOf(backend.Url).Settings.DevicePollInterval = 1;                             // the realm polled every second: shorter tests
 		}
-
-		public void Dispose() => UnityHost.Reset();
 
 		/// <summary>The next start of the Player with the same data folder: logged in with the stored refresh token, up to the save games.</summary>
 		void Restart(string data)

@@ -18,19 +18,12 @@ using PlayerSettings = Player.PlayerSettings;
 namespace Tests.Player
 {
 	/// <summary>The Player's whole path: menu, device login, a new game from the template, the first day to 20:00, the online save and day 2.</summary>
-	public class NewGameTests : IClassFixture<BackendFixture>, IDisposable
+	public class NewGameTests : PlayedGameTests
 	{
-		private const string lotte = "6f1c2a4e-1b7d-4c1e-9a3b-0a1e5c7d9b01";
-		private readonly BackendFixture backend;
-
-		public NewGameTests(BackendFixture backend)
+		public NewGameTests(BackendFixture backend) : base(backend)
 		{
-			this.backend = backend;
-			UnityHost.Reset();
 			PlayedGame.NewProcess();
 		}
-
-		public void Dispose() => UnityHost.Reset();
 
 		static T Shown<T>() where T : UnityEngine.Behaviour => Object.FindObjectsByType<T>(FindObjectsSortMode.None).FirstOrDefault(c => c.isActiveAndEnabled);
 

@@ -4,9 +4,12 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
+using Backend;
 using MiriNor;
 using SELTAVEL;
+using Tests.Support;
 using UnityEngine;
+using Xunit;
 using ConsoleInput = Player.ConsoleInput;
 using PlayerProgram = Player.Program;
 using PlayerSettings = Player.PlayerSettings;
@@ -80,6 +83,30 @@ namespace Tests.Player
 			}
 		}
 
+		/// <summary>Presses the speech's continue button until the player's answers show.</summary>
+		public static void Answer(string response)
+		{
+			Require(UnityHost.RunUntil(() =>
+			{
+				if (ConsoleInput.Get_Button(response) != null) return true;
+				if (Time.frameCount % 20 == 0 && ConsoleInput.Get_Button("continueButton") != null) Type("press continueButton");
+				return false;
+			}, 2000), "the answer " + response);
+			Type("press " + response);
+		}
+
+		/// <summary>Presses the speech's continue button until the speech is done.</summary>
+		public static void FinishSpeech()
+		{
+			UnityHost.RunFrames(30);
+			Require(UnityHost.RunUntil(() =>
+			{
+				if (ConsoleInput.Get_Button("continueButton") == null) return true;
+				if (Time.frameCount % 20 == 0) Type("press continueButton");
+				return false;
+			}, 2000), "the end of the speech");
+		}
+
 		/// <summary>The character of that key, once it has walked in past the gate it came by (a tap at the gate is the gate's).</summary>
 		public static bool PastTheGate(string key) => UnityEngine.Object.FindObjectsByType<CharacterModel>(FindObjectsSortMode.None).FirstOrDefault(m => m.Get_PrefabKey() == key) is CharacterModel model
 			&& model.IsInteractable && Vector3.Distance(model.transform.position, UnityEngine.Object.FindAnyObjectByType<Env_Gate>().transform.position) > 4;
@@ -91,6 +118,29 @@ namespace Tests.Player
 		static void Require(bool done, string what)
 		{
 			if (!done) throw new InvalidOperationException("The Player did not reach " + what + ":\n" + string.Join("\n", UnityHost.Log.TakeLast(30).Select(l => l.type + " " + l.message)));
+		}
+	}
+
+	/// <summary>A test class that plays the Player on the backend stand-in: a fresh world before and after each test.</summary>
+	public abstract class PlayedGameTests : IClassFixture<BackendFixture>, IDisposable
+	{
+		/// <summary>The seed's student: her user node's app id.</summary>
+		protected const string lotte = "6f1c2a4e-1b7d-4c1e-9a3b-0a1e5c7d9b01";
+		protected readonly BackendFixture backend;
+
+		protected PlayedGameTests(BackendFixture backend)
+		{
+			this.backend = backend;
+			UnityHost.Reset();
+		}
+
+		public virtual void Dispose() => UnityHost.Reset();
+
+		/// <summary>Removes lotte's online save: her next start is a new game.</summary>
+		protected void RemoveTheSave()
+		{
+			DataCraftStore store = DataCraftServer.StoreOf(backend.Url);
+			lock (store) store.Find("User", lotte)?.Fields.RemoveAll(f => string.Equals(f.Key, "Save", StringComparison.OrdinalIgnoreCase));
 		}
 	}
 }

@@ -12,44 +12,11 @@ using ConsoleInput = Player.ConsoleInput;
 namespace Tests.Player
 {
 	/// <summary>The services of the stable as a player reaches them: the phone in the house, hay and straw orders, mail and dev messages.</summary>
-	public class ServicesTests : IClassFixture<BackendFixture>, IDisposable
+	public class ServicesTests : PlayedGameTests
 	{
-		private readonly BackendFixture backend;
-
-		public ServicesTests(BackendFixture backend)
+		public ServicesTests(BackendFixture backend) : base(backend)
 		{
-			this.backend = backend;
-			UnityHost.Reset();
-			DataCraftStore store = DataCraftServer.StoreOf(backend.Url);
-			lock (store) store.Find("User", lotte)?.Fields.RemoveAll(f => f.Key == "Save");   // each test plays a new game
-		}
-
-		const string lotte = "6f1c2a4e-1b7d-4c1e-9a3b-0a1e5c7d9b01";
-
-		public void Dispose() => UnityHost.Reset();
-
-		/// <summary>Presses the speech's continue button until the player's answers show.</summary>
-		static void Answer(string response)
-		{
-			Assert.True(UnityHost.RunUntil(() =>
-			{
-				if (ConsoleInput.Get_Button(response) != null) return true;
-				if (UnityEngine.Time.frameCount % 20 == 0 && ConsoleInput.Get_Button("continueButton") != null) Type("press continueButton");
-				return false;
-			}, 2000), "the answer " + response);
-			Type("press " + response);
-		}
-
-		/// <summary>Presses the speech's continue button until the speech is done.</summary>
-		static void FinishSpeech()
-		{
-			UnityHost.RunFrames(30);
-			Assert.True(UnityHost.RunUntil(() =>
-			{
-				if (ConsoleInput.Get_Button("continueButton") == null) return true;
-				if (UnityEngine.Time.frameCount % 20 == 0) Type("press continueButton");
-				return false;
-			}, 2000));
+			RemoveTheSave();   // each test plays a new game
 		}
 
 		static void Call(string button)

@@ -10,17 +10,9 @@ using static Tests.Player.PlayedGame;
 namespace Tests.Player
 {
 	/// <summary>Customer and staff jobs of a played day, driven through the console as a player does them.</summary>
-	public class StaffAndCustomerTests : IClassFixture<BackendFixture>, IDisposable
+	public class StaffAndCustomerTests : PlayedGameTests
 	{
-		private readonly BackendFixture backend;
-
-		public StaffAndCustomerTests(BackendFixture backend)
-		{
-			this.backend = backend;
-			UnityHost.Reset();
-		}
-
-		public void Dispose() => UnityHost.Reset();
+		public StaffAndCustomerTests(BackendFixture backend) : base(backend) { }
 
 		static CharacterModel customerModel() => UnityEngine.Object.FindObjectsByType<CharacterModel>(FindObjectsSortMode.None).FirstOrDefault(m => m.Get_PrefabKey().StartsWith("male_") || m.Get_PrefabKey().StartsWith("female_"));
 

@@ -13,17 +13,9 @@ using AudioManager = SELTAVEL.AudioManager;
 namespace Tests.Player
 {
 	/// <summary>The tools around a played game: the bug reporter and viewer, the cheats, music and volume.</summary>
-	public class ToolsTests : IClassFixture<BackendFixture>, IDisposable
+	public class ToolsTests : PlayedGameTests
 	{
-		private readonly BackendFixture backend;
-
-		public ToolsTests(BackendFixture backend)
-		{
-			this.backend = backend;
-			UnityHost.Reset();
-		}
-
-		public void Dispose() => UnityHost.Reset();
+		public ToolsTests(BackendFixture backend) : base(backend) { }
 
 		static void ReportABug()
 		{

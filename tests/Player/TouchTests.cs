@@ -8,17 +8,9 @@ using static Tests.Player.PlayedGame;
 namespace Tests.Player
 {
 	/// <summary>The console's hand on the world: a tap through the main camera reaches the building under it.</summary>
-	public class TouchTests : IClassFixture<BackendFixture>, IDisposable
+	public class TouchTests : PlayedGameTests
 	{
-		private readonly BackendFixture backend;
-
-		public TouchTests(BackendFixture backend)
-		{
-			this.backend = backend;
-			UnityHost.Reset();
-		}
-
-		public void Dispose() => UnityHost.Reset();
+		public TouchTests(BackendFixture backend) : base(backend) { }
 
 		[Fact]
 		public void TouchOnTheBoard_OpensTheBoardWindow()

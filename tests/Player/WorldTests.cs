@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Backend;
 using MiriNor;
 using SELTAVEL;
 using Tests.Support;
@@ -11,22 +10,15 @@ using static Tests.Player.PlayedGame;
 namespace Tests.Player
 {
 	/// <summary>The world jobs played from the Player: building from the shed, upgrades, moving, tiles, grass, land, storage, decorations, gate and walls.</summary>
-	public class WorldTests : IClassFixture<BackendFixture>, IDisposable
+	public class WorldTests : PlayedGameTests
 	{
-		private readonly BackendFixture backend;
-
-		public WorldTests(BackendFixture backend)
-		{
-			this.backend = backend;
-			UnityHost.Reset();
-		}
+		public WorldTests(BackendFixture backend) : base(backend) { }
 
 		/// <summary>A day played to its end leaves lotte's save online, and the next start would continue it: each test starts a new game.</summary>
-		public void Dispose()
+		public override void Dispose()
 		{
-			UnityHost.Reset();
-			DataCraftStore store = DataCraftServer.StoreOf(backend.Url);
-			lock (store) store.Find("User", "6f1c2a4e-1b7d-4c1e-9a3b-0a1e5c7d9b01")?.Fields.RemoveAll(f => string.Equals(f.Key, "Save", StringComparison.OrdinalIgnoreCase));
+			base.Dispose();
+			RemoveTheSave();
 		}
 
 		/// <summary>The unlocks a player buys with talent points (Window_Unlocks) before these buildings show in the shed.</summary>
