@@ -276,9 +276,10 @@ namespace Player
 				if (screen is Computer_Portfolio)
 				{
 					LessonsOverviewController overview = uiChild<LessonsOverviewController>(screen.gameObject, "lessonsOverview");
-					Scenes.Set(overview, "selectionView", uiChild<LessonSelectionView>(overview.gameObject, "selectionView"));
+					Scenes.Set(overview, "selectionView", Scenes.Set(uiChild<LessonSelectionView>(overview.gameObject, "selectionView"), "periodeColumnPrefab", periodeColumn()));
 					Scenes.Set(overview, "detailView", uiChild<LessonDetailView>(overview.gameObject, "detailView"));
 					Scenes.Set(screen, "lessonsOverviewController", overview);
+					portfolio(screen.gameObject);
 				}
 				if (screen is Computer_Browser)
 				{
@@ -299,6 +300,42 @@ namespace Player
 				Scenes.Set(screen, "openButtons", new[] { uiChild<MH_Button>(start.gameObject, "open" + name) });
 				return Scenes.Set(screen, "closeButtons", new[] { uiChild<MH_Button>(screen.gameObject, "close" + name) });
 			}).ToArray());
+		}
+
+		/// <summary>The overview's periode column with its lesson card, whose ronde dot shows a started lesson's rounds with its dot image.</summary>
+		static PeriodeColumnView periodeColumn()
+		{
+			RondeDotView dot = UnityHost.CreatePrefab("rondeDot", typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(RondeDotView)).GetComponent<RondeDotView>();
+			Scenes.Set(dot, "dotImage", dot.GetComponent<UnityEngine.UI.Image>());
+			LessonCardView card = Scenes.Set(UnityHost.CreatePrefab("lessonCard", typeof(RectTransform), typeof(LessonCardView)).GetComponent<LessonCardView>(), "rondeDotPrefab", dot);
+			return Scenes.Set(UnityHost.CreatePrefab("periodeColumn", typeof(RectTransform), typeof(PeriodeColumnView)).GetComponent<PeriodeColumnView>(), "lessonCardPrefab", card);
+		}
+
+		/// <summary>The school portfolio beside the lessons overview: its views (the lesson's content with the start button, the attachments, the evidence
+		/// with its note, save and turn-in buttons) and its three tabs, the buttons and the note calling the controller as the prefab's events did.</summary>
+		static void portfolio(GameObject screen)
+		{
+			PortfolioController portfolio = uiChild<PortfolioController>(screen, "portfolio");
+			LessonContentView content = uiChild<LessonContentView>(portfolio.gameObject, "lessonContentView");
+			MH_Button start = uiChild<MH_Button>(content.gameObject, "startLessonButton");
+			uiChild<TMPro.TextMeshProUGUI>(start.gameObject, "label");
+			UnityEventTools.AddPersistentListener(start.onInteracted, portfolio.StartSelectedLesson);
+			Scenes.Set(portfolio, "lessonContentView", Scenes.Set(content, "startLessonButton", start));
+			portfolio.bijlagenView = uiChild<BijlagenView>(portfolio.gameObject, "bijlagenView");
+			BewijslastView evidence = portfolio.bewijslastView = uiChild<BewijslastView>(portfolio.gameObject, "bewijslastView");
+			Scenes.Do_AddLayouts(evidence);
+			Scenes.Set(evidence, "portfolioController", portfolio);
+			UnityEventTools.AddPersistentListener((UnityEngine.Events.UnityEvent)typeof(BewijslastView).GetField("savePortfolioItem", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(evidence), portfolio.SavePortfolioItem);
+			foreach ((string name, UnityEngine.Events.UnityAction call) in new (string, UnityEngine.Events.UnityAction)[] { ("SaveButton", portfolio.SavePortfolioItem), ("TurnInButton", portfolio.TurnInPortfolioItem), ("EditNotesButton", evidence.ToggleEditTextfield) })
+			{
+				MH_Button button = uiChild<MH_Button>(evidence.gameObject, name);
+				UnityEventTools.AddPersistentListener(button.onInteracted, call);
+				Scenes.Set(evidence, name, button);
+			}
+			TabGroupView tabs = uiChild<TabGroupView>(portfolio.gameObject, "tabGroupView");
+			List<TabView> tabViews = new[] { "lesson", "bijlagen", "bewijslast" }.Select(name => Scenes.Set(uiChild<TabView>(tabs.gameObject, name), "tabGroup", tabs)).ToList();
+			Scenes.Set(portfolio, "tabGroupView", Scenes.Set(Scenes.Set(tabs, "tabs", tabViews), "selectedTab", tabViews[0]));
+			Scenes.Set(portfolio, "bewijsLastTabView", tabViews[2]);
 		}
 
 		/// <summary>The buttons a part's fields hold by their base class (MH_Interactable): an MH_Button named after the field, as the prefab held it.</summary>

@@ -34,6 +34,7 @@ namespace Tests.Player
 			Type("touch computer");
 			UnityHost.RunFrames(30);
 			Assert.NotNull(Shown<Window_Computer>());
+			Assert.Null(Shown<GameHud>());                           // the HUD hides while the computer is open
 			Type("press startButton");
 			UnityHost.RunFrames(30);
 			Type("press openInfo");                                  // the start menu's icon
@@ -50,6 +51,7 @@ namespace Tests.Player
 			Type("press screenPowerButton");
 			UnityHost.RunFrames(60);
 			Assert.Null(Shown<Window_Computer>());
+			Assert.NotNull(Shown<GameHud>());                        // and comes back
 			Type("press tabletButton");                              // the HUD's tablet opens it too
 			UnityHost.RunFrames(30);
 			Assert.NotNull(Shown<Window_Computer>());
@@ -129,5 +131,45 @@ namespace Tests.Player
 			UnityHost.RunFrames(30);
 			Assert.Contains(UnityEngine.Object.FindObjectsByType<Computer_Screen>(FindObjectsSortMode.None), c => c.Program == ComputerProgram.Certificates && c.isActiveAndEnabled);
 		}
+
+		[Fact]
+		public void Portfolio_StartsALesson_AddsAPhotoAndANote_AndTurnsItIn()
+		{
+			Start(backend.Url);
+			DataCraftStore store = DataCraftServer.StoreOf(backend.Url);
+			const string lotte = "6f1c2a4e-1b7d-4c1e-9a3b-0a1e5c7d9b01";
+			lock (store) store.Create("PortfolioItem", "item-zonder-les", "user", lotte);     // an item whose lesson is gone
+			DcNode Item() { lock (store) return store.Nodes.LastOrDefault(n => n.NodeDefinitionName == "PortfolioItem" && n.FieldsOf("Les").Any(f => f.Value == "les-verzorging")); }
+
+			foreach (string command in new[] { "touch computer", "press startButton", "press openPortfolio" })
+			{
+				Type(command);
+				UnityHost.RunFrames(30);
+			}
+			SELTAVEL.PortfolioApp.PortfolioController portfolio = UnityEngine.Object.FindAnyObjectByType<SELTAVEL.PortfolioApp.PortfolioController>();
+			Assert.True(UnityHost.RunUntil(() => portfolio.Lessons.Count == 3 && Text(portfolio, "title") == "Een paard verzorgen", 600));
+			Assert.Contains("https://lessen.example/verzorging", portfolio.bijlagenView.GetComponentsInChildren<TextMeshProUGUI>(true).Select(t => t.text));
+
+			Type("press startLessonButton");
+			Assert.True(UnityHost.RunUntil(() => Item() != null && global::Player.ConsoleInput.Get_Button("addScreenshotButton") != null, 600));
+			lock (store) Assert.Contains(store.Find("User", lotte).FieldsOf("StartedLessons"), f => f.Value == "les-verzorging");
+
+			foreach (string command in new[] { "press addScreenshotButton", "press takeScreenshotButton", "press acceptButton" })
+			{
+				Type(command);
+				UnityHost.RunFrames(30);
+			}
+			Assert.True(UnityHost.RunUntil(() => Shown<PortfolioPopup_EditScreenshot>() != null, 600));
+			Type("type TitleField Poetsen");
+			Type("press saveButton");
+			Assert.True(UnityHost.RunUntil(() => Item().FieldsOf("BewijsBestanden").Any(), 600));
+			Type("type NotesTextField Gepoetst en de hoeven gecontroleerd");
+			Type("press TurnInButton");
+			UnityHost.RunFrames(10);
+			Type("press okButton");
+			Assert.True(UnityHost.RunUntil(() => Item().FieldsOf("Sent").Any(f => f.Value == "true"), 600));
+			Assert.Equal("Gepoetst en de hoeven gecontroleerd", Item().FieldsOf("Bewijslast").Single().Value);
+		}
+
 	}
 }

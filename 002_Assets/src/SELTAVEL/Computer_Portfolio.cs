@@ -47,6 +47,7 @@ namespace SELTAVEL
 				}
 
 				await lessonsOverviewController.OpenPortfolioAsync();
+				await GetComponentInChildren<PortfolioController>(true).OpenPortfolioAsync();
 			}
 			catch (Exception ex)
 			{
