@@ -171,5 +171,31 @@ namespace Tests.Player
 			Assert.Equal("Gepoetst en de hoeven gecontroleerd", Item().FieldsOf("Bewijslast").Single().Value);
 		}
 
+		[Fact]
+		public void SocialMedia_PostsASquareScreenshot_PopularityRises_AndThePostIsSaved()
+		{
+			Start(backend.Url);
+			DataCraftStore store = DataCraftServer.StoreOf(backend.Url);
+			DcNode Post() { lock (store) return store.Nodes.LastOrDefault(n => n.NodeDefinitionName == "SocialMediaPost"); }
+			Singleton<UnlockManager>.Instance.Do_AddUnlock(UnlockType.SocialMedia);          // the tier-2 unlock, as Window_Unlocks adds it
+			int popularity = CustomerManager.Instance.Get_Popularity().PointsValue;
+
+			foreach (string command in new[] { "touch computer", "press startButton", "press openSocialMedia", "press createPostButton", "press takeScreenshotButton", "press takeScreenshotButton", "press acceptButton" })
+			{
+				Type(command);
+				UnityHost.RunFrames(30);
+			}
+			Assert.NotNull(Shown<Computer_SocialMedia>());                                    // back on the program, the photo in the new post
+			Type("press sendPostButton");
+			Assert.True(UnityHost.RunUntil(() => Post()?.FieldsOf("Image").Any(f => !string.IsNullOrEmpty(f.Value)) == true, 600));
+			Assert.InRange(CustomerManager.Instance.Get_Popularity().PointsValue - popularity, 6, 9);
+			lock (store)
+			{
+				Assert.Equal("grp-1a", Post().FieldsOf("Group").Single().Value);
+				Texture2D photo = new Texture2D(2, 2);
+				photo.LoadImage(store.DataOf(store.FileOf(Post().FieldsOf("Image").Single().Value)));
+				Assert.Equal(photo.width, photo.height);                                      // square
+			}
+		}
 	}
 }
