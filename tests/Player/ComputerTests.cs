@@ -12,17 +12,9 @@ using static Tests.Player.PlayedGame;
 namespace Tests.Player
 {
 	/// <summary>The house's computer and its programs, as a player opens them.</summary>
-	public class ComputerTests : IClassFixture<BackendFixture>, IDisposable
+	public class ComputerTests : PlayedGameTests
 	{
-		private readonly BackendFixture backend;
-
-		public ComputerTests(BackendFixture backend)
-		{
-			this.backend = backend;
-			UnityHost.Reset();
-		}
-
-		public void Dispose() => UnityHost.Reset();
+		public ComputerTests(BackendFixture backend) : base(backend) { }
 
 		static string Text(Component screen, string name) => screen.GetComponentsInChildren<TextMeshProUGUI>(true).First(t => t.name == name).text;
 
@@ -137,7 +129,6 @@ namespace Tests.Player
 		{
 			Start(backend.Url);
 			DataCraftStore store = DataCraftServer.StoreOf(backend.Url);
-			const string lotte = "6f1c2a4e-1b7d-4c1e-9a3b-0a1e5c7d9b01";
 			lock (store) store.Create("PortfolioItem", "item-zonder-les", "user", lotte);     // an item whose lesson is gone
 			DcNode Item() { lock (store) return store.Nodes.LastOrDefault(n => n.NodeDefinitionName == "PortfolioItem" && n.FieldsOf("Les").Any(f => f.Value == "les-verzorging")); }
 
