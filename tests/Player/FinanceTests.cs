@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Backend;
 using MiriNor;
 using SELTAVEL;
 using Tests.Support;
@@ -21,7 +22,13 @@ namespace Tests.Player
 			UnityHost.Reset();
 		}
 
-		public void Dispose() => UnityHost.Reset();
+		/// <summary>A day played to its end leaves lotte's save online: each test starts a new game.</summary>
+		public void Dispose()
+		{
+			UnityHost.Reset();
+			DataCraftStore store = DataCraftServer.StoreOf(backend.Url);
+			lock (store) store.Find("User", "6f1c2a4e-1b7d-4c1e-9a3b-0a1e5c7d9b01")?.Fields.RemoveAll(f => string.Equals(f.Key, "Save", StringComparison.OrdinalIgnoreCase));
+		}
 
 		static FinanceManager finance => Singleton<FinanceManager>.Instance;
 
@@ -36,14 +43,16 @@ namespace Tests.Player
 			}
 		}
 
-		/// <summary>One played run of two weeks (the tests share lotte's save on one backend): on day 1 a mortgage from the bank, taken with the
-		/// slider and kept over the night while the offered interest drifts (job 4); at the week's end the buildings' energy and insurance
-		/// charged with their VAT, on the resource bar (jobs 2 and 1); the income statement on the computer has no full week to show yet (job 3).</summary>
+		/// <summary>One played run of a week (lotte's save on one backend): on day 1 a mortgage from the bank, taken with the slider and kept over
+		/// the night while the offered interest drifts, and a storage built on it (job 4); a pension customer's horse in a box, its rent collected
+		/// from the money bag the next morning with its 13.6% VAT, on the resource bar (job 1); at the week's end the buildings' energy and insurance
+		/// and the mortgage's interest charged with their 21% VAT (job 2); the income statement on the computer shows the full week before (job 3).</summary>
 		[Fact]
 		public void Bank_WeekEnd_IncomeStatement_Played()
 		{
 			Start(backend.Url);
 			UnlockManager.Instance.Do_AddUnlock(UnlockType.Financial_Mortgage);   // earned with talent points
+			UnlockManager.Instance.Do_AddUnlock(UnlockType.Buildings_Storage);
 			int before = finance.Money;
 
 			Type("press tabletButton");
@@ -53,37 +62,103 @@ namespace Tests.Player
 			Type("press openFinancials");
 			UnityHost.RunFrames(30);
 			Assert.True(Shown<Computer_IncomeStatement>().transform.Find("noStatementObject").gameObject.activeSelf);   // no full week yet
-			Type("press openBank");
-			UnityHost.RunFrames(30);
-			Type("press newMortgageButton");
-			UnityHost.RunFrames(5);
-			string interestDay1 = Text("newMortgageInterestText");
-			Type("set newMortgageAmountSlider 0.5");                          // 20 steps of €10.000 over €100.000
-			UnityHost.RunFrames(5);
+			string interestDay1 = TakeMortgage("0.5");                         // 20 steps of €10.000 over €100.000
 			Assert.Equal(FinanceManager.Do_FormatMoney(300000), Text("newMortgageAmountText"));
-			Type("press newMortgageAcceptButton");
-			UnityHost.RunFrames(30);
-			Type("press yesButton");
-			UnityHost.RunFrames(30);
 			Assert.Equal(300000, finance.Get_Mortgages().Single().AmountTotal);
 			Assert.Equal(FinanceManager.Do_FormatMoney(300000), Text("openTotalText"));
 			Assert.Equal(FinanceManager.Do_FormatMoney(300000), Text("mortgageDisplay", "amountText"));
 			Assert.False(finance.Get_CanGetNewMortgage());                      // a week between two mortgages
 			Type("press screenPowerButton");
+			UnityHost.RunFrames(30);
+			BuildOnTheMortgage("storage_0", 4, 6);                              // €10.000, all of it on the mortgage
+			Assert.Equal(290000, finance.Get_Mortgages().Single().AmountLeft);
+			Assert.Equal(before, finance.Money);
+
+			var customer = new CustomerData(CustomerType.Pension, 1);
+			Singleton<CustomerManager>.Instance.Do_AcceptNewCustomer(customer, null);   // a walk-in said yes to
+			UnityHost.RunFrames(120);
+			HorseArea_Stable box = UnityEngine.Object.FindObjectsByType<HorseArea_Stable>(FindObjectsSortMode.None).OrderBy(b => b.name).First(b => b.Get_HasRoom());
+			DragCameraOnto(box);
+			Type("press placeButton");
+			UnityHost.RunFrames(30);
+			Assert.NotNull(box.Get_Horse());
 
 			PlayUntilDay(1);
-			Assert.Equal(300000, finance.Get_Mortgages().Single().AmountLeft);  // written and read back with the day
+			Assert.Equal(290000, finance.Get_Mortgages().Single().AmountLeft);  // written and read back with the day
 			Assert.NotEqual(interestDay1, finance.Get_NewMortgageInterest().Get_PercentageString(true));
+			int rent = Singleton<HorseManager>.Instance.Get_StabledHorseData().Single().UnclaimedRent;   // the night's rent, in the bag over the box
+			Assert.True(rent > 0);
+			Type("touch moneyBag");
+			UnityHost.RunFrames(30);
+			Assert.Equal(before + rent, finance.Money);
+			Assert.Equal(FinanceManager.Do_FormatMoney(before + rent), Text("cashDisplay", "amountText"));
+			Assert.Equal(VAT.Get_VAT(rent, VatType.TwentyOneTwoThirds, true, out _), finance.CollectedVAT);
+			Assert.Contains(finance.Get_FinancialHistory(), f => (f.Day, f.Type, f.Amount) == (1, FinancialHistoryType.Inc_Rec_Pension, rent));
 
 			PlayUntilDay(7);
 			int energy = BuildingManager.Instance.Get_Instances().Sum(b => BuildingDatabase.Get_Entry(b.TypeID).energyCosts);
 			int insurance = BuildingManager.Instance.Get_Instances().Sum(b => BuildingDatabase.Get_Entry(b.TypeID).insuranceCosts);
+			Mortgage mortgage = finance.Get_Mortgages().Single();
+			int interest = Mortgage.Get_WeeklyInterest(Mortgage.Get_WeeklyInterest(mortgage.InterestPerYear), 10000);   // the open mortgage's used part
 			var week = finance.Get_FinancialHistory().Where(f => f.Day == 7).ToArray();
 			Assert.Equal(energy, week.Single(f => f.Type == FinancialHistoryType.Exp_Rec_Energy).Amount);
 			Assert.Equal(insurance, week.Single(f => f.Type == FinancialHistoryType.Exp_Rec_Insurance).Amount);
-			Assert.Equal(before - energy - insurance, finance.Money);
+			Assert.Equal(interest, week.Single(f => f.Type == FinancialHistoryType.Exp_Rec_MortgageInterest).Amount);
+			Assert.Equal(before + rent - energy - insurance - interest, finance.Money);
 			Assert.Equal(FinanceManager.Do_FormatMoney(finance.Money), Text("cashDisplay", "amountText"));
-			Assert.Equal(VAT.Get_VAT(energy, VatType.TwentyOne, true, out _) + VAT.Get_VAT(insurance, VatType.TwentyOne, true, out _), finance.PayedVAT);
+			Assert.Equal(new[] { energy, insurance, interest }.Sum(a => VAT.Get_VAT(a, VatType.TwentyOne, true, out _)), finance.PayedVAT);
+
+			Type("press tabletButton");                                         // the statement of the week before: days 1 to 7
+			UnityHost.RunFrames(30);
+			Type("press startButton");
+			UnityHost.RunFrames(30);
+			Type("press openFinancials");
+			UnityHost.RunFrames(30);
+			Assert.Equal($"Van {new GameDate(0).Get_String()} t/m {new GameDate(6).Get_String()}", Text("incomeStatement", "dateText"));
+			Assert.Equal(FinanceManager.Do_FormatMoney(rent), Text(nameof(FinancialHistoryType.Inc_Rec_Pension), "valueText"));
+			Assert.Equal(FinanceManager.Do_FormatMoney(10000), Text(nameof(FinancialHistoryType.Exp_Construction), "valueText"));
+			Assert.Equal(FinanceManager.Do_FormatMoney(0), Text(nameof(FinancialHistoryType.Exp_Rec_Energy), "valueText"));   // charged on day 8: next week's
+			Assert.Equal(FinanceManager.Do_FormatMoney(rent), Text("incomeRecuringTotal", "valueText"));
+		}
+
+		/// <summary>Takes a mortgage at the bank on the computer with the amount slider and confirms it; gives the interest it was offered at.</summary>
+		static string TakeMortgage(string slider)
+		{
+			Type("press openBank");
+			UnityHost.RunFrames(30);
+			Type("press newMortgageButton");
+			UnityHost.RunFrames(5);
+			string interest = Text("newMortgageInterestText");
+			Type("set newMortgageAmountSlider " + slider);
+			UnityHost.RunFrames(5);
+			Type("press newMortgageAcceptButton");
+			UnityHost.RunFrames(30);
+			Type("press yesButton");
+			UnityHost.RunFrames(30);
+			return interest;
+		}
+
+		/// <summary>Builds from the shed at that cell, the building paid all on the mortgage (the slider's default).</summary>
+		static void BuildOnTheMortgage(string typeID, int x, int z)
+		{
+			Type("touch shed_0");
+			UnityHost.RunFrames(60);
+			Type("press openWindowButton");
+			UnityHost.RunFrames(60);
+			Type("press " + (2 + BuildingDatabase.Get_ViewableEntries(0).ToList().FindIndex(e => e.typeID == typeID)));   // 0: buildButton, 1: closeButton, then the listings
+			UnityHost.RunFrames(30);
+			Type("press buildButton");
+			UnityHost.RunFrames(120);
+			Func<Vector2Int> at = () => BuildingManager.Instance.Get_Instances().Last(b => b.TypeID == typeID).Movement.Get_Position();
+			for (int i = 0; i < 5 && at() != new Vector2Int(x, z); i++)
+			{
+				Type($"drag {x} {z} {at().x} {at().y}");
+				UnityHost.RunFrames(30);
+			}
+			Type("press placeButton");
+			UnityHost.RunFrames(30);
+			Type("press acceptButton");
+			UnityHost.RunFrames(30);
 		}
 
 		static string Text(string parent, string name) => Texts(parent, name).Single();
