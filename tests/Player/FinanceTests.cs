@@ -121,6 +121,62 @@ namespace Tests.Player
 			Assert.Equal(FinanceManager.Do_FormatMoney(rent), Text("incomeRecuringTotal", "valueText"));
 		}
 
+		/// <summary>A mortgage taken at the bank and used for a storage is paid off by the weeks after its open weeks, the annuity each week, within
+		/// its term; the paid-off mortgage is kept as an old one in the game's save and read back when a new run of the Player continues it (job 4).
+		/// Some 400 weeks are too many to play: the weeks go by through the finance manager's start of each day (in one scene its notifications
+		/// would pile up as a thousand popups, so the save is continued rather than the night played).</summary>
+		[Fact]
+		public void Mortgage_PaidOffByTheWeeks_KeptAsAnOldOneInTheContinuedSave()
+		{
+			Start(backend.Url);
+			UnlockManager.Instance.Do_AddUnlock(UnlockType.Financial_Mortgage);
+			UnlockManager.Instance.Do_AddUnlock(UnlockType.Buildings_Storage);
+			Type("press tabletButton");
+			UnityHost.RunFrames(30);
+			Type("press startButton");
+			UnityHost.RunFrames(30);
+			TakeMortgage("0");                                                  // €100.000
+			Type("press screenPowerButton");
+			UnityHost.RunFrames(30);
+			BuildOnTheMortgage("storage_0", 4, 6);
+			Mortgage mortgage = finance.Get_Mortgages().Single();
+			Assert.Equal(10000, mortgage.AmountUsed);
+
+			TimeManager time = Singleton<TimeManager>.Instance;
+			while (finance.Get_Mortgages().Any() && time.CurrentDay <= (16 + 480 + 1) * 7)
+			{
+				time.Do_SetToNextDay();
+				finance.On_StartOfDay(time.CurrentDay);
+			}
+			Assert.Empty(finance.Get_Mortgages());
+			Assert.Equal(MortgagePhase.Closed, mortgage.MortgagePhase);
+			Assert.Equal(Mortgage.Get_WeekAnnuity(Mortgage.Get_WeeklyInterest(mortgage.InterestPerYear), 480, 10000), mortgage.Get_WeekAnnuity());
+			Assert.Equal(16 * 7, mortgage.PaymentStartDay);                    // after the open weeks
+			Assert.InRange(mortgage.PayedOffOnDay, mortgage.PaymentStartDay, mortgage.PaymentStartDay + mortgage.PaymentPeriodInWeeks * 7);   // within its term
+			var history = finance.Get_FinancialHistory().ToArray();
+			var payments = history.Where(f => f.Type == FinancialHistoryType.Exp_Rec_MortgagePayment).OrderBy(f => f.Day).ToArray();
+			Assert.Equal(10000, payments.Sum(f => f.Amount));
+			Assert.All(payments.SkipLast(1), f => Assert.Equal(mortgage.Get_WeekAnnuity(), f.Amount + history.Single(i => i.Day == f.Day && i.Type == FinancialHistoryType.Exp_Rec_MortgageInterest).Amount));
+			Assert.All(payments, f => Assert.Equal(0, f.Day % 7));               // on the weekday it started repaying
+
+			SaveFile saved = Singleton<GameManagerBase>.Instance.Get_Save();       // the game's save, kept online; a new run of the Player continues it
+			Assert.Single(saved.Get_AllSaveData("mortgage_old"));
+			DataCraftStore store = DataCraftServer.StoreOf(backend.Url);
+			lock (store)
+			{
+				DcNode user = store.Find("User", "6f1c2a4e-1b7d-4c1e-9a3b-0a1e5c7d9b01");
+				user.Fields.RemoveAll(f => f.Key == "Save");
+				user.Fields.Add(new DcField { Key = "Save", ValueType = "File", Value = store.AddFile(SaveFile.saveFileName, "application/json", SaveFile.Do_SerializeToBytes(saved)).Value });
+			}
+			UnityHost.Reset();
+			Start(backend.Url);
+			var save = new SaveFile();
+			finance.Do_WriteData(save);
+			SaveFileData old = save.Get_AllSaveData("mortgage_old").Single();
+			Assert.Equal((mortgage.AmountTotal.ToString(), mortgage.PayedOffOnDay.ToString()), (old.Get_Value("amount_total"), old.Get_Value("day_payedoff")));
+			Assert.Empty(save.Get_AllSaveData(Mortgage.dataKey));
+		}
+
 		/// <summary>Takes a mortgage at the bank on the computer with the amount slider and confirms it; gives the interest it was offered at.</summary>
 		static string TakeMortgage(string slider)
 		{
