@@ -504,6 +504,9 @@ namespace Player
 			Scenes.Set(statement, "typeStatements", Enum.GetValues<FinancialHistoryType>().Where(t => (int)t > 1)
 				.Select(t => Scenes.Set(uiChild<Computer_IncomeStatement_Listing>(statement.gameObject, t.ToString()), "type", t)).ToArray());
 			Scenes.Set(financials, "incomeStatement", statement);
+			GameObject noStatement = uiChild<RectTransform>(statement.gameObject, "noStatementObject").gameObject;
+			noStatement.SetActive(false);                                                        // shown only while there is no full week yet
+			Scenes.Set(statement, "noStatementObject", noStatement);
 			GameObject newMortgageScreen = uiChild<RectTransform>(bank.gameObject, "newMortgageScreen").gameObject;
 			Scenes.Set(bank, "newMortgageScreen", newMortgageScreen);
 			foreach (string button in new[] { "newMortgageAcceptButton", "newMortgageCloseButton" })

@@ -115,6 +115,7 @@ namespace Tests.Player
 			Type("press openFinancials");
 			UnityHost.RunFrames(30);
 			Assert.Equal($"Van {new GameDate(0).Get_String()} t/m {new GameDate(6).Get_String()}", Text("incomeStatement", "dateText"));
+			Assert.False(Shown<Computer_IncomeStatement>().transform.Find("noStatementObject").gameObject.activeSelf);
 			Assert.Equal(FinanceManager.Do_FormatMoney(rent), Text(nameof(FinancialHistoryType.Inc_Rec_Pension), "valueText"));
 			Assert.Equal(FinanceManager.Do_FormatMoney(10000), Text(nameof(FinancialHistoryType.Exp_Construction), "valueText"));
 			Assert.Equal(FinanceManager.Do_FormatMoney(0), Text(nameof(FinancialHistoryType.Exp_Rec_Energy), "valueText"));   // charged on day 8: next week's
