@@ -12,22 +12,15 @@ using ConsoleInput = Player.ConsoleInput;
 namespace Tests.Player
 {
 	/// <summary>The finance jobs played from the Player: money and VAT, the week's costs, the income statement and the bank on the computer, charts.</summary>
-	public class FinanceTests : IClassFixture<BackendFixture>, IDisposable
+	public class FinanceTests : PlayedGameTests
 	{
-		private readonly BackendFixture backend;
-
-		public FinanceTests(BackendFixture backend)
-		{
-			this.backend = backend;
-			UnityHost.Reset();
-		}
+		public FinanceTests(BackendFixture backend) : base(backend) { }
 
 		/// <summary>A day played to its end leaves lotte's save online: each test starts a new game.</summary>
-		public void Dispose()
+		public override void Dispose()
 		{
-			UnityHost.Reset();
-			DataCraftStore store = DataCraftServer.StoreOf(backend.Url);
-			lock (store) store.Find("User", "6f1c2a4e-1b7d-4c1e-9a3b-0a1e5c7d9b01")?.Fields.RemoveAll(f => string.Equals(f.Key, "Save", StringComparison.OrdinalIgnoreCase));
+			base.Dispose();
+			RemoveTheSave();
 		}
 
 		static FinanceManager finance => Singleton<FinanceManager>.Instance;
@@ -165,7 +158,7 @@ namespace Tests.Player
 			DataCraftStore store = DataCraftServer.StoreOf(backend.Url);
 			lock (store)
 			{
-				DcNode user = store.Find("User", "6f1c2a4e-1b7d-4c1e-9a3b-0a1e5c7d9b01");
+				DcNode user = store.Find("User", lotte);
 				user.Fields.RemoveAll(f => f.Key == "Save");
 				user.Fields.Add(new DcField { Key = "Save", ValueType = "File", Value = store.AddFile(SaveFile.saveFileName, "application/json", SaveFile.Do_SerializeToBytes(saved)).Value });
 			}
