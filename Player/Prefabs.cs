@@ -417,6 +417,8 @@ namespace Player
 			}
 			if (window is Window_Dev_Access)
 				Scenes.Set(window, "keypad", keypad(window.gameObject));
+			if (window is Window_Unlocks)
+				Scenes.Set(window, "tierPrefab", Scenes.Set(listing<Window_Unlocks_Tier>(), "buttonPrefab", buttons(listing<Window_Unlocks_Button>())));
 			return Scenes.Set(window, "prefabKey", type.Name);
 		}
 

@@ -35,6 +35,33 @@ namespace Tests.Player
 
 		static T Field<T>(object target, string name) => (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
 
+		/// <summary>The developer cheats, opened as a player does (cheat tree, keypad): the tutorial finished and talent points given.</summary>
+		static void Cheat(int talentPoints)
+		{
+			Type("hold cheatTree 2");
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_Dev_Access>() != null, 300));
+			foreach (string command in "201180".Select(digit => "press key_" + digit).Append("press enterKey").Append("press finishTutorialButton")
+				.Concat(Enumerable.Repeat("press giveTalentPointButton", talentPoints)).Append("press closeButton"))
+			{
+				Type(command);
+				UnityHost.RunFrames(10);
+			}
+			Assert.Null(Shown<Window_Dev_Cheats>());
+		}
+
+		/// <summary>Presses the unlock's button in the unlocks window, then the popup's okay (buy, or too few points).</summary>
+		static void PressUnlock(UnlockType unlockType)
+		{
+			Window_Unlocks_Button button = Shown<Window_Unlocks>().GetComponentsInChildren<Window_Unlocks_Button>().Single(b => Field<Unlock>(b, "unlock").unlockType == unlockType);
+			ConsoleInput.Do_Press((MH_InteractableUI)Field<MH_Interactable>(button, "button"));
+			UnityHost.RunFrames(30);
+			Assert.NotNull(Shown<Window_Popup>());
+			Type("press okayButton");
+			UnityHost.RunFrames(30);
+		}
+
+		static int ShownTier() => Shown<Window_Unlocks>().GetComponentsInChildren<Window_Unlocks_Tier>().First().MinimumLevel;
+
 		[Fact]
 		public void Tutorial_TheBossGivesAQuest_ShownInThePanel_PlacingHisHorsesFinishesIt_TheNextOneFollows()
 		{
@@ -80,5 +107,51 @@ namespace Tests.Player
 			Assert.True(Singleton<UnlockManager>.Instance.Get_HasUnlock(UnlockType.Service_Manure));
 			Assert.True(quests.Get_IsQuestTriggerable("quest_tutorial3"));
 		}
+
+		[Fact]
+		public void Unlocks_TheBossOpensThem_TalentPointsBuyThem_ATiersRequiredOnesLevelUp_TooFewPointsRefused()
+		{
+			Start(backend.Url);
+			UnlockManager unlocks = Singleton<UnlockManager>.Instance;
+			LevelManager level = Singleton<LevelManager>.Instance;
+			UnityHost.FrameDeltaTime = 0.1f;
+			Cheat(4);
+			UnityHost.RunFrames(200);                                           // the boss walks in
+
+			Type("touch boss");                                                  // he hands over the points, and yes: the unlocks
+			UnityHost.RunFrames(60);
+			Talk();
+			Assert.NotNull(Shown<Window_Unlocks>());
+			Assert.Equal((4, 0, 2), (unlocks.TalentPoints, unlocks.UnclaimedTalentPoints, level.Get_Level()));
+			Assert.Equal(2, ShownTier());
+
+			PressUnlock(UnlockType.Employees_Caregivers);
+			Assert.Equal((3, 2), (unlocks.TalentPoints, level.Get_Level()));
+			PressUnlock(UnlockType.SocialMedia);                                  // the tier's required ones all bought
+			Assert.True(unlocks.Get_HasUnlock(UnlockType.Employees_Caregivers) && unlocks.Get_HasUnlock(UnlockType.SocialMedia));
+			Assert.Equal((2, 3), (unlocks.TalentPoints, level.Get_Level()));
+			PressUnlock(UnlockType.Buildings_Storage);
+			PressUnlock(UnlockType.Decoration_Tiles);                            // costs 2, 1 left: refused
+			Assert.False(unlocks.Get_HasUnlock(UnlockType.Decoration_Tiles));
+			Assert.Equal(1, unlocks.TalentPoints);
+
+			Type("press closeButton");                                           // again from the boss's menu: at the new tier
+			UnityHost.RunFrames(30);
+			for (int i = 0; i < 5 && ConsoleInput.Get_Button("upgradesButton") == null; i++)
+			{
+				Type("touch boss");                                              // his new quests come first
+				UnityHost.RunFrames(60);
+				Talk();
+				UnityHost.RunFrames(30);
+			}
+			Type("press upgradesButton");
+			UnityHost.RunFrames(60);
+			Talk();
+			Assert.Equal(3, ShownTier());
+			Type("press showBigButton");
+			UnityHost.RunFrames(10);
+			Assert.Equal(6, Shown<Window_Unlocks>().GetComponentsInChildren<Window_Unlocks_Tier>().Length);
+		}
+
 	}
 }
