@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Backend;
 using SELTAVEL;
 using MiriNor;
 using Tests.Support;
@@ -40,13 +41,18 @@ namespace Tests.Player
 		{
 			Type("hold cheatTree 2");
 			Assert.True(UnityHost.RunUntil(() => Shown<Window_Dev_Access>() != null, 300));
-			foreach (string command in "201180".Select(digit => "press key_" + digit).Append("press enterKey").Append("press finishTutorialButton")
-				.Concat(Enumerable.Repeat("press giveTalentPointButton", talentPoints)).Append("press closeButton"))
+			foreach (string command in "201180".Select(digit => "press key_" + digit).Append("press enterKey"))
 			{
 				Type(command);
 				UnityHost.RunFrames(10);
 			}
-			Assert.Null(Shown<Window_Dev_Cheats>());
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_Dev_Cheats>() != null && Shown<Window_Dev_Access>() == null, 300));
+			foreach (string command in Enumerable.Repeat("press giveTalentPointButton", talentPoints).Prepend("press finishTutorialButton").Append("press closeButton"))
+			{
+				Type(command);
+				UnityHost.RunFrames(10);
+			}
+			Assert.True(UnityHost.RunUntil(() => Shown<Window_Dev_Cheats>() == null, 300));
 		}
 
 		/// <summary>Presses the unlock's button in the unlocks window, then the popup's okay (buy, or too few points).</summary>
@@ -60,7 +66,25 @@ namespace Tests.Player
 			UnityHost.RunFrames(30);
 		}
 
+		const string Lotte = "6f1c2a4e-1b7d-4c1e-9a3b-0a1e5c7d9b01";
+
+		static UnlockManager Unlocks => Singleton<UnlockManager>.Instance;
+
 		static int ShownTier() => Shown<Window_Unlocks>().GetComponentsInChildren<Window_Unlocks_Tier>().First().MinimumLevel;
+
+		/// <summary>Plays on (game time fast) until the next day has begun, pressing continue on the morning's screen.</summary>
+		static void NextDay()
+		{
+			int day = Singleton<TimeManager>.Instance.CurrentDay + 1;
+			UnityHost.FrameDeltaTime = 1f;
+			for (int i = 0; Singleton<TimeManager>.Instance == null || Singleton<TimeManager>.Instance.CurrentDay < day || InputManager.Instance.Get_CurrentInputPhase() == InputManager.InputPhase.DISABLED; i++)
+			{
+				Assert.True(i < 10, "the next morning");
+				Assert.True(UnityHost.RunUntil(() => ConsoleInput.Get_Button("continueButton") != null || (Singleton<TimeManager>.Instance?.CurrentDay >= day && InputManager.Instance.Get_CurrentInputPhase() != InputManager.InputPhase.DISABLED), 4000));
+				if (ConsoleInput.Get_Button("continueButton") != null) { Type("press continueButton"); UnityHost.RunFrames(30); }
+			}
+			UnityHost.FrameDeltaTime = 0.1f;
+		}
 
 		[Fact]
 		public void Tutorial_TheBossGivesAQuest_ShownInThePanel_PlacingHisHorsesFinishesIt_TheNextOneFollows()
@@ -153,5 +177,33 @@ namespace Tests.Player
 			Assert.Equal(6, Shown<Window_Unlocks>().GetComponentsInChildren<Window_Unlocks_Tier>().Length);
 		}
 
+		[Fact]
+		public void Lessons_AJudgedLessonGivesItsTalentPointsAtTheStartOfTheDay_Once()
+		{
+			string url = new BackendFixture().Url;                                 // a save of its own
+			DataCraftStore store = DataCraftServer.StoreOf(url);
+			lock (store)                                                         // lotte's portfolio: "verzorging" judged 80 (2 points), "voeding" 30 of 100
+				foreach ((string les, string score) in new[] { ("verzorging", "80"), ("voeding", "30") })
+				{
+					store.Create("PortfolioItem", "item-" + les, "user", Lotte).Fields.Add(new DcField { Key = "Les", ValueType = "NodeRelation", Relation = "Les", Value = "les-" + les });
+					store.Create("PortfolioItemJudgement", "judgement-" + les, "user", Lotte).Fields.AddRange(new[] {
+						new DcField { Key = "PortfolioItem", ValueType = "NodeRelation", Relation = "PortfolioItem", Value = "item-" + les },
+						new DcField { Key = "OverallScore", ValueType = "String", Value = score } });
+				}
+			Start(url);
+			Cheat(0);
+			Assert.Equal(0, Unlocks.UnclaimedTalentPoints);
+
+			NextDay();
+			Assert.True(UnityHost.RunUntil(() => Unlocks.UnclaimedTalentPoints > 0, 600));
+			UnityHost.RunFrames(100);
+			Assert.Equal(2, Unlocks.UnclaimedTalentPoints);
+			Assert.Equal(new[] { "les-verzorging" }, Field<SavableList_String>(Unlocks, "completedLessons").value);
+
+			NextDay();                                                           // counted once
+			UnityHost.RunFrames(300);
+			Assert.Equal(2, Unlocks.UnclaimedTalentPoints);
+			Assert.Single(Field<SavableList_String>(Unlocks, "completedLessons").value);
+		}
 	}
 }
