@@ -469,6 +469,8 @@ namespace Player
 				Scenes.Set(window, "keypad", keypad(window.gameObject));
 			if (window is Window_HorseCareSelection)
 				Scenes.Set(window, "listingPrefab", listing<Window_HorseCareSelection_Listing>("toggleButton"));
+			if (window is Window_Unlocks)
+				Scenes.Set(window, "tierPrefab", Scenes.Set(listing<Window_Unlocks_Tier>(), "buttonPrefab", buttons(listing<Window_Unlocks_Button>())));
 			return Scenes.Set(window, "prefabKey", type.Name);
 		}
 
