@@ -66,6 +66,9 @@ namespace Player
 						for (int i = 0; i < touchables.Length; i++)
 							if (parts.Length < 2 || get_Name(touchables[i]).Contains(parts[1], StringComparison.OrdinalIgnoreCase))
 								Console.WriteLine($"  {i}: {get_Name(touchables[i])} {get_Cell(touchables[i])}");
+						foreach (HorseArea area in UnityEngine.Object.FindObjectsByType<HorseArea>(FindObjectsSortMode.None).Where(a => a.isActiveAndEnabled).OrderBy(a => a.name))
+							if (parts.Length < 2 || area.name.Contains(parts[1], StringComparison.OrdinalIgnoreCase))
+								Console.WriteLine($"  {area.name} {get_Cell(area)} (a horse's place: drag the camera over it)");
 						break;
 					case "touch":
 					case "hold":
@@ -80,7 +83,10 @@ namespace Player
 					case "drag":
 						string[] cells = (parts.Length > 1 ? parts[1] : "").Split(' ', StringSplitOptions.RemoveEmptyEntries);
 						if (cells.Length != 4 || !get_WorldPoint(cells[..2], out Vector2 from) || !get_WorldPoint(cells[2..], out Vector2 to)) { Console.WriteLine("Usage: drag <x1> <z1> <x2> <z2>"); break; }
-						PointerHost.Do_Drag(from, to, 10);
+						PointerHost.Do_Press(from);
+						for (int i = 1; i <= 20; i++) PointerHost.Do_MoveTo(Vector2.Lerp(from, to, Mathf.Min(1f, i / 10f)));   // the finger rests before it lifts: no glide
+						PointerHost.Do_Release();
+						Console.WriteLine($"  camera over {get_Cell(CameraControls.Instance)}");
 						break;
 					case "key":
 						if (parts.Length < 2 || !Enum.TryParse(parts[1], true, out Key key) || key == Key.None) { Console.WriteLine("Usage: key <name> (w, a, s, d, r, tab, pageup, ...)"); break; }
@@ -216,10 +222,10 @@ namespace Player
 			return owner.name.Replace("(Clone)", "");
 		}
 
-		static string get_Cell(TouchableEvents touchable)
+		static string get_Cell(Component part)
 		{
 			if (Singleton<GridManager>.Instance == null) return "";
-			Vector2Int cell = Singleton<GridManager>.Instance.Get_WorldPositionToGridPosition(touchable.GetComponent<Collider>().bounds.center);
+			Vector2Int cell = Singleton<GridManager>.Instance.Get_WorldPositionToGridPosition(part.GetComponent<Collider>() is Collider c ? c.bounds.center : part.transform.position);
 			return $"({cell.x}, {cell.y})";
 		}
 
