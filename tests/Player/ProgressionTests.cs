@@ -195,5 +195,34 @@ namespace Tests.Player
 			Assert.Equal(2, Unlocks.UnclaimedTalentPoints);
 			Assert.Single(Field<SavableList_String>(Unlocks, "completedLessons").value);
 		}
+
+		static string[] Characters() => UnityEngine.Object.FindObjectsByType<CharacterModel>(FindObjectsSortMode.None).Where(m => m.gameObject.activeInHierarchy).Select(m => m.Get_PrefabKey()).ToArray();
+
+		/// <summary>Plays the night before that day (days count from 0): the days before it are skipped by the game's own day change.</summary>
+		static void NightBefore(int day)
+		{
+			while (Singleton<TimeManager>.Instance.CurrentDay < day - 1) Singleton<TimeManager>.Instance.Do_SetToNextDay();
+			NextDay();
+			Assert.Equal(day, Singleton<TimeManager>.Instance.CurrentDay);
+		}
+
+		[Fact]
+		public void SpecialEvents_OnDayFiveTheVetWalksInWithTheDog_HerTapAsksWhetherTheDogMayStay()
+		{
+			Start(new BackendFixture().Url);                                       // a save of its own
+			Cheat(0);                                                            // the boss's tutorial done
+			NightBefore(5);
+			Assert.True(UnityHost.RunUntil(() => PastTheGate("doctor"), 1500));   // the vet walks up with the dog
+			Assert.Contains("dog", Characters());
+
+			Type("touch doctor");
+			Assert.True(UnityHost.RunUntil(() =>                                 // her question: yes or no
+			{
+				if (Time.frameCount % 20 == 0 && ConsoleInput.Get_Button("continueButton") != null) Type("press continueButton");
+				return ConsoleInput.Get_Button("response_1") != null;
+			}, 1000));
+			Assert.NotNull(ConsoleInput.Get_Button("response_0"));
+			Assert.DoesNotContain(UnityHost.Log, l => l.type == LogType.Exception || l.type == LogType.Error);
+		}
 	}
 }
