@@ -207,7 +207,7 @@ namespace Tests.Player
 		}
 
 		[Fact]
-		public void SpecialEvents_OnDayFiveTheVetWalksInWithTheDog_HerTapAsksWhetherTheDogMayStay()
+		public void SpecialEvents_OnDayFiveTheVetBringsTheDog_YesPlacesTheDoghouse_SheLeavesAndTheDogStays()
 		{
 			Start(new BackendFixture().Url);                                       // a save of its own
 			Cheat(0);                                                            // the boss's tutorial done
@@ -222,6 +222,17 @@ namespace Tests.Player
 				return ConsoleInput.Get_Button("response_1") != null;
 			}, 1000));
 			Assert.NotNull(ConsoleInput.Get_Button("response_0"));
+			Type("press response_0");                                            // yes: the dog stays, a doghouse to place
+			Assert.True(UnityHost.RunUntil(() =>
+			{
+				if (Time.frameCount % 20 == 0 && ConsoleInput.Get_Button("continueButton") != null) Type("press continueButton");
+				return ConsoleInput.Get_Button("placeButton") != null;
+			}, 1000));
+			Type("drag 8 -4 0 0");                                               // the doghouse onto free ground, free of cost
+			Type("press placeButton");
+			Assert.True(UnityHost.RunUntil(() => Singleton<BuildingManager>.Instance.Get_Buildings<Instance_Doghouse>().Any(), 600));
+			Assert.True(UnityHost.RunUntil(() => !Characters().Contains("doctor"), 3000));   // she leaves, once; the dog stays
+			Assert.Contains("dog", Characters());
 			Assert.DoesNotContain(UnityHost.Log, l => l.type == LogType.Exception || l.type == LogType.Error);
 		}
 	}

@@ -81,6 +81,7 @@ namespace MiriNor
             if (scaleRoutine != null)
             {
                 StopCoroutine(scaleRoutine);
+                do_SetSecretInputEnabled(true); // the stopped routine would have given input back
             }
 
             // Reset transform
