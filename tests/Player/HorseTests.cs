@@ -55,10 +55,9 @@ namespace Tests.Player
 			Horses.On_EndOfDay(Singleton<TimeManager>.Instance.CurrentDay);
 		}
 
-		/// <summary>Buys the board's first horse and places it in the stable's first free box; returns that box.</summary>
-		internal static HorseArea_Stable BuyHorse()
+		/// <summary>Picks the board's first horse and says yes to its price: the placer holds it over the stable.</summary>
+		static void PickFromTheBoard()
 		{
-			HorseArea_Stable box = UnityEngine.Object.FindObjectsByType<HorseArea_Stable>(FindObjectsSortMode.None).OrderBy(b => b.name).First(b => b.Get_HasRoom());
 			Type("touch board");
 			UnityHost.RunFrames(60);
 			Type("press openWindowButton");
@@ -67,6 +66,13 @@ namespace Tests.Player
 			UnityHost.RunFrames(30);
 			Type("press okayButton");
 			UnityHost.RunFrames(120);
+		}
+
+		/// <summary>Buys the board's first horse and places it in the stable's first free box; returns that box.</summary>
+		internal static HorseArea_Stable BuyHorse()
+		{
+			HorseArea_Stable box = UnityEngine.Object.FindObjectsByType<HorseArea_Stable>(FindObjectsSortMode.None).OrderBy(b => b.name).First(b => b.Get_HasRoom());
+			PickFromTheBoard();
 			DragCameraOnto(box);
 			Type("press placeButton");
 			UnityHost.RunFrames(60);
@@ -103,14 +109,7 @@ namespace Tests.Player
 			Assert.Equal(money, Money);
 			Assert.Equal(listed, Horses.Get_AvailableHorseData().Count());
 
-			Type("touch board");
-			UnityHost.RunFrames(60);
-			Type("press openWindowButton");
-			UnityHost.RunFrames(30);
-			Type("press selectButton");
-			UnityHost.RunFrames(30);
-			Type("press okayButton");
-			UnityHost.RunFrames(120);
+			PickFromTheBoard();
 			Type("press placeButton");                             // no box under the placer: refused
 			UnityHost.RunFrames(30);
 			Assert.Equal(0, Horses.Get_HorseCount());
@@ -124,14 +123,7 @@ namespace Tests.Player
 			Assert.Equal(money - shown.Price, Money);            // the price the board showed
 			Assert.Equal(listed - 1, Horses.Get_AvailableHorseData().Count());
 
-			Type("touch board");                                   // a second horse over the taken box: refused
-			UnityHost.RunFrames(60);
-			Type("press openWindowButton");
-			UnityHost.RunFrames(30);
-			Type("press selectButton");
-			UnityHost.RunFrames(30);
-			Type("press okayButton");
-			UnityHost.RunFrames(120);
+			PickFromTheBoard();                                    // a second horse over the taken box: refused
 			DragCameraOnto(box);
 			Type("press placeButton");
 			UnityHost.RunFrames(30);
