@@ -51,11 +51,17 @@ namespace Tests.Player
 			UnityHost.FrameDeltaTime = 0.02f;
 			Assert.True(UnityHost.RunUntil(() =>
 			{
-				if (Time.frameCount % 100 == 0) Type("touch salesman");
-				return ConsoleInput.Get_Button("continueButton") != null;
-			}, 5000));
-			FinishSpeech();
-			Assert.True(UnityHost.RunUntil(() => Shown<SubGridSelector>() != null, 300));
+				if (Shown<SubGridSelector>() != null) return true;
+				if (ConsoleInput.Get_Button("response_0") != null) Type("press response_0");              // a walk-in customer stood in front of him and asked: yes
+				else if (ConsoleInput.Get_Button("continueButton") != null) { if (Time.frameCount % 20 == 0) Type("press continueButton"); }
+				else if (Time.frameCount % 100 == 0) { TurnToSee("salesman"); Type("touch salesman"); }   // the boss waits beside him at the house
+				return false;
+			}, 8000));
+			for (int turn = 0; turn < 3 && CameraControls.Instance.Get_CameraRotation() != 0; turn++)
+			{
+				Type("key r");                                                                     // look north again
+				UnityHost.RunFrames(60);
+			}
 
 			GridSubPlane north = Plot("land_north"), north2 = Plot("land_north2");
 			Assert.Equal(FinanceManager.Do_FormatMoney(16000, true), north.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);

@@ -111,6 +111,18 @@ namespace Tests.Player
 		public static bool PastTheGate(string key) => UnityEngine.Object.FindObjectsByType<CharacterModel>(FindObjectsSortMode.None).FirstOrDefault(m => m.Get_PrefabKey() == key) is CharacterModel model
 			&& model.IsInteractable && Vector3.Distance(model.transform.position, UnityEngine.Object.FindAnyObjectByType<Env_Gate>().transform.position) > 4;
 
+		/// <summary>Turns the camera (key r) until a tap on the character of that key meets him, not someone who waits in front of him.</summary>
+		public static void TurnToSee(string key)
+		{
+			CharacterModel model = UnityEngine.Object.FindObjectsByType<CharacterModel>(FindObjectsSortMode.None).First(m => m.Get_PrefabKey() == key);
+			for (int turn = 0; turn < 3 && Physics.Raycast(Camera.main.ScreenPointToRay(UnityEngine.EventSystems.PointerHost.Get_ScreenPosition(model.gameObject)), out RaycastHit hit)
+				&& hit.collider.GetComponentInParent<CharacterModel>() != model; turn++)
+			{
+				Type("key r");
+				UnityHost.RunFrames(60);
+			}
+		}
+
 		public static void Type(string line) => ConsoleInput.Do_Run(line);
 
 		public static T Shown<T>() where T : UnityEngine.Behaviour => UnityEngine.Object.FindObjectsByType<T>(FindObjectsSortMode.None).LastOrDefault(c => c.isActiveAndEnabled);

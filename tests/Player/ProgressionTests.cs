@@ -215,6 +215,7 @@ namespace Tests.Player
 			Assert.True(UnityHost.RunUntil(() => PastTheGate("doctor"), 1500));   // the vet walks up with the dog
 			Assert.Contains("dog", Characters());
 
+			TurnToSee("doctor");
 			Type("touch doctor");
 			Assert.True(UnityHost.RunUntil(() =>                                 // her question: yes or no
 			{

@@ -74,7 +74,9 @@ namespace Tests.Player
 			int money = Singleton<FinanceManager>.Instance.Money;
 			Assert.True(UnityHost.RunUntil(() =>
 			{
-				if (UnityEngine.Time.frameCount % 100 == 0) Type("touch grandma");
+				if (UnityEngine.Time.frameCount % 100 != 0) return false;
+				TurnToSee("grandma");                              // the boss waits beside her at the house
+				Type("touch grandma");
 				return ConsoleInput.Get_Button("continueButton") != null;
 			}, 5000));
 			Answer("response_0");
