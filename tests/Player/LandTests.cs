@@ -52,8 +52,7 @@ namespace Tests.Player
 			Assert.True(UnityHost.RunUntil(() =>
 			{
 				if (Shown<SubGridSelector>() != null) return true;
-				if (ConsoleInput.Get_Button("response_0") != null) Type("press response_0");              // a walk-in customer stood in front of him and asked: yes
-				else if (ConsoleInput.Get_Button("continueButton") != null) { if (Time.frameCount % 20 == 0) Type("press continueButton"); }
+				if (ConsoleInput.Get_Button("continueButton") != null) { if (Time.frameCount % 20 == 0) Type("press continueButton"); }
 				else if (Time.frameCount % 100 == 0) { TurnToSee("salesman"); Type("touch salesman"); }   // the boss waits beside him at the house
 				return false;
 			}, 8000));
