@@ -51,7 +51,13 @@ namespace Player
 				{
 					case "buttons":
 						MH_InteractableUI[] shown = get_Buttons();
-						for (int i = 0; i < shown.Length; i++) Console.WriteLine($"  {i}: {get_Path(shown[i].transform)}");
+						for (int i = 0; i < shown.Length; i++)
+							Console.WriteLine($"  {i}: {get_Path(shown[i].transform)}" + (get_Label(shown[i]) is string label && label != "" ? $" \"{label}\"" : "") + (get_IsBlocked(shown[i]) ? " (blocked)" : "") + (shown[i].Get_IsInputEnabled(true) ? "" : " (disabled)"));
+						break;
+					case "texts":
+						foreach (Graphic text in UnityEngine.Object.FindObjectsByType<Graphic>(FindObjectsSortMode.None).Where(get_IsShownText).OrderBy(t => get_Path(t.transform)))
+							if (parts.Length < 2 || $"{get_Path(text.transform)} {get_Text(text)}".Contains(parts[1], StringComparison.OrdinalIgnoreCase))
+								Console.WriteLine($"  {get_Path(text.transform)}: {get_Text(text)}");
 						break;
 					case "press":
 						MH_InteractableUI[] buttons = get_Buttons();
@@ -59,7 +65,7 @@ namespace Player
 						MH_InteractableUI button = int.TryParse(which, out int index) && index >= 0 && index < buttons.Length ? buttons[index]
 							: buttons.FirstOrDefault(b => b.name == which);
 						if (button == null) { Console.WriteLine("No such button; type 'buttons'"); break; }
-						Do_Press(button);
+						if (!do_RefuseBlocked(button)) Do_Press(button);
 						break;
 					case "objects":
 						TouchableEvents[] touchables = get_Touchables();
@@ -76,7 +82,7 @@ namespace Player
 						HoldButton holdButton = parts[0] == "hold" && target.Length > 0 ? get_Shown<HoldButton>(target[0]) : null;
 						int given = target.Length >= 2 && int.TryParse(target[0], out _) && int.TryParse(target[1], out _) ? 2 : 1;
 						float seconds = parts[0] == "touch" ? 0f : target.Length > given && float.TryParse(target[given], out float s) ? s : 1.5f;
-						if (holdButton != null) { Do_Hold(holdButton, seconds); break; }
+						if (holdButton != null) { if (!do_RefuseBlocked(holdButton)) Do_Hold(holdButton, seconds); break; }
 						if (!get_WorldPoint(target, out Vector2 point)) { Console.WriteLine("No such object or cell; type 'objects'"); break; }
 						Do_Touch(point, seconds);
 						break;
@@ -100,7 +106,7 @@ namespace Player
 						string[] typed = (parts.Length > 1 ? parts[1] : "").Split(' ', 2);
 						TMP_InputField field = get_Shown<TMP_InputField>(typed[0]);
 						if (field == null) { Console.WriteLine("No such text field"); break; }
-						Do_Type(field, typed.Length > 1 ? typed[1] : "");
+						if (!do_RefuseBlocked(field)) Do_Type(field, typed.Length > 1 ? typed[1] : "");
 						break;
 					case "set":
 						string[] setting = (parts.Length > 1 ? parts[1] : "").Split(' ', 2);
@@ -120,7 +126,7 @@ namespace Player
 						Application.Quit();
 						break;
 					default:
-						Console.WriteLine("Commands: buttons, press <number|name>, hold <button> <seconds>, type <field> <text>, set <slider|toggle> <value>, "
+						Console.WriteLine("Commands: buttons, texts [text], press <number|name>, hold <button> <seconds>, type <field> <text>, set <slider|toggle> <value>, "
 							+ "objects [text], touch <object|x z>, hold <object|x z> [seconds], drag <x1> <z1> <x2> <z2>, key <name>, scene <index>, send <object> <method> [text], quit");
 						break;
 				}
@@ -164,6 +170,7 @@ namespace Player
 		/// <summary>Sets a slider (a share 0..1 of its range, the pointer pressed on its rail) or a toggle.</summary>
 		public static bool Do_Set(string name, string value)
 		{
+			if (do_RefuseBlocked((Component)get_Shown<Selectable>(name) ?? get_Shown<MH_Slider>(name))) return true;
 			if (get_Shown<Toggle>(name) is Toggle toggle && bool.TryParse(value, out bool isOn))
 			{
 				if (toggle.isOn != isOn) ExecuteEvents.Execute(toggle.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
@@ -231,8 +238,46 @@ namespace Player
 
 		static T get_Shown<T>(string name) where T : Component
 		{
-			return UnityEngine.Object.FindObjectsByType<T>(FindObjectsSortMode.None).LastOrDefault(c => c.gameObject.activeInHierarchy && c.name == name);
+			return UnityEngine.Object.FindObjectsByType<T>(FindObjectsSortMode.None).LastOrDefault(c => get_IsShown(c) && c.name == name);
 		}
+
+		/// <summary>What the screen shows: active and not under a CanvasGroup faded out (a hidden window stays active at alpha 0).</summary>
+		static bool get_IsShown(Component part) => part.gameObject.activeInHierarchy && !part.GetComponentsInParent<CanvasGroup>().Any(g => g.alpha == 0);
+
+		static bool get_IsShownText(Graphic text) => (text is TMP_Text || text is Text) && text.isActiveAndEnabled && get_IsShown(text) && get_Text(text) != "";
+
+		static string get_Text(Graphic text) => (text is TMP_Text tmp ? tmp.text : ((Text)text).text) ?? "";
+
+		/// <summary>Whether an active blocker stops the pointer before it reaches the part: a window's or the keypad's raycast blocker, or one the code
+		/// sets over a locked control, covers what its parent holds.</summary>
+		static bool get_IsBlocked(Component part)
+		{
+			for (Transform t = part.transform; t != null; t = t.parent)
+				foreach (Transform sibling in t.parent == null ? Enumerable.Empty<Transform>() : t.parent.Cast<Transform>())
+					if (sibling != t && sibling.gameObject.activeInHierarchy && (sibling.name.EndsWith("Blocker", StringComparison.OrdinalIgnoreCase) || sibling.GetComponent<RaycastBlocker>() != null)) return true;
+			return false;
+		}
+
+		/// <summary>Says so when a blocker stops the pointer before the control, as the screen's blocker eats the press.</summary>
+		static bool do_RefuseBlocked(Component control)
+		{
+			if (control == null || !get_IsBlocked(control)) return false;
+			Console.WriteLine($"{control.name} is covered by a blocker: the press does not reach it");
+			return true;
+		}
+
+		/// <summary>The text a button shows: its own, else that of the list row it stands alone in (a listing's name beside its button).</summary>
+		static string get_Label(Component button)
+		{
+			static string texts(Transform part) => string.Join(" / ", part.GetComponentsInChildren<Graphic>().Where(get_IsShownText).Select(get_Text));
+			Transform row = button.transform;
+			while (row != null && !row.name.EndsWith("(Clone)")) row = row.parent;
+			string own = texts(button.transform);
+			return own != "" || row == null || row.GetComponent<SELTAVEL.Window>() != null || row.GetComponentsInChildren<MH_InteractableUI>().Length > 1 ? own : texts(row);
+		}
+
+		/// <summary>The control of that name that the screen shows and the pointer reaches now (a button, text field, slider or toggle), or null.</summary>
+		public static Component Get_Control(string name) => ((Component)Get_Button(name) ?? (Component)get_Shown<Selectable>(name) ?? get_Shown<MH_Slider>(name)) is Component control && !get_IsBlocked(control) ? control : null;
 
 		/// <summary>The shown button of that name (the newest when several are).</summary>
 		public static MH_InteractableUI Get_Button(string name) => get_Buttons().LastOrDefault(b => b.name == name);
@@ -240,7 +285,7 @@ namespace Player
 		static MH_InteractableUI[] get_Buttons()
 		{
 			return UnityEngine.Object.FindObjectsByType<MH_InteractableUI>(FindObjectsSortMode.None)
-				.Where(b => b.isActiveAndEnabled).OrderBy(b => get_Path(b.transform)).ToArray();
+				.Where(b => b.isActiveAndEnabled && get_IsShown(b)).OrderBy(b => get_Path(b.transform)).ToArray();
 		}
 
 		static string get_Path(Transform t) => t.parent == null ? t.name : get_Path(t.parent) + "/" + t.name;

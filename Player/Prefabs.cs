@@ -208,6 +208,7 @@ namespace Player
 		{
 			GameObject prefab = UnityHost.CreatePrefab("tile", typeof(Tile_Instance), typeof(GridObjectMovement), typeof(MeshRenderer));
 			Tile_Instance tile = prefab.GetComponent<Tile_Instance>();
+			UnityHost.LeaveEmpty(prefab.GetComponent<GridObjectMovement>(), "gridBuilding");   // a tile is no building: its movement turns none (gridBuilding?.)
 			Scenes.Set(tile, "gridObject", prefab.GetComponent<GridObjectMovement>());
 			Scenes.Set(tile, "renderer", prefab.GetComponent<MeshRenderer>());
 			Scenes.Set(tile, "textures", Textures(4));
@@ -298,11 +299,11 @@ namespace Player
 				{
 					CameraRollController roll = uiChild<CameraRollController>(screen.gameObject, "cameraRoll");
 					CameraRollView view = Scenes.Set(uiChild<CameraRollView>(roll.gameObject, "view"), "photoEntryPrefab",
-						UnityHost.CreatePrefab("photoEntry", typeof(RectTransform), typeof(PhotoEntry), typeof(MH_ButtonColored)).GetComponent<PhotoEntry>());
+						UnityHost.CreatePrefab("photoEntry", typeof(RectTransform), typeof(PhotoEntry)).GetComponent<PhotoEntry>());
 					CameraRollEditPopupView popup = uiChild<CameraRollEditPopupView>(roll.gameObject, "editPopupView");
 					Scenes.Set(roll, "view", view);
 					Scenes.Set(roll, "editPopupView", Scenes.Set(popup, "popup", popup.gameObject));
-					Scenes.Set(roll, "closePopupButton", uiChild<MH_Button>(roll.gameObject, "closePopupButton"));
+					Scenes.Set(roll, "closePopupButton", uiChild<MH_Button>(popup.gameObject, "closePopupButton"));   // the edit popup's close button
 				}
 				Scenes.Set(screen, "openButtons", new[] { uiChild<MH_Button>(start.gameObject, "open" + name) });
 				return Scenes.Set(screen, "closeButtons", new[] { uiChild<MH_Button>(screen.gameObject, "close" + name) });
@@ -400,7 +401,7 @@ namespace Player
 			Scenes.Do_AddLayouts(page);
 			Scenes.Do_AddLayouts(listing);
 			Scenes.Set(listing, "statusColors", new[] { Color.white, Color.blue, Color.yellow, Color.green, Color.red });
-			return Scenes.Set(page, "listingPrefab", listing);
+			return Scenes.Set(panel(page, "newsView", "layout"), "listingPrefab", listing);
 		}
 
 		/// <summary>The computer's delivery shop: a buy listing per amount of hay and straw, the bigger the cheaper per kg.</summary>
@@ -430,12 +431,17 @@ namespace Player
 
 		static Window window(Type type)
 		{
-			var window = (Window)UnityHost.CreatePrefab(type.Name, typeof(RectTransform), type).GetComponent(type);
+			var window = (Window)UnityHost.CreatePrefab(type.Name, typeof(RectTransform), typeof(CanvasGroup), type).GetComponent(type);
+			Scenes.Set(window, "canvasGroup", window.GetComponent<CanvasGroup>());   // the window fades as a whole
 			if (window is Window_Field || window is Window_Stable)
 				priceSlider(window, window is Window_Field ? "costsSlider" : "rentSlider", window is Window_Field ? 100 : 60);
 			if (window is Window_Employee)
 				parts(window, "followButton", "fireButton");
 			Scenes.Do_AddLayouts(window);
+			if (window is Window_Horse)
+				panel(panel(window, "pensionInfo", "cancelContractButton", "pensionRentText"), "personalInfo", "sellHorseButton", "sellAmountText", "personalProductivityText");
+			if (window is Window_Mailbox)
+				panel(panel(window, "overviewObject", "listingLayout", "noMailObject", "scrollRect", "cleanUpButton"), "letterviewObject", "senderText", "dateText", "letterText", "deleteButton", "backButton");
 			if (window is Window_Computer computer) computerScreens(computer);
 			if (window is Window_BugReportViewer viewer)
 				Scenes.Set(viewer, "listingPrefab", buttons(UnityHost.CreatePrefab("listing", typeof(RectTransform), typeof(Window_BugReportViewer_Listing)).GetComponent<Window_BugReportViewer_Listing>()));
@@ -490,8 +496,11 @@ namespace Player
 		static void staffAndCustomerPrograms(Computer_Customers customers, Computer_Employees employees)
 		{
 			parts(customers, "allowNewPensionCustomersToggle", "allowNewRiderCustomersToggle");
+			blockers(customers, ("alllowNewPensionCustomersBlocker", "allowNewPensionCustomersToggle"), ("allowNewRiderCustomersBlocker", "allowNewRiderCustomersToggle"));
 			Scenes.Set(customers, "customerListingPrefab", listing<Computer_Customers_CustomerListing>("removeCustomerButton"));
-			parts(employees, "showVacanciesButton", "showHiredButton", "createVacancyButton", "caregiverToggle", "trainerToggle", "salarySlider");
+			panel(employees, "hiredScreen", "hiredScreenLayout", "text*", "noEmployeesObject", "hiredListingsLayout", "showVacanciesButton");
+			panel(employees, "vacancyScreen", "vacancyScreenLayout", "caregiverToggle", "trainerToggle", "salarySlider", "salaryText", "createVacancyButton", "noVacanciesObject", "vacancyListingsLayout", "showHiredButton");
+			blockers(employees, ("vacancyCaregiverToggleBlocker", "caregiverToggle"), ("vacancyTrainerToggleBlocker", "trainerToggle"), ("vacancyRaycastBlocker", "createVacancyButton"));
 			Scenes.Set(employees, "hiredListingPrefab", listing<Computer_Employees_HiredListing>("fireButton"));
 			Computer_Employees_VacancyListing vacancy = listing<Computer_Employees_VacancyListing>("deleteButton");
 			Scenes.Set(vacancy, "responseListingPrefab", listing<Computer_Employees_AvailableListing>("hireButton"));
@@ -506,6 +515,10 @@ namespace Player
 			Scenes.Set(statement, "typeStatements", Enum.GetValues<FinancialHistoryType>().Where(t => (int)t > 1)
 				.Select(t => Scenes.Set(uiChild<Computer_IncomeStatement_Listing>(statement.gameObject, t.ToString()), "type", t)).ToArray());
 			Scenes.Set(financials, "incomeStatement", statement);
+			Computer_Bank_MortgageListing mortgage = listing<Computer_Bank_MortgageListing>();
+			foreach (string state in new[] { "open", "repaying", "closed" })
+				panel(mortgage, state + "Base", state + "*");
+			Scenes.Set(bank, "mortgageListingPrefab", mortgage);
 			GameObject noStatement = uiChild<RectTransform>(statement.gameObject, "noStatementObject").gameObject;
 			noStatement.SetActive(false);                                                        // shown only while there is no full week yet
 			Scenes.Set(statement, "noStatementObject", noStatement);
@@ -523,17 +536,45 @@ namespace Player
 			return parts(listing, buttons);
 		}
 
-		/// <summary>Buttons, toggle buttons (pressed through their MH_Button) and sliders named after the fields that hold them.</summary>
-		static T parts<T>(T owner, params string[] names) where T : Component
+		/// <summary>Buttons, toggle buttons (pressed through their MH_Button), sliders, texts, layouts and objects named after the fields that hold them,
+		/// under the owner or the part given; one already made is moved there.</summary>
+		static T parts<T>(T owner, params string[] names) where T : Component => parts(owner, owner.transform, names);
+
+		static T parts<T>(T owner, Transform parent, params string[] names) where T : Component
 		{
 			foreach (string name in names)
 			{
-				Type type = owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).FieldType;
-				Component part = child<RectTransform>(owner.gameObject, name, Vector3.zero).gameObject.AddComponent(type);
+				System.Reflection.FieldInfo field = owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+				if (field.GetValue(owner) is UnityEngine.Object made && made)
+				{
+					(made is GameObject go ? go.transform : ((Component)made).transform).SetParent(parent, false);
+					continue;
+				}
+				Type type = field.FieldType == typeof(MiriNor.MH_Interactable) ? typeof(MH_Button) : field.FieldType == typeof(MiriNor.SimpleLayout) ? typeof(MiriNor.SimpleVerticalLayoutGroup)
+					: field.FieldType == typeof(GameObject) ? typeof(RectTransform) : field.FieldType;
+				RectTransform at = child<RectTransform>(parent.gameObject, name, Vector3.zero);
+				Component part = at.GetComponent(type) ?? at.gameObject.AddComponent(type);
 				if (part is ToggleButton toggle) Scenes.Set(toggle, "button", child<MH_Button>(toggle.gameObject, name, Vector3.zero));
-				Scenes.Set(owner, name, part);
+				Scenes.Set(owner, name, field.FieldType == typeof(GameObject) ? part.gameObject : part);
 			}
 			return owner;
+		}
+
+		/// <summary>A view, panel or info object that the code shows and hides, holding the parts that sit on it: those named, and those whose
+		/// names start with a name given as "prefix*".</summary>
+		static T panel<T>(T owner, string panelField, params string[] names) where T : Component
+		{
+			parts(owner, panelField);
+			string[] fields = owner.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly).Select(f => f.Name).ToArray();
+			return parts(owner, ((GameObject)owner.GetType().GetField(panelField, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner)).transform,
+				names.SelectMany(n => n.EndsWith("*") ? fields.Where(f => f.StartsWith(n.TrimEnd('*')) && f != panelField) : new[] { n }).ToArray());
+		}
+
+		/// <summary>The blockers the code sets over a locked control, each laid over its control (blocker field, control field).</summary>
+		static void blockers<T>(T owner, params (string blocker, string control)[] pairs) where T : Component
+		{
+			foreach ((string blocker, string control) in pairs)
+				parts(owner, ((Component)owner.GetType().GetField(control, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner)).transform, blocker);
 		}
 	}
 }

@@ -13,7 +13,7 @@ namespace Player
 			PlayerSettings settings = PlayerSettings.Load(args);
 			Start(settings);
 			Console.WriteLine($"Stable Success: backend {settings.Backend}, data {settings.DataFolder}, scene {settings.Scene}, platform {settings.Platform}");
-			Console.WriteLine("Type 'buttons' to list the buttons on screen, 'press <number>' to click one, 'quit' to quit.");
+			Console.WriteLine("Type 'buttons' to list the buttons on screen, 'texts' to read it, 'press <number>' to click one, 'quit' to quit.");
 			ConsoleInput.Do_StartReading();
 			UnityHost.FrameSleepMilliseconds = (int)(UnityHost.FrameDeltaTime * 1000);   // a played game runs in real time
 			while (!UnityHost.HasQuit)

@@ -93,6 +93,7 @@ namespace Tests.Player
 				Assert.NotNull(store.FileOf(photo.FieldsOf("File").Single().Value));
 			}
 
+			Assert.Single(Shown<PhotoEntry>().GetComponentsInChildren<MH_InteractableUI>());   // one photo, one button
 			Type("press photoEntry(Clone)");                                               // the photo's edit popup, then delete
 			UnityHost.RunFrames(30);
 			Type("press deleteButton");

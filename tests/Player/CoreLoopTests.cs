@@ -8,6 +8,7 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 using static Tests.Player.PlayedGame;
+using ConsoleInput = Player.ConsoleInput;
 
 namespace Tests.Player
 {
@@ -189,6 +190,12 @@ namespace Tests.Player
 			Type("press closeButton");
 			UnityHost.RunFrames(30);
 			Assert.False(time.IsTimePaused);
+			Assert.Null(ConsoleInput.Get_Control("timesFiveButton"));              // the pause hid fast forward
+			Type("press fastForwardButton");                                    // the HUD's button shows it again
+			UnityHost.RunFrames(5);
+			before = Steps(time);
+			Type("hold timesFiveButton 3");
+			Assert.InRange(Steps(time) - before, 6, 8);
 		}
 
 		/// <summary>Ends the played day at 20:00 and starts the next one from the start-of-day screen.</summary>

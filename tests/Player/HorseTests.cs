@@ -142,14 +142,15 @@ namespace Tests.Player
 			int brushTimer() => data.Get_TimerState(HorseCareType.Brush, out _, out GameTime t) ? t.Get_TotalMinuteSteps() : -1;
 			Assert.Equal(0, Horses.Get_CaredForHorsesByPlayer());
 
-			TapHorse(horse);
-			Type("press brushContextButton");
-			UnityHost.RunFrames(30);
 			Assert.True(data.Get_TimerState(HorseCareType.Brush, out HorseCarePhase phase, out _));
-			Assert.Equal(HorseCarePhase.Satisfied, phase);
+			Assert.Equal(HorseCarePhase.Satisfied, phase);                         // a bought horse comes brushed, until the next day
 			int untilTomorrow = (20 - 2 - Singleton<TimeManager>.Instance.CurrentTime.Hour + 10) * 6 + 1;
-			Assert.InRange(brushTimer(), untilTomorrow - 2, untilTomorrow + 6);        // satisfied until the next day
-			Assert.Equal(1, Horses.Get_CaredForHorsesByPlayer());
+			Assert.InRange(brushTimer(), untilTomorrow - 2, untilTomorrow + 6);
+			TapHorse(horse);
+			Assert.Contains("brushContextButton/brushContextButton (disabled)", Printed("buttons"));
+			Type("press brushContextButton");                                      // satisfied care is switched off in the menu
+			UnityHost.RunFrames(30);
+			Assert.Equal(0, Horses.Get_CaredForHorsesByPlayer());
 			int brushed = brushTimer();
 			UnityHost.FrameDeltaTime = 0.1f;
 			Assert.True(UnityHost.RunUntil(() => brushTimer() < brushed, 3000));        // counts down by the minute steps
@@ -180,6 +181,9 @@ namespace Tests.Player
 			UnityHost.RunFrames(30);
 			Assert.Equal(HorseCarePhase.Satisfied, phaseOf(HorseCareType.PrimaryFood));
 			Assert.Equal(HorseCarePhase.Satisfied, phaseOf(HorseCareType.RemoveManure));
+			Assert.Equal(1, Horses.Get_CaredForHorsesByPlayer());
+			Type("press foodContextButton");                       // fed once: not again that day
+			UnityHost.RunFrames(30);
 			Assert.Equal(bales - 10, hay.StoredAmount);
 			Assert.Equal(dung + 8, manure.StoredAmount);
 
@@ -253,6 +257,7 @@ namespace Tests.Player
 			string[] texts = window.GetComponentsInChildren<TMPro.TextMeshProUGUI>(true).Select(t => t.text).ToArray();
 			Assert.Contains(data.Name, texts);
 			Assert.Contains(data.Get_RideProductivity().ToString(), texts);
+			Assert.Null(ConsoleInput.Get_Control("cancelContractButton"));               // her own horse: the pension info is hidden
 
 			int money = Money, price = Horses.Get_HorseSellPrice(data);
 			Assert.Equal(data.BaseProductivity * 300, price);

@@ -123,7 +123,26 @@ namespace Tests.Player
 			}
 		}
 
-		public static void Type(string line) => ConsoleInput.Do_Run(line);
+		/// <summary>Types a command as a player does it: a press, a text typed or a value set waits (two seconds at most) until the screen shows
+		/// the control and lets the pointer reach it, as a window opening fades in.</summary>
+		public static void Type(string line)
+		{
+			string[] words = line.Split(' ');
+			if (words[0] is "press" or "type" or "set" && words.Length > 1 && !int.TryParse(words[1], out _))
+				UnityHost.RunUntil(() => ConsoleInput.Get_Control(words[1]) != null, (int)(2 / UnityHost.FrameDeltaTime));
+			ConsoleInput.Do_Run(line);
+		}
+
+		/// <summary>What the console prints for a typed command.</summary>
+		public static string Printed(string line)
+		{
+			TextWriter console = Console.Out;
+			var printed = new StringWriter();
+			Console.SetOut(printed);
+			try { Type(line); }
+			finally { Console.SetOut(console); }
+			return printed.ToString();
+		}
 
 		public static T Shown<T>() where T : UnityEngine.Behaviour => UnityEngine.Object.FindObjectsByType<T>(FindObjectsSortMode.None).LastOrDefault(c => c.isActiveAndEnabled);
 

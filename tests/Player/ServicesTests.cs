@@ -247,6 +247,7 @@ namespace Tests.Player
 			Assert.Equal(money + 1000, Singleton<FinanceManager>.Instance.Money);
 			Assert.Equal(LetterStatus.Read, Singleton<ScheduleManager_Mail>.Instance.Get_DeliveredMail().Single().Status);
 			Assert.False(mailbox.ExcIcon.gameObject.activeSelf);
+			Assert.Null(ConsoleInput.Get_Control("cleanUpButton"));                      // the letter's view hides the overview
 			Type("press backButton");
 			Type("press cleanUpButton");
 			UnityHost.RunFrames(30);

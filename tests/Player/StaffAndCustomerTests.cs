@@ -6,6 +6,7 @@ using Tests.Support;
 using UnityEngine;
 using Xunit;
 using static Tests.Player.PlayedGame;
+using ConsoleInput = Player.ConsoleInput;
 
 namespace Tests.Player
 {
@@ -128,9 +129,15 @@ namespace Tests.Player
 			Assert.Equal("1", program.GetComponentsInChildren<TMPro.TextMeshProUGUI>(true).First(t => t.name == "riderCustomersText").text);
 			Type("press allowNewPensionCustomersToggle");
 			UnityHost.RunFrames(10);
+			Assert.Contains("covered by a blocker", Printed("press allowNewRiderCustomersToggle"));   // no riders unlock: the toggle's blocker is over it
+			Assert.True(Singleton<CustomerManager>.Instance.Get_IsAcceptingCustomers(CustomerType.Pension));
+			Assert.False(Singleton<CustomerManager>.Instance.Get_IsAcceptingCustomers(CustomerType.Rider));
+			Singleton<UnlockManager>.Instance.Do_AddUnlock(UnlockType.Customers_Riders);
+			Type("press closeCustomers");
+			UnityHost.RunFrames(30);
+			Type("press openCustomers");                                                  // shown again: the blocker lifted
 			Type("press allowNewRiderCustomersToggle");
 			UnityHost.RunFrames(10);
-			Assert.True(Singleton<CustomerManager>.Instance.Get_IsAcceptingCustomers(CustomerType.Pension));
 			Assert.True(Singleton<CustomerManager>.Instance.Get_IsAcceptingCustomers(CustomerType.Rider));
 
 			Assert.Single(listings());
@@ -155,6 +162,7 @@ namespace Tests.Player
 			open<Computer_Employees>("openEmployees");
 			Type("press showVacanciesButton");
 			UnityHost.RunFrames(10);
+			Assert.Null(ConsoleInput.Get_Control("showVacanciesButton"));                 // the hired view is hidden with its controls
 			Type("set salarySlider 1");                                                  // 600 a week
 			Type("press createVacancyButton");
 			UnityHost.RunFrames(30);

@@ -265,7 +265,7 @@ namespace Tests.Player
 		public void TilesFromTheShed_LaidAndRemoved_TheCostIsCharged()
 		{
 			Start(backend.Url);
-			int money = Singleton<FinanceManager>.Instance.Money;
+			int money = Singleton<FinanceManager>.Instance.Money, logFrom = UnityHost.Log.Count;
 			Type("touch shed_0");
 			UnityHost.RunFrames(60);
 			Type("press openWindowButton");
@@ -281,6 +281,7 @@ namespace Tests.Player
 			UnityHost.RunFrames(30);
 			Assert.Equal(2, Singleton<TileManager>.Instance.Get_Tiles().Count());
 			Assert.Equal(money - 20, Singleton<FinanceManager>.Instance.Money);
+			Assert.DoesNotContain(UnityHost.Log.Skip(logFrom), l => l.type == LogType.Exception);   // a tile is laid without a building's parts
 
 			Type("touch shed_0");
 			UnityHost.RunFrames(60);

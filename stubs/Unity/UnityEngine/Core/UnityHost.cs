@@ -77,6 +77,9 @@ namespace UnityEngine
 			return go;
 		}
 
+		/// <summary>Fields a scene or prefab left None where its code allows it: the scene build gives them no placeholder.</summary>
+		public static void LeaveEmpty(Object target, params string[] fields) => Wiring.LeftEmpty.GetOrCreateValue(target).UnionWith(fields);
+
 		#endregion
 
 		#region Player loop

@@ -14,6 +14,9 @@ namespace UnityEngine
 		const int MaxPlaceholderDepth = 3;
 		const BindingFlags Any = BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
+		/// <summary>Fields the host says the scene left None (UnityHost.LeaveEmpty).</summary>
+		internal static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Object, HashSet<string>> LeftEmpty = new System.Runtime.CompilerServices.ConditionalWeakTable<Object, HashSet<string>>();
+
 		/// <summary>The serializer's defaults: null strings "", null arrays and lists empty, null [Serializable] classes a new instance.</summary>
 		internal static void ApplyPlainDefaults(object target, int depth = 0)
 		{
@@ -84,7 +87,7 @@ namespace UnityEngine
 				if (typeof(Object).IsAssignableFrom(t))
 				{
 					if (v is Object o && o) continue;
-					if (depth >= MaxPlaceholderDepth) continue;
+					if (depth >= MaxPlaceholderDepth || target is Object owned && LeftEmpty.TryGetValue(owned, out HashSet<string> empty) && empty.Contains(f.Name)) continue;
 					Object blank = placeholder(t, f.Name, owner, built);
 					if (!(blank is null)) f.SetValue(target, blank);
 				}
