@@ -29,6 +29,8 @@ namespace Tests.Player
 			Type("press closeButton");
 			UnityHost.RunFrames(60);
 
+			Assert.True(UnityHost.RunUntil(() => PastTheGate("boss"), 3000));     // he walks in
+			TurnToSee("boss");
 			Type("touch boss");
 			UnityHost.RunFrames(120);
 			Assert.Contains("AvatarSpeech/speechText: Welkom op je nieuwe manege! Zal ik je helpen?", Printed("texts"));
