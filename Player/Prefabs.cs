@@ -544,7 +544,7 @@ namespace Player
 		{
 			foreach (string name in names)
 			{
-				System.Reflection.FieldInfo field = owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+				System.Reflection.FieldInfo field = serialized(owner, name);
 				if (field.GetValue(owner) is UnityEngine.Object made && made)
 				{
 					(made is GameObject go ? go.transform : ((Component)made).transform).SetParent(parent, false);
@@ -560,13 +560,16 @@ namespace Player
 			return owner;
 		}
 
+		/// <summary>The owner's serialized field of that name.</summary>
+		static System.Reflection.FieldInfo serialized(Component owner, string name) => owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+
 		/// <summary>A view, panel or info object that the code shows and hides, holding the parts that sit on it: those named, and those whose
 		/// names start with a name given as "prefix*".</summary>
 		static T panel<T>(T owner, string panelField, params string[] names) where T : Component
 		{
 			parts(owner, panelField);
 			string[] fields = owner.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly).Select(f => f.Name).ToArray();
-			return parts(owner, ((GameObject)owner.GetType().GetField(panelField, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner)).transform,
+			return parts(owner, ((GameObject)serialized(owner, panelField).GetValue(owner)).transform,
 				names.SelectMany(n => n.EndsWith("*") ? fields.Where(f => f.StartsWith(n.TrimEnd('*')) && f != panelField) : new[] { n }).ToArray());
 		}
 
@@ -574,7 +577,7 @@ namespace Player
 		static void blockers<T>(T owner, params (string blocker, string control)[] pairs) where T : Component
 		{
 			foreach ((string blocker, string control) in pairs)
-				parts(owner, ((Component)owner.GetType().GetField(control, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner)).transform, blocker);
+				parts(owner, ((Component)serialized(owner, control).GetValue(owner)).transform, blocker);
 		}
 	}
 }
