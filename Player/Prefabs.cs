@@ -252,7 +252,8 @@ namespace Player
 				Scenes.Set(horse, "touchableEvents", touchable);
 				Scenes.Set(horse, "colliderObject", touchable.GetComponent<ColliderObject>());
 				Scenes.Set(horse, "ridingGear", new[] { child<Transform>(prefab, "saddle", Vector3.up).gameObject });
-				Scenes.Set(horse, "emoji", Scenes.Set(child<HorseEmoji>(prefab, "emoji", Vector3.up * 2), "horse", horse));
+				HorseEmoji emoji = Scenes.Set(child<HorseEmoji>(prefab, "emoji", Vector3.up * 2), "horse", horse);
+				Scenes.Set(horse, "emoji", Scenes.Set(emoji, "emojiSprites", Enumerable.Range(0, 7).Select(i => Sprite()).ToArray()));   // a face per happiness range
 				Scenes.Set(horse, "care", Scenes.Set(child<HorseCare>(prefab, "care", Vector3.zero), "horseInstance", horse));
 				return Scenes.Set(horse, "prefabKey", "horse_" + variant);
 			}).ToArray();
@@ -284,8 +285,8 @@ namespace Player
 				if (screen is Computer_Portfolio)
 				{
 					LessonsOverviewController overview = uiChild<LessonsOverviewController>(screen.gameObject, "lessonsOverview");
-					Scenes.Set(overview, "selectionView", Scenes.Set(uiChild<LessonSelectionView>(overview.gameObject, "selectionView"), "periodeColumnPrefab", periodeColumn()));
-					Scenes.Set(overview, "detailView", uiChild<LessonDetailView>(overview.gameObject, "detailView"));
+					Scenes.Set(overview, "selectionView", Scenes.Set(panel(uiChild<LessonSelectionView>(overview.gameObject, "selectionView"), "messageContainer", "messageText"), "periodeColumnPrefab", periodeColumn()));
+					Scenes.Set(overview, "detailView", panel(uiChild<LessonDetailView>(overview.gameObject, "detailView"), "noticeContainer", "noticeText"));
 					Scenes.Set(screen, "lessonsOverviewController", overview);
 					portfolio(screen.gameObject);
 				}
@@ -404,12 +405,18 @@ namespace Player
 			return Scenes.Set(panel(page, "newsView", "layout"), "listingPrefab", listing);
 		}
 
-		/// <summary>The computer's delivery shop: a buy listing per amount of hay and straw, the bigger the cheaper per kg.</summary>
+		/// <summary>The computer's delivery shop: its buy, cart and done screens, each holding its controls, and a buy listing per amount of hay and
+		/// straw in the buy screen's layout, the bigger the cheaper per kg.</summary>
 		static void deliveries(Computer_Deliveries shop)
 		{
+			panel(panel(shop, "cart_SpeedDeliveryListing", "cart_SpeedDeliveryCostText"), "cart_DiscountObject", "cart_DiscountText");
+			panel(shop, "buy_screen", "buy_listingLayout", "buy_cartSizeText", "buy_cartSizeCircle", "buy_continueButton", "buy_HayToggle", "buy_StrawToggle");
+			panel(shop, "cart_screen", "cart_speedDeliveryToggle", "cart_SpeedDeliveryListing", "cart_ListingLayout", "cart_DiscountObject", "cart_totalCostText", "cart_buyButton", "cart_backButton", "cart_buttonsParent", "cart_vatAmountText");
+			panel(shop, "done_Screen", "done_BackButton");
+			GameObject layout = ((Component)serialized(shop, "buy_listingLayout").GetValue(shop)).gameObject;
 			Scenes.Set(shop, "buy_listings", new[] { (StorageType.Hay, "hay"), (StorageType.Straw, "straw") }.SelectMany(t => new[] { (10, 1f), (30, 0.95f), (90, 0.9f) }.Select(a =>
 			{
-				var listing = child<Computer_Deliveries_BuyListing>(shop.gameObject, $"{t.Item2}_{a.Item1}", Vector3.zero);
+				var listing = child<Computer_Deliveries_BuyListing>(layout, $"{t.Item2}_{a.Item1}", Vector3.zero);
 				Scenes.Set(listing, "button", child<MiriNor.MH_Button>(listing.gameObject, $"{t.Item2}_{a.Item1}", Vector3.zero));
 				Scenes.Set(listing, "type", t.Item1);
 				Scenes.Set(listing, "amount", a.Item1);
@@ -565,7 +572,7 @@ namespace Player
 
 		/// <summary>A view, panel or info object that the code shows and hides, holding the parts that sit on it: those named, and those whose
 		/// names start with a name given as "prefix*".</summary>
-		static T panel<T>(T owner, string panelField, params string[] names) where T : Component
+		internal static T panel<T>(T owner, string panelField, params string[] names) where T : Component
 		{
 			parts(owner, panelField);
 			string[] fields = owner.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly).Select(f => f.Name).ToArray();

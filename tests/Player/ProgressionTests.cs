@@ -99,6 +99,7 @@ namespace Tests.Player
 			Type("press hideButton");
 			UnityHost.RunFrames(30);
 			Assert.False(Field<GameObject>(quests, "isShowingObject").activeSelf);
+			Assert.DoesNotContain("hideButton", Printed("buttons"));                // it sits on the quests it hides
 			Type("press showButton");
 			UnityHost.RunFrames(30);
 			Assert.True(Field<GameObject>(quests, "isShowingObject").activeSelf);

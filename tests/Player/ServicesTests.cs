@@ -172,6 +172,7 @@ namespace Tests.Player
 			Type("press openDeliveries");
 			UnityHost.RunFrames(30);
 			Type("press hay_30");                                                    // 30 kg x 0.142 x 0.95 bulk = 4
+			Assert.DoesNotContain("cart_buyButton", Printed("buttons"));             // the cart screen's controls show once it opens
 			Type("press buy_continueButton");
 			UnityHost.RunFrames(30);
 			Type("press cart_buyButton");
