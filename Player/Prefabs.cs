@@ -413,7 +413,7 @@ namespace Player
 			panel(shop, "buy_screen", "buy_listingLayout", "buy_cartSizeText", "buy_cartSizeCircle", "buy_continueButton", "buy_HayToggle", "buy_StrawToggle");
 			panel(shop, "cart_screen", "cart_speedDeliveryToggle", "cart_SpeedDeliveryListing", "cart_ListingLayout", "cart_DiscountObject", "cart_totalCostText", "cart_buyButton", "cart_backButton", "cart_buttonsParent", "cart_vatAmountText");
 			panel(shop, "done_Screen", "done_BackButton");
-			GameObject layout = ((Component)serialized(shop, "buy_listingLayout").GetValue(shop)).gameObject;
+			GameObject layout = partAt(shop, "buy_listingLayout").gameObject;
 			Scenes.Set(shop, "buy_listings", new[] { (StorageType.Hay, "hay"), (StorageType.Straw, "straw") }.SelectMany(t => new[] { (10, 1f), (30, 0.95f), (90, 0.9f) }.Select(a =>
 			{
 				var listing = child<Computer_Deliveries_BuyListing>(layout, $"{t.Item2}_{a.Item1}", Vector3.zero);
@@ -570,13 +570,20 @@ namespace Player
 		/// <summary>The owner's serialized field of that name.</summary>
 		static System.Reflection.FieldInfo serialized(Component owner, string name) => owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
 
+		/// <summary>Where the part held by the owner's field of that name sits (an object or a component).</summary>
+		static Transform partAt(Component owner, string name)
+		{
+			object part = serialized(owner, name).GetValue(owner);
+			return part is GameObject go ? go.transform : ((Component)part).transform;
+		}
+
 		/// <summary>A view, panel or info object that the code shows and hides, holding the parts that sit on it: those named, and those whose
 		/// names start with a name given as "prefix*".</summary>
 		internal static T panel<T>(T owner, string panelField, params string[] names) where T : Component
 		{
 			parts(owner, panelField);
 			string[] fields = owner.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly).Select(f => f.Name).ToArray();
-			return parts(owner, ((GameObject)serialized(owner, panelField).GetValue(owner)).transform,
+			return parts(owner, partAt(owner, panelField),
 				names.SelectMany(n => n.EndsWith("*") ? fields.Where(f => f.StartsWith(n.TrimEnd('*')) && f != panelField) : new[] { n }).ToArray());
 		}
 
@@ -584,7 +591,7 @@ namespace Player
 		static void blockers<T>(T owner, params (string blocker, string control)[] pairs) where T : Component
 		{
 			foreach ((string blocker, string control) in pairs)
-				parts(owner, ((Component)serialized(owner, control).GetValue(owner)).transform, blocker);
+				parts(owner, partAt(owner, control), blocker);
 		}
 	}
 }
