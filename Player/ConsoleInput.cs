@@ -249,12 +249,14 @@ namespace Player
 		static string get_Text(Graphic text) => (text is TMP_Text tmp ? tmp.text : ((Text)text).text) ?? "";
 
 		/// <summary>Whether an active blocker stops the pointer before it reaches the part: a window's or the keypad's raycast blocker, or one the code
-		/// sets over a locked control, covers what its parent holds.</summary>
+		/// sets over a locked control, covers what its parent holds (a blocker laid on the control itself covers the control).</summary>
 		static bool get_IsBlocked(Component part)
 		{
+			static bool blocks(Transform blocker) => blocker.gameObject.activeInHierarchy && (blocker.name.EndsWith("Blocker", StringComparison.OrdinalIgnoreCase) || blocker.GetComponent<RaycastBlocker>() != null);
+			if (part.transform.Cast<Transform>().Any(blocks)) return true;
 			for (Transform t = part.transform; t != null; t = t.parent)
 				foreach (Transform sibling in t.parent == null ? Enumerable.Empty<Transform>() : t.parent.Cast<Transform>())
-					if (sibling != t && sibling.gameObject.activeInHierarchy && (sibling.name.EndsWith("Blocker", StringComparison.OrdinalIgnoreCase) || sibling.GetComponent<RaycastBlocker>() != null)) return true;
+					if (sibling != t && blocks(sibling)) return true;
 			return false;
 		}
 

@@ -447,6 +447,8 @@ namespace Player
 			Scenes.Do_AddLayouts(window);
 			if (window is Window_Horse)
 				panel(panel(window, "pensionInfo", "cancelContractButton", "pensionRentText"), "personalInfo", "sellHorseButton", "sellAmountText", "personalProductivityText");
+			if (window is Window_Popup)
+				panel(panel(panel(window, "yesButton", "yesText"), "noButton", "noText"), "okayButton", "okayText");   // each button shows its text
 			if (window is Window_Mailbox)
 				panel(panel(window, "overviewObject", "listingLayout", "noMailObject", "scrollRect", "cleanUpButton"), "letterviewObject", "senderText", "dateText", "letterText", "deleteButton", "backButton");
 			if (window is Window_Computer computer) computerScreens(computer);

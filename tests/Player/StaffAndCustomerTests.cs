@@ -143,6 +143,7 @@ namespace Tests.Player
 			Assert.Single(listings());
 			Type("press removeCustomerButton");                                          // remove, confirmed
 			UnityHost.RunFrames(30);
+			Assert.Contains("yesButton \"Ja\"", Printed("buttons"));                     // the popup's buttons show their texts
 			Type("press yesButton");
 			UnityHost.RunFrames(30);
 			Assert.Empty(Singleton<CustomerManager>.Instance.Get_Customers());
@@ -156,10 +157,14 @@ namespace Tests.Player
 		{
 			Start(backend.Url);
 			UnityHost.FrameDeltaTime = 0.1f;
-			Singleton<UnlockManager>.Instance.Do_AddUnlock(UnlockType.Employees_Caregivers);
 			int money = Singleton<FinanceManager>.Instance.Money;
 
 			open<Computer_Employees>("openEmployees");
+			Type("press showVacanciesButton");
+			UnityHost.RunFrames(10);
+			Assert.Contains("covered by a blocker", Printed("press createVacancyButton"));   // no staff unlock: the vacancy's blocker is over it
+			Singleton<UnlockManager>.Instance.Do_AddUnlock(UnlockType.Employees_Caregivers);
+			Type("press showHiredButton");
 			Type("press showVacanciesButton");
 			UnityHost.RunFrames(10);
 			Assert.Null(ConsoleInput.Get_Control("showVacanciesButton"));                 // the hired view is hidden with its controls
