@@ -296,6 +296,8 @@ namespace Player
 					Scenes.Set(tabs, "buttons", Enumerable.Range(0, 6).Select(i => uiChild<MH_Button>(tabs.gameObject, "tab_" + i)).ToArray());
 					Scenes.Set(screen, "viewToggler", Scenes.Set(tabs, "viewObjects", Enumerable.Range(0, 6).Select(i => uiChild<RectTransform>(tabs.gameObject, "page_" + i).gameObject).ToArray()));
 				}
+				if (screen is Computer_SocialMedia)
+					panel(screen, "createPostObject", "sendPostButton", "takeScreenshotButton", "cancelPostButton", "postPreview");   // the post being made
 				if (screen is Computer_CameraRoll)
 				{
 					CameraRollController roll = uiChild<CameraRollController>(screen.gameObject, "cameraRoll");

@@ -174,6 +174,7 @@ namespace Tests.Player
 
 			foreach (string command in new[] { "touch computer", "press startButton", "press openSocialMedia", "press createPostButton", "press takeScreenshotButton", "press takeScreenshotButton", "press acceptButton" })
 			{
+				if (command == "press createPostButton") Assert.Null(global::Player.ConsoleInput.Get_Control("sendPostButton"));   // the post's form opens with that button
 				Type(command);
 				UnityHost.RunFrames(30);
 			}
