@@ -170,7 +170,7 @@ namespace Player
 		/// <summary>Sets a slider (a share 0..1 of its range, the pointer pressed on its rail) or a toggle.</summary>
 		public static bool Do_Set(string name, string value)
 		{
-			if (do_RefuseBlocked((Component)get_Shown<Selectable>(name) ?? get_Shown<MH_Slider>(name))) return true;
+			if (do_RefuseBlocked(get_Settable(name))) return true;
 			if (get_Shown<Toggle>(name) is Toggle toggle && bool.TryParse(value, out bool isOn))
 			{
 				if (toggle.isOn != isOn) ExecuteEvents.Execute(toggle.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
@@ -252,11 +252,10 @@ namespace Player
 		/// sets over a locked control, covers what its parent holds (a blocker laid on the control itself covers the control).</summary>
 		static bool get_IsBlocked(Component part)
 		{
-			static bool blocks(Transform blocker) => blocker.gameObject.activeInHierarchy && (blocker.name.EndsWith("Blocker", StringComparison.OrdinalIgnoreCase) || blocker.GetComponent<RaycastBlocker>() != null);
-			if (part.transform.Cast<Transform>().Any(blocks)) return true;
-			for (Transform t = part.transform; t != null; t = t.parent)
-				foreach (Transform sibling in t.parent == null ? Enumerable.Empty<Transform>() : t.parent.Cast<Transform>())
-					if (sibling != t && blocks(sibling)) return true;
+			Transform from = null;
+			for (Transform t = part.transform; t != null; from = t, t = t.parent)
+				foreach (Transform blocker in t)
+					if (blocker != from && blocker.gameObject.activeInHierarchy && (blocker.name.EndsWith("Blocker", StringComparison.OrdinalIgnoreCase) || blocker.GetComponent<RaycastBlocker>() != null)) return true;
 			return false;
 		}
 
@@ -279,7 +278,10 @@ namespace Player
 		}
 
 		/// <summary>The control of that name that the screen shows and the pointer reaches now (a button, text field, slider or toggle), or null.</summary>
-		public static Component Get_Control(string name) => ((Component)Get_Button(name) ?? (Component)get_Shown<Selectable>(name) ?? get_Shown<MH_Slider>(name)) is Component control && !get_IsBlocked(control) ? control : null;
+		public static Component Get_Control(string name) => ((Component)Get_Button(name) ?? get_Settable(name)) is Component control && !get_IsBlocked(control) ? control : null;
+
+		/// <summary>The shown slider or toggle of that name that "set" works, or null.</summary>
+		static Component get_Settable(string name) => (Component)get_Shown<Selectable>(name) ?? get_Shown<MH_Slider>(name);
 
 		/// <summary>The shown button of that name (the newest when several are).</summary>
 		public static MH_InteractableUI Get_Button(string name) => get_Buttons().LastOrDefault(b => b.name == name);
