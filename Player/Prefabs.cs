@@ -558,7 +558,7 @@ namespace Player
 				System.Reflection.FieldInfo field = serialized(owner, name);
 				if (field.GetValue(owner) is UnityEngine.Object made && made)
 				{
-					(made is GameObject go ? go.transform : ((Component)made).transform).SetParent(parent, false);
+					partAt(owner, name).SetParent(parent, false);
 					continue;
 				}
 				Type type = field.FieldType == typeof(MiriNor.MH_Interactable) ? typeof(MH_Button) : field.FieldType == typeof(MiriNor.SimpleLayout) ? typeof(MiriNor.SimpleVerticalLayoutGroup)
