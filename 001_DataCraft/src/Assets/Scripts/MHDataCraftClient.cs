@@ -703,7 +703,7 @@ namespace Telrevia.DataCraft.Unity
                 try
                 {
                     queryResult = JsonConvert.DeserializeObject<DataCraftQueryResult>(response, JsonSettings);
-                    resultNodes = queryResult.Result.Select(n => DCLib.Instance.ToNode<T>(n));
+                    resultNodes = queryResult.Result.Select(n => DCLib.Instance.ToNode<T>(n)).ToList();
                 }
                 catch (Exception e)
                 {
