@@ -45,6 +45,7 @@ namespace Telrevia.DataCraft.Unity
                     fileField.ExtraProperties.ContentType = MimeTypesMap.GetMimeType(filename);
 
                     fileField.Value = uploadedField.Value;
+                    fileField.HasFile = true;
                     onFileUploaded();
                 },
                 onFailureCallback,
@@ -158,6 +159,8 @@ namespace Telrevia.DataCraft.Unity
                     ContentType = MimeTypesMap.GetMimeType(fileName)
                 };
                 field.Value = newFieldValue.Value;
+                field.HasFile = true;
+                field.Relation = newFieldValue.Relation;
                 list.Add(field);
                 onFileUploaded.Invoke();
             }, onFailureCallback, progressCallback);
