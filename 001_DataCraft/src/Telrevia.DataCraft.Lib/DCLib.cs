@@ -164,7 +164,8 @@ namespace Telrevia.DataCraft.Lib
 
             if (propertyType.IsAssignableFrom(list.GetType())) return list;
             var collection = Activator.CreateInstance(propertyType);
-            foreach (var item in list) ((IList)collection).Add(item);
+            var add = typeof(ICollection<>).MakeGenericType(elementType).GetMethod("Add");
+            foreach (var item in list) add.Invoke(collection, new[] { item });
             return collection;
         }
 
@@ -298,13 +299,20 @@ namespace Telrevia.DataCraft.Lib
             if (string.IsNullOrEmpty(value)) return underlying != null || !type.IsValueType ? null : Activator.CreateInstance(type);
             type = underlying ?? type;
 
+            if (typeof(INode).IsAssignableFrom(type))
+            {
+                var related = (INode)Activator.CreateInstance(type);
+                related.AppIdentifier = value;
+                return related;
+            }
+
             if (type.IsEnum)
             {
                 var parseEnum = AdditionalParseClass?.GetMethod("ParseGenericEnum", BindingFlags.Public | BindingFlags.Static);
                 return parseEnum != null ? parseEnum.MakeGenericMethod(type).Invoke(null, new object[] { value }) : Enum.Parse(type, value, true);
             }
 
-            if (type == typeof(bool)) return value == "1" || bool.Parse(value);
+            if (type == typeof(bool)) return value == "1" || (value != "0" && bool.Parse(value));
             if (type == typeof(float) || type == typeof(double))
                 return Convert.ChangeType(double.Parse(value, NumberStyles.Float, CultureInfo.InvariantCulture), type, CultureInfo.InvariantCulture);
             if (get_isNumber(type))
