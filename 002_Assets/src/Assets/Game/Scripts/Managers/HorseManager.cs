@@ -303,7 +303,7 @@ public class HorseManager : Singleton<HorseManager>, IStartOfDay, IEndOfDay {
                 }
                 else {
                     Window_Popup.Show(new LocString("Localization", "[NOMONEY]"));
-                    instance.Do_SelfDestruct();
+                    Do_DestroyHorseCompletely(instance);
                     onCancelled?.Invoke();
                 }
             }, 
