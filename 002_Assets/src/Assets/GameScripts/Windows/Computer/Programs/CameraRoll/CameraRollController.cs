@@ -86,7 +86,7 @@ namespace SELTAVEL
         {
             while (ScreenshotUploadQueue.Count > 0)
             {
-                var item = ScreenshotUploadQueue.Dequeue();
+                var item = ScreenshotUploadQueue.Peek();
                 switch (item.EditMode)
                 {
                     case ScreenshotEditMode.UploadNew:
@@ -100,6 +100,7 @@ namespace SELTAVEL
                         await DeleteScreenshotPhotoAsync(item.AppId);
                         break;
                 }
+                ScreenshotUploadQueue.Dequeue();
             }
         }
 
@@ -289,7 +290,15 @@ namespace SELTAVEL
             {
                 foreach (var node in screenshotNodes)
                 {
-                    await DataCraft.DeleteNodeAsync(node);
+                    if (node.RefCount > 0)
+                    {
+                        node.MarkedForDeletion = 1;
+                        await DataCraft.ImmediateSaveExistingNodeAsync(node);
+                    }
+                    else
+                    {
+                        await DataCraft.DeleteNodeAsync(node);
+                    }
                     cache.Delete(node.AppIdentifier);
                 }
 
