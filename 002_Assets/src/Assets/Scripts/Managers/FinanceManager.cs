@@ -257,7 +257,7 @@ namespace SELTAVEL
         {
             int amountToSettle = collectedVAT.value - payedVAT.value;
             collectedVAT.value = 0;
-            payedVAT.value = 0;
+            payedVAT.value = Mathf.Max(0, -amountToSettle);
 
             do_SubtractMoney(amountToSettle, true, TimeManager.Instance.CurrentDay, FinancialHistoryType.Exp_VAT);
         }
@@ -568,7 +568,7 @@ namespace SELTAVEL
 
         public static IEnumerable<Vector3Int> Do_ReadFinancialHistoryCollection(IEnumerable<int> collection)
         {
-            HashSet<Vector3Int> set = new();
+            List<Vector3Int> set = new();
 
             if (collection == null || collection.Count() == 0)
             {
