@@ -77,6 +77,7 @@ namespace SELTAVEL
 			if (minResolution >= 1f) return texture;
 			Debug.Log(minResolution);
 			
+			if (renderTexture != null) Destroy(renderTexture);
 			do_CreateRenderTexture(Mathf.RoundToInt(width * minResolution), Mathf.RoundToInt(height * minResolution));
 			
 			var lastActiveRenderTexture = RenderTexture.active;
@@ -92,6 +93,7 @@ namespace SELTAVEL
 			resizedTexture.name = DateTime.UtcNow.ToString();
 			
 			RenderTexture.active = lastActiveRenderTexture;
+			Destroy(texture);
 			
 			return resizedTexture;
 		}
