@@ -187,7 +187,7 @@ namespace SELTAVEL
 			UnityEngine.Vector2Int positionOffsetY = new UnityEngine.Vector2Int(fromPosition.x + direction.x, fromPosition.y);
 			UnityEngine.Vector2Int positionOffsetX = new UnityEngine.Vector2Int(fromPosition.x, fromPosition.y + direction.y);
 
-			return get_IsPositionFree(positionOffsetY) && get_IsPositionFree(positionOffsetX);
+			return get_IsPositionFree(positionOffsetY) && get_IsPositionFree(positionOffsetX) && get_IsPositionFree(fromPosition + direction);
 		}
 		private bool get_IsPositionFree(UnityEngine.Vector2Int position)
 		{
