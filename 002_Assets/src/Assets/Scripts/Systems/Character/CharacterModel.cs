@@ -183,8 +183,9 @@ namespace SELTAVEL
 			var isDone = false;
 			System.Action onComplete = () => isDone = true;
 			Do_PlayRoutine(RoutineType.Movement, routine_FollowPath(path, onComplete));
+			var routine = routines[System.Convert.ToInt32(RoutineType.Movement)];
 
-			while (!isDone)
+			while (!isDone && this != null && routines[System.Convert.ToInt32(RoutineType.Movement)] == routine)
 			{
 				await Awaitable.NextFrameAsync();
 			}
@@ -209,7 +210,8 @@ namespace SELTAVEL
 		{
 			var isDone = false;
 			Do_Turn(lookAt, () => isDone = true);
-			while (!isDone)
+			var routine = routines[System.Convert.ToInt32(RoutineType.Turning)];
+			while (!isDone && this != null && routines[System.Convert.ToInt32(RoutineType.Turning)] == routine)
 			{
 				await Awaitable.NextFrameAsync();
 			}
