@@ -330,6 +330,7 @@ namespace SELTAVEL.PortfolioApp
             if (lastPortfolioItem != null && currentLesson.IsStarted(PortfolioInstance.Instance.UserNode))
             {
                 await EnsureCreatedPortfolioItemNode();
+                lastPortfolioItem = currentPortfolioItems.LastOrDefault();
             }
 
             bewijslastView.RoundsBar.ClearAllButtons();
