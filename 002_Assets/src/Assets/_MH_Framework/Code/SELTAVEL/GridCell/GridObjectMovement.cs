@@ -96,6 +96,11 @@ namespace SELTAVEL {
                 rotation.value = 0;
             }
             do_SnapRotation();
+            gridBuilding?.On_Rotate(rotation.value);
+
+            foreach (FaceTheCamera facecamera in faceTheCameraObjects) {
+                facecamera.On_Rotate(rotation.value);
+            }
         }
         public void Do_MoveGridObject() {
             if (canMove == false) {
