@@ -398,6 +398,8 @@ namespace SELTAVEL
 
 		static void do_SendLog(DataCraftEvent log, bool isSaveGameLog = true)
 		{
+			if (MHDataCraftClient.Instance == null) return;
+
 			MHDataCraftClient.Instance.Commit(log);
 		}
 	}
