@@ -59,7 +59,7 @@ namespace SELTAVEL
 
         public static IEnumerable<Vector3Int> Do_ReadFinancialHistoryCollection(IEnumerable<int> collection)
         {
-            HashSet<Vector3Int> h = new();
+            List<Vector3Int> h = new();
 
             if (collection == null || collection.Count() == 0)
                 return h;
