@@ -37,14 +37,22 @@ namespace SELTAVEL
 
                     for (int h = 0; h < maxHorses; h++)
                     {
-                        if (!get_RideBlockEntry(b, rideHorses, out HorseData_Stabled horse)
-                        || !get_Rider(field, ref riders, ref priceComplaints, out CustomerData rider)) break;
+                        if (!get_RideBlockEntry(b, rideHorses, out HorseData_Stabled horse)) break;
+                        if (!get_Rider(field, ref riders, ref priceComplaints, out CustomerData rider))
+                        {
+                            do_ReleaseRideBlockEntry(b, rideHorses, horse);
+                            break;
+                        }
 
                         blockHorses.Add(horse);
                         blockCustomers.Add(rider);
                     }
 
-                    if (blockHorses.Count == 0 || blockCustomers.Count == 0) break;
+                    if (blockHorses.Count == 0 || blockCustomers.Count == 0)
+                    {
+                        do_ReleaseRideBlockEntry(b, rideTrainers, employee);
+                        break;
+                    }
 
                     field.Do_AddRideBlock(new RideBlock(field.RideCosts, b, employee, blockCustomers, blockHorses));
                 }
@@ -116,6 +124,17 @@ namespace SELTAVEL
             entry = default;
 
             return false;
+        }
+
+        private static void do_ReleaseRideBlockEntry<T>(int blockIndex, IEnumerable<RideBlockEntry<T>> entries, T entry)
+        {
+            foreach (RideBlockEntry<T> blockEntry in entries)
+            {
+                if (!EqualityComparer<T>.Default.Equals(blockEntry.entry, entry) || !blockEntry.blocks.Contains(blockIndex)) continue;
+
+                blockEntry.blocks.Remove(blockIndex);
+                return;
+            }
         }
 
         private static bool get_Rider(Instance_Field field, ref List<CustomerData> riders, ref List<CustomerComplaint> priceComplaints, out CustomerData rider)
