@@ -30,7 +30,7 @@ namespace SELTAVEL
             int startProductivity = Get_StartProductivity();
             int progressDay = Singleton<TimeManager>.Instance.CurrentDay - HiredOnDay;
             int daysUntilMaxProductivity = 112;
-            float maxProgress = (float)progressDay / (float)daysUntilMaxProductivity;
+            float maxProgress = UnityEngine.Mathf.Clamp01((float)progressDay / (float)daysUntilMaxProductivity);
 
             int bonusProductivity = UnityEngine.Mathf.RoundToInt(startProductivity * (maxProgress));
 
