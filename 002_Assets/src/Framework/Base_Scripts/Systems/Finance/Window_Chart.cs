@@ -49,6 +49,7 @@ namespace SELTAVEL
                                             containerSize.x - (minPadding + minPadding)
                                            ,containerSize.y - (minPadding + minPadding)
                                            );
+            scrollRect.content.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, containerSize.x);
 
             // Find RANGE >(min,max)...
             Vector2 range = new Vector2(values[0].value, values[0].value);
@@ -88,7 +89,7 @@ namespace SELTAVEL
             }
 
             // Find 0; (y)...
-            var zeroPoint = ((0f - range.x) / Mathf.Max(range.y - range.x, float.Epsilon) * fullRect.rect.height);
+            var zeroPoint = minPadding + ((0f - range.x) / Mathf.Max(range.y - range.x, float.Epsilon) * graphSize.y);
 
             // Create a bar for each day; Then set it up...
             Recycler.MatchCount(values.Length, ref bars, barPrefab, barParent);
@@ -97,8 +98,8 @@ namespace SELTAVEL
             for (int i = 0; i < bars.Count; i++)
             {   // Figure out position; setting y-position...
                 var ii = i;
-                bars[i].Do_SetPosition(new Vector2((((float)i / Mathf.Max((float)bars.Count - 1f, 1f)) * fullRect.rect.width), zeroPoint));
-                bars[i].Do_SetSize(new Vector2(minSpacing, ((values[i].value - range.x) / Mathf.Max(range.y - range.x, float.Epsilon) * (float)fullRect.rect.height) - zeroPoint));
+                bars[i].Do_SetPosition(new Vector2(minPadding + (((float)i / Mathf.Max((float)bars.Count - 1f, 1f)) * graphSize.x), zeroPoint));
+                bars[i].Do_SetSize(new Vector2(minSpacing, (minPadding + (values[i].value - range.x) / Mathf.Max(range.y - range.x, float.Epsilon) * graphSize.y) - zeroPoint));
                 bars[i].Do_Subscribe(() => { this.on_BarPressed(ii); });
             }
         }
