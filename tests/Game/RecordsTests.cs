@@ -101,6 +101,10 @@ namespace Tests.Game
             var unused = new Mortgage(20000, new Percentage(100), MortgageType.Annuity, 14, 0, 10);
             Assert.True(unused.Get_ShouldStartRepaying());
             Assert.Equal(MortgagePhase.Closed, unused.MortgagePhase);           // nothing drawn: nothing to repay
+
+            var interestFree = new Mortgage(10000, new Percentage(5), MortgageType.Annuity, 0, 0, 10);   // 0.5% a year: no weekly interest
+            interestFree.Do_PayWithMortgage(10000);
+            Assert.Equal(1000, interestFree.Get_WeekAnnuity());
         }
 
         [Fact]

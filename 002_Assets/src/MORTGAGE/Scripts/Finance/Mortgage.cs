@@ -166,6 +166,7 @@ namespace SELTAVEL
         {
             float r = weeklyInterest.PercentageValue;
             int n = durationInWeeks;
+            if (r == 0f) return Mathf.CeilToInt((float)totalDebt / n);
             return Mathf.CeilToInt(r / (1 - Mathf.Pow(1 + r, -n)) * totalDebt);
         }
 
