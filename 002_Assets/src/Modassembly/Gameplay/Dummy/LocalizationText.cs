@@ -89,7 +89,7 @@ namespace SELTAVEL
         public void Do_SetRegularText(string text)
         {
             locString.skipLoc = true;
-            locString.key = string.Empty;
+            locString.key = text;
             this.text.text = text;
         }
 
