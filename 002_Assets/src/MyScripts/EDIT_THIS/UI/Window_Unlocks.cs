@@ -98,6 +98,7 @@ namespace SELTAVEL
                     break;
                 currentTierIndex++;
             }
+            currentTierIndex = Mathf.Min(currentTierIndex, Mathf.Max(0, unlockTiers.Count - displayCount));
 
             do_SetTiers();
         }
