@@ -72,6 +72,7 @@ namespace SELTAVEL.PortfolioApp
 
         private Coroutine selectCoroutine;
         private Coroutine hoverCoroutine;
+        private bool lockedByTeacher;
 
         public Vector3 SelectedBackgroundImageScale => selected
             ? Vector3.one
@@ -165,11 +166,11 @@ namespace SELTAVEL.PortfolioApp
 
         public void SetLockedByTeacherState(bool isLocked)
         {
-            if (locked == isLocked) return;
+            if (lockedByTeacher == isLocked) return;
 
-            locked = isLocked;
+            lockedByTeacher = isLocked;
 
-            lockByTeacherContainer.SetActive(locked);
+            lockByTeacherContainer.SetActive(lockedByTeacher);
 
             RefreshView();
         }
