@@ -11,7 +11,7 @@ namespace SELTAVEL.PortfolioApp {
 		GetPortfolioItemJudgementNodesAsync(this PortfolioItemNode portfolioItem,
 		IReadOnlyCollection<PortfolioItemJudgementNode> portfolioItemJudgements) {
 			var relevantJudgements = portfolioItemJudgements
-				.Where(judgement => judgement.PortfolioItem?.Node?.AppIdentifier == portfolioItem.AppIdentifier)
+				.Where(judgement => judgement.PortfolioItem?.AppIdentifier == portfolioItem.AppIdentifier)
 				.ToList();
 
 			foreach (var judgement in relevantJudgements) {
