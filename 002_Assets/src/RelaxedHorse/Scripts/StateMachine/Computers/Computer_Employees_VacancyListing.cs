@@ -62,6 +62,7 @@ namespace SELTAVEL
 
             if (applicants == null || applicants.Count() == 0)
             {
+                Recycler.MatchCount(0, ref responseListings, responseListingPrefab, responseListingLayout.RectTransform);
                 noResponsesObject.SetActive(true);
                 responseListingLayout.BuildLayout();
                 thisRectT.sizeDelta = new Vector2(thisRectT.sizeDelta.x, responseListingLayout.RectTransform.sizeDelta.y + heightPadding);
