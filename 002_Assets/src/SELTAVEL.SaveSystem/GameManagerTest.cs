@@ -1,5 +1,7 @@
 using UnityEngine;
+#if UNITY_EDITOR
 using UnityEditor;
+#endif
 using NaughtyAttributes;
 using MiriNor;
 using UnityEngine.SceneManagement;
