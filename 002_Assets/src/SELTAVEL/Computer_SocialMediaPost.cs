@@ -17,6 +17,7 @@ namespace SELTAVEL
 		#region FIELDS
 		private SocialMediaPostNode post;
 		private Texture2D imageTexture;
+		private Texture2D ownTexture;
 		#endregion FIELDS
 		#region METHODS
 		public bool Get_IsSameIdentifier(INode node)
@@ -44,7 +45,8 @@ namespace SELTAVEL
 			if (post.Image == null || !post.Image.HasFile) return;
 			var data = await post.Image.DownloadByteArrayAsync();
 			if (data.Get_IsEmptyCollection()) return;
-			imageTexture = new Texture2D(2, 2);
+			if (ownTexture != null) Destroy(ownTexture);
+			ownTexture = imageTexture = new Texture2D(2, 2);
 			ImageConversion.LoadImage(imageTexture, data);
 			Do_SetImage(imageTexture);
 		}
