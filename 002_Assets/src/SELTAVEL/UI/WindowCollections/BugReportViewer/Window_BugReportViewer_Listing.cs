@@ -119,7 +119,7 @@ namespace SELTAVEL
 
         public async void on_RewardButton( )
         {
-            if (bugReportInfo.Get_IsRewarded(bugReport.AppIdentifier))
+            if (bugReportInfo.Get_IsRewarded(bugReport.AppIdentifier) || bugReport.User == null)
             {
                 return;
             }
