@@ -37,7 +37,7 @@ namespace SELTAVEL
         {
             moveTransform.localPosition = Vector3.Lerp(minPosition, maxPosition, RhythmManager.BounceCount);
 
-            rotateTransform.rotation = Quaternion.Lerp(transform.rotation, cameraQuaternion, 5f * Time.deltaTime);
+            rotateTransform.rotation = Quaternion.Lerp(rotateTransform.rotation, cameraQuaternion, 5f * Time.deltaTime);
         }
     }
 }
