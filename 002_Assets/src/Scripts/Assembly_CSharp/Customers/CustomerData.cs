@@ -161,6 +161,7 @@ namespace SELTAVEL
                 if (charge > pensionRent * 0.8f)
                 {
                     customerComplaint.Do_CheckReplace(ComplaintType.BitExpensive, new LocString("Localization_Customers", "[CUSTOMER_EXPENSIVE_PENSION_0]", rentString), 1);
+                    willPay = true;
                     return true;
                 }
                 else if (charge > pensionRent * 0.5f)
