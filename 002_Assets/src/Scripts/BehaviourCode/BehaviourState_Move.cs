@@ -38,7 +38,11 @@ namespace SELTAVEL {
                 do_FinishBehaviour();
             }, () => {
                 if(hasRetried) {
-                    onBehaiourError?.Invoke();
+                    if(onBehaiourError != null) {
+                        onBehaiourError.Invoke();
+                    } else {
+                        do_FinishBehaviour();
+                    }
                     return;
                 }
 
@@ -73,7 +77,11 @@ namespace SELTAVEL {
                 characterInstance.CharacterModel.Do_Turn(BuildingTarget.Movement.Get_MiddlePoint().position, do_FinishBehaviour);
             }, () => {
                 if(hasRetried) {
-                    onBehaiourError?.Invoke();
+                    if(onBehaiourError != null) {
+                        onBehaiourError.Invoke();
+                    } else {
+                        do_FinishBehaviour();
+                    }
                     return;
                 }
 
