@@ -174,6 +174,15 @@ namespace Tests.Player
 			Instance_Storage hay = Singleton<BuildingManager>.Instance.Get_Buildings<Instance_Storage>().Single();
 			Instance_ManureStorage manure = Singleton<BuildingManager>.Instance.Get_Buildings<Instance_ManureStorage>().Single();
 			int bales = hay.StoredAmount, dung = manure.StoredAmount;
+			hay.Do_SubtractResource(bales - 5);                    // too little hay for a feed: refused, and none is taken
+			TapHorse(horse);
+			Type("press foodContextButton");
+			UnityHost.RunFrames(30);
+			Assert.Equal(HorseCarePhase.NeedsAttention, phaseOf(HorseCareType.PrimaryFood));
+			Assert.Equal(5, hay.StoredAmount);
+			Type("press okayButton");
+			hay.Do_AddResource(bales - 5);
+			UnityHost.RunFrames(30);
 			TapHorse(horse);
 			Type("press foodContextButton");                       // fed from the hay storage
 			UnityHost.RunFrames(30);

@@ -335,7 +335,7 @@ namespace SELTAVEL
                 subtractPerStorage.Add((s, s.StoredAmount));
                 amount -= s.StoredAmount;
             }
-            if (amount == checkAmount) return false;
+            if (amount > 0) return false;
             foreach (var sAndAmount in subtractPerStorage)
             {
                 sAndAmount.Item1.Do_SubtractResource(sAndAmount.Item2);
