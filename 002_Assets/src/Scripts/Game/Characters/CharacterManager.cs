@@ -257,7 +257,7 @@ namespace SELTAVEL
                     break;
             }
             int number = UnityEngine.Random.Range(0, chanceFemale + chanceMale);
-            if (number >= chanceFemale) return Gender.Female;
+            if (number < chanceFemale) return Gender.Female;
             return Gender.Male;
         }
         #endregion
