@@ -52,7 +52,7 @@ namespace SELTAVEL
                 return;
             }
             
-            colorRenderer.material.color = color;
+            colorRenderer.material.color = SavableColor.Get_IsNullColor(color) ? defaultColor : color;
         }
 
         public override void On_StartOfDay(int day)
