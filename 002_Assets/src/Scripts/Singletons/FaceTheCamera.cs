@@ -48,6 +48,8 @@ namespace SELTAVEL
 
         private void Update()
         {
+            if (behaviour != Behaviour.Update || CameraControls.Instance == null)
+                return;
             Do_FaceCamera();
         }
 
