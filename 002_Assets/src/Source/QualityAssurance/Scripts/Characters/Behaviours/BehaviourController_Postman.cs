@@ -24,7 +24,7 @@ namespace SELTAVEL
 		private void on_Error()
 		{
 			do_ClearQueue();
-			do_EnqueueBehaviour();
+			do_EnqueueBehaviour(new Behaviour_Despawn());
 		}
 	}
 }
