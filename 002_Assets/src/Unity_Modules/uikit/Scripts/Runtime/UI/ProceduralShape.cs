@@ -303,12 +303,12 @@ namespace SELTAVEL
                     
                     // Apply a color that gradually fades based on step
                     // This creates the antialiasing effect by making edges slightly transparent
-                    float alpha = 1f - t; // Linear fade from opaque to transparent
+                    float alpha = t; // Linear fade from transparent (outer) to opaque (inner)
                     vertex.color = new Color(color.r, color.g, color.b, color.a * alpha);
                     
                     vh.AddVert(vertex);
                     
-                    // Store the index for both the outer edge (fully opaque) and inner boundary (transparent)
+                    // Store the index for both the outer edge (transparent) and inner boundary (fully opaque)
                     if (step == 0)
                     {
                         outerEdgeIndices.Add(vh.currentVertCount - 1);
