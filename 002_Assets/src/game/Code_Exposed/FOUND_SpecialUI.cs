@@ -446,7 +446,7 @@ namespace SELTAVEL
 				return;
 			}
 
-			if (!get_IsSelectable(building.TypeID))
+			if (building.BuildTimeLeft != -1 || !get_IsSelectable(building.TypeID))
 			{
 				Window_Popup.Show(new LocString("Localization_SpecialUI", "[SUI_UPGRADE_ERROR_TYPE]"));
 				return;
