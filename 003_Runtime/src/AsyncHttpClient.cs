@@ -76,7 +76,11 @@ namespace Telrevia.Unity.Auth.HttpClient
                     Debug.LogError("Failed: " + request.error);
                 }
 
-                var result = System.Text.Json.JsonSerializer.Deserialize(request.downloadHandler.text, resultType);
+                object result = null;
+                if (request.result == UnityWebRequest.Result.Success && !string.IsNullOrEmpty(request.downloadHandler.text))
+                {
+                    result = System.Text.Json.JsonSerializer.Deserialize(request.downloadHandler.text, resultType);
+                }
                 var apiResult = Activator.CreateInstance(typeof(ApiResult<>).MakeGenericType(resultType)) as IApiResult;
                 apiResult.StatusCode = request.responseCode;
                 apiResult.ErrorMessage = request.error;
@@ -225,7 +229,16 @@ namespace Telrevia.Unity.Auth.HttpClient
                     await Awaitable.NextFrameAsync();
                 }
                 
-                T result = System.Text.Json.JsonSerializer.Deserialize<T>(request.downloadHandler.text);
+                T result = null;
+                try
+                {
+                    result = System.Text.Json.JsonSerializer.Deserialize<T>(request.downloadHandler.text);
+                }
+                catch (System.Text.Json.JsonException ex)
+                {
+                    Debug.LogError("Post " + url + " parse failed: " + ex.Message);
+                    result = Activator.CreateInstance<T>();
+                }
 
                 return new ApiResult<T>{StatusCode = request.responseCode, Result = result, Success = request.result == UnityWebRequest.Result.Success, Body = request.downloadHandler.text};
             }
