@@ -81,5 +81,24 @@ namespace Tests.Auth
 			Assert.NotEqual(shown[0].code, shown[1].code);
 			realm.Settings.DeviceCodeLifespan = 600;
 		}
+
+		[Fact]
+		public void RefusedCodeRequestAndUnknownDeviceCodeReportAFailure()
+		{
+			clientInfo.clientId = "";                 // the realm refuses the code request: no code is shown
+			var refused = NewHandler<DeviceFlowLoginHandler>();
+			refused.ShowDeviceCodeFunction.AddListener((uri, code, isRetry) => shown.Add((uri, code, isRetry)));
+			refused.StartLogin(clientInfo);
+			Assert.True(Run(() => failures.Count > 0, 2000));
+			Assert.Equal(FailureReason.NetworkError, failures.Single());
+			Assert.Empty(shown);
+
+			clientInfo.clientId = ClientId;
+			startDeviceLogin();
+			lock (realm) realm.DeviceCodes.Clear();   // the realm no longer knows the code being polled
+			Assert.True(Run(() => failures.Count > 1));
+			Assert.Equal(FailureReason.TokenExpired, failures.Last());
+			Assert.Null(login);
+		}
 	}
 }

@@ -91,6 +91,12 @@ namespace Telrevia.Unity.Auth.LoginHandlers.Device
             codeRequestForm.AddField("client_id", ClientInfo.clientId);
             codeRequestForm.AddField("scope", ClientInfo.Scope);
             var deviceCodeResendResult = await AsyncHttpClient.Instance.PostFormData<DeviceFlowApiResponse>(WellKnownModel.DeviceAuthorizationEndpoint, codeRequestForm);
+            if (!deviceCodeResendResult.Success || deviceCodeResendResult.Result == null)
+            {
+                Debug.LogError("Device authorization request failed");
+                await OnFailure(FailureReason.NetworkError);
+                return;
+            }
             ShowDeviceCodeFunction.Invoke(deviceCodeResendResult.Result.VerificationUri, deviceCodeResendResult.Result.UserCode, isRetry);
             await DoPolling(deviceCodeResendResult.Result);
         }
@@ -132,6 +138,12 @@ namespace Telrevia.Unity.Auth.LoginHandlers.Device
                     Debug.Log("Device token expired, retrying.");
                     done = true;
                     StartDeviceFlow(true);
+                }
+                else if (!string.IsNullOrEmpty(apiResult.Result.Error) && apiResult.Result.Error != "authorization_pending")
+                {
+                    Debug.LogError($"Token request failed: {apiResult.Result.Error}");
+                    done = true;
+                    await OnFailure(FailureReason.TokenExpired);
                 }
 
                 await Task.Delay(interval);
