@@ -118,7 +118,12 @@ namespace Telrevia.Unity.Auth.LoginHandlers.ExternalBrowser
                 return;
             }
             _state = null;
-            var code = queryDict["code"];
+            if (!queryDict.TryGetValue("code", out var code))
+            {
+                Debug.LogError("Deep link contains no authorization code");
+                OnFailure(FailureReason.AccessDeniedByUser);
+                return;
+            }
             RequestToken(code);
         }
 
