@@ -109,6 +109,10 @@ namespace MiriNor
         private void on_MutedChangedMaster(bool unmuted)
         {
             AudioManager.MasterMuted = !unmuted;
+            
+            masterListing.VolumeSlider.Do_SetInputEnabled(unmuted);
+            foreach (var channel in channelListings)
+                channel.VolumeSlider.Do_SetInputEnabled(unmuted && !AudioManager.Get_ChannelMutedRaw(channel.ChannelType));
         }
 
         private void on_StartSliding(AudioSettingsListing channel, float volume)
