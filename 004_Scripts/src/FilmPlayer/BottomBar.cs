@@ -57,7 +57,9 @@ namespace MiriNor.FilmPlayer
 			}
 			else
 			{
-				Vector2 point = new Vector2(transform.localPosition.x, Input.mousePosition.y);
+				Vector2 point;
+				RectTransformUtility.ScreenPointToLocalPointInRectangle(rectTransform, Input.mousePosition, null, out point);
+				point.x = rectTransform.rect.center.x;
 				if (rectTransform.rect.Contains(point))
 				{
 					if (show == false)
