@@ -41,6 +41,7 @@ namespace MiriNor.FilmPlayer
 			this.onVideoPlayStopped = onVideoPlayStopped;
 
 			oldTargetFrameRate = Application.targetFrameRate;
+			beforePlayResolution = Screen.currentResolution;
 
 			gameObject.SetActive(true);
 			mhVideoPlayer.LoadVideoUrl(url);
