@@ -204,15 +204,16 @@ namespace MiriNor
             do_StopAnimation();
 
             resetTimer = .2f;
+            float oldScale = scale;
+            scale = Mathf.Max(scale, 1f);
             animation = StartCoroutine(Coroutines.AnchoredPositionLerp(imageRectT, get_ResetPosition(), resetTimer, EaseType.EaseInOut, CalculateType.Cubic));
 
-            if (scale >= 1f)
+            if (oldScale >= 1f)
             {
                 return;
             }
 
             // If scale is less than 1, set to 1
-            scale = 1f;
             StartCoroutine(Coroutines.LocalScaleLerp(imageRectT, Vector3.one, resetTimer, EaseType.EaseInOut, CalculateType.Cubic));
         }
         /// <summary>
