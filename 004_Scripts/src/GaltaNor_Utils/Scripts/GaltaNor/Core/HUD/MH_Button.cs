@@ -203,7 +203,7 @@ namespace MiriNor
         {
             colorLerpValue = lerpValue;
 
-            if (!Get_IsInputEnabled())
+            if (!Get_IsInputEnabled() || buttonGraphic == null)
             {
                 return;
             }
