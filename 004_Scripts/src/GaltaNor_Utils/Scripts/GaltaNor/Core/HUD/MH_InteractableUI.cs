@@ -140,6 +140,7 @@ namespace MiriNor
 
             if (animateAnchor == null)
             {
+                onComplete?.Invoke();
                 return;
             }
 
