@@ -61,7 +61,10 @@ namespace UnityEngine.InputSystem.EnhancedTouch
 		public static void Do_Begin(int touchId, Vector2 screenPoint)
 		{
 			lock (InputState.gate)
+			{
 				states.Add(new State { id = touchId, pending = screenPoint, position = screenPoint, lastPosition = screenPoint, start = screenPoint, isNew = true });
+				Touchscreen.current.primaryTouch.press.Do_SetPressed(true);
+			}
 		}
 
 		/// <summary> Host: a touching finger moves. </summary>
@@ -75,7 +78,10 @@ namespace UnityEngine.InputSystem.EnhancedTouch
 		public static void Do_End(int touchId)
 		{
 			lock (InputState.gate)
+			{
 				find(touchId).pendingEnded = true;
+				Touchscreen.current.primaryTouch.press.Do_SetPressed(states.Exists(s => !s.pendingEnded && !s.ended));
+			}
 		}
 
 		private static State find(int touchId)

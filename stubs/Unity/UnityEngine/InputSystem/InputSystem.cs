@@ -131,6 +131,14 @@ namespace UnityEngine.InputSystem
 		/// <summary> Host: scrolls by this amount during the next frame. </summary>
 		public void Do_Scroll(Vector2 amount) => scroll.Do_Set(scroll.pendingValue + amount);
 	}
+
+	/// <summary> The touch screen: its primary touch is pressed while a touch the host began is down. </summary>
+	public class Touchscreen : Pointer
+	{
+		public TouchControl primaryTouch { get; } = new TouchControl();
+
+		public static new Touchscreen current { get; private set; } = new Touchscreen();
+	}
 }
 
 namespace UnityEngine.InputSystem.Controls
@@ -192,6 +200,11 @@ namespace UnityEngine.InputSystem.Controls
 				pendingValue = Vector2.zero;
 		}
 		internal override void Clear() { current = pendingValue = Vector2.zero; }
+	}
+
+	public class TouchControl
+	{
+		public ButtonControl press { get; } = new ButtonControl("primaryTouch/press");
 	}
 
 	public class KeyControl : ButtonControl

@@ -193,8 +193,9 @@ namespace MiriNor
             }
 
             // Check if input up (since Input.GetMouseButtonUp(0) itssue with some touchscreen handling)
-            // Do mouse check
-            if (Mouse.current != null && Mouse.current.leftButton.wasReleasedThisFrame)
+            // Do mouse and touch check
+            if ((Mouse.current != null && Mouse.current.leftButton.wasReleasedThisFrame)
+                || (Touchscreen.current != null && Touchscreen.current.primaryTouch.press.wasReleasedThisFrame))
             {
                 do_SetIsUp();
                 return;
