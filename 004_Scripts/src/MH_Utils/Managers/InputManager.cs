@@ -420,6 +420,13 @@ namespace MiriNor
                 return true;
             }
 
+            if (currentInput.Count > 1)
+            {
+                if (currentInputPhase != InputPhase.MultiTouch)
+                    do_SetInputPhase(InputPhase.MultiTouch);
+                return true;
+            }
+
             if (currentTouchable != null)
             {
                 currentTouchable.OnEndTouch();
