@@ -46,13 +46,13 @@ namespace MiriNor
             
             while (true)
             {
-                oneCount += Time.deltaTime;
+                oneCount += Time.deltaTime * speedMultiplier;
                 if (oneCount > 1f)
                 {
                     oneCount -= 1f;
                 }
 
-                fourCount += Time.deltaTime;
+                fourCount += Time.deltaTime * speedMultiplier;
                 if (fourCount > 4f)
                 {
                     fourCount -= 4f;
