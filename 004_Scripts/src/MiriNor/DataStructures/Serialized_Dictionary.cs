@@ -61,7 +61,7 @@ namespace MiriNor
 
 			// Insert duplicate items back in
 			foreach (var (index, pair) in duplicates) {
-				items.Insert(index, pair);
+				items.Insert(Math.Min(index, items.Count), pair);
 			}
 		}
 
