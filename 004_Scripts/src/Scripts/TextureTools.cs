@@ -181,7 +181,8 @@ namespace MiriNor
         public static void FloodFill(Color32[] colors, Texture2D texture2D, Vector2Int pixelPosition, Color32 targetColor, Color32 replacementColor, float tolerance)
         {
             targetColor = texture2D.GetPixel(pixelPosition.x, pixelPosition.y);
-            if (Color32Equals(targetColor, replacementColor, tolerance))
+            bool skipAlpha = !Color32Equals(targetColor, replacementColor, tolerance);
+            if (Color32Equals(targetColor, replacementColor, tolerance, false))
             {
                 return;
             }
@@ -198,7 +199,7 @@ namespace MiriNor
                 if (currPixelPosition.x >= texture2D.width || currPixelPosition.x < 0 ||
                     currPixelPosition.y >= texture2D.height || currPixelPosition.y < 0) continue; // Ignore pixels outside the canvas
                 currPixelIndex = GetColourIndex(currPixelPosition.x, currPixelPosition.y, texture2D.width);
-                if (!Color32Equals(colors[currPixelIndex], targetColor, tolerance))
+                if (!Color32Equals(colors[currPixelIndex], targetColor, tolerance, skipAlpha))
                     continue;
                 colors[currPixelIndex] = replacementColor;
                 pixelStack.Push(new Vector2Int(currPixelPosition.x - 1, currPixelPosition.y));
@@ -227,7 +228,8 @@ namespace MiriNor
             int h = texture.height;
 
             targetColor = colors[GetColourIndex(pixelPosition.x, pixelPosition.y, w)];
-            if (Color32Equals(targetColor, replacementColor, tolerance))
+            bool skipAlpha = !Color32Equals(targetColor, replacementColor, tolerance);
+            if (Color32Equals(targetColor, replacementColor, tolerance, false))
             {
                 return;
             }
@@ -250,32 +252,32 @@ namespace MiriNor
                 y1 = pixelEntry.y;
                 x = pixelEntry.x;
 
-                while (y1 >= 0 && Color32Equals(colors[GetColourIndex(x, y1, w)], targetColor, tolerance)) y1--;
+                while (y1 >= 0 && Color32Equals(colors[GetColourIndex(x, y1, w)], targetColor, tolerance, skipAlpha)) y1--;
 
 
                 y1++;
                 spanLeft = false;
                 spanRight = false;
-                while (y1 < h && Color32Equals(colors[GetColourIndex(x, y1, w)], targetColor, tolerance))
+                while (y1 < h && Color32Equals(colors[GetColourIndex(x, y1, w)], targetColor, tolerance, skipAlpha))
                 {
                     int ind2 = GetColourIndex(x, y1, w);
                     colors[ind2] = replacementColor;
 
-                    if (!spanLeft && x > 0 && Color32Equals(colors[GetColourIndex(x - 1, y1, w)], targetColor, tolerance))
+                    if (!spanLeft && x > 0 && Color32Equals(colors[GetColourIndex(x - 1, y1, w)], targetColor, tolerance, skipAlpha))
                     {
                         pixelStack.Push(new Vector2Int (x - 1, y1));
                         spanLeft = true;
                     }
-                    else if (spanLeft && x - 1 >= 0 && !Color32Equals(colors[GetColourIndex(x - 1, y1, w)], targetColor, tolerance))
+                    else if (spanLeft && x - 1 >= 0 && !Color32Equals(colors[GetColourIndex(x - 1, y1, w)], targetColor, tolerance, skipAlpha))
                     {
                         spanLeft = false;
                     }
-                    if (!spanRight && x < w - 1 && Color32Equals(colors[GetColourIndex(x + 1, y1, w)], targetColor, tolerance))
+                    if (!spanRight && x < w - 1 && Color32Equals(colors[GetColourIndex(x + 1, y1, w)], targetColor, tolerance, skipAlpha))
                     {
                         pixelStack.Push(new Vector2Int (x + 1, y1));
                         spanRight = true;
                     }
-                    else if (spanRight && x < w - 1 && !Color32Equals(colors[GetColourIndex(x + 1, y1, w)], targetColor, tolerance))
+                    else if (spanRight && x < w - 1 && !Color32Equals(colors[GetColourIndex(x + 1, y1, w)], targetColor, tolerance, skipAlpha))
                     {
                         spanRight = false;
                     }
