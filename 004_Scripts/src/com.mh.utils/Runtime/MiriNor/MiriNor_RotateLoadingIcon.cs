@@ -102,6 +102,9 @@ namespace MiriNor
                     fillTimer += Time.deltaTime;
                     yield return null;
                 }
+
+                if (randomFillCycleTime <= 0f)
+                    yield return null;
             }
         }
 
@@ -118,6 +121,9 @@ namespace MiriNor
                     rotationTimer += Time.deltaTime;
                     yield return null;
                 }
+
+                if (randomRotationCycleTime <= 0f)
+                    yield return null;
             }
         }
 
