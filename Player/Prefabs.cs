@@ -108,7 +108,7 @@ namespace Player
 			if (instance is Instance_Stable stable)
 			{
 				int count = (id.StartsWith("stable_big") ? 8 : 4) + 2 * entry.stage;
-				float width = entry.size.x / ((count + 1) / 2f), depth = entry.size.y / 2f;
+				float width = entry.size.x / (count / 2f), depth = entry.size.y / 2f;
 				Scenes.Set(stable, "horseAreas", Enumerable.Range(0, count).Select(i =>
 				{
 					HorseArea_Stable box = child<HorseArea_Stable>(prefab, "box_" + i, new Vector3((i / 2 + 0.5f) * width, 0, (i % 2 + 0.5f) * depth));

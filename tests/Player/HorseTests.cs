@@ -110,6 +110,9 @@ namespace Tests.Player
 			Assert.Equal(listed, Horses.Get_AvailableHorseData().Count());
 
 			PickFromTheBoard();
+			Vector2Int at = Singleton<GridManager>.Instance.Get_WorldPositionToGridPosition(Singleton<CameraControls>.Instance.transform.position);
+			Type($"drag {at.x + 3} {at.y} {at.x} {at.y}");         // the placer beside the stable
+			UnityHost.RunFrames(30);
 			Type("press placeButton");                             // no box under the placer: refused
 			UnityHost.RunFrames(30);
 			Assert.Equal(0, Horses.Get_HorseCount());
