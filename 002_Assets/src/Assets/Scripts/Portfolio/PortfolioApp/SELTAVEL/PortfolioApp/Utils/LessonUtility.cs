@@ -224,7 +224,7 @@ namespace SELTAVEL.PortfolioApp
         public static async Awaitable<List<PortfolioItemNode>> GetPortfolioItemsAsync(LesNode lesson, IEnumerable<PortfolioItemNode> portfolioItemNodes)
         {
             var items = portfolioItemNodes
-                .Where(item => item.Les?.Node?.AppIdentifier == lesson.AppIdentifier)
+                .Where(item => item.Les?.AppIdentifier == lesson.AppIdentifier)
                 .ToList();
 
             foreach (var item in items)
