@@ -33,11 +33,11 @@ namespace SELTAVEL
 
         public void On_NewPlaySession()
         {
-            BuildingManager.Instance.Get_StorageNumbers(out int str, out int hay, out int straw, out int grain);
+            BuildingManager.Instance.Get_StorageNumbers(out int hay, out int hayCapacity, out int straw, out int strawCapacity);
             cashDisplay .Do_SetDisplay(FinanceManager.Instance.Money, on_UpdateLayout);
             mortgageDisplay.Do_SetDisplay(FinanceManager.Instance.Get_TotalMortgageValueLeft(), on_UpdateLayout);
             strawDisplay.Do_SetDisplay(straw, on_UpdateLayout);
-            hayDisplay  .Do_SetDisplay(str, on_UpdateLayout);
+            hayDisplay  .Do_SetDisplay(hay, on_UpdateLayout);
             talentPointDisplay.Do_SetDisplay(UnlockManager.Instance.TalentPoints, on_UpdateLayout);
             levelDisplay.Do_SetDisplay(LevelManager.Instance.Get_Level(), on_UpdateLayout);
 
