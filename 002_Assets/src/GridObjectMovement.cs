@@ -91,16 +91,7 @@ namespace SELTAVEL {
             }
         }
         public void Do_Rotate() {
-            rotation.value++;
-            if (rotation.value >= 4) {
-                rotation.value = 0;
-            }
-            do_SnapRotation();
-            gridBuilding?.On_Rotate(rotation.value);
-
-            foreach (FaceTheCamera facecamera in faceTheCameraObjects) {
-                facecamera.On_Rotate(rotation.value);
-            }
+            Do_SetRotation((rotation.value + 1) % 4);
         }
         public void Do_MoveGridObject() {
             if (canMove == false) {
