@@ -56,11 +56,7 @@ namespace Tests.Player
 				else if (Time.frameCount % 100 == 0) { TurnToSee("salesman"); Type("touch salesman"); }   // the boss waits beside him at the house
 				return false;
 			}, 8000));
-			for (int turn = 0; turn < 3 && CameraControls.Instance.Get_CameraRotation() != 0; turn++)
-			{
-				Type("key r");                                                                     // look north again
-				UnityHost.RunFrames(60);
-			}
+			LookNorth();
 
 			GridSubPlane north = Plot("land_north"), north2 = Plot("land_north2");
 			Assert.Equal(FinanceManager.Do_FormatMoney(16000, true), north.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);

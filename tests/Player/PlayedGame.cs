@@ -66,9 +66,10 @@ namespace Tests.Player
 			{ ["user_code"] = code, ["username"] = username, ["password"] = password, ["action"] = action })).GetAwaiter().GetResult();
 		}
 
-		/// <summary>Drags the camera (and so the placer's point) onto a horse area, a few drags as a player corrects the aim.</summary>
+		/// <summary>Drags the camera (and so the placer's point) onto a horse area, a few drags as a player corrects the aim, looking north.</summary>
 		public static void DragCameraOnto(HorseArea area)
 		{
+			LookNorth();
 			GridManager grid = Singleton<GridManager>.Instance;
 			Transform camera = Singleton<CameraControls>.Instance.transform;
 			Vector2 perCell = Vector2.one;
@@ -117,6 +118,16 @@ namespace Tests.Player
 			CharacterModel model = UnityEngine.Object.FindObjectsByType<CharacterModel>(FindObjectsSortMode.None).First(m => m.Get_PrefabKey() == key);
 			for (int turn = 0; turn < 3 && Physics.Raycast(Camera.main.ScreenPointToRay(UnityEngine.EventSystems.PointerHost.Get_ScreenPosition(model.gameObject)), out RaycastHit hit)
 				&& hit.collider.GetComponentInParent<CharacterModel>() != model; turn++)
+			{
+				Type("key r");
+				UnityHost.RunFrames(60);
+			}
+		}
+
+		/// <summary>Turns the camera (key r) until it looks north again.</summary>
+		public static void LookNorth()
+		{
+			for (int turn = 0; turn < 3 && CameraControls.Instance.Get_CameraRotation() != 0; turn++)
 			{
 				Type("key r");
 				UnityHost.RunFrames(60);

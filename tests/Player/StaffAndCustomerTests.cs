@@ -25,7 +25,7 @@ namespace Tests.Player
 			Singleton<CustomerManager>.Instance.Do_AddPendingPensionCustomer(1);         // what the start of a day does when pension customers are accepted
 
 			Assert.True(UnityHost.RunUntil(() => customerModel() != null, 6000));      // the customer comes in by the entrance
-			Assert.True(UnityHost.RunUntil(() => { Type("touch " + customerModel().Get_PrefabKey()); UnityHost.RunFrames(20); return shown("response_0"); }, 3000));
+			Assert.True(UnityHost.RunUntil(() => { TurnToSee(customerModel().Get_PrefabKey()); Type("touch " + customerModel().Get_PrefabKey()); UnityHost.RunFrames(20); return shown("response_0"); }, 3000));   // the boss waits beside the house
 			Type("press response_0");                                                   // yes
 			UnityHost.RunFrames(60);
 			Type("press continueButton");
