@@ -192,11 +192,14 @@ namespace Tests.Player
 			UnityHost.FrameDeltaTime = 0.02f;
 			Assert.True(UnityHost.RunUntil(() =>
 			{
-				if (UnityEngine.Time.frameCount % 100 == 0) Type("touch " + Deliveryman().name.Replace("(Clone)", ""));
+				if (UnityEngine.Time.frameCount % 100 != 0) return false;
+				TurnToSee(Deliveryman().Get_PrefabKey());                                // the boss waits beside him at the house
+				Type("touch " + Deliveryman().name.Replace("(Clone)", ""));
 				return ConsoleInput.Get_Button("continueButton") != null;
 			}, 5000));
 			FinishSpeech();
 			Assert.True(UnityHost.RunUntil(() => Singleton<DeliverySelector>.Instance.gameObject.activeSelf, 300));
+			LookNorth();
 			Instance_Storage storage = Singleton<BuildingManager>.Instance.Get_Buildings<Instance_Storage>().Single();
 			Type("touch " + storage.name.Replace("(Clone)", ""));
 			UnityHost.RunFrames(30);
