@@ -72,13 +72,7 @@ namespace Tests.Player
 			Assert.True(UnityHost.RunUntil(() => Touchable("grandma"), 20000));       // she walks in and waits for a tap
 			UnityHost.FrameDeltaTime = 0.02f;
 			int money = Singleton<FinanceManager>.Instance.Money;
-			Assert.True(UnityHost.RunUntil(() =>
-			{
-				if (UnityEngine.Time.frameCount % 100 != 0) return false;
-				TurnToSee("grandma");                              // the boss waits beside her at the house
-				Type("touch grandma");
-				return ConsoleInput.Get_Button("continueButton") != null;
-			}, 5000));
+			TapAtTheHouse("grandma");
 			Answer("response_0");
 			FinishSpeech();
 			Assert.Equal(1, Singleton<ScheduleManager_Grandma>.Instance.TotalBailouts);
@@ -190,13 +184,7 @@ namespace Tests.Player
 			Type("press continueButton");
 			Assert.True(UnityHost.RunUntil(() => Deliveryman() != null, 20000));
 			UnityHost.FrameDeltaTime = 0.02f;
-			Assert.True(UnityHost.RunUntil(() =>
-			{
-				if (UnityEngine.Time.frameCount % 100 != 0) return false;
-				TurnToSee(Deliveryman().Get_PrefabKey());                                // the boss waits beside him at the house
-				Type("touch " + Deliveryman().name.Replace("(Clone)", ""));
-				return ConsoleInput.Get_Button("continueButton") != null;
-			}, 5000));
+			TapAtTheHouse(CharacterIdentity.Deliveryman.Get_PrefabKey());
 			FinishSpeech();
 			Assert.True(UnityHost.RunUntil(() => Singleton<DeliverySelector>.Instance.gameObject.activeSelf, 300));
 			LookNorth();
@@ -285,6 +273,15 @@ namespace Tests.Player
 			UnityHost.RunFrames(30);
 			Assert.NotNull(Shown<NotificationHistoryListing>());
 		}
+
+		/// <summary>Taps a visitor who waits at the house until the speech opens, turning the camera so that the tap meets the visitor, not the boss beside him.</summary>
+		static void TapAtTheHouse(string key) => Assert.True(UnityHost.RunUntil(() =>
+		{
+			if (UnityEngine.Time.frameCount % 100 != 0) return false;
+			TurnToSee(key);
+			Type("touch " + key);
+			return ConsoleInput.Get_Button("continueButton") != null;
+		}, 5000));
 
 		static CharacterModel Deliveryman() => UnityEngine.Object.FindObjectsByType<CharacterModel>(FindObjectsSortMode.None).FirstOrDefault(m => m.Get_PrefabKey() == CharacterIdentity.Deliveryman.Get_PrefabKey());
 
