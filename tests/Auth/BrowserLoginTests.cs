@@ -46,7 +46,8 @@ namespace Tests.Auth
 		[Fact]
 		public void DeepLinkWithAnotherStateIsIgnored()
 		{
-			NewHandler<ExternalBrowserLoginHandler>().StartLogin(clientInfo);
+			var handler = NewHandler<ExternalBrowserLoginHandler>();
+			handler.StartLogin(clientInfo);
 			string redirect = signInInBrowser(("username", User), ("password", Password));
 
 			UnityHost.RaiseDeepLink(RedirectUri + "?state=someoneelse&code=" + redirect.Split("code=")[1]);
@@ -55,6 +56,18 @@ namespace Tests.Auth
 
 			UnityHost.RaiseDeepLink(redirect);
 			Assert.True(Run(() => login != null));
+
+			// logged out and signing in again after that deep link: the new deep link brings the code already used, the server refuses it, the failure is reported and no token is taken
+			string firstUrl = UnityHost.LastOpenedUrl;
+			handler.Logout();
+			NewHandler<ExternalBrowserLoginHandler>().StartLogin(clientInfo);
+			Assert.True(Run(() => UnityHost.LastOpenedUrl != firstUrl));
+			string again = signInInBrowser(("username", User), ("password", Password));
+			refreshedTokens.Clear();
+			UnityHost.RaiseDeepLink(again.Split("code=")[0] + "code=" + redirect.Split("code=")[1]);
+			Assert.True(Run(() => failures.Count > 0));
+			UnityHost.RunFrames(60);
+			Assert.Equal((FailureReason.TokenExpired, 0), (failures.Single(), refreshedTokens.Count));
 		}
 
 		[Fact]

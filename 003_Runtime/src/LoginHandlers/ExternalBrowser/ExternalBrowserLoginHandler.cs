@@ -84,7 +84,7 @@ namespace Telrevia.Unity.Auth.LoginHandlers.ExternalBrowser
             Application.deepLinkActivated += onDeepLinkActivated;
             string responseType = "code";
             string scope = Uri.EscapeDataString(ClientInfo.Scope);
-            _redirectUri = string.IsNullOrEmpty(Application.absoluteURL) ? ClientInfo.AppRedirectUri : Application.absoluteURL;
+            _redirectUri = string.IsNullOrEmpty(Application.absoluteURL) ? ClientInfo.AppRedirectUri : Application.absoluteURL.Split('?')[0];
             _state = GenerateNonce();
             var loginUrl = $"{WellKnownModel.AuthorizationEndpoint}?response_type={responseType}" +
                            $"&scope={scope}" +
@@ -136,6 +136,11 @@ namespace Telrevia.Unity.Auth.LoginHandlers.ExternalBrowser
             requestForm.AddField("code", code);
             requestForm.AddField("redirect_uri", _redirectUri);
             var accessTokenResult = await AsyncHttpClient.Instance.PostFormData<AccessTokenResponseModel>(WellKnownModel.TokenEndpoint,requestForm);
+            if (!accessTokenResult.Success)
+            {
+                await OnFailure(accessTokenResult.Result.Error == "invalid_grant" ? FailureReason.TokenExpired : FailureReason.NetworkError);
+                return;
+            }
             NewAccessTokenReceived(accessTokenResult.Result, true);
             // get user info and login
             await GetUserInfoAndLoginAsync();
