@@ -39,7 +39,8 @@ namespace SELTAVEL
             bugReport.Save = Telrevia.DataCraft.Lib.Models.DataCraftFile.CreateEmpty(bugReport, "Save");
 
             await Telrevia.DataCraft.Unity.DataCraft.ImmediateSaveNewNodeAsync(bugReport);
-            await bugReport.Save.UploadFileAsync(saveFileBytes, "stable_success_savefile.json", bugReport);
+            if (includeSaveFileToggle.Get_IsSelected())
+                await bugReport.Save.UploadFileAsync(saveFileBytes, "stable_success_savefile.json", bugReport);
 
             Window_Popup.Show(new LocString("Localization_Windows", "[WIN_BUGREPORT_THANK]"), true);
         }

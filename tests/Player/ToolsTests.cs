@@ -17,9 +17,9 @@ namespace Tests.Player
 	{
 		public ToolsTests(BackendFixture backend) : base(backend) { }
 
-		static void ReportABug()
+		static void ReportABug(string report = "Het hek gaat niet open", params string[] choices)
 		{
-			foreach (string command in new[] { "press optionsButton", "press bugReportButton", "type inputField Het hek gaat niet open", "press submitButton" })
+			foreach (string command in new[] { "press optionsButton", "press bugReportButton", "type inputField " + report }.Concat(choices).Append("press submitButton"))
 			{
 				Type(command);
 				UnityHost.RunFrames(30);
@@ -41,6 +41,14 @@ namespace Tests.Player
 				Assert.Equal("Het hek gaat niet open", report.FieldsOf("Report").Single().Value);
 				SaveFile save = JsonUtility.FromJson<SaveFile>(Encoding.UTF8.GetString(store.DataOf(store.FileOf(report.FieldsOf("Save").Single().Value))));
 				Assert.Equal(5, save.Get_AllSaveData("building").Count());
+			}
+
+			Type("press okayButton");
+			ReportABug("Zonder save", "press button");                          // the include-save toggle switched off: no save goes with it
+			lock (store)
+			{
+				DcNode report = store.Nodes.Last(n => n.NodeDefinitionName == "BugReport");
+				Assert.Equal(("Zonder save", 0), (report.FieldsOf("Report").Single().Value, report.FieldsOf("Save").Count()));
 			}
 		}
 	
