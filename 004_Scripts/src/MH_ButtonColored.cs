@@ -100,5 +100,11 @@ namespace MiriNor
             do_PlayColorRoutine(0, toDefaultTime);
             base.do_GoToDefault(onComplete);
         }
+        protected override void on_DisableUpdate(bool isDisabled)
+        {
+            base.on_DisableUpdate(isDisabled);
+
+            do_ApplyColors();
+        }
     }
 }

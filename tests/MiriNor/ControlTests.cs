@@ -82,6 +82,11 @@ namespace Tests.MiriNor
             Assert.Equal(new Color(0, 0.5f, 1f), baseGraphic.color);
             colored.Do_SetInputEnabled(false);
             Assert.Equal(colors.disabledSet.baseColor, baseGraphic.color);
+            colored.Do_SetInputEnabled(true);
+            ActionToken disabling = colored.Do_DisableInput();                 // disabled by a token, not the setter
+            Assert.Equal(colors.disabledSet.baseColor, baseGraphic.color);
+            ActionToken.Do_Return(ref disabling);
+            Assert.Equal(new Color(0, 0.5f, 1f), baseGraphic.color);
 
             Image toggleGraphic = Ui.Image("toggle", canvas, new Vector2(0, 0), new Vector2(100, 60));
             var on = new GameObject("on"); var off = new GameObject("off");
